@@ -1,0 +1,78 @@
+using UnityEngine;
+
+namespace EntityManager{
+	public class FlyCheatController : EntityController{
+		
+		public float acceleration;
+		public float maxSpeed;
+		public float drag;
+
+		public override bool ShouldDoCollisions {
+			get {
+				return false;
+			}
+		}
+		
+		public override bool ShouldApplyGravity {
+			get {
+				return false;
+			}
+		}
+		
+		public override int FacingDirection{
+			get{ return Mathf.Abs(entity.Input.HorizontalAxis) > 0.3f ? entity.Input.HorizontalAxisDigital : 0; }
+		}
+
+		public override void DoMove() {
+			MoveInX();
+			MoveInY();
+		}
+		
+		protected virtual void MoveInX(){
+			if(entity.Velocity.x > 0){
+				entity.AddVelocity(-entity.Velocity.x*drag*Time.deltaTime, 0);
+				if(entity.Velocity.x < 0) entity.SetVelocityX(0);
+			}else if(entity.Velocity.x < 0){
+				entity.AddVelocity(-entity.Velocity.x*drag*Time.deltaTime, 0);
+				if(entity.Velocity.x > 0) entity.SetVelocityX(0);
+			}
+			// get target velocity
+			float finalSpeed = entity.Input.HorizontalAxisDigital * acceleration * Time.deltaTime;
+			// check if maxSpeed is maintained
+			if(entity.Velocity.x + finalSpeed > maxSpeed && entity.Velocity.x < maxSpeed){
+				entity.SetVelocityX(maxSpeed);
+			}else if(entity.Velocity.x + finalSpeed < -maxSpeed && entity.Velocity.x > -maxSpeed){
+				entity.SetVelocityX(-maxSpeed);
+			}else{
+				entity.AddVelocity(finalSpeed, 0f);
+			}
+			// final position
+			entity.Translate(entity.Velocity.x * Time.deltaTime, 0f, false);
+		}
+		
+		protected virtual void MoveInY(){
+			if(entity.Velocity.y > 0){
+				entity.AddVelocity(0, -entity.Velocity.y*drag*Time.deltaTime);
+				if(entity.Velocity.y < 0) entity.SetVelocityY(0);
+			}else if(entity.Velocity.y < 0){
+				entity.AddVelocity(0, -entity.Velocity.y*drag*Time.deltaTime);
+				if(entity.Velocity.y > 0) entity.SetVelocityY(0);
+			}
+			// get target velocity
+			float finalSpeed = entity.Input.VerticalAxisDigital * acceleration * Time.deltaTime;
+			// check if maxSpeed is maintained
+			if(entity.Velocity.y + finalSpeed > maxSpeed && entity.Velocity.y < maxSpeed){
+				entity.SetVelocityY(maxSpeed);
+			}else if(entity.Velocity.y + finalSpeed < -maxSpeed && entity.Velocity.y > -maxSpeed){
+				entity.SetVelocityY(-maxSpeed);
+			}else{
+				entity.AddVelocity(0f, finalSpeed);
+			}
+			// final position
+			entity.Translate(0f, entity.Velocity.y * Time.deltaTime, true);
+		}
+		
+	}
+	
+	
+}

@@ -1,0 +1,68 @@
+using UnityEngine;
+
+namespace EntityManager
+{
+	public class StandController : EntityController, ICustomController
+	{
+		public override int FacingDirection
+		{
+			get
+			{
+				return entity.Input.HorizontalAxisDigital;
+			}
+		}
+
+		public bool WantsAction
+		{
+			get
+			{
+				return entity.Grounded && entity.Input.GetKey("Stand");
+			}
+		}
+
+		public void Action()
+		{
+		}
+
+		public override AnimationState AnimationState
+		{
+			get
+			{
+				return AnimationState.Stand;
+			}
+		}
+
+		public override void DoMove()
+		{
+			float decayMultiplier = 3;
+			if (entity.Velocity.x > 0)
+			{
+				entity.AddVelocity(-entity.Velocity.x * decayMultiplier * Time.deltaTime, 0);
+
+				if (entity.Velocity.x < 0)
+				{
+					entity.SetVelocityX(0);
+				}
+			}
+			else if (entity.Velocity.x < 0)
+			{
+				entity.AddVelocity(-entity.Velocity.x * decayMultiplier * Time.deltaTime, 0);
+
+				if (entity.Velocity.x > 0)
+				{
+					entity.SetVelocityX(0);
+				}
+			}
+
+			entity.Translate(entity.Velocity.x * Time.deltaTime, 0, false);
+		}
+
+		public bool CanStopOtherMovement
+		{
+			get
+			{
+				return false;
+			}
+		}
+	}
+}

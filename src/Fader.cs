@@ -1,0 +1,84 @@
+using UnityEngine;
+
+public class Fader : MonoBehaviour 
+{
+	public Material mat1;
+	public Material mat2;
+    public Material mat3;
+	public float fadespeed = 2;
+
+	bool isToFade;
+
+	void Update () 
+	{
+		if (isToFade) {
+			FadeOut ();
+		}
+
+		if (!isToFade) {
+			FadeIn ();
+		}
+	}
+
+	void FadeOut()
+	{
+		if (mat1) {
+			if (mat1.color.a != 0) {
+				Color color = mat1.color;
+				color.a = Mathf.Lerp (mat1.color.a, 0, Time.deltaTime * fadespeed);
+				mat1.color = color;
+			}
+		}
+
+		if(mat2)
+		{
+			if (mat2.color.a != 0) {
+				Color color = mat2.color;
+				color.a = Mathf.Lerp (mat2.color.a, 0, Time.deltaTime * fadespeed);
+				mat2.color = color;
+			}
+		}
+
+	    if (!mat3) return;
+	    if (!(mat3.color.a != 0)) return;
+	    Color color2 = mat3.color;
+	    color2.a = Mathf.Lerp (mat3.color.a, 0, Time.deltaTime * fadespeed);
+	    mat3.color = color2;
+	}
+
+	void FadeIn()
+	{
+		if (mat1) {
+			if (mat1.color.a != 1) {
+				Color color = mat1.color;
+				color.a = Mathf.Lerp (mat1.color.a, 1, Time.deltaTime * fadespeed);
+				mat1.color = color;
+			}
+		}
+
+		if(mat2)
+		{
+			if (mat2.color.a != 1) {
+				Color color = mat2.color;
+				color.a = Mathf.Lerp (mat2.color.a, 1, Time.deltaTime * fadespeed);
+				mat2.color = color;
+			}
+		}
+
+	    if (!mat3) return;
+	    if (!(mat3.color.a != 1)) return;
+	    Color color2 = mat3.color;
+	    color2.a = Mathf.Lerp (mat3.color.a, 1, Time.deltaTime * fadespeed);
+	    mat3.color = color2;
+	}
+
+	void OnTriggerEnter(Collider other)
+	{
+		isToFade = true;
+	}
+
+	void OnTriggerExit(Collider other)
+	{
+		isToFade = false;
+	}
+}

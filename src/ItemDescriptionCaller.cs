@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ItemDescriptionCaller : MonoBehaviour
+{
+    [HideInInspector]
+    public Item item;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class ItemRestriction : MonoBehaviour
+{
+    public abstract bool CheckRestriction();
+}

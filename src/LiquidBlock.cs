@@ -1,0 +1,16 @@
+using UMA;
+using UMA.CharacterSystem;
+using UnityEngine;
+
+
+public struct LiquidBlock
+{
+	public LiquidID id;
+	public ushort mass;
+
+	public LiquidBlock(LiquidID id, ushort mass)
+	{
+		this.id = id;
+		this.mass = mass;
+	}
+}
