@@ -982,14 +982,14 @@ public class GameManager : MonoBehaviour
             //Desert Village
             currentMap = maps["DesertVillage"];
             int dvX = 3300;
-            int dvY = Mathf.CeilToInt(BiomeGeneration.SurfaceLayerIncludeLowLayer(BiomeID.Grasslands, dvX));
+            int dvY = Mathf.CeilToInt(BiomeGeneration.SurfaceLayerIncludeLowLayer(BiomeID.Desert, dvX));
             mapLocation = new MapLocation(currentMap.name, new Vector2i(dvX, dvY));
             region.maps.Add(mapLocation);
 
             //Tundra Village
             currentMap = maps["TundraVillage"];
             int tvX = 5250;
-            int tvY = Mathf.CeilToInt(BiomeGeneration.SurfaceLayerIncludeLowLayer(BiomeID.Grasslands, tvX));
+            int tvY = Mathf.CeilToInt(BiomeGeneration.SurfaceLayerIncludeLowLayer(BiomeID.Tundra, tvX));
             mapLocation = new MapLocation(currentMap.name, new Vector2i(tvX, tvY));
             region.maps.Add(mapLocation);
 

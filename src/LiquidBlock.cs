@@ -1,5 +1,3 @@
-using UMA;
-using UMA.CharacterSystem;
 using UnityEngine;
 
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using UMA;
-using UMA.CharacterSystem;
 using UnityEngine;
 
 public class LiquidDatabase : ScriptableObject, ISerializationCallbackReceiver

@@ -179,7 +179,7 @@ public class MainMenuManager : MonoBehaviour {
                 writer.Write((byte)charCreation.SelectedHairColor);
 
                 // 12, 13
-                if (charCreation.genderSelect.CurrentGender == EntityManager.Gender.Male) {
+                if (charCreation.genderSelect.CurrentGender == Gender.Male) {
                     writer.Write(charCreation.SelectedFacialHair);
                     writer.Write((byte)charCreation.SelectedFacialHairColor);
                 }

@@ -352,11 +352,11 @@ public class Planet : MonoBehaviour {
 
                             // Move o size do arquvio
                             regionFile.SetLength(newSize + size);
-                        }
-
+                        } else {
                         //Escreve os dados somente
                         writer.Write((UInt16)chunkStream.Length);
                         regionFile.Write(chunkStream, 0, chunkStream.Length);
+                        }
                     }
                 }
             }
@@ -600,17 +600,18 @@ public class Planet : MonoBehaviour {
                         chunkPool.RemoveFirst();
 
                         int t = chunkPool.Count;
-                        while (redo.NeedSave || redo.SavedWaitingToZone || t == 0) {
+                        while ((redo.NeedSave || redo.SavedWaitingToZone) && t > 0) {
                             chunkPool.AddLast(redo);
                             redo = chunkPool.First.Value;
                             chunkPool.RemoveFirst();
                             t--;
                         }
 
-                        if (t > 0) {
+                        if (!redo.NeedSave && !redo.SavedWaitingToZone) {
                             freeChunks.Remove(Utils.ConvertToKey(redo.ChunkId.x, redo.ChunkId.y));
                             redo.ChangeChunk(redoX, j, Mathf.Floor(reference.position.x / 4f) * 4f + (i - newChunk.x) * 4f);
                         } else {
+                            chunkPool.AddLast(redo);
                             redo = Instantiate(chunkPrefab).GetComponent<Chunk>();
                             redo.transform.parent = transform;
                             redo.Init();
@@ -1644,6 +1645,8 @@ public class Planet : MonoBehaviour {
 
     /// <summary> Seta o bloco que eta no local especificado </summary>
     public bool SetBlock(Chunk chunk, int x, int y, BlockID id, bool isBack = false, bool replace = false) {
+        if (!chunk)
+            return false;
         if (x >= 0 && x < 8 && y >= 0 && y < 8)
             return chunk.SetBlock(x % 8, y % 8, id, isBack, replace);
 
@@ -1685,6 +1688,8 @@ public class Planet : MonoBehaviour {
 
     /// <summary> Destroi o bloco que eta no local especificado </summary>
     public bool RemoveBlock(Chunk chunk, int x, int y, bool isBack = false, bool generatePickup = true) {
+        if (!chunk)
+            return false;
         if (x >= 0 && x < 8 && y >= 0 && y < 8) {
             return chunk.RemoveBlock(x % 8, y % 8, isBack, generatePickup);
         }
@@ -1855,7 +1860,7 @@ public class Planet : MonoBehaviour {
         Vector2 position = new Vector2(chunk.cachedPosition.x + x * 0.5f + 0.25f, chunk.cachedPosition.y + y * 0.5f + 0.25f);
         lightningStrike.SpawnLightning(position);
 
-        AudioManager.Instance.Spawn(lightningSound, position).Play();
+        AudioManager.Instance.Spawn(lightningSound, null, position).Play();
 
         BlockItemMarked mark = GetRegisteredBlock(chunk, x, y);
 
@@ -1870,7 +1875,7 @@ public class Planet : MonoBehaviour {
         if (args.CurrentWeather == Weather.Rainy) {
             checkLightning = CheckLightning(50f);
             StartCoroutine(checkLightning);
-        } else if (args.CurrentWeather == Weather.Clear) {
+        } else if (args.CurrentWeather == Weather.Sunny) {
             if (checkLightning != null)
                 StopCoroutine(checkLightning);
         }

@@ -383,7 +383,7 @@ namespace EntityManager
                         ((IDamageController)controllers[damageControllerIndex]).Hurt(info);
                     }
                 }
-                if (info.HitPower == DamageHitPower.Weak)
+                if (info.HitPower == HitPower.Weak)
                 {
                     GameManager.Instance.CamTrack.Shift(Direction.Down, 0.05f);
                 }
@@ -401,7 +401,7 @@ namespace EntityManager
             entityInfo.Kill(info);
             SetActiveController(deathControllerIndex);
             ((IDeathController)controllers[deathControllerIndex]).Die();
-            if (info.HitPower == DamageHitPower.Weak)
+            if (info.HitPower == HitPower.Weak)
             {
                 GameManager.Instance.CamTrack.Shift(Direction.Down, 0.05f);
             }

@@ -71,7 +71,7 @@ namespace EntityManager{
 					// check if its still on the chunk area
 					ChunkBlock cb = Planet.Instance.GetChunkBlock((int)point.x, (int)point.y);
 					point = new Vector2(cb.chunk.transform.position.x + 0.5f*cb.x, cb.chunk.transform.position.y + 0.5f*cb.y);
-					if(point.y - BiomeGeneration.SurfaceLayer(biome, xPos) > 12){
+					if(point.y / 0.5f - BiomeGeneration.SurfaceLayer(biome, xPos) > 12){
 						continue;
 					}
 					Entity entity = Instantiate(entityData.prefab, point, Quaternion.identity) as Entity;

@@ -1,5 +1,4 @@
 using System;
-using Project.Manager;
 using UnityEngine;
 
 namespace EntityManager

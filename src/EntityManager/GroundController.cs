@@ -145,7 +145,7 @@ namespace EntityManager
             float usedAcceleration = acceleration;
 
             // Handle Swimming
-            if (SwimController != null && SwimController.GetDeepness() >= SwimDeepness.Medium)
+            if (SwimController != null && SwimController.GetDeepness() >= LiquidDeepness.Chest)
             {
                 usedAcceleration = SwimController.Acceleration;
 

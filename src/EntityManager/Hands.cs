@@ -3,7 +3,6 @@ using System.Collections;
 using System;
 using EntityManager;
 using UnityEngine.EventSystems;
-using DuloGames.UI;
 using DravaRel;
 using Spine.Unity;
 using Xft;

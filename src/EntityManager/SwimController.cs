@@ -253,18 +253,18 @@ namespace EntityManager
                             timeToWaterSplashAgain = Time.time + 0.4f;
                             Vector2 splashPos = new Vector2(transform.position.x + feetChecker.x,
                                 transform.position.y + feetChecker.y - 0.5f);
-                            if (planet.GetBlock(cbFeet.chunk, cbFeet.x, cbFeet.y - 1) == Block.Air && 
+                            if (planet.GetBlock(cbFeet.chunk, cbFeet.x, cbFeet.y - 1) == BlockID.Air && 
                                 planet.GetLiquid(cbFeet.chunk, cbFeet.x, cbFeet.y - 2).mass > 90)
                             {
                                 Instantiate(waterSplashParticlesPrefab, splashPos, Quaternion.identity);
                                 Instantiate(waterSplashInWaterPrefab, splashPos, Quaternion.identity);
-                                AudioManager.Instance.Spawn(waterSplashSound, splashPos).Play();
+                                AudioManager.Instance.Spawn(waterSplashSound, null, splashPos).Play();
                             }
                             else
                             {
                                 Instantiate(smallWaterSplashParticlesPrefab, splashPos, Quaternion.identity);
                                 Instantiate(smallWaterSplashInWaterPrefab, splashPos, Quaternion.identity);
-                                AudioManager.Instance.Spawn(smallWaterSplashSound, splashPos).Play();
+                                AudioManager.Instance.Spawn(smallWaterSplashSound, null, splashPos).Play();
                             }
                         }
                     }
@@ -283,13 +283,13 @@ namespace EntityManager
                             {
                                 Instantiate(waterSplashParticlesPrefab, splashPos, Quaternion.identity);
                                 Instantiate(waterSplashInWaterPrefab, splashPos, Quaternion.identity);
-                                AudioManager.Instance.Spawn(waterSplashSound, splashPos).Play();
+                                AudioManager.Instance.Spawn(waterSplashSound, null, splashPos).Play();
                             }
                             else
                             {
                                 Instantiate(smallWaterSplashParticlesPrefab, splashPos, Quaternion.identity);
                                 Instantiate(smallWaterSplashInWaterPrefab, splashPos, Quaternion.identity);
-                                AudioManager.Instance.Spawn(smallWaterSplashSound, splashPos).Play();
+                                AudioManager.Instance.Spawn(smallWaterSplashSound, null, splashPos).Play();
                             }
                         }
                     }

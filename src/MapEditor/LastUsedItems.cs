@@ -1,4 +1,3 @@
-using Planets;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -11,7 +10,7 @@ namespace MapEditor{
 			MapEditorManager.Instance.lastUsedItems = this;
 		}
 
-		public void AddLastUsed(Items.Item item){
+		public void AddLastUsed(Item item){
 			ItemPick itemPick;
 			for (int i=0; i<transform.childCount; i++){
 				itemPick = transform.GetChild(i).GetComponent<ItemPick>();

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Planets;
 
 namespace MapEditor{
 	public class LiquidPick : MonoBehaviour{

@@ -1,5 +1,3 @@
-using Planets;
-using Items;
 using EntityManager;
 using System;
 using System.IO;

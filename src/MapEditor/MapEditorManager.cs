@@ -510,7 +510,7 @@ namespace MapEditor
             }
             else
             {
-                map.Save();
+                map.Save(null);
             }
         }
 
@@ -530,13 +530,13 @@ namespace MapEditor
             }
             else
             {
-                confirmation.Popup(LanguageManager.Instance.GetLanguageString("Save"), LanguageManager.Instance.GetLanguageString("Save Before New"), SaveAndNew, map.New);
+                confirmation.Popup(LanguageManager.Instance.GetLanguageString("Save"), LanguageManager.Instance.GetLanguageString("Save Before New"), SaveAndNew, map.New, Confirmation.ButtonType.YesNo);
             }
         }
 
         private void SaveAndNew()
         {
-            map.SaveAndNew();
+            map.SaveAndNew(null);
         }
         
         public void OnApplicationQuit()
@@ -557,7 +557,7 @@ namespace MapEditor
             }
             else
             {
-                confirmation.Popup(LanguageManager.Instance.GetLanguageString("Quit"), LanguageManager.Instance.GetLanguageString("Save Before Quit"), SaveAndQuit, ForceQuit);
+                confirmation.Popup(LanguageManager.Instance.GetLanguageString("Quit"), LanguageManager.Instance.GetLanguageString("Save Before Quit"), SaveAndQuit, ForceQuit, Confirmation.ButtonType.YesNo);
             }
         }
 
@@ -569,7 +569,7 @@ namespace MapEditor
 
         private void SaveAndQuit()
         {
-            map.SaveAndQuit();
+            map.SaveAndQuit(null);
         }
 
         public static bool isActive { get { return instance != null; } }

@@ -1,0 +1,10 @@
+public enum ActionEventType
+{
+    ActivateHitbox,
+    DeactivateHitbox,
+    SpawnPrefab,
+    ActivateBlockDestructor,
+    CustomAction,
+    PlaySound,
+    SpendStamina
+}

@@ -1,0 +1,27 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+// Shows on the contracted main hotbar the arrow count of the secondary slot, copying the stack's own text
+public class AmmoQuantity : MonoBehaviour
+{
+    public Text text;
+
+    private Text source;
+
+    public void StartMirror(Text source)
+    {
+        this.source = source;
+        text.text = source.text;
+    }
+
+    void Update()
+    {
+        if (!source)
+        {
+            // The stack is gone
+            gameObject.SetActive(false);
+            return;
+        }
+        text.text = source.text;
+    }
+}

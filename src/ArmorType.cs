@@ -1,0 +1,8 @@
+// Body slot an Armor fits
+public enum ArmorType
+{
+    Head,
+    Back,
+    Chest,
+    Pants
+}

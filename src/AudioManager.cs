@@ -1,0 +1,60 @@
+using UnityEngine;
+
+// Spawns the copies of sound prefabs that the game plays, and holds the shared sounds of pickups, bows, arrows and the UI
+public class AudioManager : MonoBehaviour
+{
+    public SFX collectDrop;
+    public SFX arrowHit;
+    public SFX arrowStick;
+    public SFX bowPull;
+    public SFX bowRelease;
+
+    [Header("UI")]
+    public SFX click;
+    public SFX mouseOver;
+    public SFX dialogOpen;
+
+    private static AudioManager instance;
+
+    void Awake()
+    {
+        instance = this;
+    }
+
+    public static AudioManager Instance
+    {
+        get { return instance; }
+    }
+
+    /// <summary> A copy of the sound, not yet playing: with a parent it follows it, at offset from it;
+    /// without one it stays at the world point offset</summary>
+    public SFX Spawn(SFX sfx, Transform parent, Vector2 offset = default(Vector2))
+    {
+        SFX sound = Instantiate(sfx);
+        if (parent)
+        {
+            sound.transform.SetParent(parent);
+            sound.transform.position = parent.position + (Vector3)offset;
+        }
+        else
+        {
+            sound.transform.position = offset;
+        }
+        return sound;
+    }
+
+    public void Click()
+    {
+        Spawn(click, transform).Play();
+    }
+
+    public void MouseOver()
+    {
+        Spawn(mouseOver, transform).Play();
+    }
+
+    public void DialogOpen()
+    {
+        Spawn(dialogOpen, transform).Play();
+    }
+}

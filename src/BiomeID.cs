@@ -1,0 +1,8 @@
+// Keys of BiomeDatabase.biomes
+public enum BiomeID : byte {
+    None = 0,
+    Undefined = None,
+    Grasslands = 1,
+    Desert = 2,
+    Tundra = 3
+}

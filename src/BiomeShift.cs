@@ -1,0 +1,10 @@
+// The biome on the other side of the nearest border and the border's x
+public struct BiomeShift {
+    public BiomeID biome;
+    public int position;
+
+    public BiomeShift(BiomeID biome, int position) {
+        this.biome = biome;
+        this.position = position;
+    }
+}

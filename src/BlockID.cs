@@ -1,0 +1,9 @@
+// Ids of the Block items (keys of ItemDatabase.items); None is an unloaded cell
+public enum BlockID : short {
+    None = -1,
+    Air = 0,
+    Dirt = 1,
+    Stone = 2,
+    Sand = 3,
+    Spawner = 2901 // Marca de entidade nos mapas, nao eh terreno
+}

@@ -1,0 +1,18 @@
+using ParticlePlayground;
+using UnityEngine;
+
+// Air bubbles that rise from a swimmer's head (Planet.waterBubbles), drifting forward (Fwd, +x) or backward (Bwd, -x)
+public class Bubbles : MonoBehaviour
+{
+    public PlaygroundParticlesC particles;
+    public Color color = Color.white;
+    public float riseSpeed = 1f;
+    public float driftSpeed = 0.3f;
+
+    public void EmitBubbles(int quantity, Vector3 position, Direction direction)
+    {
+        float drift = direction == Direction.Fwd ? driftSpeed : direction == Direction.Bwd ? -driftSpeed : 0f;
+
+        particles.Emit(quantity, position, new Vector3(drift * 0.5f, riseSpeed * 0.5f), new Vector3(drift, riseSpeed), color);
+    }
+}

@@ -1,0 +1,12 @@
+// Address of a cell: the chunk (null when not loaded) and the cell inside it (0..7)
+public struct ChunkBlock {
+    public Chunk chunk;
+    public int x;
+    public int y;
+
+    public ChunkBlock(Chunk chunk, int x, int y) {
+        this.chunk = chunk;
+        this.x = x;
+        this.y = y;
+    }
+}

@@ -1,0 +1,10 @@
+// Index of a chunk in the region grid (x wraps at regionSize / 8)
+public struct ChunkID {
+    public ushort x;
+    public ushort y;
+
+    public ChunkID(ushort x, ushort y) {
+        this.x = x;
+        this.y = y;
+    }
+}

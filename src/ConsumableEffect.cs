@@ -1,0 +1,5 @@
+public enum ConsumableEffect
+{
+    Heal,
+    HealFood
+}

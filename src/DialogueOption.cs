@@ -1,0 +1,6 @@
+[System.Serializable]
+public class DialogueOption
+{
+    public DialogueAction action;
+    public Dialogue nextDialogue;
+}

@@ -1,0 +1,9 @@
+public enum Direction {
+    None,
+    Up,
+    Down,
+    Left,
+    Right,
+    Fwd,
+    Bwd
+}

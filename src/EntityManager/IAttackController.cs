@@ -1,0 +1,6 @@
+namespace EntityManager
+{
+    public interface IAttackController
+    {
+    }
+}

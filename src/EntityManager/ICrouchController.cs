@@ -1,0 +1,9 @@
+namespace EntityManager
+{
+    public interface ICrouchController
+    {
+        bool WantsCrouch { get; }
+
+        void Crouch();
+    }
+}

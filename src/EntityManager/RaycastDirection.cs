@@ -1,0 +1,10 @@
+namespace EntityManager
+{
+    public enum RaycastDirection
+    {
+        Down,
+        Up,
+        Right,
+        Left
+    }
+}

@@ -1,0 +1,5 @@
+public enum GameState {
+    Playing,
+    MainGame = Playing,
+    Dialogue
+}

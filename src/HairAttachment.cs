@@ -1,0 +1,5 @@
+[System.Serializable]
+public struct HairAttachment {
+	public string frontHair;
+	public string backHair;
+}

@@ -1,0 +1,17 @@
+// An item and how many of it: chest and cooker slots, drops and recipe ingredients
+[System.Serializable]
+public class ItemQuantity
+{
+    public Item item;
+    public int quantity;
+
+    public ItemQuantity()
+    {
+    }
+
+    public ItemQuantity(Item item, int quantity)
+    {
+        this.item = item;
+        this.quantity = quantity;
+    }
+}

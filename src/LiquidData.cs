@@ -1,0 +1,9 @@
+using UnityEngine;
+
+// A liquid of LiquidDatabase
+[System.Serializable]
+public class LiquidData {
+    public LiquidID id;
+    public string name;
+    public Sprite icon;
+}

@@ -1,0 +1,6 @@
+// Keys of LiquidDatabase.liquids
+public enum LiquidID : byte {
+    None = 0,
+    Water = 1,
+    Poison = 2
+}

@@ -1,0 +1,32 @@
+using UnityEngine;
+
+namespace MapEditor
+{
+    // Column of the editor's panels
+    public class Section : MonoBehaviour
+    {
+        private Panel[] panels;
+
+        private void Awake()
+        {
+            panels = GetComponentsInChildren<Panel>();
+            foreach(Panel panel in panels)
+            {
+                panel.Init(this);
+            }
+        }
+
+        private void Start()
+        {
+            UpdatePanels();
+        }
+
+        public void UpdatePanels()
+        {
+            foreach(Panel panel in panels)
+            {
+                panel.SetSize();
+            }
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+
+namespace MapEditor
+{
+    // Size of a tool's brush, in blocks, shown and set with two IntPopups
+    public class ToolGrid : MonoBehaviour
+    {
+        public IntPopup width;
+        public IntPopup height;
+
+        public int x { get { return width.GetValue(); } }
+        public int y { get { return height.GetValue(); } }
+
+        public void IncreaseX()
+        {
+            width.IncreaseValue();
+        }
+
+        public void DecreaseX()
+        {
+            width.DecreaseValue();
+        }
+
+        public void IncreaseY()
+        {
+            height.IncreaseValue();
+        }
+
+        public void DecreaseY()
+        {
+            height.DecreaseValue();
+        }
+    }
+}

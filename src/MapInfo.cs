@@ -1,0 +1,7 @@
+// Header of a .roamap file (bounds are map relative)
+public class MapInfo {
+    public string name;
+    public string path;
+    public Vector2i minBounds;
+    public Vector2i maxBounds;
+}

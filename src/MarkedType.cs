@@ -1,0 +1,4 @@
+// Kind of cell a Misc occupies (Misc.markedBlocks)
+public enum MarkedType {
+    Normal
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+// Minerio desenhado sobre um bloco; tambem eh um item (ex: carvao como combustivel)
+[System.Serializable]
+public class Ore : Item {
+
+    public UV[] tC;
+    public UV[] tNSWE;
+
+    public UV tN, tS, tW, tE, tNS, tWE, tNW, tNE, tSW, tSE, tNSW, tNSE, tNWE, tSWE;
+
+    public bool isFuel;
+    public float fuelTime;
+}

@@ -1,0 +1,6 @@
+// Ids of the Ore items (keys of ItemDatabase.items)
+public enum OreID : ushort {
+    None = 0,
+    Coal = 3001,
+    Iron = 3002
+}

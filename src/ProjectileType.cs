@@ -1,0 +1,5 @@
+public enum ProjectileType
+{
+    Linear,
+    Gravity
+}

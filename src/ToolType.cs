@@ -1,0 +1,6 @@
+public enum ToolType
+{
+    Pickaxe,
+    Axe,
+    Hoe
+}

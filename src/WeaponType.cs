@@ -1,0 +1,10 @@
+// Weapon class: picks the hand handle and the animation set
+public enum WeaponType
+{
+    Sword,
+    Hammer,
+    Spear,
+    GreatSword,
+    GreatHammer,
+    Bow
+}

@@ -1,0 +1,6 @@
+// The weather of the region (GameManager.Weather); Sunny is the default
+public enum Weather
+{
+    Sunny,
+    Rainy
+}

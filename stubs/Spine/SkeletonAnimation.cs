@@ -1,0 +1,30 @@
+// Stand-in for SkeletonAnimation (spine-unity 2.x, global namespace): a SkeletonRenderer whose AnimationState runs
+// each frame on game time, then hands the skeleton to UpdateLocal. Nothing is drawn.
+using UnityEngine;
+
+public class SkeletonAnimation : SkeletonRenderer
+{
+	public delegate void UpdateBonesDelegate(SkeletonRenderer skeletonRenderer);
+
+	[field: System.NonSerialized] public event UpdateBonesDelegate UpdateLocal;
+
+	[System.NonSerialized] Spine.AnimationState currentState;
+
+	public Spine.AnimationState state
+	{
+		get
+		{
+			// made on first use (a copy of this component makes its own)
+			if (currentState == null)
+				currentState = new Spine.AnimationState(SkeletonData);
+			return currentState;
+		}
+	}
+
+	public virtual void Update()
+	{
+		state.Update(Time.deltaTime);
+		if (UpdateLocal != null)
+			UpdateLocal(this);
+	}
+}

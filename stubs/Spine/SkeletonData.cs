@@ -1,0 +1,69 @@
+// Stand-in for Spine.SkeletonData (spine-csharp 2.x): the setup data of a skeleton. Slots, skins and animations are
+// made on first use by name (an animation lasts 1 s unless the host sets its Duration); the host may key events into
+// an animation with AddEvent.
+using System.Collections.Generic;
+
+namespace Spine
+{
+	public class SkeletonData
+	{
+		readonly List<string> slotNames = new List<string>();
+		readonly Dictionary<string, Skin> skins = new Dictionary<string, Skin>();
+		readonly Dictionary<string, Animation> animations = new Dictionary<string, Animation>();
+		readonly Dictionary<string, EventData> events = new Dictionary<string, EventData>();
+
+		public int FindSlotIndex(string slotName)
+		{
+			slotName = slotName ?? "";
+			int index = slotNames.IndexOf(slotName);
+			if (index < 0)
+			{
+				slotNames.Add(slotName);
+				index = slotNames.Count - 1;
+			}
+			return index;
+		}
+
+		public Skin FindSkin(string skinName)
+		{
+			skinName = skinName ?? "";
+			Skin skin;
+			if (!skins.TryGetValue(skinName, out skin))
+			{
+				skin = new Skin(skinName);
+				skins[skinName] = skin;
+			}
+			return skin;
+		}
+
+		public Animation FindAnimation(string animationName)
+		{
+			animationName = animationName ?? "";
+			Animation animation;
+			if (!animations.TryGetValue(animationName, out animation))
+			{
+				animation = new Animation(animationName, 1f);
+				animations[animationName] = animation;
+			}
+			return animation;
+		}
+
+		public EventData FindEvent(string eventDataName)
+		{
+			eventDataName = eventDataName ?? "";
+			EventData data;
+			if (!events.TryGetValue(eventDataName, out data))
+			{
+				data = new EventData(eventDataName);
+				events[eventDataName] = data;
+			}
+			return data;
+		}
+
+		// Host side: the animation fires the named event at time seconds into each play.
+		public void AddEvent(string animationName, string eventName, float time)
+		{
+			FindAnimation(animationName).events.Add(new Event(FindEvent(eventName), time));
+		}
+	}
+}

@@ -1,0 +1,28 @@
+// Stand-in for U3D.Threading.Tasks.Task: hands the work to System.Threading.Tasks on a dedicated background thread
+// (the game's tasks are long-running loops).
+using System;
+using System.Threading.Tasks;
+
+namespace U3D.Threading.Tasks
+{
+	public class Task
+	{
+		readonly System.Threading.Tasks.Task task;
+
+		Task(System.Threading.Tasks.Task task)
+		{
+			this.task = task;
+		}
+
+		public static Task Run(Action action)
+		{
+			return new Task(System.Threading.Tasks.Task.Factory.StartNew(action, System.Threading.CancellationToken.None,
+				TaskCreationOptions.LongRunning, TaskScheduler.Default));
+		}
+
+		public void Wait()
+		{
+			task.Wait();
+		}
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for UnityEngine.Sprite: art is absent, so a sprite is a blank placeholder whose bounds are a 1x1 square
+// around its pivot (the size the background tiling reads).
+namespace UnityEngine
+{
+	public sealed class Sprite : Object
+	{
+		Bounds m_Bounds = new Bounds(new Vector3(0f, 0f, 0f), new Vector3(1f, 1f, 0f));
+
+		public Bounds bounds
+		{
+			get { return m_Bounds; }
+		}
+	}
+}
