@@ -1,11 +1,18 @@
 // The program that does Unity's part: builds a scene in code, runs frames and feeds input read from standard input.
 using System;
+using System.IO;
 
 public static class Program
 {
 	public static int Main(string[] args)
 	{
-		Console.Error.WriteLine("usage: dotnet run --project host -- <Logo|Menu|Region|MapEditor>");
-		return 2;
+		if (args.Length < 1 || !Scenes.Names.Contains(args[0]))
+		{
+			Console.Error.WriteLine("usage: dotnet run --project host -- <" + string.Join("|", Scenes.Names) + ">  (input lines on stdin)");
+			return 2;
+		}
+		Runner.Start(Path.Combine(Directory.GetCurrentDirectory(), "Assets"), args[0]);
+		Runner.Run(Console.In);
+		return 0;
 	}
 }

@@ -1,0 +1,128 @@
+// Runs the game as Unity's player would: starts a scene, runs frames, and plays the input lines a user types.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Runner
+{
+	public static TextWriter Out = Console.Out;
+
+	// A fresh engine with the data folder (the one that holds Resources/) and the scene builders, then the scene.
+	public static void Start(string dataPath, string scene)
+	{
+		EngineLoop.Reset();
+		Application.SetDataPath(dataPath);
+		Scenes.Register();
+		SceneManager.LoadScene(scene);
+		Frames(1);
+	}
+
+	public static void Frames(int count)
+	{
+		for (int i = 0; i < count && !EngineLoop.QuitRequested; i++)
+			EngineLoop.Frame();
+	}
+
+	// Plays every line, then quits the way closing the window would.
+	public static void Run(TextReader input)
+	{
+		string line;
+		while ((line = input.ReadLine()) != null)
+		{
+			if (!Execute(line) || EngineLoop.QuitRequested)
+				break;
+		}
+		if (!EngineLoop.QuitRequested)
+			Application.Quit();
+	}
+
+	// One input line: key K N, mouse X Y, click NAME, type NAME TEXT, frames N, screen, quit. False on quit.
+	public static bool Execute(string line)
+	{
+		string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0 || words[0].StartsWith("#"))
+			return true;
+		switch (words[0])
+		{
+		case "key":
+			Hold((KeyCode)Enum.Parse(typeof(KeyCode), words[1]), words.Length > 2 ? int.Parse(words[2]) : 1);
+			break;
+		case "mouse":
+			Vector3 world = new Vector3(float.Parse(words[1]), float.Parse(words[2]), 0f);
+			Input.SetMousePosition(Camera.main.WorldToScreenPoint(world));
+			Frames(1);
+			break;
+		case "click":
+			Button button = Find<Button>(words[1]);
+			if (button == null)
+				Out.WriteLine("no button " + words[1]);
+			else
+				button.OnPointerClick(new PointerEventData(EventSystem.current));
+			Frames(1);
+			break;
+		case "type":
+			InputField field = Find<InputField>(words[1]);
+			if (field == null)
+				Out.WriteLine("no input field " + words[1]);
+			else
+				field.text = words.Length > 2 ? words[2] : "";
+			Frames(1);
+			break;
+		case "frames":
+			Frames(int.Parse(words[1]));
+			break;
+		case "screen":
+			Screen();
+			break;
+		case "quit":
+			return false;
+		default:
+			Out.WriteLine("unknown command: " + words[0]);
+			break;
+		}
+		return true;
+	}
+
+	static void Hold(KeyCode key, int frames)
+	{
+		Set(key, true);
+		Frames(frames);
+		Set(key, false);
+		Frames(1);
+	}
+
+	static void Set(KeyCode key, bool down)
+	{
+		if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse6)
+			Input.SetMouseButton(key - KeyCode.Mouse0, down);
+		else
+			Input.SetKey(key, down);
+	}
+
+	static T Find<T>(string name) where T : Component
+	{
+		return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>()
+			.FirstOrDefault(c => c.gameObject.name == name && c.gameObject.activeInHierarchy);
+	}
+
+	// What the renderer would show: the active texts and input fields, and the player's place.
+	static void Screen()
+	{
+		foreach (Text text in UnityEngine.Object.FindObjectsOfType(typeof(Text)).Cast<Text>())
+		{
+			if (text.gameObject.activeInHierarchy && !string.IsNullOrEmpty(text.text))
+				Out.WriteLine(text.gameObject.name + ": " + text.text);
+		}
+		foreach (InputField field in UnityEngine.Object.FindObjectsOfType(typeof(InputField)).Cast<InputField>())
+		{
+			if (field.gameObject.activeInHierarchy)
+				Out.WriteLine(field.gameObject.name + ": [" + field.text + "]");
+		}
+		if (GameManager.Instance != null && GameManager.Instance.player != null)
+			Out.WriteLine("player: " + GameManager.Instance.player.transform.position);
+	}
+}

@@ -1,0 +1,11 @@
+// The Menu scene, built in code (Unity's scene asset was never in the repository).
+using UnityEngine;
+
+public static class MenuScene
+{
+	public static void Build()
+	{
+		global::Build.EventSystem();
+		global::Build.EndScene();
+	}
+}
