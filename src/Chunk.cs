@@ -1058,10 +1058,15 @@ public class Chunk : MonoBehaviour {
         return other == LiquidID.None || other == type;
     }
 
-    private ushort Flow(float flow, float remaining) {
-        if (flow > minFlow)
-            flow *= 0.5f;
+    // Nunca tira mais do que a celula tem (newLiquidMass eh ushort)
+    private static ushort Flow(float flow, float remaining) {
         return (ushort)Mathf.Clamp(flow, 0f, Mathf.Min(maxMass, remaining));
+    }
+
+    // Para os lados: um quarto da diferenca, ao menos 1; diferenca de 1 fica parada para nao oscilar
+    private static float SideFlow(float mass, float other) {
+        float difference = mass - other;
+        return difference > minFlow ? Mathf.Max(1f, Mathf.Floor(difference / 4f)) : 0f;
     }
 
     /// <summary> Automato do liquido: desce, espalha para os lados e sobe quando comprimido </summary>
@@ -1089,7 +1094,7 @@ public class Chunk : MonoBehaviour {
 
                 // Esquerda
                 if (CanFlowTo(x - 1, y, type)) {
-                    flow = Flow((liquidMass[x, y] - planet.GetLiquid(this, x - 1, y).mass) / 4f, remaining);
+                    flow = Flow(SideFlow(liquidMass[x, y], planet.GetLiquid(this, x - 1, y).mass), remaining);
                     if (flow > 0) {
                         planet.FlowLiquidMass(this, x - 1, y, x, y, flow);
                         remaining -= flow;
@@ -1100,7 +1105,7 @@ public class Chunk : MonoBehaviour {
 
                 // Direita
                 if (CanFlowTo(x + 1, y, type)) {
-                    flow = Flow((liquidMass[x, y] - planet.GetLiquid(this, x + 1, y).mass) / 4f, remaining);
+                    flow = Flow(SideFlow(liquidMass[x, y], planet.GetLiquid(this, x + 1, y).mass), remaining);
                     if (flow > 0) {
                         planet.FlowLiquidMass(this, x + 1, y, x, y, flow);
                         remaining -= flow;

@@ -6,6 +6,11 @@ public class CommandLine : MonoBehaviour
 {
     public InputField inputField; // The console line
 
+    private void Start()
+    {
+        inputField.gameObject.SetActive(false);
+    }
+
     // Opens or closes the console line
     public void Activate()
     {
