@@ -14,7 +14,7 @@ public static class Build
 	// field is set before any Awake runs. With a parent it is a child of that object.
 	public static GameObject Object(string name, Transform parent, params Type[] components)
 	{
-		GameObject go = new GameObject(name, ui(parent, components));
+		GameObject go = Array.IndexOf(ui(parent, components), typeof(RectTransform)) >= 0 ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
 		if (parent != null)
 			go.transform.SetParent(parent, false);
 		else if (!EngineLoop.PrefabMode)

@@ -5,10 +5,12 @@ using System.Linq;
 using Spine;
 
 
+[System.Serializable]
 public struct HairList {
 	public HairAttachment[] hairs;
 }
 
+[System.Serializable]
 public struct FacialHairList {
 	public string[] facialHairs;
 }

@@ -557,7 +557,7 @@ namespace EntityManager
             {
                 case "Jump":
                     return jump;
-                case "BackStep":
+                case "Backstep":
                     return backstep;
                 default:
                     return false;

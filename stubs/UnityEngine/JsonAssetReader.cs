@@ -38,7 +38,10 @@ namespace UnityEngine
 				return ScriptableObject.CreateInstance(type);
 			if (typeof(Object).IsAssignableFrom(type))
 				throw new FormatException("cannot read a " + type.Name + " from a data file");
-			return Activator.CreateInstance(type, true);
+			// Unity's serializer needs no parameterless constructor
+			if (type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+				return Activator.CreateInstance(type, true);
+			return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 		}
 
 		static Type FindType(string name)

@@ -1,0 +1,93 @@
+// A temporary data folder for one test: a copy of the repository's Assets/Resources and Maps under a new temp dir, so
+// saves, maps and player prefs written by the game stay out of the repository. Tests never run in parallel: the game
+// keeps static singletons and the engine stand-in is one static world.
+using System;
+using System.Diagnostics;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public sealed class TestWorld : IDisposable
+{
+	// <temp>/Assets: Application.dataPath (holds Resources/); saves go to <temp>/Save, maps are read from <temp>/Maps
+	public readonly string Root;
+	public readonly string AssetsPath;
+
+	public TestWorld()
+	{
+		string repo = RepositoryRoot();
+		Root = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		AssetsPath = Path.Combine(Root, "Assets");
+		Copy(Path.Combine(repo, "Assets", "Resources"), Path.Combine(AssetsPath, "Resources"));
+		Copy(Path.Combine(repo, "Maps"), Path.Combine(Root, "Maps"));
+		Application.SetDataPath(AssetsPath);
+	}
+
+	// Path of a file under the temp root, e.g. Path("Save", "test", "Player", "player.pf")
+	public string Path(params string[] parts)
+	{
+		return System.IO.Path.Combine(Root, System.IO.Path.Combine(parts));
+	}
+
+	// Builds the scene afresh in this data folder.
+	public void Start(string scene)
+	{
+		Runner.Start(AssetsPath, scene);
+	}
+
+	// Runs frames until the condition holds; false when the time limit passes first. Worker threads work in real
+	// time, so the wait is by the clock, not by a frame count.
+	public bool RunUntil(Func<bool> condition, double seconds = 60)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (!condition())
+		{
+			if (clock.Elapsed.TotalSeconds > seconds || EngineLoop.QuitRequested)
+				return false;
+			Runner.Frames(1);
+		}
+		return true;
+	}
+
+	// Quits the game (its worker threads stop on it) and removes the folder.
+	public void Dispose()
+	{
+		if (!EngineLoop.QuitRequested)
+			Application.Quit();
+		EngineLoop.Reset();
+		try
+		{
+			Directory.Delete(Root, true);
+		}
+		catch (IOException)
+		{
+		}
+		catch (UnauthorizedAccessException)
+		{
+		}
+	}
+
+	// The folder holding Game.sln, walking up from the test's base directory.
+	static string RepositoryRoot()
+	{
+		DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
+		while (dir != null && !File.Exists(System.IO.Path.Combine(dir.FullName, "Game.sln")))
+			dir = dir.Parent;
+		if (dir == null)
+			throw new InvalidOperationException("Game.sln not found above " + AppContext.BaseDirectory);
+		return dir.FullName;
+	}
+
+	static void Copy(string from, string to)
+	{
+		Directory.CreateDirectory(to);
+		if (!Directory.Exists(from))
+			return;
+		foreach (string file in Directory.GetFiles(from))
+			File.Copy(file, System.IO.Path.Combine(to, System.IO.Path.GetFileName(file)));
+		foreach (string dir in Directory.GetDirectories(from))
+			Copy(dir, System.IO.Path.Combine(to, System.IO.Path.GetFileName(dir)));
+	}
+}
