@@ -27,7 +27,7 @@ public static partial class MapEditorScene
 
 		Planet planet = EditorPlanet();
 		Background background = EditorBackground(backgroundCamera.transform);
-		LightingManager lighting = global::Build.Add<LightingManager>("LightingManager", null);
+		global::Build.Add<LightingManager>("LightingManager", null);
 
 		MapEditorManager manager = global::Build.Add<MapEditorManager>("MapEditorManager", null);
 		manager.planet = planet;
@@ -49,11 +49,8 @@ public static partial class MapEditorScene
 	static Planet EditorPlanet()
 	{
 		Planet planet = global::Build.Add<Planet>("Planet", null);
-		planet.regionName = "MapEditor";
 		planet.chunkPrefab = Assets.Chunk;
 		planet.regionSize = 8192;
-		planet.surfaceLevel = 1000;
-		planet.gravity = 9.8f;
 		planet.biomeDefault = BiomeID.Grasslands;
 		planet.surfaceBiomes = new List<SurfaceBiome>();
 		planet.ambientTransitions = AmbientTransitions();

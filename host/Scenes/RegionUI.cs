@@ -46,7 +46,6 @@ public static partial class RegionScene
 		manager.xCoordHud = global::Build.Text("X", ui, "");
 		manager.yCoordHud = global::Build.Text("Y", ui, "");
 		manager.extraInfo = ExtraInfo(ui);
-		Stats(ui);
 		Set(manager, "speechBubbleContainer", global::Build.Object("SpeechBubbles", ui).GetComponent<RectTransform>());
 
 		MenuManager menu = global::Build.Add<MenuManager>("MenuManager", ui);
@@ -54,6 +53,7 @@ public static partial class RegionScene
 		menu.tooltip = Tooltip(ui);
 		GameObject dragItem = global::Build.Object("DragItem", ui, typeof(AlwaysOnMousePosition));
 		menu.dragItemParent = dragItem.GetComponent<RectTransform>();
+		Stats(ui);
 
 		GameObject itemPrefab = ItemPrefab();
 		GameObject slotPrefab = SlotPrefab();
@@ -61,8 +61,7 @@ public static partial class RegionScene
 		menu.hotbarAnim = Hotbar(ui, out main, out secondary);
 		Inventory(ui, slotPrefab, itemPrefab, main, secondary);
 		Craft(ui);
-		PlainWindow("Quit Menu", ui, manager.SaveAndQuit, "Save and quit Game");
-		PlainWindow("Controls", ui, null, null);
+		PlainWindow("Quit Menu", ui, manager.SaveAndQuit, "SaveAndQuit");
 		Cooker(ui, itemPrefab);
 		Chest("Tiny Chest", ChestSize.Tiny, ui, slotPrefab, itemPrefab);
 		Chest("Small Chest", ChestSize.Small, ui, slotPrefab, itemPrefab);
@@ -71,6 +70,8 @@ public static partial class RegionScene
 		Chest("Extra Large Chest", ChestSize.ExtraLarge, ui, slotPrefab, itemPrefab);
 		PlainWindow("city", ui, null, null);
 		CreateCity(ui);
+		// Opens itself on registering for a new character, which reads the windows above (CanChangeHotItems)
+		PlainWindow("Controls", ui, null, null);
 
 		ItemDescription(ui);
 		PickupLogManager log = global::Build.Add<PickupLogManager>("PickupLog", ui);
@@ -178,7 +179,7 @@ public static partial class RegionScene
 		tab.category = category;
 		int index = window.tabs.Count;
 		window.tabs.Add(tab);
-		global::Build.Button(name + " Tab", window.transform, () => window.SelectTab(index));
+		global::Build.Button(name + "Tab", window.transform, () => window.SelectTab(index));
 		return tab;
 	}
 
@@ -188,7 +189,7 @@ public static partial class RegionScene
 		Window window = Window<Window>(name, ui);
 		if (action != null)
 			global::Build.Button(buttonName, window.transform, action);
-		global::Build.Button(name + " Close", window.transform, window.Close);
+		global::Build.Button(name.Replace(" ", "") + "Close", window.transform, window.Close);
 		return window;
 	}
 
@@ -211,7 +212,7 @@ public static partial class RegionScene
 		inventory.hotbarSlots = main;
 		inventory.secondaryHotbarSlots = secondary;
 		Tab(inventory, "Items", Category.None);
-		global::Build.Button("Inventory Close", inventory.transform, inventory.Close);
+		global::Build.Button("InventoryClose", inventory.transform, inventory.Close);
 	}
 
 	static ArmorSlot Armor(string name, Transform parent, ArmorType type)
@@ -239,7 +240,7 @@ public static partial class RegionScene
 		craft.ingredientPrefab = IngredientPrefab();
 		craft.recipePrefab = RecipePrefab();
 		craft.defaultItems = Assets.HandCraftItems();
-		global::Build.Button("Craft Close", craft.transform, craft.Close);
+		global::Build.Button("CraftClose", craft.transform, craft.Close);
 	}
 
 	static void Cooker(Transform ui, GameObject itemPrefab)
@@ -247,12 +248,12 @@ public static partial class RegionScene
 		CookerWindow cooker = Window<CookerWindow>("Cooker", ui);
 		cooker.itemPrefab = itemPrefab.GetComponent<ItemStack>();
 		cooker.headerText = global::Build.Text("CookerHeader", cooker.transform, "");
-		cooker.button = global::Build.Button("Light Fire", cooker.transform, cooker.ToogleActive);
-		cooker.buttonText = cooker.button.GetComponentInChildren<Text>();
+		cooker.button = global::Build.Button("LightFire", cooker.transform, cooker.ToogleActive);
+		cooker.buttonText = cooker.button.transform.GetChild(0).GetComponent<Text>();
 		cooker.fuel = CookerSlots("Fuel", cooker.transform, typeof(FuelRestriction));
 		cooker.toCook = CookerSlots("ToCook", cooker.transform, typeof(CookRestriction));
 		cooker.cooked = CookerSlots("Cooked", cooker.transform, null);
-		global::Build.Button("Cooker Close", cooker.transform, cooker.Close);
+		global::Build.Button("CookerClose", cooker.transform, cooker.Close);
 	}
 
 	// As many slots as the largest cooker has (Cooker.fuelSize, toCookSize, cookedSize); cooked ones take nothing in.
@@ -280,7 +281,7 @@ public static partial class RegionScene
 		chest.slotPrefab = slotPrefab;
 		chest.itemPrefab = itemPrefab;
 		chest.headerText = global::Build.Text(name + " Header", chest.transform, "");
-		global::Build.Button(name + " Close", chest.transform, chest.Close);
+		global::Build.Button(name.Replace(" ", "") + "Close", chest.transform, chest.Close);
 	}
 
 	static void CreateCity(Transform ui)
@@ -289,7 +290,7 @@ public static partial class RegionScene
 		window.cityNameInput = global::Build.InputField("CityName", window.transform);
 		window.nationNameInput = global::Build.InputField("NationName", window.transform);
 		global::Build.Button("Create", window.transform, window.CreateCity);
-		global::Build.Button("createCity Close", window.transform, window.Close);
+		global::Build.Button("createCityClose", window.transform, window.Close);
 	}
 
 	static void ItemDescription(Transform ui)
@@ -318,15 +319,23 @@ public static partial class RegionScene
 		Transform t = bubble.transform;
 		Set(bubble, "title", global::Build.Text("DialogueTitle", t, ""));
 		Set(bubble, "text", global::Build.Text("DialogueText", t, ""));
-		Set(bubble, "option1", global::Build.Button("Option1", t, bubble.Option1Click).GetComponentInChildren<Text>());
-		Set(bubble, "option2", global::Build.Button("Option2", t, bubble.Option2Click).GetComponentInChildren<Text>());
-		Set(bubble, "option3", global::Build.Button("Option3", t, bubble.Option3Click).GetComponentInChildren<Text>());
-		Set(bubble, "optionClose", global::Build.Button("OptionClose", t, bubble.OptionCloseClick).GetComponentInChildren<Text>());
+		Set(bubble, "option1", Option("Option1", t, bubble.Option1Click));
+		Set(bubble, "option2", Option("Option2", t, bubble.Option2Click));
+		Set(bubble, "option3", Option("Option3", t, bubble.Option3Click));
+		Set(bubble, "optionClose", Option("OptionClose", t, bubble.OptionCloseClick));
 		SelectCity select = global::Build.Add<SelectCity>("SelectCity", t);
 		select.container = global::Build.Object("Cities", select.transform).transform;
 		select.cityChoicePrefab = CityChoicePrefab();
 		select.gameObject.SetActive(false);
 		Set(bubble, "selectCity", select);
 		manager.dialogueBubble = bubble;
+	}
+
+	// A dialogue option: the text the bubble fills, inside the button that answers it.
+	static Text Option(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
+	{
+		Text text = global::Build.Button(name, parent, onClick).transform.GetChild(0).GetComponent<Text>();
+		text.text = string.Empty;
+		return text;
 	}
 }

@@ -32,6 +32,7 @@ public class MapEditorTests
 		using (TestWorld world = new TestWorld())
 		{
 			world.Start("MapEditor");
+			Runner.Execute("frames 2");
 			Map map = MapEditorManager.Instance.map;
 			Vector2i origin = map.origin;
 

@@ -4,6 +4,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -18,10 +19,10 @@ public sealed class TestWorld : IDisposable
 	public TestWorld()
 	{
 		string repo = RepositoryRoot();
-		Root = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-		AssetsPath = Path.Combine(Root, "Assets");
-		Copy(Path.Combine(repo, "Assets", "Resources"), Path.Combine(AssetsPath, "Resources"));
-		Copy(Path.Combine(repo, "Maps"), Path.Combine(Root, "Maps"));
+		Root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		AssetsPath = System.IO.Path.Combine(Root, "Assets");
+		Copy(System.IO.Path.Combine(repo, "Assets", "Resources"), System.IO.Path.Combine(AssetsPath, "Resources"));
+		Copy(System.IO.Path.Combine(repo, "Maps"), System.IO.Path.Combine(Root, "Maps"));
 		Application.SetDataPath(AssetsPath);
 	}
 
@@ -69,15 +70,22 @@ public sealed class TestWorld : IDisposable
 		}
 	}
 
-	// The folder holding Game.sln, walking up from the test's base directory.
-	static string RepositoryRoot()
+	// The folder holding Game.sln, walking up from the test's base directory (or, when the build went to another
+	// artifacts folder, from this source file).
+	static string RepositoryRoot([CallerFilePath] string sourceFile = "")
 	{
-		DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
+		string root = Above(AppContext.BaseDirectory) ?? Above(System.IO.Path.GetDirectoryName(sourceFile));
+		if (root == null)
+			throw new InvalidOperationException("Game.sln not found above " + AppContext.BaseDirectory);
+		return root;
+	}
+
+	static string Above(string start)
+	{
+		DirectoryInfo dir = string.IsNullOrEmpty(start) ? null : new DirectoryInfo(start);
 		while (dir != null && !File.Exists(System.IO.Path.Combine(dir.FullName, "Game.sln")))
 			dir = dir.Parent;
-		if (dir == null)
-			throw new InvalidOperationException("Game.sln not found above " + AppContext.BaseDirectory);
-		return dir.FullName;
+		return dir == null ? null : dir.FullName;
 	}
 
 	static void Copy(string from, string to)
