@@ -38,6 +38,17 @@ public sealed class TestWorld : IDisposable
 		Runner.Start(AssetsPath, scene);
 	}
 
+	// A new game (save "test") in the Region scene, run until the player stands on the generated ground.
+	public PlayerCharacter StartGame()
+	{
+		PlayerPrefs.SetString("saveName", "test");
+		Start("Region");
+		Assert.True(RunUntil(() => GameManager.isActive && GameManager.Instance.player != null), "no player");
+		PlayerCharacter player = GameManager.Instance.player;
+		Assert.True(RunUntil(() => player.Entity.Grounded), "the player never landed");
+		return player;
+	}
+
 	// Runs frames until the condition holds; false when the time limit passes first. Worker threads work in real
 	// time, so the wait is by the clock, not by a frame count.
 	public bool RunUntil(Func<bool> condition, double seconds = 60)
