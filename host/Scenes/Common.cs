@@ -49,4 +49,50 @@ public static class Common
 		lang.langCode = langCode;
 		return text;
 	}
+
+	// An hour of the day/night table: its colours, darker in rain
+	public static AmbientTransition Transition(float min, float max, Color light, float distance)
+	{
+		AmbientTransition t = new AmbientTransition();
+		t.min = min;
+		t.max = max;
+		t.skyTexture = new Texture();
+		t.ambientLight = light;
+		t.backgroundLight = light;
+		t.rainyBackgroundLight = light * 0.7f;
+		t.backgroundColor = light;
+		t.rainyBackgroundColor = light * 0.7f;
+		t.lastBackgroundColor = light;
+		t.rainyLastBackgroundColor = light * 0.7f;
+		t.foregroundLight = light;
+		t.rainyForegroundLight = light * 0.7f;
+		t.foregroundLightDistance = distance;
+		t.rainyForegroundLightDistance = distance * 0.7f;
+		return t;
+	}
+
+	// The ghost of what the hands would place: block, back block, coverage and ore meshes, and a sprite for items.
+	public static PlaceMark PlaceMark(Transform parent)
+	{
+		PlaceMark mark = global::Build.Add<PlaceMark>("PlaceMark", parent);
+		mark.allowedItemColor = new Color(1f, 1f, 1f, 0.6f);
+		mark.unallowedItemColor = new Color(1f, 0.3f, 0.3f, 0.6f);
+		mark.allowedBlockColor = new Color(1f, 1f, 1f, 0.6f);
+		mark.unallowedBlockColor = new Color(1f, 0.3f, 0.3f, 0.6f);
+		mark.allowedBackColor = new Color(0.7f, 0.7f, 0.7f, 0.6f);
+		mark.unallowedBackColor = new Color(1f, 0.3f, 0.3f, 0.6f);
+		mark.meshRendererBlock = MarkMesh("Block", mark.transform);
+		mark.meshRendererBack = MarkMesh("Back", mark.transform);
+		mark.meshRendererCoverage = MarkMesh("Coverage", mark.transform);
+		mark.meshRendererOre = MarkMesh("Ore", mark.transform);
+		mark.spriteRenderer = global::Build.Sprite("Sprite", mark.transform);
+		return mark;
+	}
+
+	static MeshRenderer MarkMesh(string name, Transform parent)
+	{
+		GameObject go = global::Build.Object(name, parent, typeof(MeshFilter), typeof(MeshRenderer));
+		go.GetComponent<MeshRenderer>().sharedMaterial = new Material();
+		return go.GetComponent<MeshRenderer>();
+	}
 }

@@ -37,7 +37,7 @@ public static partial class MapEditorScene
 		manager.cam = editorCamera;
 		manager.entities = new List<CharacterBounds>();
 		manager.mapOriginMark = global::Build.Sprite("Map Origin", null).transform;
-		manager.placemark = EditorPlaceMark();
+		manager.placemark = Common.PlaceMark(null);
 
 		DayNight(background, backgroundCamera);
 		EditorUI(manager);
@@ -69,31 +69,11 @@ public static partial class MapEditorScene
 	{
 		return new AmbientTransition[]
 		{
-			Transition(5f, 7f, new Color(0.8f, 0.6f, 0.5f), 12f),
-			Transition(7f, 9f, Color.white, 15f),
-			Transition(17f, 19f, new Color(0.8f, 0.5f, 0.4f), 12f),
-			Transition(19f, 21f, new Color(0.2f, 0.2f, 0.35f), 6f),
+			Common.Transition(5f, 7f, new Color(0.8f, 0.6f, 0.5f), 12f),
+			Common.Transition(7f, 9f, Color.white, 15f),
+			Common.Transition(17f, 19f, new Color(0.8f, 0.5f, 0.4f), 12f),
+			Common.Transition(19f, 21f, new Color(0.2f, 0.2f, 0.35f), 6f),
 		};
-	}
-
-	static AmbientTransition Transition(float min, float max, Color light, float distance)
-	{
-		AmbientTransition t = new AmbientTransition();
-		t.min = min;
-		t.max = max;
-		t.skyTexture = new Texture();
-		t.ambientLight = light;
-		t.backgroundLight = light;
-		t.rainyBackgroundLight = light * 0.7f;
-		t.backgroundColor = light;
-		t.rainyBackgroundColor = light * 0.7f;
-		t.lastBackgroundColor = light;
-		t.rainyLastBackgroundColor = light * 0.7f;
-		t.foregroundLight = light;
-		t.rainyForegroundLight = light * 0.7f;
-		t.foregroundLightDistance = distance;
-		t.rainyForegroundLightDistance = distance * 0.7f;
-		return t;
 	}
 
 	// Three field layers (one a BiomeData layer) and a cloud layer, seen by the background camera
@@ -140,30 +120,5 @@ public static partial class MapEditorScene
 		SunMoonLight sunLight = global::Build.Object("Sun Light", null, typeof(Light), typeof(SunMoonLight)).GetComponent<SunMoonLight>();
 		sunLight.sun = sun.transform;
 		sunLight.backgroundCamera = backgroundCamera;
-	}
-
-	// The ghost of the brush: block, back block, coverage and ore meshes, and a sprite for items and liquids
-	static PlaceMark EditorPlaceMark()
-	{
-		PlaceMark mark = global::Build.Add<PlaceMark>("PlaceMark", null);
-		mark.allowedItemColor = new Color(1f, 1f, 1f, 0.6f);
-		mark.unallowedItemColor = new Color(1f, 0.3f, 0.3f, 0.6f);
-		mark.allowedBlockColor = new Color(1f, 1f, 1f, 0.6f);
-		mark.unallowedBlockColor = new Color(1f, 0.3f, 0.3f, 0.6f);
-		mark.allowedBackColor = new Color(0.6f, 0.6f, 0.6f, 0.6f);
-		mark.unallowedBackColor = new Color(0.6f, 0.2f, 0.2f, 0.6f);
-		mark.meshRendererBlock = MarkMesh("Block", mark.transform);
-		mark.meshRendererBack = MarkMesh("Back", mark.transform);
-		mark.meshRendererCoverage = MarkMesh("Coverage", mark.transform);
-		mark.meshRendererOre = MarkMesh("Ore", mark.transform);
-		mark.spriteRenderer = global::Build.Sprite("Sprite", mark.transform);
-		return mark;
-	}
-
-	static MeshRenderer MarkMesh(string name, Transform parent)
-	{
-		MeshRenderer renderer = global::Build.Object(name, parent, typeof(MeshFilter), typeof(MeshRenderer)).GetComponent<MeshRenderer>();
-		renderer.sharedMaterial = new Material();
-		return renderer;
 	}
 }

@@ -41,31 +41,6 @@ public static partial class RegionScene
 		}, typeof(RectTransform), typeof(Animator), typeof(SpeechBubble));
 	}
 
-	// The ghost of what the hands would place: block, back block, coverage and ore meshes, and a sprite for items.
-	static PlaceMark PlaceMark(Transform parent)
-	{
-		PlaceMark mark = global::Build.Add<PlaceMark>("PlaceMark", parent);
-		mark.allowedItemColor = new Color(1f, 1f, 1f, 0.6f);
-		mark.unallowedItemColor = new Color(1f, 0.3f, 0.3f, 0.6f);
-		mark.allowedBlockColor = new Color(1f, 1f, 1f, 0.6f);
-		mark.unallowedBlockColor = new Color(1f, 0.3f, 0.3f, 0.6f);
-		mark.allowedBackColor = new Color(0.7f, 0.7f, 0.7f, 0.6f);
-		mark.unallowedBackColor = new Color(1f, 0.3f, 0.3f, 0.6f);
-		mark.meshRendererBlock = MarkMesh("Block", mark.transform);
-		mark.meshRendererBack = MarkMesh("Back", mark.transform);
-		mark.meshRendererCoverage = MarkMesh("Coverage", mark.transform);
-		mark.meshRendererOre = MarkMesh("Ore", mark.transform);
-		mark.spriteRenderer = global::Build.Sprite("Sprite", mark.transform);
-		return mark;
-	}
-
-	static MeshRenderer MarkMesh(string name, Transform parent)
-	{
-		GameObject go = global::Build.Object(name, parent, typeof(MeshFilter), typeof(MeshRenderer));
-		go.GetComponent<MeshRenderer>().sharedMaterial = new Material();
-		return go.GetComponent<MeshRenderer>();
-	}
-
 	// An inventory or chest slot.
 	static GameObject SlotPrefab()
 	{

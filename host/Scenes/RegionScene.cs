@@ -75,10 +75,10 @@ public static partial class RegionScene
 		};
 		region.ambientTransitions = new AmbientTransition[]
 		{
-			Transition(4f, 6f, new Color(0.8f, 0.6f, 0.5f), 10f), // dawn
-			Transition(6f, 8f, Color.white, 15f), // day
-			Transition(17f, 19f, new Color(0.9f, 0.5f, 0.4f), 10f), // dusk
-			Transition(19f, 21f, new Color(0.2f, 0.2f, 0.35f), 4f) // night
+			Common.Transition(4f, 6f, new Color(0.8f, 0.6f, 0.5f), 10f), // dawn
+			Common.Transition(6f, 8f, Color.white, 15f), // day
+			Common.Transition(17f, 19f, new Color(0.9f, 0.5f, 0.4f), 10f), // dusk
+			Common.Transition(19f, 21f, new Color(0.2f, 0.2f, 0.35f), 4f) // night
 		};
 
 		region.waterSpitParticles = Particles<WaterSpit>("Water Spit", region.transform).GetComponent<WaterSpit>();
@@ -105,26 +105,6 @@ public static partial class RegionScene
 		region.lightningSound = Common.Sound("Thunder");
 		region.lightningSpawnChance = 0.3f;
 		return region;
-	}
-
-	static AmbientTransition Transition(float min, float max, Color light, float distance)
-	{
-		AmbientTransition t = new AmbientTransition();
-		t.min = min;
-		t.max = max;
-		t.skyTexture = new Texture();
-		t.ambientLight = light;
-		t.backgroundLight = light;
-		t.rainyBackgroundLight = light * 0.7f;
-		t.backgroundColor = light;
-		t.rainyBackgroundColor = light * 0.7f;
-		t.lastBackgroundColor = light;
-		t.rainyLastBackgroundColor = light * 0.7f;
-		t.foregroundLight = light;
-		t.rainyForegroundLight = light * 0.7f;
-		t.foregroundLightDistance = distance;
-		t.rainyForegroundLightDistance = distance * 0.7f;
-		return t;
 	}
 
 	static GameObject Particles<T>(string name, Transform parent) where T : Component

@@ -27,7 +27,7 @@ public static partial class RegionScene
 		Set(manager, "damagePopup", DamagePopup());
 		Set(manager, "floatBar", FloatBar());
 		Set(manager, "speechBubble", SpeechBubble());
-		manager.placeMark = PlaceMark(manager.transform);
+		manager.placeMark = Common.PlaceMark(manager.transform);
 
 		GameObject canvasObject = global::Build.Canvas("Canvas", manager.transform);
 		Canvas canvas = canvasObject.GetComponent<Canvas>();
