@@ -128,6 +128,10 @@ public class Cooker : MonoBehaviour, ICustomActivation, ICustomData, IInteractab
                             {
                                 toCookSlots[i] = null;
                             }
+                            if (cookerWindow)
+                            {
+                                cookerWindow.GetSlotsFromCooker();
+                            }
                         }
                         else
                         {

@@ -228,7 +228,7 @@ public static partial class RegionScene
 	{
 		CraftWindow craft = Window<CraftWindow>("Craft", ui);
 		craft.headerText = global::Build.Text("CraftHeader", craft.transform, "");
-		craft.noTableText = "Craft";
+		craft.noTableText = "Hand Crafting";
 		craft.searchBox = global::Build.InputField("CraftSearch", craft.transform);
 		Tab(craft, "All", Category.None);
 		Tab(craft, "Weapons", Category.Weapon);
@@ -256,10 +256,11 @@ public static partial class RegionScene
 		global::Build.Button("CookerClose", cooker.transform, cooker.Close);
 	}
 
-	// As many slots as the largest cooker has (Cooker.fuelSize, toCookSize, cookedSize); cooked ones take nothing in.
+	// As many slots as the cooker has (Cooker.fuelSize, toCookSize, cookedSize: CookerWindow copies every slot back to
+	// the cooker's arrays when it closes); cooked ones take nothing in.
 	static ItemSlot[] CookerSlots(string name, Transform parent, System.Type restriction)
 	{
-		ItemSlot[] slots = new ItemSlot[4];
+		ItemSlot[] slots = new ItemSlot[2];
 		for (int i = 0; i < slots.Length; i++)
 		{
 			GameObject go = global::Build.Object(name + i, parent, typeof(Image), typeof(ItemSlot));

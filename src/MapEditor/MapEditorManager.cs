@@ -541,7 +541,7 @@ namespace MapEditor
         
         public void OnApplicationQuit()
         {
-            if(!forceQuitting)
+            if(!forceQuitting && !map.Saved)
             {
                 Application.CancelQuit();
                 Quit();

@@ -53,7 +53,7 @@ namespace UnityEngine
 			Vector2 dir = len > 1e-6f ? new Vector2(direction.x / len, direction.y / len) : Vector2.zero;
 			if (len <= 1e-6f || distance < 0f)
 				distance = 0f;
-			float reach = Math.Min(distance, 1e6f);
+			float reach = Math.Min(distance, 1e6f) + Reach;
 			Vector2 end = new Vector2(origin.x + dir.x * reach, origin.y + dir.y * reach);
 			List<Collider2D> candidates = Query(Math.Min(origin.x, end.x), Math.Min(origin.y, end.y), Math.Max(origin.x, end.x), Math.Max(origin.y, end.y));
 			foreach (Collider2D c in candidates)
@@ -71,6 +71,9 @@ namespace UnityEngine
 				hits.RemoveRange(1, hits.Count - 1);
 			return hits;
 		}
+
+		// A ray whose end lies on a surface hits it, whatever the rounding of its length (a standing body's feet ray)
+		const float Reach = 1e-4f;
 
 		static bool RayBox(Collider2D c, Vector2 o, Vector2 dir, float distance, out float t, out Vector2 normal)
 		{
@@ -108,7 +111,7 @@ namespace UnityEngine
 				if (far < tmax)
 					tmax = far;
 			}
-			if (tmax < tmin || tmax < 0f || tmin > distance || tmin < 0f)
+			if (tmax < tmin || tmax < 0f || tmin > distance + Reach || tmin < 0f)
 				return false;
 			t = tmin;
 			normal = n;

@@ -14,7 +14,7 @@ public class MenuTests
 		using (TestWorld world = new TestWorld())
 		{
 			world.Start("Logo");
-			Assert.Null(MainMenuManager.Instance);
+			Assert.True(MainMenuManager.Instance == null);
 			Assert.True(world.RunUntil(() => MainMenuManager.Instance != null, 30));
 		}
 	}
@@ -74,5 +74,89 @@ public class MenuTests
 			Runner.Execute("click Quit");
 			Assert.True(EngineLoop.QuitRequested);
 		}
+	}
+
+	// M8: the menu's texts come from the language table; choosing another language sets every registered text again
+	// (a key it has no text for keeps the key), and a language with no table falls back to English.
+	[Fact]
+	public void TextsFollowTheLanguage()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			File.WriteAllText(Path.Combine(world.AssetsPath, "Resources", "Languages", "Portuguese.json"),
+				"{\"keys\":[\"Single Player\",\"Options\"],\"texts\":[\"Um Jogador\",\"Opções\"]}");
+			world.Start("Menu");
+			Text label = MenuText("SinglePlayerLabel");
+			Assert.True(world.RunUntil(() => label.gameObject.activeInHierarchy, 5));
+			Runner.Execute("frames 1");
+			try
+			{
+				LanguageManager.Instance.CurrentLanguage = SystemLanguage.Portuguese;
+				Assert.Equal("Um Jogador", label.text);
+				Assert.Equal("Quit", MenuText("QuitLabel").text);
+				LanguageManager.Instance.CurrentLanguage = SystemLanguage.Unknown;
+				Assert.Equal(SystemLanguage.English, LanguageManager.Instance.CurrentLanguage);
+				Assert.Equal("Single Player", label.text);
+				Assert.Equal("Map saved", LanguageManager.Instance.GetLanguageString("Map Saved"));
+			}
+			finally
+			{
+				LanguageManager.Instance.CurrentLanguage = SystemLanguage.English;
+			}
+		}
+	}
+
+	// M10: the crowdfunding, Facebook and Twitter buttons open their addresses (the stand-in prints them).
+	[Fact]
+	public void MarketingButtonsOpenTheirAddresses()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			world.Start("Menu");
+			StringWriter output = new StringWriter();
+			TextWriter console = System.Console.Out;
+			System.Console.SetOut(output);
+			try
+			{
+				Runner.Execute("click Crowdfunding");
+				Runner.Execute("click Facebook");
+				Runner.Execute("click Twitter");
+			}
+			finally
+			{
+				System.Console.SetOut(console);
+			}
+			Assert.Contains("OpenURL: http://crowdfunding.example/", output.ToString());
+			Assert.Contains("OpenURL: https://www.facebook.com/examplestudio/", output.ToString());
+			Assert.Contains("OpenURL: https://twitter.com/ExampleStudio", output.ToString());
+		}
+	}
+
+	// M11: a menu button plays the click sound, the pointer over it the hover sound (its NewSave, as the pointer-enter
+	// event calls it); each copy goes away when it has played.
+	[Fact]
+	public void ButtonsPlayClickAndHoverSounds()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			world.Start("Menu");
+			Runner.Execute("click Options");
+			SFX click = Sounds().Single();
+			Assert.StartsWith("SFX/Click", click.name);
+			Assert.True(world.RunUntil(() => !Sounds().Any(), 5), "the click sound stayed");
+
+			Object.FindObjectsOfType(typeof(NewSave)).Cast<NewSave>().First(s => s.name == "Quit").MouseOver();
+			Assert.StartsWith("SFX/MouseOver", Sounds().Single().name);
+		}
+	}
+
+	static Text MenuText(string name)
+	{
+		return Object.FindObjectsOfType(typeof(Text)).Cast<Text>().Single(t => t.name == name);
+	}
+
+	static SFX[] Sounds()
+	{
+		return AudioManager.Instance.GetComponentsInChildren<SFX>();
 	}
 }
