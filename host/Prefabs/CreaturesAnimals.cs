@@ -107,7 +107,7 @@ public static partial class Creatures
 			bridge.ai = ai;
 
 			Hurt(entity, "Mob", new Vector2(width, height), new Vector2(0f, height * 0.5f), true);
-			attack.hitbox = Hit("AttackHitBox", go.transform, HitType.Player, new Vector2(1f, 1.2f), new Vector2(0.9f, 0.6f));
+			attack.hitbox = Hit("AttackHitBox", go.transform, HitType.Player, new Vector2(1.4f, 1.2f), new Vector2(1.1f, 0.6f));
 			Sight(go.transform, new Vector2(12f, 5f), height);
 		});
 	}

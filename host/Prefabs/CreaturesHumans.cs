@@ -179,7 +179,7 @@ public static partial class Creatures
 		hands.maxSpeed = 1.5f;
 		hands.hitboxes = new[]
 		{
-			Hit("OneHandedHitBox", parent, hits, new Vector2(1f, 1.2f), new Vector2(0.7f, 0.8f)),
+			Hit("OneHandedHitBox", parent, hits, new Vector2(1.4f, 1.2f), new Vector2(0.9f, 0.8f)),
 			Hit("TwoHandedHitBox", parent, hits, new Vector2(1.5f, 1.6f), new Vector2(0.9f, 0.8f)),
 			Hit("SpearHitBox", parent, hits, new Vector2(1.6f, 0.5f), new Vector2(1.1f, 0.9f))
 		};

@@ -102,6 +102,11 @@ namespace EntityManager {
 
 							currentActionInfo = hammer;
 							break;
+						case WeaponType.Sword:
+							skeletonRenderer.skeleton.SetAttachment(mainHandSlot, ((Weapon)mainHand.Item).attachmentName);
+							this.HandWeaponHandle = WeaponHandle.OneHanded;
+							currentActionInfo = sword;
+							break;
 						case WeaponType.Spear:
 							skeletonRenderer.skeleton.SetAttachment(mainHandSlot, ((Weapon)mainHand.Item).attachmentName);
 							skeletonRenderer.skeleton.SetAttachment(secondaryHandSlot, null);

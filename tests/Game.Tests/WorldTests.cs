@@ -347,12 +347,14 @@ public class WorldTests
 		{
 			PlayerCharacter player = world.StartGame();
 			Planet region = Planet.Instance;
+			// a column whose ground has room above it for a tree inside the same chunk
 			int x = region.GetPlanetCoordinates(player.transform.position).x + 10;
+			while (region.GetChunkBlock(x, Top(x) + 1).y >= 6 || region.GetChunkBlock(x, Top(x) + 1).chunk != region.GetChunkBlock(x, Top(x)).chunk)
+				x++;
 			Chunk chunk = region.GetChunkBlock(x, Top(x)).chunk;
 			Assert.Equal(ZoneCopy(world, chunk), Bytes(chunk));
 
 			ChunkBlock ground = region.GetChunkBlock(x, Top(x) + 1);
-			Assert.True(ground.chunk == chunk && ground.y < 6, "no room for a tree in the chunk");
 			Assert.NotNull(chunk.SetItem(ground.x, ground.y, (Misc)ItemDatabase.Instance.items[5205], false));
 			Assert.Equal(ZoneCopy(world, chunk), Bytes(chunk));
 		}

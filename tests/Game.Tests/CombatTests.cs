@@ -1,0 +1,241 @@
+// Combat, creatures and NPCs: the player fights with a hammer and a bow, creatures die and drop loot, villagers talk,
+// find their way and fight back, animals keep to their ways; a city monument founds a city and a nation.
+using System;
+using System.IO;
+using System.Linq;
+using EntityManager;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class CombatTests
+{
+	// R44, R52, R46: a hammer swing at a bison (mouse on it, left button held) takes its HP and turns it aggressive:
+	// it charges and its horns hurt the player. At 0 HP it leaves the game's list of creatures, drops 2-3 raw meat
+	// and is destroyed after its death animation.
+	[Fact]
+	public void HammerHurtsABisonThatChargesBackAndDiesLeavingMeat()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			PlayerCharacter player = world.StartGame();
+			Inventory inventory = (Inventory)MenuManager.Instance.GetWindow("Inventory");
+			inventory.AddItem(ItemFactory.CreateFromID(5004), 1);
+			Runner.Execute("key Alpha5");
+			Entity bison = Spawn(2, player, 0.9f);
+
+			MouseOn(bison);
+			Runner.Execute("key Mouse0 40");
+			Assert.True(bison.EntityInfo.CurrentHp < 60, "the hammer did not hurt the bison");
+			Assert.True(bison.GetComponent<BisonAI>().isAgressive, "the bison did not turn aggressive");
+			Assert.True(world.RunUntil(() => player.Entity.EntityInfo.CurrentHp < 100), "the bison never hit the player");
+
+			int meat = Pickups(5120);
+			bison.GetComponentInChildren<HurtBox>().Hit(DamageInfoFactory.Create(500, 500, DamageType.Physical, player.Entity, HitPower.Strong, null));
+			Assert.True(bison.EntityInfo.CurrentHp <= 0);
+			Assert.DoesNotContain(bison, GameManager.Instance.Entities);
+			Assert.InRange(Pickups(5120) - meat, 2, 3);
+			Assert.True(world.RunUntil(() => bison == null), "the dead bison was never removed");
+		}
+	}
+
+	// R45: with the bow in hand and arrows in the slot beside it, holding and releasing the left button at a bison
+	// shoots one arrow that hurts it. (The stand-in's Spine bones do not aim the bow: the arrow leaves level from the
+	// player's feet, so the bison stands still close by.)
+	[Fact]
+	public void BowShootsAnArrowThatHurtsTheCreatureItHits()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			PlayerCharacter player = world.StartGame();
+			Inventory inventory = (Inventory)MenuManager.Instance.GetWindow("Inventory");
+			ItemStack arrows = inventory.hotbarSlots[3].ItemStack;
+			arrows.transform.SetParent(inventory.secondaryHotbarSlots[2].transform);
+			MenuManager.Instance.ItemChanged();
+			Runner.Execute("key Alpha3");
+			Entity bison = Spawn(2, player, 0.9f, true);
+
+			MouseOn(bison);
+			Runner.Execute("key Mouse0 60");
+			Assert.Equal(29, arrows.Quantity);
+			Assert.True(world.RunUntil(() => bison.EntityInfo.CurrentHp < 60), "the arrow did not hurt the bison");
+		}
+	}
+
+	// R50, R49, R51: a villager says a line in a speech bubble when the player comes into his sight; E on him opens his
+	// dialogue, an option leads to the next dialogue, "Goodbye" closes it and "Fight me!" makes him follow the player
+	// who steps back and strike him. Another villager walks off along a path the path-finder thread found over the blocks.
+	[Fact]
+	public void VillagersSpeakTalkFightAndWalkByPathFinding()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			PlayerCharacter player = world.StartGame();
+			Entity walker = Spawn(1, player, -1.5f);
+			Vector3 from = walker.transform.position;
+			Entity villager = Spawn(1, player, 9f);
+			NPC npc = villager.GetComponent<NPC>();
+			Runner.Execute("frames 60");
+
+			Assert.True(Walk(world, player, villager, 7f), "the villager is out of reach");
+			Assert.True(world.RunUntil(() => npc.SpeechBubble != null), "no speech bubble");
+			Assert.True(Walk(world, player, villager, 1.5f), "the villager is out of reach");
+
+			MouseOn(villager);
+			Runner.Execute("key E");
+			Assert.True(npc.inDialogue);
+			Assert.Equal("Hello, Villager here. What do you want?", Shown("DialogueText"));
+			Runner.Execute("click Option1");
+			Assert.Equal("Fine, thank you. The harvest was good this year.", Shown("DialogueText"));
+			Runner.Execute("click OptionClose");
+			Assert.False(npc.inDialogue);
+			Assert.False(DialogueManager.Instance.IsDialogueOpen());
+
+			MouseOn(villager);
+			Runner.Execute("key E");
+			Runner.Execute("click Option2");
+			Assert.Equal(HumanAI.State.Agressive, villager.GetComponent<HumanAI>().CurrentState);
+			Runner.Execute(villager.transform.position.x > player.transform.position.x ? "key A 40" : "key D 40");
+			Assert.True(world.RunUntil(() => player.Entity.EntityInfo.CurrentHp < 100), "the villager never hit the player");
+
+			Assert.True(world.RunUntil(() => Mathf.Abs(walker.transform.position.x - from.x) > 2f), "the other villager never walked");
+		}
+	}
+
+	// R53: a bear that has the player in sight turns aggressive, comes at him and strikes.
+	[Fact]
+	public void BearAttacksThePlayerOnSight()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			PlayerCharacter player = world.StartGame();
+			Entity bear = Spawn(3, player, 1.5f);
+			BearAI ai = bear.GetComponent<BearAI>();
+			Assert.Equal(BearAI.State.Agressive, ai.CurrentState);
+			Assert.True(world.RunUntil(() => player.Entity.EntityInfo.CurrentHp < 100), "the bear never hit the player");
+		}
+	}
+
+	// R39, R40: a city monument placed beside the player asks for the names; a short name is refused, good names found
+	// the city and the player's nation (saved to nations.nt); E on the monument then opens the city's window.
+	[Fact]
+	public void CityMonumentFoundsACityAndANationAndOpensTheCityWindow()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			PlayerCharacter player = world.StartGame();
+			Inventory inventory = (Inventory)MenuManager.Instance.GetWindow("Inventory");
+			Misc monument = (Misc)ItemFactory.CreateFromID(5204);
+			inventory.AddItem(monument, 1);
+			Runner.Execute("key Alpha5");
+			Vector2 cell = Place(player, monument);
+			Runner.Execute("frames 2");
+			Window create = MenuManager.Instance.GetWindow("createCity");
+			Assert.True(create.isOpen, "no create city window");
+
+			Runner.Execute("type CityName Ro");
+			Runner.Execute("type NationName Latium");
+			Runner.Execute("click Create");
+			Assert.True(create.isOpen);
+			Assert.Empty(GameManager.Instance.nations);
+
+			Runner.Execute("type CityName Rome");
+			Runner.Execute("click Create");
+			Assert.False(create.isOpen);
+			Assert.Equal("Latium", player.nationName);
+			Assert.Equal("Latium", GameManager.Instance.GetNation("Latium").GetCity("Rome").nationName);
+			Assert.True(File.Exists(world.Path("Save", "test", "nations.nt")));
+
+			Runner.Execute("mouse " + cell.x + " " + cell.y);
+			Runner.Execute("key E");
+			Assert.True(MenuManager.Instance.GetWindow("city").isOpen, "no city window");
+		}
+	}
+
+	// A creature of EntityDatabase.json instantiated as the spawners do (EntityGlobalSpawner.Spawn): on the ground of the
+	// column dx units beside the player, on the first free place up from it. Runs until it has started and landed.
+	static Entity Spawn(int id, PlayerCharacter player, float dx, bool still = false)
+	{
+		EntityData data = EntityDatabase.Instance.entities[id];
+		Vector2i cell = Planet.Instance.GetPlanetCoordinates((Vector2)player.transform.position + new Vector2(dx, 0f));
+		int y = cell.y + 4;
+		while (Planet.Instance.GetBlock(cell.x, y) != BlockID.Air)
+			y++;
+		while (Planet.Instance.GetBlock(cell.x, y - 1) == BlockID.Air)
+			y--;
+		Vector2 point = EntityGlobalSpawner.FindNearSpawnPoint(cell.x, y, data.width, data.height);
+		ChunkBlock cb = Planet.Instance.GetChunkBlock((int)point.x, (int)point.y);
+		point = new Vector2(cb.chunk.transform.position.x + 0.5f * cb.x, cb.chunk.transform.position.y + 0.5f * cb.y);
+		Entity entity = UnityEngine.Object.Instantiate(data.prefab, point, Quaternion.identity) as Entity;
+		entity.entityData = data;
+		// a still creature's AI never starts, as the map editor places them
+		entity.GetComponent<BaseMobAI>().enabled = !still;
+		Runner.Execute("frames 30");
+		return entity;
+	}
+
+	// Runs (D or A with Tab held) toward the creature until it is at most `distance` away, jumping (Space) when a step
+	// stops the player; false if that takes over a minute.
+	static bool Walk(TestWorld world, PlayerCharacter player, Entity entity, float distance)
+	{
+		KeyCode key = entity.transform.position.x > player.transform.position.x ? KeyCode.D : KeyCode.A;
+		Input.SetKey(key, true);
+		Input.SetKey(KeyCode.Tab, true);
+		float last = player.transform.position.x;
+		int frames = 0;
+		bool reached = world.RunUntil(() =>
+		{
+			if (++frames % 10 == 0)
+			{
+				Input.SetKey(KeyCode.Space, Mathf.Abs(player.transform.position.x - last) < 0.1f);
+				last = player.transform.position.x;
+			}
+			return Mathf.Abs(entity.transform.position.x - player.transform.position.x) <= distance;
+		});
+		Input.SetKey(key, false);
+		Input.SetKey(KeyCode.Tab, false);
+		Input.SetKey(KeyCode.Space, false);
+		Runner.Frames(1);
+		return reached;
+	}
+
+	// The mouse on the middle of the creature's body (its hurt box)
+	static void MouseOn(Entity entity)
+	{
+		Vector2 at = entity.GetComponentInChildren<HurtBox>().GetComponent<Collider2D>().bounds.center;
+		Runner.Execute("mouse " + at.x + " " + at.y);
+	}
+
+	// Loose pickups of the item in the world
+	static int Pickups(int id)
+	{
+		return UnityEngine.Object.FindObjectsOfType(typeof(Pickup)).Cast<Pickup>().Count(p => p.Item != null && p.Item.id == id);
+	}
+
+	static string Shown(string name)
+	{
+		Text text = UnityEngine.Object.FindObjectsOfType(typeof(Text)).Cast<Text>().FirstOrDefault(t => t.gameObject.name == name && t.gameObject.activeInHierarchy);
+		return text == null ? null : text.text;
+	}
+
+	// Places the item in hand on the first free cell 2-5 blocks right of the player: the mouse on the cell, a left click.
+	static Vector2 Place(PlayerCharacter player, Misc misc)
+	{
+		Vector2 feet = player.transform.position;
+		for (int dx = 2; dx < 6; dx++)
+		{
+			for (int dy = 3; dy >= -3; dy--)
+			{
+				ChunkBlock cb = Planet.Instance.GetChunkBlock(feet + new Vector2(dx * 0.5f, dy * 0.5f));
+				if (cb.chunk.CheckMarkedBlocks(misc.markedBlocks, cb.x, cb.y) && cb.chunk.CheckNeededBlocks(misc.neededBlocks, cb.x, cb.y) != -1)
+				{
+					Vector2 centre = new Vector2(cb.chunk.cachedPosition.x + cb.x * 0.5f + 0.25f, cb.chunk.cachedPosition.y + cb.y * 0.5f + 0.25f);
+					Runner.Execute("mouse " + centre.x + " " + centre.y);
+					Runner.Execute("key Mouse0");
+					return centre;
+				}
+			}
+		}
+		throw new InvalidOperationException("no free cell for " + misc.itemName);
+	}
+}
