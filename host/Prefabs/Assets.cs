@@ -117,23 +117,6 @@ public static class Assets
 			}
 		}
 
-		Dictionary<int, EntityData> entities = EntityDatabase.Instance.entities;
-		foreach (EntityData entity in entities.Values)
-		{
-			LinkDrops(items, entity.drops);
-		}
-		foreach (BiomeData biome in BiomeDatabase.Instance.biomes.Values)
-		{
-			for (int i = 0; i < biome.spawns.Count; i++)
-			{
-				EntityData entity;
-				if (biome.spawns[i].entity && entities.TryGetValue(biome.spawns[i].entity.id, out entity))
-				{
-					biome.spawns[i].entity = entity;
-				}
-			}
-		}
-
 		craftingTable.items.Clear();
 		for (int i = 0; i < TableCraftIds.Length; i++)
 		{
@@ -151,6 +134,29 @@ public static class Assets
 			list.Add(ItemDatabase.Instance.items[HandCraftIds[i]]);
 		}
 		return list;
+	}
+
+	// The creatures' drops and the biomes' spawns point at the items and creatures of the databases; called by
+	// Creatures.Register once the creature prefabs that EntityDatabase.json names are registered
+	public static void LinkEntities()
+	{
+		Dictionary<int, Item> items = ItemDatabase.Instance.items;
+		Dictionary<int, EntityData> entities = EntityDatabase.Instance.entities;
+		foreach (EntityData entity in entities.Values)
+		{
+			LinkDrops(items, entity.drops);
+		}
+		foreach (BiomeData biome in BiomeDatabase.Instance.biomes.Values)
+		{
+			for (int i = 0; i < biome.spawns.Count; i++)
+			{
+				EntityData entity;
+				if (biome.spawns[i].entity && entities.TryGetValue(biome.spawns[i].entity.id, out entity))
+				{
+					biome.spawns[i].entity = entity;
+				}
+			}
+		}
 	}
 
 	static void LinkDrops(Dictionary<int, Item> items, List<Drop> drops)

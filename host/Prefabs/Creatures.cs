@@ -47,6 +47,7 @@ public static partial class Creatures
 				pair.Value.entityData = data;
 			}
 		}
+		Assets.LinkEntities();
 	}
 
 	// The player prefab GameManager instantiates (humanMalePrefab / humanFemalePrefab)

@@ -7,8 +7,8 @@ public static class MenuScene
 {
 	public static void Build()
 	{
-		Creatures.Register();
 		Common.Basics(false, new Vector3(0f, 0f, -10f));
+		Creatures.Register();
 		Transform canvas = global::Build.Canvas("Canvas", null).transform;
 		MainMenuManager manager = global::Build.Add<MainMenuManager>("MainMenuManager", null);
 
