@@ -90,6 +90,7 @@ public static partial class RegionScene
 
 		LightningStrike strike = global::Build.Add<LightningStrike>("Lightning Strike", region.transform);
 		strike.lightning = strike.gameObject.AddComponent<LightningBezier>();
+		strike.gameObject.AddComponent<UVTextureAnimator>();
 		strike.lightning.control1Distance = new Vector2(1f, 3f);
 		strike.lightning.control2Distance = new Vector2(1f, 3f);
 		strike.lightning.vertical = true;

@@ -22,6 +22,7 @@ public class CombatTests
 			Inventory inventory = (Inventory)MenuManager.Instance.GetWindow("Inventory");
 			inventory.AddItem(ItemFactory.CreateFromID(5004), 1);
 			Runner.Execute("key Alpha5");
+			TestWorld.Flatten(player, 12);
 			Entity bison = Spawn(2, player, 0.9f);
 
 			MouseOn(bison);
@@ -53,6 +54,7 @@ public class CombatTests
 			arrows.transform.SetParent(inventory.secondaryHotbarSlots[2].transform);
 			MenuManager.Instance.ItemChanged();
 			Runner.Execute("key Alpha3");
+			TestWorld.Flatten(player, 12);
 			Entity bison = Spawn(2, player, 0.9f, true);
 
 			MouseOn(bison);
@@ -109,6 +111,7 @@ public class CombatTests
 		using (TestWorld world = new TestWorld())
 		{
 			PlayerCharacter player = world.StartGame();
+			TestWorld.Flatten(player, 12);
 			Entity bear = Spawn(3, player, 1.5f);
 			BearAI ai = bear.GetComponent<BearAI>();
 			Assert.Equal(BearAI.State.Agressive, ai.CurrentState);
@@ -237,5 +240,25 @@ public class CombatTests
 			}
 		}
 		throw new InvalidOperationException("no free cell for " + misc.itemName);
+	}
+
+	// R53: a grazing mammoth hurt by the player turns on him; from afar it takes a stone in its trunk and throws it on
+	// an arc that comes down on the player and hurts him.
+	[Fact]
+	public void HurtMammothThrowsAStoneAtThePlayer()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			PlayerCharacter player = world.StartGame();
+			Entity mammoth = Spawn(4, player, 6f);
+			MammothAI ai = mammoth.GetComponent<MammothAI>();
+			Assert.False(ai.IsAgressive);
+
+			mammoth.GetComponentInChildren<HurtBox>().Hit(DamageInfoFactory.Create(5, 5, DamageType.Physical, player.Entity, HitPower.Weak, null));
+			Assert.True(ai.IsAgressive, "the mammoth did not turn aggressive");
+			Assert.Equal(player.Entity, ai.Target);
+			Assert.True(world.RunUntil(() => UnityEngine.Object.FindObjectOfType<ThrowProjectile>() != null), "no stone thrown");
+			Assert.True(world.RunUntil(() => player.Entity.EntityInfo.CurrentHp < 100), "the stone never hit the player");
+		}
 	}
 }

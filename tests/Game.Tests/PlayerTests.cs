@@ -15,7 +15,7 @@ public class PlayerTests
 		using (TestWorld world = new TestWorld())
 		{
 			PlayerCharacter player = world.StartGame();
-			Flatten(player, 12);
+			TestWorld.Flatten(player, 12);
 
 			float x = player.transform.position.x;
 			Runner.Execute("key D 30");
@@ -30,7 +30,7 @@ public class PlayerTests
 			Input.SetKey(KeyCode.Tab, false);
 			Assert.True(player.transform.position.x - x > walked * 1.3f, "ran " + (player.transform.position.x - x) + ", walked " + walked);
 			Runner.Execute("frames 30");
-			Flatten(player, 4);
+			TestWorld.Flatten(player, 4);
 
 			float single = JumpHeight(player, false);
 			float twice = JumpHeight(player, true);
@@ -77,7 +77,7 @@ public class PlayerTests
 		using (TestWorld world = new TestWorld())
 		{
 			PlayerCharacter player = world.StartGame();
-			Flatten(player, 12);
+			TestWorld.Flatten(player, 12);
 			EntityInfo info = player.Entity.EntityInfo;
 			Runner.Execute("key D 3");
 			Runner.Execute("frames 30");
@@ -147,7 +147,7 @@ public class PlayerTests
 		using (TestWorld world = new TestWorld())
 		{
 			PlayerCharacter player = world.StartGame();
-			Vector2i feet = Flatten(player, 12);
+			Vector2i feet = TestWorld.Flatten(player, 12);
 			for (int x = feet.x + 3; x <= feet.x + 12; x++)
 				Planet.Instance.SetBlock(x, feet.y, BlockID.Stone);
 			Runner.Execute("frames 5");
@@ -315,24 +315,6 @@ public class PlayerTests
 		}
 	}
 
-	// Makes the ground level for `half` blocks each side of the player (stone up to the block under its feet, air above).
-	static Vector2i Flatten(PlayerCharacter player, int half)
-	{
-		Vector2i feet = Planet.Instance.GetPlanetCoordinates(player.transform.position);
-		for (int x = feet.x - half; x <= feet.x + half; x++)
-		{
-			for (int y = feet.y - 3; y < feet.y + 8; y++)
-			{
-				if (y < feet.y)
-					Planet.Instance.SetBlock(x, y, BlockID.Stone, false, true);
-				else
-					Planet.Instance.RemoveBlock(x, y, false, false);
-			}
-		}
-		Runner.Execute("frames 5");
-		return feet;
-	}
-
 	// Highest rise over the starting height of a jump with Space held (and pressed again in the air when `twice`),
 	// landed again.
 	static float JumpHeight(PlayerCharacter player, bool twice)
@@ -367,5 +349,30 @@ public class PlayerTests
 	static UnityEngine.UI.Text Hud(string name)
 	{
 		return All<UnityEngine.UI.Text>().First(t => t.gameObject.name == name);
+	}
+
+	// R14: a hit on the player's hurt box shakes the camera from side to side for a moment (the hit's kick is only
+	// downwards); then it settles back on the player.
+	[Fact]
+	public void AHitShakesTheCameraThenItSettles()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			PlayerCharacter player = world.StartGame();
+			Transform camera = Camera.main.transform;
+			Vector2 offset = camera.GetComponent<CameraTrack>().offset;
+			System.Func<bool> onPlayer = () => Vector2.Distance(camera.position, (Vector2)player.transform.position + offset) < 0.001f;
+			Assert.True(world.RunUntil(onPlayer), "the camera is not on the player");
+
+			player.GetComponentInChildren<HurtBox>().Hit(DamageInfoFactory.Create(10, 10, DamageType.Physical, null, HitPower.Weak));
+			float shake = 0f;
+			for (int i = 0; i < 6; i++)
+			{
+				Runner.Execute("frames 1");
+				shake = Mathf.Max(shake, Mathf.Abs(camera.position.x - player.transform.position.x - offset.x));
+			}
+			Assert.True(shake > 0.01f, "the camera did not shake");
+			Assert.True(world.RunUntil(onPlayer), "the camera did not settle back on the player");
+		}
 	}
 }

@@ -49,6 +49,24 @@ public sealed class TestWorld : IDisposable
 		return player;
 	}
 
+	// Makes the ground level for `half` blocks each side of the player (stone up to the block under its feet, air above).
+	public static Vector2i Flatten(PlayerCharacter player, int half)
+	{
+		Vector2i feet = Planet.Instance.GetPlanetCoordinates(player.transform.position);
+		for (int x = feet.x - half; x <= feet.x + half; x++)
+		{
+			for (int y = feet.y - 3; y < feet.y + 8; y++)
+			{
+				if (y < feet.y)
+					Planet.Instance.SetBlock(x, y, BlockID.Stone, false, true);
+				else
+					Planet.Instance.RemoveBlock(x, y, false, false);
+			}
+		}
+		Runner.Execute("frames 5");
+		return feet;
+	}
+
 	// Runs frames until the condition holds; false when the time limit passes first. Worker threads work in real
 	// time, so the wait is by the clock, not by a frame count.
 	public bool RunUntil(Func<bool> condition, double seconds = 60)

@@ -435,4 +435,35 @@ public class WorldTests
 		ChunkBlock block = Planet.Instance.GetChunkBlock(cell.x, cell.y);
 		return block.chunk && block.chunk.Loaded;
 	}
+
+	// R60: in the rain (admin F6) a lightning strike on a tree, on the first free cell over the ground of its column
+	// as Planet.CheckLightning picks it, flashes (the lightning light lights up and goes out again) and sets the tree
+	// on fire: its flames burn, then the burnt tree leaves its cell.
+	[Fact]
+	public void LightningSetsATreeOnFire()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			PlayerCharacter player = world.StartGame();
+			Planet region = Planet.Instance;
+			int x = region.GetPlanetCoordinates(player.transform.position).x + 10;
+			while (region.GetChunkBlock(x, Top(x) + 1).y >= 6)
+				x++;
+			ChunkBlock cell = region.GetChunkBlock(x, Top(x) + 1);
+			WorldItem tree = cell.chunk.SetItem(cell.x, cell.y, (Misc)ItemDatabase.Instance.items[5205], false);
+			Admin();
+			Runner.Execute("key F6");
+			Assert.True(world.RunUntil(() => GameManager.Instance.Weather == Weather.Rainy), "no rain");
+
+			// the strike the lightning coroutine makes when its random chance comes up on this column
+			region.SpawnLightning(cell.chunk, cell.x, cell.y);
+			IndependentLight flash = region.lightningLight;
+			Assert.Contains(flash, region.independentLightRegistry);
+			Assert.True(flash.MaxDistance > 0f);
+			Assert.True(tree.GetComponent<TreeItem>().Burning);
+			Assert.True(world.RunUntil(() => tree.GetComponentsInChildren<Fire>().Length == 2), "the tree did not catch fire");
+			Assert.True(world.RunUntil(() => !region.independentLightRegistry.Contains(flash)), "the flash never went out");
+			Assert.True(world.RunUntil(() => !region.GetRegisteredBlock(cell.chunk, cell.x, cell.y).worldItem), "the burnt tree stayed");
+		}
+	}
 }
