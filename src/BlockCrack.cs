@@ -35,9 +35,6 @@ public class BlockCrack : MonoBehaviour {
 
     public void SetProgress(float progress) {
         lastHit = Time.time;
-        if (!spriteRenderer)
-            return;
-
         spriteRenderer.enabled = true;
         if (stages != null && stages.Length > 0)
             spriteRenderer.sprite = stages[Mathf.Clamp((int)(progress * stages.Length), 0, stages.Length - 1)];
@@ -46,8 +43,7 @@ public class BlockCrack : MonoBehaviour {
     public void HideCrack() {
         chunk = null;
         damage = 0f;
-        if (spriteRenderer)
-            spriteRenderer.enabled = false;
+        spriteRenderer.enabled = false;
         transform.position = new Vector3(-20000f, 0f, 0f);
     }
 

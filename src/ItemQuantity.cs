@@ -5,10 +5,6 @@ public class ItemQuantity
     public Item item;
     public int quantity;
 
-    public ItemQuantity()
-    {
-    }
-
     public ItemQuantity(Item item, int quantity)
     {
         this.item = item;
