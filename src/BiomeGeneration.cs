@@ -3,7 +3,7 @@ using UnityEngine;
 // Surface heights of each biome and the wavy biome borders, always the same for the same Planet.seed
 public static class BiomeGeneration {
 
-    // GameManager.LoadRegion usa a geracao antes do Planet.Init colocar a semente
+    // GameManager.LoadRegion uses the generation before Planet.Init sets the seed
     private static void CheckSeed() {
         if (Simplex.Seed != Planet.Instance.seed)
             Simplex.Seed = Planet.Instance.seed;
@@ -35,7 +35,7 @@ public static class BiomeGeneration {
         return biome == BiomeID.Desert ? 2f : 4f;
     }
 
-    /// <summary> Ruido entre 0 e 1 que fecha a volta do planeta (x e x + regionSize dao o mesmo valor) </summary>
+    /// <summary> Noise between 0 and 1 that wraps around the planet (x and x + regionSize give the same value) </summary>
     private static float Noise(int x, float scale, float offset) {
         int size = Planet.Instance.regionSize;
         x = ((x % size) + size) % size;
@@ -46,18 +46,18 @@ public static class BiomeGeneration {
         return a * (1f - w) + b * w;
     }
 
-    /// <summary> Altura (y do planeta) das colinas do bioma na coluna x </summary>
+    /// <summary> Height (planet y) of the biome's hills at column x </summary>
     public static float SurfaceLayer(BiomeID biome, int x) {
         CheckSeed();
         return Planet.Instance.surfaceLevel + Noise(x, Scale(biome), 0f) * Amplitude(biome);
     }
 
-    /// <summary> Altura do chao na coluna x, com a camada baixa de ondulacoes por cima das colinas </summary>
+    /// <summary> Ground height at column x, with the low layer of ripples on top of the hills </summary>
     public static float SurfaceLayerIncludeLowLayer(BiomeID biome, int x) {
         return SurfaceLayer(biome, x) + Noise(x, 12f, 500f) * LowAmplitude(biome);
     }
 
-    /// <summary> Deslocamento da borda de um bioma na altura y (bordas onduladas) </summary>
+    /// <summary> Offset of a biome's border at height y (wavy borders) </summary>
     public static int BiomeBorderDisplacement(int y) {
         CheckSeed();
         return Mathf.RoundToInt(Simplex.Generate(y / 25f + 1000f) * 8f);

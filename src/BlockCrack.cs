@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// Rachadura mostrada sobre um bloco que esta sendo minerado
+// Crack shown over a block that is being mined
 public class BlockCrack : MonoBehaviour {
 
     public SpriteRenderer spriteRenderer;
@@ -48,7 +48,7 @@ public class BlockCrack : MonoBehaviour {
     }
 
     void Update() {
-        // Volta para o pool quando o jogador para de minerar
+        // Goes back to the pool when the player stops mining
         if (chunk != null && Time.time - lastHit > hideAfter)
             GameManager.Instance.BlockCrackPool = this;
     }

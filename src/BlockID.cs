@@ -5,5 +5,5 @@ public enum BlockID : short {
     Dirt = 1,
     Stone = 2,
     Sand = 3,
-    Spawner = 2901 // Marca de entidade nos mapas, nao eh terreno
+    Spawner = 2901 // Entity marker in maps, not terrain
 }

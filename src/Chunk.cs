@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using EntityManager;
 using UnityEngine;
 
-/// <summary> Pedaco do terreno com 8x8 blocos: frente, fundo, minerio, cobertura, liquido e itens do mundo </summary>
+/// <summary> Piece of terrain with 8x8 blocks: front, back, ore, coverage, liquid and world items </summary>
 public class Chunk : MonoBehaviour {
 
     public const int size = 8;
@@ -12,7 +12,7 @@ public class Chunk : MonoBehaviour {
     private const int uvDivider = 64;
     private const byte saveVersion = 1;
 
-    // Liquido: 100 = bloco cheio, os de baixo podem guardar um pouco mais (comprimido)
+    // Liquid: 100 = full block, the ones below can hold a bit more (compressed)
     private const float maxMass = 100f;
     private const float maxCompress = 2f;
     private const float minFlow = 1f;
@@ -38,7 +38,7 @@ public class Chunk : MonoBehaviour {
 
     private readonly List<IndestructibleBlock> indestructibleBlocks = new List<IndestructibleBlock>();
 
-    // Itens e entidades lidos fora da thread principal, criados depois no BuildCachedBlocks
+    // Items and entities read off the main thread, created later in BuildCachedBlocks
     private List<CellRecord> itemRecords = new List<CellRecord>();
     private List<CellRecord> entityRecords = new List<CellRecord>();
     private readonly List<Entity> editorEntities = new List<Entity>();
@@ -80,7 +80,7 @@ public class Chunk : MonoBehaviour {
     private readonly MeshData coverageData = new MeshData();
     private readonly MeshData oreData = new MeshData();
 
-    // Celula de cada quad dos meshes, para as cores da luz (lidas pela thread de luz)
+    // Cell of each mesh quad, for the light colors (read by the light thread)
     private int[] blockQuadCells = new int[0];
     private int[] backQuadCells = new int[0];
     private int blockMeshVertexCount;
@@ -127,7 +127,7 @@ public class Chunk : MonoBehaviour {
         get { return needUpdateLiquid; }
     }
 
-    /// <summary> Se o chunk esta dentro (ou perto) da area vista pela camera </summary>
+    /// <summary> Whether the chunk is inside (or near) the area seen by the camera </summary>
     public bool IsVisible {
         get {
             Camera cam = Camera.main;
@@ -209,7 +209,7 @@ public class Chunk : MonoBehaviour {
         cachedPosition = transform.position;
     }
 
-    /// <summary> Recarrega o chunk (editor de mapas, quando o mapa eh carregado ou novo) </summary>
+    /// <summary> Reloads the chunk (map editor, when the map is loaded or new) </summary>
     public void Reload() {
         UnloadItems(false);
         DestroyEditorEntities();
@@ -271,7 +271,7 @@ public class Chunk : MonoBehaviour {
         hidden = true;
     }
 
-    /// <summary> Libera o chunk quando sai da area ativa: guarda os itens, esconde e manda salvar se mudou </summary>
+    /// <summary> Frees the chunk when it leaves the active area: stores the items, hides it and saves it if it changed </summary>
     public void Free() {
         UnloadItems(true);
         DestroyEditorEntities();
@@ -294,7 +294,7 @@ public class Chunk : MonoBehaviour {
     }
 
     public void MarkToSave() {
-        // Nada eh salvo no editor de mapas, o mapa guarda tudo
+        // Nothing is saved in the map editor, the map holds everything
         if (!InMapEditor)
             needSave = true;
     }
@@ -305,7 +305,7 @@ public class Chunk : MonoBehaviour {
                 if (i == 0 && j == 0)
                     continue;
                 Chunk chunk = planet.GetChunk(chunkId.x + i, chunkId.y + j);
-                // Fora da area ativa nao existe chunk, nao precisa esperar
+                // Outside the active area there is no chunk, no need to wait
                 if (chunk != null && !chunk.Loaded)
                     return false;
             }
@@ -338,9 +338,9 @@ public class Chunk : MonoBehaviour {
     #endregion
 
     #region Load & Save
-    /// <summary> Carrega o chunk do arquivo da zona ou gera um novo (roda na thread de carregamento) </summary>
+    /// <summary> Loads the chunk from the zone file or generates a new one (runs on the loading thread) </summary>
     public void Load() {
-        // Pode estar na fila duas vezes (chunk reaproveitado antes de carregar)
+        // May be queued twice (chunk reused before loading)
         if (loaded)
             return;
         bool inMapEditor = InMapEditor;
@@ -350,7 +350,7 @@ public class Chunk : MonoBehaviour {
         } else if (!LoadFromZone()) {
             Generate();
             OverlayMaps();
-            // Um chunk novo ainda nao esta no arquivo da zona
+            // A new chunk is not in the zone file yet
             needSave = true;
         }
 
@@ -389,14 +389,14 @@ public class Chunk : MonoBehaviour {
                     return false;
 
                 regionFile.Seek(offset, SeekOrigin.Begin);
-                reader.ReadUInt16(); // Tamanho do setor
+                reader.ReadUInt16(); // Sector size
                 int length = reader.ReadUInt16();
                 data = reader.ReadBytes(length);
             }
         }
 
         using (BinaryReader reader = new BinaryReader(new MemoryStream(data))) {
-            reader.ReadByte(); // versao
+            reader.ReadByte(); // version
             ReadLayer(reader, blocks);
             ReadLayer(reader, backBlocks);
             ReadLayer(reader, coverages);
@@ -421,12 +421,12 @@ public class Chunk : MonoBehaviour {
         return true;
     }
 
-    /// <summary> Dados do chunk para o arquivo da zona (roda na thread de salvamento) </summary>
+    /// <summary> Chunk data for the zone file (runs on the saving thread) </summary>
     public byte[] Save() {
         needSave = false;
         savedWaitingToZone = true;
 
-        // Referencias fixas: a thread principal troca as listas, nunca mexe nelas
+        // Fixed references: the main thread swaps the lists, never modifies them
         List<CellRecord> records = itemRecords;
         WorldItem[] liveItems = items.ToArray();
 
@@ -488,7 +488,7 @@ public class Chunk : MonoBehaviour {
         }
     }
 
-    /// <summary> Guarda os itens do mundo como dados e destroi os objetos (chunk saindo da area ativa) </summary>
+    /// <summary> Stores the world items as data and destroys the objects (chunk leaving the active area) </summary>
     private void UnloadItems(bool keepRecords) {
         List<CellRecord> records = keepRecords ? new List<CellRecord>(itemRecords) : new List<CellRecord>();
         for (int i = 0; i < items.Count; i++) {
@@ -505,7 +505,7 @@ public class Chunk : MonoBehaviour {
         itemRecords = records;
     }
 
-    /// <summary> Cria no jogo os itens e entidades lidos pela thread de carregamento </summary>
+    /// <summary> Creates in the game the items and entities read by the loading thread </summary>
     private void SpawnRecords() {
         if (itemRecords.Count > 0) {
             List<CellRecord> records = itemRecords;
@@ -520,7 +520,7 @@ public class Chunk : MonoBehaviour {
         bool inMapEditor = InMapEditor;
         if (entityRecords.Count > 0 && (!inMapEditor || editorEntities.Count == 0)) {
             List<CellRecord> records = entityRecords;
-            // No jogo as entidades do mapa aparecem uma vez so; no editor voltam quando o chunk volta
+            // In the game map entities appear only once; in the editor they return when the chunk returns
             if (!inMapEditor)
                 entityRecords = new List<CellRecord>();
 
@@ -571,11 +571,11 @@ public class Chunk : MonoBehaviour {
     }
 
     private int PlanetY(int y) {
-        // Chunks abaixo de zero guardam o y negativo em ushort
+        // Chunks below zero store the negative y in a ushort
         return (short)chunkId.y * size + y;
     }
 
-    /// <summary> Altura do chao na coluna, misturando os biomos perto das bordas </summary>
+    /// <summary> Ground height at the column, blending the biomes near the borders </summary>
     private int SurfaceHeight(int px) {
         NearbyBiome nearby = planet.GetNearbyBiome(px);
         if (nearby.from != BiomeID.None) {
@@ -585,7 +585,7 @@ public class Chunk : MonoBehaviour {
         return Mathf.FloorToInt(BiomeGeneration.SurfaceLayerIncludeLowLayer(planet.GetBiome(px, planet.surfaceLevel), px));
     }
 
-    /// <summary> Gera os blocos do chunk pela semente do planeta </summary>
+    /// <summary> Generates the chunk's blocks from the planet seed </summary>
     private void Generate() {
         for (int x = 0; x < size; x++) {
             int px = PlanetX(x);
@@ -634,7 +634,7 @@ public class Chunk : MonoBehaviour {
         }
     }
 
-    /// <summary> Coloca por cima do terreno gerado os blocos dos mapas feitos no editor </summary>
+    /// <summary> Places the blocks of maps made in the editor over the generated terrain </summary>
     private void OverlayMaps() {
         for (int x = 0; x < size; x++) {
             for (int y = 0; y < size; y++) {
@@ -657,7 +657,7 @@ public class Chunk : MonoBehaviour {
     }
 
     private void ApplyMapData(int x, int y, MapBlockData data, bool inMapEditor) {
-        // No jogo o Spawner so marca a entidade, nao eh terreno
+        // In the game the Spawner only marks the entity, it is not terrain
         blocks[x, y] = (!inMapEditor && data.block == (ushort)BlockID.Spawner) ? (ushort)0 : data.block;
         backBlocks[x, y] = data.backBlock;
         coverages[x, y] = data.coverage;
@@ -717,7 +717,7 @@ public class Chunk : MonoBehaviour {
                 return false;
         }
 
-        // Precisa encostar em algum bloco (frente ou fundo)
+        // Must touch some block (front or back)
         if (blocks[x, y] != 0 || backBlocks[x, y] != 0)
             return true;
         return HasNeighbourBlock(x, y, false) || HasNeighbourBlock(x, y, true);
@@ -748,7 +748,7 @@ public class Chunk : MonoBehaviour {
                 ores[x, y] = 0;
                 coverages[x, y] = 0;
             }
-            // O bloco novo tira o liquido e a cobertura do bloco de baixo
+            // The new block removes the liquid and the coverage of the block below
             if (liquidMass[x, y] > 0) {
                 liquidMass[x, y] = 0;
                 newLiquidMass[x, y] = 0;
@@ -793,7 +793,7 @@ public class Chunk : MonoBehaviour {
 
         MarkBlocksChanged(isBack, true);
 
-        // Itens que estavam apoiados neste bloco
+        // Items that were resting on this block
         planet.RemoveItemIfNeeded(this, x, y, isBack);
         return true;
     }
@@ -813,7 +813,7 @@ public class Chunk : MonoBehaviour {
         needUpdateCachedBlocks = true;
     }
 
-    /// <summary> A grama cresce na terra descoberta ao lado de grama </summary>
+    /// <summary> Grass grows on uncovered dirt next to grass </summary>
     public void SpreadGrass() {
         if (!loaded || !rendered)
             return;
@@ -852,7 +852,7 @@ public class Chunk : MonoBehaviour {
     }
 
     public void SpawnBlockOrItemParticleAndSound(int x, int y, bool isBack) {
-        // Os itens do mundo fazem seus proprios efeitos quando levam dano
+        // World items do their own effects when damaged
         if (!isBack && registeredBlocks[x, y].type != BlockType.None)
             return;
 
@@ -867,7 +867,7 @@ public class Chunk : MonoBehaviour {
             AudioManager.Instance.Spawn(block.hitSound, null, position).Play();
     }
 
-    /// <summary> Dano de uma ferramenta: no item do mundo registrado na celula ou no bloco (com rachadura) </summary>
+    /// <summary> Damage from a tool: to the world item registered in the cell or to the block (with a crack) </summary>
     public void DamageBlock(float strength, int x, int y, int facingDirection, bool isBack) {
         if (!isBack && registeredBlocks[x, y].type != BlockType.None) {
             WorldItem worldItem = registeredBlocks[x, y].worldItem;
@@ -925,7 +925,7 @@ public class Chunk : MonoBehaviour {
         if (markToSave)
             MarkToSave();
 
-        // A agua apaga o que esta aceso
+        // Water puts out what is lit
         if (checkLiquid && liquidMass[x, y] > 0 && worldItem.LightsOnWater())
             worldItem.Deactivate();
 
@@ -951,7 +951,7 @@ public class Chunk : MonoBehaviour {
         }
     }
 
-    /// <summary> As celulas que o item ocupa estao livres (ar, sem outro item) </summary>
+    /// <summary> The cells the item occupies are free (air, no other item) </summary>
     public bool CheckMarkedBlocks(List<MarkedBlock> markedBlocks, int x, int y, WorldItem ignore = null) {
         for (int i = 0; i < markedBlocks.Count; i++) {
             int mx = x + markedBlocks[i].x;
@@ -967,7 +967,7 @@ public class Chunk : MonoBehaviour {
         return true;
     }
 
-    /// <summary> Indice do conjunto de blocos necessarios que esta completo, -1 se nenhum </summary>
+    /// <summary> Index of the needed block set that is complete, -1 if none </summary>
     public int CheckNeededBlocks(List<NeededSet> neededBlocks, int x, int y) {
         if (neededBlocks.Count == 0)
             return 0;
@@ -1040,7 +1040,7 @@ public class Chunk : MonoBehaviour {
         MarkToSave();
     }
 
-    // Quanto o bloco de baixo guarda quando os dois juntos tem total
+    // How much the lower block holds when the two together have total
     private static float StableState(float total) {
         if (total <= maxMass)
             return maxMass;
@@ -1050,7 +1050,7 @@ public class Chunk : MonoBehaviour {
     }
 
     private bool CanFlowTo(int x, int y, LiquidID type) {
-        // None: chunk nao carregado
+        // None: chunk not loaded
         BlockID block = planet.GetBlock(this, x, y);
         if (block != BlockID.Air && block != BlockID.Spawner)
             return false;
@@ -1058,18 +1058,18 @@ public class Chunk : MonoBehaviour {
         return other == LiquidID.None || other == type;
     }
 
-    // Nunca tira mais do que a celula tem (newLiquidMass eh ushort)
+    // Never takes more than the cell has (newLiquidMass is ushort)
     private static ushort Flow(float flow, float remaining) {
         return (ushort)Mathf.Clamp(flow, 0f, Mathf.Min(maxMass, remaining));
     }
 
-    // Para os lados: um quarto da diferenca, ao menos 1; diferenca de 1 fica parada para nao oscilar
+    // Sideways: a quarter of the difference, at least 1; a difference of 1 stays put to avoid oscillating
     private static float SideFlow(float mass, float other) {
         float difference = mass - other;
         return difference > minFlow ? Mathf.Max(1f, Mathf.Floor(difference / 4f)) : 0f;
     }
 
-    /// <summary> Automato do liquido: desce, espalha para os lados e sobe quando comprimido </summary>
+    /// <summary> Liquid automaton: flows down, spreads sideways and rises when compressed </summary>
     public void FlowLiquid() {
         for (int x = 0; x < size; x++) {
             for (int y = 0; y < size; y++) {
@@ -1080,7 +1080,7 @@ public class Chunk : MonoBehaviour {
                 float remaining = liquidMass[x, y];
                 ushort flow;
 
-                // Baixo
+                // Down
                 if (CanFlowTo(x, y - 1, type)) {
                     float below = planet.GetLiquid(this, x, y - 1).mass;
                     flow = Flow(StableState(remaining + below) - below, remaining);
@@ -1092,7 +1092,7 @@ public class Chunk : MonoBehaviour {
                 if (remaining <= 0)
                     continue;
 
-                // Esquerda
+                // Left
                 if (CanFlowTo(x - 1, y, type)) {
                     flow = Flow(SideFlow(liquidMass[x, y], planet.GetLiquid(this, x - 1, y).mass), remaining);
                     if (flow > 0) {
@@ -1103,7 +1103,7 @@ public class Chunk : MonoBehaviour {
                 if (remaining <= 0)
                     continue;
 
-                // Direita
+                // Right
                 if (CanFlowTo(x + 1, y, type)) {
                     flow = Flow(SideFlow(liquidMass[x, y], planet.GetLiquid(this, x + 1, y).mass), remaining);
                     if (flow > 0) {
@@ -1114,7 +1114,7 @@ public class Chunk : MonoBehaviour {
                 if (remaining <= 0)
                     continue;
 
-                // Cima
+                // Up
                 if (CanFlowTo(x, y + 1, type)) {
                     float above = planet.GetLiquid(this, x, y + 1).mass;
                     flow = Flow(remaining - StableState(remaining + above), remaining);
@@ -1139,7 +1139,7 @@ public class Chunk : MonoBehaviour {
         }
     }
 
-    /// <summary> Mesh do liquido: um quad por celula, altura pela massa </summary>
+    /// <summary> Liquid mesh: one quad per cell, height by mass </summary>
     public void UpdateLiquid() {
         MeshData data = new MeshData();
         for (int x = 0; x < size; x++) {
@@ -1159,7 +1159,7 @@ public class Chunk : MonoBehaviour {
     #endregion
 
     #region Mesh & Collider
-    /// <summary> Quads dos blocos da frente, coberturas e minerios (e cria os itens que vieram do carregamento) </summary>
+    /// <summary> Quads of the front blocks, coverages and ores (and creates the items that came from loading) </summary>
     public void BuildCachedBlocks() {
         SpawnRecords();
 
@@ -1221,7 +1221,7 @@ public class Chunk : MonoBehaviour {
         needUpdateBackBlocks = true;
     }
 
-    // Variacao do centro: sorteada pela celula ou em xadrez, como no PlaceMark
+    // Center variation: random per cell or checkered, as in PlaceMark
     private UV CenterUV(Block block, int x, int y) {
         if (block.tC == null || block.tC.Length == 0)
             return new UV();
@@ -1235,7 +1235,7 @@ public class Chunk : MonoBehaviour {
         return block.tC[(px + py) % 2 == 0 ? 0 : 1];
     }
 
-    /// <summary> Passa os quads para os meshes (frente, fundo, cobertura e minerio) </summary>
+    /// <summary> Passes the quads to the meshes (front, back, coverage and ore) </summary>
     public void BuildMesh() {
         blockData.Apply(blockMesh);
         backData.Apply(backMesh);
@@ -1249,7 +1249,7 @@ public class Chunk : MonoBehaviour {
         finalColorsReady = false;
     }
 
-    /// <summary> Colisores 2D: uma caixa por sequencia de blocos na linha; plataformas em outra camada </summary>
+    /// <summary> 2D colliders: one box per run of blocks in the row; platforms on another layer </summary>
     public void BuildCollider() {
         int solidCount = 0;
         int platformCount = 0;
@@ -1310,7 +1310,7 @@ public class Chunk : MonoBehaviour {
         lightColors[x, y] = color;
     }
 
-    /// <summary> Luzes do chunk: ambiente nas celulas abertas para o ceu, artificiais nos blocos que emitem luz </summary>
+    /// <summary> Chunk lights: ambient in cells open to the sky, artificial in blocks that emit light </summary>
     public void BuildDefaultLighting() {
         Dictionary<int, AmbientLight> ambient = new Dictionary<int, AmbientLight>();
         List<ArtificialLight> artificial = new List<ArtificialLight>();
@@ -1328,7 +1328,7 @@ public class Chunk : MonoBehaviour {
             }
         }
 
-        // Troca as referencias: a thread de luz pode estar lendo as antigas
+        // Swaps the references: the light thread may be reading the old ones
         ambientLightRegistry = ambient;
         lightRegistry = artificial;
         needRebuildLighting = false;
@@ -1342,7 +1342,7 @@ public class Chunk : MonoBehaviour {
         }
     }
 
-    /// <summary> Celulas abertas para o ceu recebem a luz ambiente inteira, as outras a cor vezes a intensidade </summary>
+    /// <summary> Cells open to the sky get the full ambient light, the others the color times the intensity </summary>
     public void ApplyAmbientColors() {
         Dictionary<int, AmbientLight> ambient = ambientLightRegistry;
         Color ambientColor = LightingManager.Instance.ambientLightColor;
@@ -1359,7 +1359,7 @@ public class Chunk : MonoBehaviour {
         }
     }
 
-    /// <summary> Suaviza a luz com a media das celulas vizinhas </summary>
+    /// <summary> Smooths the light with the average of the neighboring cells </summary>
     public void AverageColors() {
         Color[,] averaged = new Color[size, size];
         for (int x = 0; x < size; x++) {
@@ -1383,7 +1383,7 @@ public class Chunk : MonoBehaviour {
         count++;
     }
 
-    /// <summary> Cores dos vertices dos meshes pela luz de cada celula (thread de luz) </summary>
+    /// <summary> Mesh vertex colors from the light of each cell (light thread) </summary>
     public void CalculateFinalColors() {
         finalBlockColors = QuadColors(blockQuadCells);
         finalBackColors = QuadColors(backQuadCells);
@@ -1402,7 +1402,7 @@ public class Chunk : MonoBehaviour {
         return colors;
     }
 
-    /// <summary> Aplica as cores nos meshes (thread principal) </summary>
+    /// <summary> Applies the colors to the meshes (main thread) </summary>
     public void ApplyFinalColors() {
         if (!finalColorsReady)
             return;
@@ -1441,7 +1441,7 @@ public class Chunk : MonoBehaviour {
         }
     }
 
-    // Vertices, triangulos e uvs de uma camada
+    // Vertices, triangles and uvs of one layer
     private class MeshData {
         private readonly List<Vector3> vertices = new List<Vector3>();
         private readonly List<int> triangles = new List<int>();

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// Minerio desenhado sobre um bloco; tambem eh um item (ex: carvao como combustivel)
+// Ore drawn over a block; also an item (e.g. coal as fuel)
 [System.Serializable]
 public class Ore : Item {
 

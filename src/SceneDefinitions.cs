@@ -1,11 +1,11 @@
 using UnityEngine;
 
-// Definicoes da cena atual (jogo ou editor de mapas)
+// Definitions of the current scene (game or map editor)
 public class SceneDefinitions : MonoBehaviour {
 
     public bool inMapEditor;
 
-    // Campo simples: lido tambem pelas threads de carregamento
+    // Plain field: also read by the loading threads
     private static SceneDefinitions instance;
     public static SceneDefinitions Instance { get { return instance; } }
 

@@ -9,7 +9,7 @@ public static class Simplex {
     public static int Seed {
         get { return seed; }
         set {
-            // Monta a tabela nova antes de trocar, as threads de carregamento leem ao mesmo tempo
+            // Builds the new table before swapping, the loading threads read it at the same time
             perm = BuildPermutation(value);
             seed = value;
         }

@@ -4,15 +4,15 @@ using UnityEngine;
 
 public static class Utils {
 
-    // Relogio que funciona em qualquer thread e tambem no editor de mapas
+    // Clock that works on any thread and also in the map editor
     private static readonly Stopwatch clock = Stopwatch.StartNew();
 
-    /// <summary> Chave de um par de indices de chunk </summary>
+    /// <summary> Key of a pair of chunk indices </summary>
     public static int ConvertToKey(int x, int y) {
         return (x << 16) | (y & 0xFFFF);
     }
 
-    /// <summary> Chave de uma coordenada que aceita negativos (-32768..32767), inversa de ConvertToCoordSigned </summary>
+    /// <summary> Key of a coordinate that accepts negatives (-32768..32767), inverse of ConvertToCoordSigned </summary>
     public static int ConvertToKeySigned(int x, int y) {
         return (x << 16) | (y & 0xFFFF);
     }
@@ -25,7 +25,7 @@ public static class Utils {
         return new Vector2i(key >> 16, (short)(key & 0xFFFF));
     }
 
-    /// <summary> Posicao de value entre min e max, sem limitar a 0..1 </summary>
+    /// <summary> Position of value between min and max, not clamped to 0..1 </summary>
     public static float Normalize(float value, float min, float max) {
         return (value - min) / (max - min);
     }
@@ -34,12 +34,12 @@ public static class Utils {
         return uv.width > 0 && uv.height > 0;
     }
 
-    /// <summary> Numero aleatorio sempre igual para a mesma semente, seguro entre threads </summary>
+    /// <summary> Random number, always the same for the same seed, thread-safe </summary>
     public static int RandomRangeSeed(int min, int max, int seed) {
         return new System.Random(seed).Next(min, max);
     }
 
-    /// <summary> Valor suave que varia no tempo entre min e max (luzes que piscam), seguro entre threads </summary>
+    /// <summary> Smooth value varying over time between min and max (flickering lights), thread-safe </summary>
     public static float RandomPerlinThread(float min, float max, float speed) {
         float t = (float)clock.Elapsed.TotalSeconds * speed;
         return min + (Simplex.Generate(t) + 1f) * 0.5f * (max - min);
