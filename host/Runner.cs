@@ -103,7 +103,8 @@ public static class Runner
 			Input.SetKey(key, down);
 	}
 
-	static T Find<T>(string name) where T : Component
+	// The active component of that type on the object of that name, or null
+	public static T Find<T>(string name) where T : Component
 	{
 		return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>()
 			.FirstOrDefault(c => c.gameObject.name == name && c.gameObject.activeInHierarchy);

@@ -86,9 +86,9 @@ public class CombatTests
 			MouseOn(villager);
 			Runner.Execute("key E");
 			Assert.True(npc.inDialogue);
-			Assert.Equal("Hello, Villager here. What do you want?", Shown("DialogueText"));
+			Assert.Equal("Hello, Villager here. What do you want?", Runner.Find<Text>("DialogueText").text);
 			Runner.Execute("click Option1");
-			Assert.Equal("Fine, thank you. The harvest was good this year.", Shown("DialogueText"));
+			Assert.Equal("Fine, thank you. The harvest was good this year.", Runner.Find<Text>("DialogueText").text);
 			Runner.Execute("click OptionClose");
 			Assert.False(npc.inDialogue);
 			Assert.False(DialogueManager.Instance.IsDialogueOpen());
@@ -131,7 +131,7 @@ public class CombatTests
 			Misc monument = (Misc)ItemFactory.CreateFromID(5204);
 			inventory.AddItem(monument, 1);
 			Runner.Execute("key Alpha5");
-			Vector2 cell = Place(player, monument);
+			Vector2 cell = TestWorld.Place(player, monument, 2);
 			Runner.Execute("frames 2");
 			Window create = MenuManager.Instance.GetWindow("createCity");
 			Assert.True(create.isOpen, "no create city window");
@@ -213,33 +213,6 @@ public class CombatTests
 	static int Pickups(int id)
 	{
 		return UnityEngine.Object.FindObjectsOfType(typeof(Pickup)).Cast<Pickup>().Count(p => p.Item != null && p.Item.id == id);
-	}
-
-	static string Shown(string name)
-	{
-		Text text = UnityEngine.Object.FindObjectsOfType(typeof(Text)).Cast<Text>().FirstOrDefault(t => t.gameObject.name == name && t.gameObject.activeInHierarchy);
-		return text == null ? null : text.text;
-	}
-
-	// Places the item in hand on the first free cell 2-5 blocks right of the player: the mouse on the cell, a left click.
-	static Vector2 Place(PlayerCharacter player, Misc misc)
-	{
-		Vector2 feet = player.transform.position;
-		for (int dx = 2; dx < 6; dx++)
-		{
-			for (int dy = 3; dy >= -3; dy--)
-			{
-				ChunkBlock cb = Planet.Instance.GetChunkBlock(feet + new Vector2(dx * 0.5f, dy * 0.5f));
-				if (cb.chunk.CheckMarkedBlocks(misc.markedBlocks, cb.x, cb.y) && cb.chunk.CheckNeededBlocks(misc.neededBlocks, cb.x, cb.y) != -1)
-				{
-					Vector2 centre = new Vector2(cb.chunk.cachedPosition.x + cb.x * 0.5f + 0.25f, cb.chunk.cachedPosition.y + cb.y * 0.5f + 0.25f);
-					Runner.Execute("mouse " + centre.x + " " + centre.y);
-					Runner.Execute("key Mouse0");
-					return centre;
-				}
-			}
-		}
-		throw new InvalidOperationException("no free cell for " + misc.itemName);
 	}
 
 	// R53: a grazing mammoth hurt by the player turns on him; from afar it takes a stone in its trunk and throws it on

@@ -17,13 +17,14 @@ public class ItemTests
 		using (TestWorld world = new TestWorld())
 		{
 			PlayerCharacter player = world.StartGame();
+			TestWorld.Flatten(player, 16);
 			Inventory inventory = MenuManager.Instance.Inventory;
 			inventory.AddItem(ItemDatabase.Instance.items[5200], 1);
 			Assert.Equal(5200, MenuManager.Instance.GetHotbar(5).ItemStack.Item.id);
 
 			Runner.Execute("key Alpha5 1");
-			Vector2 cell = Place(player, (Misc)ItemDatabase.Instance.items[5200], 1);
-			Chest chest = WorldItemAt(cell).GetComponent<Chest>();
+			Vector2 cell = TestWorld.Place(player, (Misc)ItemDatabase.Instance.items[5200], 1);
+			Chest chest = TestWorld.WorldItemAt(cell).GetComponent<Chest>();
 			Assert.Null(MenuManager.Instance.GetHotbar(5).ItemStack);
 
 			Runner.Execute("key E 1");
@@ -221,8 +222,8 @@ public class ItemTests
 			Runner.Execute("key Alpha6 1");
 			Assert.Equal(5202, MenuManager.Instance.hands.MainHand.Item.id);
 			Runner.Execute("key A 1");
-			Vector2 cell = Place(player, (Misc)ItemDatabase.Instance.items[5202], 1);
-			WorldItem placed = WorldItemAt(cell);
+			Vector2 cell = TestWorld.Place(player, (Misc)ItemDatabase.Instance.items[5202], 1);
+			WorldItem placed = TestWorld.WorldItemAt(cell);
 			Assert.Equal(SideDirection.Left, placed.Side);
 			Assert.True(placed.transform.localScale.x < 0f);
 
@@ -258,8 +259,8 @@ public class ItemTests
 			inventory.AddItem(ItemDatabase.Instance.items[3001], 1);
 			inventory.AddItem(ItemDatabase.Instance.items[5120], 1);
 			Runner.Execute("key Alpha5 1");
-			Vector2 cell = Place(player, (Misc)ItemDatabase.Instance.items[5201], 1);
-			WorldItem cooker = WorldItemAt(cell);
+			Vector2 cell = TestWorld.Place(player, (Misc)ItemDatabase.Instance.items[5201], 1);
+			WorldItem cooker = TestWorld.WorldItemAt(cell);
 
 			Runner.Execute("key E 1");
 			CookerWindow window = (CookerWindow)menu.GetWindow("Cooker");
@@ -308,11 +309,11 @@ public class ItemTests
 			Runner.Execute("key Escape 1");
 			inventory.AddItem(ItemDatabase.Instance.items[5206], 1);
 			Runner.Execute("key Alpha5 1");
-			Vector2 cell = Place(player, (Misc)ItemDatabase.Instance.items[5206], 2);
+			Vector2 cell = TestWorld.Place(player, (Misc)ItemDatabase.Instance.items[5206], 2);
 			Runner.Execute("key Alpha1 1");
 
 			Runner.Execute("key E 1");
-			Assert.Equal(5207, WorldItemAt(cell).misc.id);
+			Assert.Equal(5207, TestWorld.WorldItemAt(cell).misc.id);
 			Assert.True(world.RunUntil(() => UnityEngine.Object.FindObjectsOfType(typeof(Pickup)).Length == 0, 20), "the apples were not picked up");
 			Assert.True(Count(inventory, 5122) >= 2);
 			Assert.Contains(PickupLogManager.Instance.GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.text.Contains("Apple"));
@@ -342,12 +343,12 @@ public class ItemTests
 			Runner.Execute("key V 1");
 			Click(menu.GetHotbar(5));
 			Assert.Equal(5203, menu.hands.MainHand.Item.id);
-			Vector2 cell = Place(player, (Misc)ItemDatabase.Instance.items[5203], 1);
+			Vector2 cell = TestWorld.Place(player, (Misc)ItemDatabase.Instance.items[5203], 1);
 			Assert.Equal(1, menu.DraggingItem.Quantity);
 			Click(menu.GetHotbar(5));
 			Runner.Execute("key V 1");
 
-			WorldItem torch = WorldItemAt(cell);
+			WorldItem torch = TestWorld.WorldItemAt(cell);
 			Assert.True(torch.active);
 			Runner.Execute("key E 1");
 			Assert.False(torch.active);
@@ -370,40 +371,6 @@ public class ItemTests
 		if (held != KeyCode.None)
 			Input.SetKey(held, false);
 		Runner.Frames(1);
-	}
-
-	// Places the item in the player's hand on the first free cell at least `from` blocks to the right of the player, as
-	// the player does: the mouse on the cell, a left click. Returns the cell's centre.
-	static Vector2 Place(PlayerCharacter player, Misc misc, int from)
-	{
-		Vector2 feet = player.transform.position;
-		for (int dx = from; dx < from + 4; dx++)
-		{
-			for (int dy = 3; dy >= -3; dy--)
-			{
-				ChunkBlock cb = Planet.Instance.GetChunkBlock(feet + new Vector2(dx * 0.5f, dy * 0.5f));
-				if (cb.chunk.CheckMarkedBlocks(misc.markedBlocks, cb.x, cb.y) && cb.chunk.CheckNeededBlocks(misc.neededBlocks, cb.x, cb.y) != -1)
-				{
-					Vector2 centre = Centre(cb);
-					Runner.Execute("mouse " + centre.x + " " + centre.y);
-					Runner.Execute("key Mouse0 1");
-					Assert.NotNull(WorldItemAt(centre));
-					return centre;
-				}
-			}
-		}
-		throw new InvalidOperationException("no free cell for " + misc.itemName);
-	}
-
-	static Vector2 Centre(ChunkBlock cb)
-	{
-		return new Vector2(cb.chunk.cachedPosition.x + cb.x * 0.5f + 0.25f, cb.chunk.cachedPosition.y + cb.y * 0.5f + 0.25f);
-	}
-
-	static WorldItem WorldItemAt(Vector2 point)
-	{
-		ChunkBlock cb = Planet.Instance.GetChunkBlock(point);
-		return cb.chunk.registeredBlocks[cb.x, cb.y].worldItem;
 	}
 
 	// Walks (A/D) away from or towards the point until the player is `distance` from it (in x).

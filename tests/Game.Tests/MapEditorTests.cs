@@ -77,7 +77,7 @@ public class MapEditorTests
 		{
 			Map map = StartEditor(world);
 			Runner.Execute("click Pick1");
-			Assert.Equal("Dirt", Find<Text>("Selected Name").text);
+			Assert.Equal("Dirt", Runner.Find<Text>("Selected Name").text);
 			Runner.Execute("click ItemWidthUp");
 			Runner.Execute("click ItemWidthUp");
 			Paint(0, 0, "Mouse0");
@@ -191,7 +191,7 @@ public class MapEditorTests
 			Paint(0, 3, "Mouse0");
 			Assert.Equal(new MapBlockData(liquid: LiquidID.Water, liquidMass: 100), Cell(map, 0, 3));
 			Runner.Execute("frames 1");
-			Assert.Equal("Map  (0, 3)  liquid: 100 Water", Find<Text>("Info Text").text);
+			Assert.Equal("Map  (0, 3)  liquid: 100 Water", Runner.Find<Text>("Info Text").text);
 			Assert.True(world.RunUntil(() => Cell(map, 0, 1).liquid == LiquidID.Water && Cell(map, 0, 3).liquidMass == 0, 20), "the water stayed up");
 		}
 	}
@@ -299,13 +299,13 @@ public class MapEditorTests
 			StartEditor(world);
 			MapEditorManager manager = MapEditorManager.Instance;
 			Assert.Equal(Color.white, LightingManager.Instance.ambientLightColor);
-			Find<Hour>("Hour").OnScroll(new PointerEventData(EventSystem.current) { scrollDelta = new Vector2(0f, 7f) });
-			Find<Minute>("Minute").OnScroll(new PointerEventData(EventSystem.current) { scrollDelta = new Vector2(0f, -1f) });
+			Runner.Find<Hour>("Hour").OnScroll(new PointerEventData(EventSystem.current) { scrollDelta = new Vector2(0f, 7f) });
+			Runner.Find<Minute>("Minute").OnScroll(new PointerEventData(EventSystem.current) { scrollDelta = new Vector2(0f, -1f) });
 			Runner.Execute("frames 1");
 			Assert.Equal(22 * 60 + 59, manager.Time);
-			Assert.Equal("22", Find<Text>("Hour Text").text);
-			Assert.Equal("59", Find<Text>("Minute Text").text);
-			Find<Minute>("Minute").OnScroll(new PointerEventData(EventSystem.current) { scrollDelta = new Vector2(0f, 1f) });
+			Assert.Equal("22", Runner.Find<Text>("Hour Text").text);
+			Assert.Equal("59", Runner.Find<Text>("Minute Text").text);
+			Runner.Find<Minute>("Minute").OnScroll(new PointerEventData(EventSystem.current) { scrollDelta = new Vector2(0f, 1f) });
 			Runner.Execute("frames 1");
 			Assert.Equal(23 * 60, manager.Time);
 			Assert.Equal(new Color(0.2f, 0.2f, 0.35f), LightingManager.Instance.ambientLightColor);
@@ -319,14 +319,14 @@ public class MapEditorTests
 		using (TestWorld world = new TestWorld())
 		{
 			StartEditor(world);
-			LayoutElement panel = Find<LayoutElement>("Blocks Panel");
+			LayoutElement panel = Runner.Find<LayoutElement>("Blocks Panel");
 			float open = panel.minHeight;
 			Assert.True(open > 24f);
 			Runner.Execute("click BlocksFold");
 			Assert.Equal(24f, panel.minHeight);
 			Runner.Execute("click BlocksFold");
 			Assert.Equal(open, panel.minHeight);
-			ResizePanel resize = Find<ResizePanel>("Blocks Resize");
+			ResizePanel resize = Runner.Find<ResizePanel>("Blocks Resize");
 			resize.OnDrag(new PointerEventData(EventSystem.current) { delta = new Vector2(0f, resize.panel.maxHeight - 150f) });
 			resize.OnEndDrag(new PointerEventData(EventSystem.current));
 			Assert.Equal(150f, panel.minHeight);
@@ -370,7 +370,7 @@ public class MapEditorTests
 			Map map = StartEditor(world);
 			foreach (string line in new[] { "click Load", "type FileName nothing", "click SaveConfirm", "click Pick2" })
 				Runner.Execute(line);
-			Assert.Equal("Invalid file", Find<Text>("Confirmation Description").text);
+			Assert.Equal("Invalid file", Runner.Find<Text>("Confirmation Description").text);
 			Assert.Equal("Ok", MapEditorManager.Instance.confirmation.cancelText.text);
 			Paint(0, 0, "Mouse0");
 			Assert.Empty(map.map);
@@ -391,7 +391,7 @@ public class MapEditorTests
 			Runner.Execute("click Pick2");
 			Paint(0, 0, "Mouse0");
 			Runner.Execute("click New");
-			Assert.Equal("Save the map before starting a new one?", Find<Text>("Confirmation Description").text);
+			Assert.Equal("Save the map before starting a new one?", Runner.Find<Text>("Confirmation Description").text);
 			Assert.Single(map.map);
 			Runner.Execute("click ConfirmationNo");
 			Assert.Empty(map.map);
@@ -401,7 +401,7 @@ public class MapEditorTests
 			Paint(0, 0, "Mouse0");
 			Runner.Execute("click Quit");
 			Assert.False(EngineLoop.QuitRequested);
-			Assert.Equal("Save the map before quitting?", Find<Text>("Confirmation Description").text);
+			Assert.Equal("Save the map before quitting?", Runner.Find<Text>("Confirmation Description").text);
 			Runner.Execute("click ConfirmationNo");
 			Assert.True(EngineLoop.QuitRequested);
 			Assert.Null(map.path);
@@ -422,7 +422,7 @@ public class MapEditorTests
 			Paint(1, 0, "Mouse0");
 			Application.Quit();
 			Assert.False(EngineLoop.QuitRequested);
-			Assert.Equal("Save the map before quitting?", Find<Text>("Confirmation Description").text);
+			Assert.Equal("Save the map before quitting?", Runner.Find<Text>("Confirmation Description").text);
 			Runner.Execute("click ConfirmationYes");
 			Assert.Equal(2, Map.LoadMap(world.Path("Maps", "test.roamap")).Count);
 			Assert.True(EngineLoop.QuitRequested);
@@ -442,7 +442,7 @@ public class MapEditorTests
 			db["_values"][desert]["layers"][0]["yPosition"] = 1.0;
 			File.WriteAllText(biomes, db.ToJsonString());
 			StartEditor(world);
-			Transform layer = Find<Background>("Background").fieldLayers[0].transform;
+			Transform layer = Runner.Find<Background>("Background").fieldLayers[0].transform;
 			Assert.Equal(0f, layer.localPosition.y);
 			MapEditorManager.Instance.referenceBiome = BiomeID.Desert;
 			Assert.True(world.RunUntil(() => layer.localPosition.y == 1f, 10), "the layer stayed at the grasslands' height");
@@ -494,10 +494,5 @@ public class MapEditorTests
 	{
 		ChunkBlock cb = Planet.Instance.GetChunkBlock(map.origin.x + x, map.origin.y + y);
 		return cb.chunk.registeredBlocks[cb.x, cb.y].worldItem;
-	}
-
-	static T Find<T>(string name) where T : Component
-	{
-		return Object.FindObjectsOfType(typeof(T)).Cast<T>().Single(c => c.name == name);
 	}
 }

@@ -86,14 +86,14 @@ public class MenuTests
 			File.WriteAllText(Path.Combine(world.AssetsPath, "Resources", "Languages", "Portuguese.json"),
 				"{\"keys\":[\"Single Player\",\"Options\"],\"texts\":[\"Um Jogador\",\"Opções\"]}");
 			world.Start("Menu");
-			Text label = MenuText("SinglePlayerLabel");
+			Text label = Runner.Find<Text>("SinglePlayerLabel");
 			Assert.True(world.RunUntil(() => label.gameObject.activeInHierarchy, 5));
 			Runner.Execute("frames 1");
 			try
 			{
 				LanguageManager.Instance.CurrentLanguage = SystemLanguage.Portuguese;
 				Assert.Equal("Um Jogador", label.text);
-				Assert.Equal("Quit", MenuText("QuitLabel").text);
+				Assert.Equal("Quit", Runner.Find<Text>("QuitLabel").text);
 				LanguageManager.Instance.CurrentLanguage = SystemLanguage.Unknown;
 				Assert.Equal(SystemLanguage.English, LanguageManager.Instance.CurrentLanguage);
 				Assert.Equal("Single Player", label.text);
@@ -148,11 +148,6 @@ public class MenuTests
 			Object.FindObjectsOfType(typeof(NewSave)).Cast<NewSave>().First(s => s.name == "Quit").MouseOver();
 			Assert.StartsWith("SFX/MouseOver", Sounds().Single().name);
 		}
-	}
-
-	static Text MenuText(string name)
-	{
-		return Object.FindObjectsOfType(typeof(Text)).Cast<Text>().Single(t => t.name == name);
 	}
 
 	static SFX[] Sounds()

@@ -200,7 +200,7 @@ public class PlayerTests
 			Runner.Execute("frames 60");
 			EntityInfo info = player.Entity.EntityInfo;
 			HurtBox hurtBox = player.GetComponentInChildren<HurtBox>();
-			UnityEngine.UI.Text hp = Hud("HP");
+			UnityEngine.UI.Text hp = Runner.Find<UnityEngine.UI.Text>("HP");
 			Assert.Equal(info.MaxHp + " / " + info.MaxHp, hp.text);
 
 			hurtBox.Hit(DamageInfoFactory.Create(10, 10, DamageType.Physical, null, HitPower.Weak));
@@ -234,7 +234,7 @@ public class PlayerTests
 			Assert.Equal(stamina, info.CurrentStamina);
 			Assert.True(world.RunUntil(() => info.CurrentStamina == info.MaxStamina, 10), "stamina never came back");
 			Assert.True(world.RunUntil(() => info.CurrentHunger < hunger && info.CurrentThirst < thirst, 30), "hunger or thirst stayed");
-			Assert.Equal(info.CurrentHunger + " / " + info.MaxHunger, Hud("Hunger").text);
+			Assert.Equal(info.CurrentHunger + " / " + info.MaxHunger, Runner.Find<UnityEngine.UI.Text>("Hunger").text);
 		}
 	}
 
@@ -247,8 +247,8 @@ public class PlayerTests
 		{
 			world.StartGame();
 			GameManager manager = GameManager.Instance;
-			Assert.Equal("1", Hud("Hotkey1").text);
-			Assert.Equal("0", Hud("Hotkey10").text);
+			Assert.Equal("1", Runner.Find<UnityEngine.UI.Text>("Hotkey1").text);
+			Assert.Equal("0", Runner.Find<UnityEngine.UI.Text>("Hotkey10").text);
 
 			bool full = Screen.fullScreen;
 			Runner.Execute("key F11 1");
@@ -343,12 +343,6 @@ public class PlayerTests
 	static T[] All<T>() where T : Object
 	{
 		return Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
-	}
-
-	// A HUD text by its object's name.
-	static UnityEngine.UI.Text Hud(string name)
-	{
-		return All<UnityEngine.UI.Text>().First(t => t.gameObject.name == name);
 	}
 
 	// R14: a hit on the player's hurt box shakes the camera from side to side for a moment (the hit's kick is only

@@ -67,6 +67,40 @@ public sealed class TestWorld : IDisposable
 		return feet;
 	}
 
+	// Places the item in the player's hand on the first free cell at least `from` blocks to the right of the player, as
+	// the player does: the mouse on the cell, a left click. Returns the cell's centre.
+	public static Vector2 Place(PlayerCharacter player, Misc misc, int from)
+	{
+		Vector2 feet = player.transform.position;
+		for (int dx = from; dx < from + 4; dx++)
+		{
+			for (int dy = 3; dy >= -3; dy--)
+			{
+				ChunkBlock cb = Planet.Instance.GetChunkBlock(feet + new Vector2(dx * 0.5f, dy * 0.5f));
+				if (cb.chunk.CheckMarkedBlocks(misc.markedBlocks, cb.x, cb.y) && cb.chunk.CheckNeededBlocks(misc.neededBlocks, cb.x, cb.y) != -1)
+				{
+					Vector2 centre = Centre(cb);
+					Runner.Execute("mouse " + centre.x + " " + centre.y);
+					Runner.Execute("key Mouse0 1");
+					Assert.NotNull(WorldItemAt(centre));
+					return centre;
+				}
+			}
+		}
+		throw new InvalidOperationException("no free cell for " + misc.itemName);
+	}
+
+	public static Vector2 Centre(ChunkBlock cb)
+	{
+		return new Vector2(cb.chunk.cachedPosition.x + cb.x * 0.5f + 0.25f, cb.chunk.cachedPosition.y + cb.y * 0.5f + 0.25f);
+	}
+
+	public static WorldItem WorldItemAt(Vector2 point)
+	{
+		ChunkBlock cb = Planet.Instance.GetChunkBlock(point);
+		return cb.chunk.registeredBlocks[cb.x, cb.y].worldItem;
+	}
+
 	// Runs frames until the condition holds; false when the time limit passes first. Worker threads work in real
 	// time, so the wait is by the clock, not by a frame count.
 	public bool RunUntil(Func<bool> condition, double seconds = 60)
