@@ -50,6 +50,18 @@ public static class Common
 		return text;
 	}
 
+	// The on-screen messages, made from the shared message prefab
+	public static MessageManager Messages(Transform parent)
+	{
+		MessageManager messages = global::Build.Add<MessageManager>("Messages", parent);
+		messages.maxVisibleMessages = 4;
+		messages.minTime = 2f;
+		messages.extraTimePerLetter = 0.05f;
+		messages.transitionSpeed = 5f;
+		messages.messagePrefab = Assets.Message;
+		return messages;
+	}
+
 	// An hour of the day/night table: its colours, darker in rain
 	public static AmbientTransition Transition(float min, float max, Color light, float distance)
 	{

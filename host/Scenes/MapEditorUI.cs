@@ -11,12 +11,7 @@ public static partial class MapEditorScene
 	{
 		Transform canvas = global::Build.Canvas("Canvas", null).transform;
 
-		MessageManager messages = global::Build.Add<MessageManager>("Messages", canvas);
-		messages.maxVisibleMessages = 4;
-		messages.minTime = 2f;
-		messages.extraTimePerLetter = 0.05f;
-		messages.transitionSpeed = 10f;
-		messages.messagePrefab = Assets.Message;
+		Common.Messages(canvas);
 
 		Tooltip tooltip = global::Build.Add<Tooltip>("Tooltip", canvas);
 		tooltip.panel = global::Build.Image("Tooltip Panel", tooltip.transform).gameObject;

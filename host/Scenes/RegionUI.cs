@@ -76,12 +76,7 @@ public static partial class RegionScene
 		ItemDescription(ui);
 		PickupLogManager log = global::Build.Add<PickupLogManager>("PickupLog", ui);
 		log.logPrefab = LogPrefab();
-		MessageManager messages = global::Build.Add<MessageManager>("Messages", ui);
-		messages.maxVisibleMessages = 4;
-		messages.minTime = 2f;
-		messages.extraTimePerLetter = 0.05f;
-		messages.transitionSpeed = 5f;
-		messages.messagePrefab = Assets.Message;
+		Common.Messages(ui);
 		Dialogue(ui, canvas);
 		return manager;
 	}
