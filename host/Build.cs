@@ -106,6 +106,15 @@ public static class Build
 		return button;
 	}
 
+	// The pointer entering the object calls enter, leaving it exit, as the scene's EventTrigger would.
+	public static void Hover(Component target, UnityAction enter, UnityAction exit)
+	{
+		HoverTrigger trigger = target.gameObject.AddComponent<HoverTrigger>();
+		trigger.onEnter.AddListener(enter);
+		if (exit != null)
+			trigger.onExit.AddListener(exit);
+	}
+
 	public static InputField InputField(string name, Transform parent)
 	{
 		return Add<InputField>(name, parent);

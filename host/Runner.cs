@@ -40,10 +40,12 @@ public static class Runner
 			Application.Quit();
 	}
 
-	// One input line: key K N, mouse X Y, click NAME, type NAME TEXT, frames N, screen, quit. False on quit.
+	// One input line: key K N, down K, up K, mouse X Y, wheel D, click NAME, hover NAME, scroll NAME D, drag NAME DX DY,
+	// type NAME TEXT, frames N, screen, close, quit. False on quit.
 	public static bool Execute(string line)
 	{
 		string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		string[] all = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 		if (words.Length == 0 || words[0].StartsWith("#"))
 			return true;
 		switch (words[0])
@@ -51,10 +53,32 @@ public static class Runner
 		case "key":
 			Hold((KeyCode)Enum.Parse(typeof(KeyCode), words[1]), words.Length > 2 ? int.Parse(words[2]) : 1);
 			break;
+		case "down":
+		case "up":
+			Set((KeyCode)Enum.Parse(typeof(KeyCode), words[1]), words[0] == "down");
+			Frames(1);
+			break;
 		case "mouse":
+			Hover(null);
 			Vector3 world = new Vector3(float.Parse(words[1]), float.Parse(words[2]), 0f);
 			Input.SetMousePosition(Camera.main.WorldToScreenPoint(world));
 			Frames(1);
+			break;
+		case "wheel":
+			Wheel(int.Parse(words[1]));
+			break;
+		case "hover":
+			PointAt(all, 0);
+			Frames(1);
+			break;
+		case "scroll":
+			if (PointAt(all, 1) != null)
+				Wheel(int.Parse(all[all.Length - 1]));
+			break;
+		case "drag":
+			GameObject dragged = PointAt(all, 2);
+			if (dragged != null)
+				Drag(dragged, new Vector2(float.Parse(all[all.Length - 2]), float.Parse(all[all.Length - 1])));
 			break;
 		case "click":
 			Button button = Find<Button>(words[1]);
@@ -77,6 +101,10 @@ public static class Runner
 			break;
 		case "screen":
 			Screen();
+			break;
+		case "close":
+			Application.Quit();
+			Frames(1);
 			break;
 		case "quit":
 			return false;
@@ -101,6 +129,62 @@ public static class Runner
 			Input.SetMouseButton(key - KeyCode.Mouse0, down);
 		else
 			Input.SetKey(key, down);
+	}
+
+	// The pointer on the UI object named by the words after the command, less the numbers at the end (a name may hold
+	// spaces); null, the pointer staying where it was, if there is none.
+	static GameObject PointAt(string[] words, int numbers)
+	{
+		string name = string.Join(" ", words, 1, words.Length - 1 - numbers);
+		Component found = Find<Component>(name);
+		if (found == null)
+		{
+			Out.WriteLine("no object " + name);
+			return null;
+		}
+		Hover(found.gameObject);
+		return found.gameObject;
+	}
+
+	// The pointer leaves the UI object it was over and enters this one (null: the world).
+	static void Hover(GameObject over)
+	{
+		EventSystem events = EventSystem.current;
+		PointerEventData data = new PointerEventData(events);
+		if (events.pointerOver != null && events.pointerOver != over)
+			Send<IPointerExitHandler>(events.pointerOver, h => h.OnPointerExit(data));
+		if (over != null && events.pointerOver != over)
+			Send<IPointerEnterHandler>(over, h => h.OnPointerEnter(data));
+		events.pointerOver = over;
+	}
+
+	// The wheel turned that many notches (up is positive), one a frame; a UI object under the pointer is scrolled.
+	static void Wheel(int notches)
+	{
+		for (int i = 0; i < Math.Abs(notches); i++)
+		{
+			Input.SetScroll(Math.Sign(notches));
+			PointerEventData data = new PointerEventData(EventSystem.current) { scrollDelta = new Vector2(0f, Math.Sign(notches)) };
+			if (EventSystem.current.IsPointerOverGameObject())
+				Send<IScrollHandler>(EventSystem.current.pointerOver, h => h.OnScroll(data));
+			Frames(1);
+		}
+	}
+
+	static void Drag(GameObject go, Vector2 delta)
+	{
+		PointerEventData data = new PointerEventData(EventSystem.current) { delta = delta };
+		Send<IBeginDragHandler>(go, h => h.OnBeginDrag(data));
+		Send<IDragHandler>(go, h => h.OnDrag(data));
+		Frames(1);
+		Send<IEndDragHandler>(go, h => h.OnEndDrag(data));
+		Frames(1);
+	}
+
+	static void Send<T>(GameObject go, Action<T> call)
+	{
+		foreach (T handler in go.GetComponents<T>())
+			call(handler);
 	}
 
 	// The active component of that type on the object of that name, or null

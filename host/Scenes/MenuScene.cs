@@ -53,6 +53,7 @@ public static class MenuScene
 			Common.LangText(name + "Label", button.transform, langCode);
 		NewSave sounds = button.gameObject.AddComponent<NewSave>();
 		button.onClick.AddListener(sounds.ClickPlay);
+		global::Build.Hover(button, sounds.MouseOver, null);
 		menu.menus.Add(button.gameObject.AddComponent<Animator>());
 	}
 
@@ -69,6 +70,7 @@ public static class MenuScene
 			NewSave create = button.gameObject.AddComponent<NewSave>();
 			button.onClick.AddListener(create.ClickPlay);
 			button.onClick.AddListener(create.ShowCharCreation);
+			global::Build.Hover(button, create.MouseOver, null);
 		}
 		return list;
 	}

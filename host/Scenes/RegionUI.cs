@@ -53,7 +53,7 @@ public static partial class RegionScene
 		menu.tooltip = Tooltip(ui);
 		GameObject dragItem = global::Build.Object("DragItem", ui, typeof(AlwaysOnMousePosition));
 		menu.dragItemParent = dragItem.GetComponent<RectTransform>();
-		Stats(ui);
+		Stats(ui, menu);
 
 		GameObject itemPrefab = ItemPrefab();
 		GameObject slotPrefab = SlotPrefab();
@@ -94,14 +94,17 @@ public static partial class RegionScene
 		return info;
 	}
 
-	// The player's numbers on the HUD.
-	static void Stats(Transform ui)
+	// The player's numbers on the HUD; the pointer over attack or defense shows what it is.
+	static void Stats(Transform ui, MenuManager menu)
 	{
 		foreach (Attribute attribute in new[] { Attribute.HP, Attribute.Stamina, Attribute.Hunger, Attribute.Thirst, Attribute.Attack, Attribute.Defense })
 		{
 			StatViewer viewer = global::Build.Add<StatViewer>(attribute.ToString(), ui);
 			viewer.attribute = attribute;
 			viewer.text = viewer.gameObject.AddComponent<Text>();
+			string tooltip = attribute == Attribute.Attack ? "Damage" : attribute == Attribute.Defense ? "Defense" : null;
+			if (tooltip != null)
+				global::Build.Hover(viewer, () => menu.SetTooltip(tooltip), () => menu.SetTooltip(null));
 		}
 	}
 

@@ -48,9 +48,9 @@ public class ItemTests
 			Walk(world, player, cell, 1.5f);
 			Runner.Execute("key Alpha2 1");
 			Runner.Execute("mouse " + cell.x + " " + cell.y);
-			Input.SetMouseButton(0, true);
+			Runner.Execute("down Mouse0");
 			bool broken = world.RunUntil(() => !chest, 20);
-			Input.SetMouseButton(0, false);
+			Runner.Execute("up Mouse0");
 			Assert.True(broken, "the axe did not break the chest");
 
 			Assert.True(world.RunUntil(() => Count(inventory, 5134) == 30 && Count(inventory, 5200) == 1, 20), "the spilled items were not picked up");
@@ -92,14 +92,8 @@ public class ItemTests
 			Runner.Execute("key I 1");
 			Window inventory = menu.GetWindow("Inventory");
 			Assert.True(inventory.isOpen);
-			DragWindow header = inventory.GetComponentInChildren<DragWindow>();
-			PointerEventData drag = new PointerEventData(EventSystem.current);
-			drag.delta = new Vector2(120f, -40f);
 			Vector3 from = inventory.transform.position;
-			header.OnBeginDrag(drag);
-			Assert.True(menu.Dragging);
-			header.OnDrag(drag);
-			header.OnEndDrag(drag);
+			Runner.Execute("drag Inventory Header 120 -40");
 			Assert.False(menu.Dragging);
 			Vector3 moved = inventory.transform.position;
 			Assert.Equal(from + new Vector3(120f, -40f), moved);
@@ -361,16 +355,11 @@ public class ItemTests
 	static void Click(ItemSlot slot, bool right = false, KeyCode held = KeyCode.None)
 	{
 		if (held != KeyCode.None)
-		{
-			Input.SetKey(held, true);
-			Runner.Frames(1);
-		}
+			Runner.Execute("down " + held);
 		PointerEventData click = new PointerEventData(EventSystem.current);
 		click.button = right ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left;
 		slot.OnPointerClick(click);
-		if (held != KeyCode.None)
-			Input.SetKey(held, false);
-		Runner.Frames(1);
+		Runner.Execute(held != KeyCode.None ? "up " + held : "frames 1");
 	}
 
 	// Walks (A/D) away from or towards the point until the player is `distance` from it (in x).
@@ -379,9 +368,9 @@ public class ItemTests
 		Func<float> away = () => Mathf.Abs(player.transform.position.x - point.x);
 		bool further = away() < distance;
 		KeyCode key = (player.transform.position.x < point.x) == further ? KeyCode.A : KeyCode.D;
-		Input.SetKey(key, true);
+		Runner.Execute("down " + key);
 		bool reached = world.RunUntil(() => further ? away() >= distance : away() <= distance, 10);
-		Input.SetKey(key, false);
+		Runner.Execute("up " + key);
 		Runner.Frames(30);
 		Assert.True(reached, "the player could not walk there");
 	}

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using MapEditor;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -67,15 +66,17 @@ public class MapEditorTests
 		}
 	}
 
-	// E2, E3: the last used list and the selected view follow the picks; the brush is 3 wide; the right button paints
-	// the back layer; fill leaves placed blocks alone, overlap replaces them; X picks the front block under the mouse;
-	// B paints both layers.
+	// E2, E3: a pick under the pointer shows its name; the last used list and the selected view follow the picks; the
+	// brush is 3 wide; the right button paints the back layer; fill leaves placed blocks alone, overlap replaces them;
+	// X picks the front block under the mouse; B paints both layers.
 	[Fact]
 	public void BrushPaintsLayersBySizeAndMode()
 	{
 		using (TestWorld world = new TestWorld())
 		{
 			Map map = StartEditor(world);
+			Runner.Execute("hover Pick1");
+			Assert.Contains("Tooltip Text: Dirt", TestWorld.Screen());
 			Runner.Execute("click Pick1");
 			Assert.Equal("Dirt", Runner.Find<Text>("Selected Name").text);
 			Runner.Execute("click ItemWidthUp");
@@ -248,8 +249,8 @@ public class MapEditorTests
 		}
 	}
 
-	// E11: L, G and H switch lighting, grid and the origin marker; a middle-button drag moves the view and F brings it
-	// back to the origin; the wheel zooms, but with T held it widens the brush instead.
+	// E11, E3: L, G and H switch lighting, grid and the origin marker; a middle-button drag moves the view and F brings
+	// it back to the origin; the wheel zooms between its limits, but with T or Y held it widens or heightens the brush.
 	[Fact]
 	public void ViewTogglesFocusAndZoom()
 	{
@@ -266,26 +267,24 @@ public class MapEditorTests
 
 			Vector3 start = Camera.main.transform.position;
 			Mouse(0, 0);
-			Input.SetMouseButton(2, true);
-			Runner.Frames(1);
+			Runner.Execute("down Mouse2");
 			Mouse(20, 0);
-			Input.SetMouseButton(2, false);
-			Runner.Frames(1);
+			Runner.Execute("up Mouse2");
 			Assert.Equal(start.x - 10f, Camera.main.transform.position.x, 3);
 			Runner.Execute("key F");
 			Assert.Equal(start, Camera.main.transform.position);
 
-			Input.SetKey(KeyCode.T, true);
-			Runner.Frames(1);
-			Input.SetScroll(1f);
-			Runner.Frames(10);
-			Input.SetKey(KeyCode.T, false);
-			Runner.Frames(1);
-			Assert.Equal(2, ((ItemTool)manager.mapTools.tools[0]).grid.x);
+			foreach (string line in new[] { "down T", "wheel 2", "up T", "down Y", "wheel 1", "up Y", "frames 10" })
+				Runner.Execute(line);
+			ToolGrid brush = ((ItemTool)manager.mapTools.tools[0]).grid;
+			Assert.Equal(new[] { 3, 2 }, new[] { brush.x, brush.y });
 			Assert.Equal(8f, Camera.main.orthographicSize);
-			Input.SetScroll(1f);
-			Runner.Frames(10);
-			Assert.True(Camera.main.orthographicSize < 8f);
+			foreach (string line in new[] { "wheel 10", "frames 120" })
+				Runner.Execute(line);
+			Assert.Equal(3f, Camera.main.orthographicSize, 1);
+			foreach (string line in new[] { "wheel -20", "frames 120" })
+				Runner.Execute(line);
+			Assert.Equal(20f, Camera.main.orthographicSize, 1);
 		}
 	}
 
@@ -299,14 +298,12 @@ public class MapEditorTests
 			StartEditor(world);
 			MapEditorManager manager = MapEditorManager.Instance;
 			Assert.Equal(Color.white, LightingManager.Instance.ambientLightColor);
-			Runner.Find<Hour>("Hour").OnScroll(new PointerEventData(EventSystem.current) { scrollDelta = new Vector2(0f, 7f) });
-			Runner.Find<Minute>("Minute").OnScroll(new PointerEventData(EventSystem.current) { scrollDelta = new Vector2(0f, -1f) });
-			Runner.Execute("frames 1");
+			Runner.Execute("scroll Hour 7");
+			Runner.Execute("scroll Minute -1");
 			Assert.Equal(22 * 60 + 59, manager.Time);
 			Assert.Equal("22", Runner.Find<Text>("Hour Text").text);
 			Assert.Equal("59", Runner.Find<Text>("Minute Text").text);
-			Runner.Find<Minute>("Minute").OnScroll(new PointerEventData(EventSystem.current) { scrollDelta = new Vector2(0f, 1f) });
-			Runner.Execute("frames 1");
+			Runner.Execute("scroll Minute 1");
 			Assert.Equal(23 * 60, manager.Time);
 			Assert.Equal(new Color(0.2f, 0.2f, 0.35f), LightingManager.Instance.ambientLightColor);
 		}
@@ -327,8 +324,7 @@ public class MapEditorTests
 			Runner.Execute("click BlocksFold");
 			Assert.Equal(open, panel.minHeight);
 			ResizePanel resize = Runner.Find<ResizePanel>("Blocks Resize");
-			resize.OnDrag(new PointerEventData(EventSystem.current) { delta = new Vector2(0f, resize.panel.maxHeight - 150f) });
-			resize.OnEndDrag(new PointerEventData(EventSystem.current));
+			Runner.Execute("drag Blocks Resize 0 " + (resize.panel.maxHeight - 150f));
 			Assert.Equal(150f, panel.minHeight);
 			Assert.Equal(150f, resize.panel.maxHeight);
 		}
@@ -348,10 +344,8 @@ public class MapEditorTests
 			for (int i = 1; i <= 11; i++)
 			{
 				Paint(i, 0, "Mouse0");
-				Input.SetKey(KeyCode.LeftControl, true);
-				Runner.Execute("key S");
-				Input.SetKey(KeyCode.LeftControl, false);
-				Runner.Frames(1);
+				foreach (string line in new[] { "down LeftControl", "key S", "up LeftControl" })
+					Runner.Execute(line);
 				Assert.True(map.Saved);
 			}
 			Assert.Equal(12, Map.LoadMap(world.Path("Maps", "test.roamap")).Count);
@@ -408,7 +402,8 @@ public class MapEditorTests
 		}
 	}
 
-	// E18: closing the window of a changed map is held back by the save prompt; "Yes" saves to its file and quits.
+	// E18: closing the window of a changed map is held back by the save prompt and the editor goes on; "Yes" saves to
+	// its file and quits.
 	[Fact]
 	public void ClosingTheWindowSavesAndQuits()
 	{
@@ -420,7 +415,7 @@ public class MapEditorTests
 			foreach (string line in new[] { "click Save", "type FileName test", "click SaveConfirm" })
 				Runner.Execute(line);
 			Paint(1, 0, "Mouse0");
-			Application.Quit();
+			Assert.True(Runner.Execute("close"));
 			Assert.False(EngineLoop.QuitRequested);
 			Assert.Equal("Save the map before quitting?", Runner.Find<Text>("Confirmation Description").text);
 			Runner.Execute("click ConfirmationYes");
@@ -473,14 +468,11 @@ public class MapEditorTests
 	static void Drag(int fromX, int fromY, int toX, int toY)
 	{
 		Mouse(fromX, fromY);
-		Input.SetKey(KeyCode.LeftControl, true);
-		Input.SetMouseButton(0, true);
-		Runner.Frames(1);
+		Runner.Execute("down LeftControl");
+		Runner.Execute("down Mouse0");
 		Mouse(toX, toY);
-		Input.SetMouseButton(0, false);
-		Runner.Frames(1);
-		Input.SetKey(KeyCode.LeftControl, false);
-		Runner.Frames(1);
+		Runner.Execute("up Mouse0");
+		Runner.Execute("up LeftControl");
 	}
 
 	static MapBlockData Cell(Map map, int x, int y)

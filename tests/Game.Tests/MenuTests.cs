@@ -145,7 +145,7 @@ public class MenuTests
 			Assert.StartsWith("SFX/Click", click.name);
 			Assert.True(world.RunUntil(() => !Sounds().Any(), 5), "the click sound stayed");
 
-			Object.FindObjectsOfType(typeof(NewSave)).Cast<NewSave>().First(s => s.name == "Quit").MouseOver();
+			Runner.Execute("hover Quit");
 			Assert.StartsWith("SFX/MouseOver", Sounds().Single().name);
 		}
 	}

@@ -25,9 +25,8 @@ public class PlayerTests
 			Assert.Equal(player.transform.position.x, Camera.main.transform.position.x, 1);
 
 			x = player.transform.position.x;
-			Input.SetKey(KeyCode.Tab, true);
-			Runner.Execute("key D 30");
-			Input.SetKey(KeyCode.Tab, false);
+			foreach (string line in new[] { "down Tab", "key D 30", "up Tab" })
+				Runner.Execute(line);
 			Assert.True(player.transform.position.x - x > walked * 1.3f, "ran " + (player.transform.position.x - x) + ", walked " + walked);
 			Runner.Execute("frames 30");
 			TestWorld.Flatten(player, 4);
@@ -58,13 +57,13 @@ public class PlayerTests
 			float y0 = player.transform.position.y;
 			Assert.True(player.Entity.Grounded);
 
-			Input.SetKey(KeyCode.S, true);
+			Runner.Execute("down S");
 			Runner.Execute("frames 20");
 			Assert.Equal(AnimationState.Crouch, player.Entity.AnimationState);
 			Assert.Equal(y0, player.transform.position.y, 2);
 
 			Runner.Execute("key Space 5");
-			Input.SetKey(KeyCode.S, false);
+			Runner.Execute("up S");
 			Assert.True(world.RunUntil(() => player.Entity.Grounded && player.transform.position.y < y0 - 2f, 5), "did not drop through");
 		}
 	}
@@ -164,7 +163,7 @@ public class PlayerTests
 		}
 	}
 
-	// R14: the mouse wheel zooms in down to the lower limit, and out again.
+	// R14: the mouse wheel zooms in down to the lower limit, and out up to the upper one; not over the UI.
 	[Fact]
 	public void WheelZoomsTheCamera()
 	{
@@ -172,20 +171,13 @@ public class PlayerTests
 		{
 			PlayerCharacter player = world.StartGame();
 			Runner.Execute("mouse " + player.transform.position.x + " " + (player.transform.position.y + 2f));
-			float size = Camera.main.orthographicSize;
-			for (int i = 0; i < 40; i++)
-			{
-				Input.SetScroll(1f);
-				Runner.Execute("frames 1");
-			}
-			Runner.Execute("frames 120");
 			OrthographicZoom zoom = Camera.main.GetComponent<OrthographicZoom>();
-			Assert.True(Camera.main.orthographicSize < size);
+			foreach (string line in new[] { "wheel 40", "frames 120" })
+				Runner.Execute(line);
 			Assert.Equal(zoom.size.x, Camera.main.orthographicSize, 1);
-
-			Input.SetScroll(-1f);
-			Runner.Execute("frames 60");
-			Assert.True(Camera.main.orthographicSize > zoom.size.x + 0.1f);
+			foreach (string line in new[] { "wheel -40", "frames 120", "hover Attack", "wheel 5", "frames 60" })
+				Runner.Execute(line);
+			Assert.Equal(zoom.size.y, Camera.main.orthographicSize, 1);
 		}
 	}
 
@@ -238,8 +230,8 @@ public class PlayerTests
 		}
 	}
 
-	// R23, R25: F11 toggles full screen, Ctrl+F9 the FPS counter, Ctrl+F10 the extra info, Ctrl+H the whole UI; the
-	// hotbar shows its key labels.
+	// R23, R25, R26, R21: F11 toggles full screen, Ctrl+F9 the FPS counter, Ctrl+F10 the extra info, Ctrl+H the whole
+	// UI; the hotbar shows its key labels; the pointer over the attack shows its tooltip, over a hotbar slot the item's.
 	[Fact]
 	public void HudTogglesAndKeyLabels()
 	{
@@ -254,14 +246,21 @@ public class PlayerTests
 			Runner.Execute("key F11 1");
 			Assert.NotEqual(full, Screen.fullScreen);
 
+			Runner.Execute("hover Attack");
+			Assert.Contains("TooltipText: Damage", TestWorld.Screen());
+			Runner.Execute("hover Hotbar1");
+			Runner.Execute("frames 5");
+			Assert.DoesNotContain("TooltipText", TestWorld.Screen());
+			Assert.Contains("DescriptionName: Stone Pickaxe", TestWorld.Screen());
+
 			bool fps = manager.fpsHud.gameObject.activeSelf;
-			Input.SetKey(KeyCode.LeftControl, true);
+			Runner.Execute("down LeftControl");
 			Runner.Execute("key F9 1");
 			Assert.NotEqual(fps, manager.fpsHud.gameObject.activeSelf);
 			Runner.Execute("key F10 1");
 			Assert.True(manager.extraInfo.gameObject.activeSelf);
 			Runner.Execute("key H 1");
-			Input.SetKey(KeyCode.LeftControl, false);
+			Runner.Execute("up LeftControl");
 			Assert.False(manager.GetComponentInChildren<Canvas>().enabled);
 		}
 	}

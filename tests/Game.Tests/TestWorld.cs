@@ -101,6 +101,16 @@ public sealed class TestWorld : IDisposable
 		return cb.chunk.registeredBlocks[cb.x, cb.y].worldItem;
 	}
 
+	// What the "screen" command prints
+	public static string Screen()
+	{
+		StringWriter text = new StringWriter();
+		Runner.Out = text;
+		Runner.Execute("screen");
+		Runner.Out = Console.Out;
+		return text.ToString();
+	}
+
 	// Runs frames until the condition holds; false when the time limit passes first. Worker threads work in real
 	// time, so the wait is by the clock, not by a frame count.
 	public bool RunUntil(Func<bool> condition, double seconds = 60)

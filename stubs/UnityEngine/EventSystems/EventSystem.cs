@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine.EventSystems.UIBehaviour and EventSystem: the event system keeps which object is selected;
-// headless there is no pointer over the UI and a UI raycast finds nothing. The host delivers clicks itself.
+// nothing is laid out, so the pointer is over the UI object the host puts it on, and a UI raycast finds that object and
+// what lies on it (its children). The host delivers the pointer events itself.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.EventSystems
 {
@@ -50,14 +52,20 @@ namespace UnityEngine.EventSystems
 			m_CurrentSelected = selected;
 		}
 
+		// Host side: the UI object under the pointer, null while the pointer is on the world.
+		public GameObject pointerOver { get; set; }
+
 		public bool IsPointerOverGameObject()
 		{
-			return false;
+			return pointerOver != null && pointerOver.activeInHierarchy;
 		}
 
+		// Topmost first: the children drawn over the object, then the object.
 		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
 		{
 			raycastResults.Clear();
+			if (IsPointerOverGameObject())
+				raycastResults.AddRange(pointerOver.GetComponentsInChildren<Transform>().Reverse().Select(t => new RaycastResult { gameObject = t.gameObject }));
 		}
 
 		protected override void OnEnable()
