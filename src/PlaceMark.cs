@@ -100,7 +100,7 @@ public class PlaceMark : MonoBehaviour
     public void SetEntity(EntityManager.EntityData entity)
     {
         if (childEntity)
-            Destroy(childEntity);
+            Destroy(childEntity.gameObject);
         
         spriteRenderer.enabled = false;
         meshRendererBlock.enabled = false;
@@ -122,7 +122,7 @@ public class PlaceMark : MonoBehaviour
     public void SetSprite(Sprite sprite, Vector2 position, SideDirection side)
     {
         if (childEntity)
-            Destroy(childEntity);
+            Destroy(childEntity.gameObject);
         
         spriteRenderer.enabled = true;
         meshRendererBlock.enabled = false;
@@ -141,7 +141,7 @@ public class PlaceMark : MonoBehaviour
     public void SetBlock(BlockID block)
     {
         if (childEntity)
-            Destroy(childEntity);
+            Destroy(childEntity.gameObject);
         
         spriteRenderer.enabled = false;
         meshRendererBlock.enabled = true;
@@ -165,7 +165,7 @@ public class PlaceMark : MonoBehaviour
     public void SetBlockDictionary(Dictionary<int, MapBlockData> toPlace)
     {
         if (childEntity)
-            Destroy(childEntity);
+            Destroy(childEntity.gameObject);
         
         spriteRenderer.enabled = false;
         meshRendererBlock.enabled = true;

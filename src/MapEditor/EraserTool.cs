@@ -52,7 +52,7 @@ namespace MapEditor
 
                 if (layers.entity)
                 {
-                    List<CharacterBounds> bounds = MapEditorManager.Instance.GetEntityBounds(planetPos);
+                    List<CharacterBounds> bounds = MapEditorManager.Instance.GetEntityBounds(planetPos + Utils.ConvertToCoordSigned(kvp.Key));
                     for (int i = 0; i < bounds.Count; i++)
                     {
                         MapEditorManager.Instance.map.RemoveEntity(bounds[i].GetComponent<EntityManager.EntitySerializer>().planetPosition);
@@ -101,7 +101,7 @@ namespace MapEditor
 
                 if (layers.entity)
                 {
-                    List<CharacterBounds> bounds = MapEditorManager.Instance.GetEntityBounds(origin);
+                    List<CharacterBounds> bounds = MapEditorManager.Instance.GetEntityBounds(origin + Utils.ConvertToCoordSigned(kvp.Key));
                     for (int i = 0; i < bounds.Count; i++)
                     {
                         MapEditorManager.Instance.map.RemoveEntity(bounds[i].GetComponent<EntityManager.EntitySerializer>().planetPosition);

@@ -307,7 +307,7 @@ namespace MapEditor{
 		}
 
 		public void SaveAndQuit(string saveName){
-			if (Save(saveName)){
+			if (Save(saveName, Application.Quit)){
 				Application.Quit();
 			}
 		}
@@ -326,19 +326,20 @@ namespace MapEditor{
 		}
 
 		public void SaveAndNew(string saveName){
-			if (Save(saveName)){
+			if (Save(saveName, New)){
 				New();
 			}
 		}
 
-		public bool Save(string saveName){
+		// next: what to carry on with once the save window has saved an unnamed map
+		public bool Save(string saveName, Action next = null){
 			if (!string.IsNullOrEmpty(saveName)){
 				path = saveName;
 			}
 
 			MapEditorManager.Instance.ActivateScreenMask();
 			if (string.IsNullOrEmpty(path)){
-				MapEditorManager.Instance.saveWindow.Popup(SaveWindow.Type.Save, loadPath);
+				MapEditorManager.Instance.saveWindow.Popup(SaveWindow.Type.Save, loadPath, next);
 				loadPath = null;
 				return false;
 			}
@@ -354,7 +355,7 @@ namespace MapEditor{
 				int lastSlash = name.LastIndexOfAny(new char[]{'\\', '/'}) + 1;
 				name = name.Substring(lastSlash, name.Length - lastSlash);
 				DirectoryInfo d = new DirectoryInfo(Application.dataPath + "/../MapBackup");
-				FileInfo[] infos = d.GetFiles("*" + name + ".roamap_bak*");
+				FileInfo[] infos = d.GetFiles(name + ".roamap_bak*");
 				if (infos.Length >= 10){
 					// Move last file up, delete the first one (to keep just 10 copies)
 					infos = infos.OrderBy(f => f.CreationTime).ToArray();
@@ -417,11 +418,10 @@ namespace MapEditor{
 		}
 
 		public void Load(string loadPath){
-			map.Clear();
-			saved = true;
-
-			path = loadPath;
-			if (File.Exists(path)){
+			if (File.Exists(loadPath)){
+				map.Clear();
+				saved = true;
+				path = loadPath;
 				using (FileStream fileStream = File.Open(path, FileMode.Open, FileAccess.Read)){
 					using (BinaryReader reader = new BinaryReader(fileStream)){
 						ushort version = reader.ReadUInt16();

@@ -22,13 +22,15 @@ namespace MapEditor
 
         Type type;
         string loadPath;
+        System.Action next;
         string currentPath;
         List<GameObject> items = new List<GameObject>();
 
-        public void Popup(Type type, string loadPath = null)
+        public void Popup(Type type, string loadPath = null, System.Action next = null)
         {
             this.type = type;
             this.loadPath = loadPath;
+            this.next = next;
 
             gameObject.SetActive(true);
             MapEditorManager.Instance.ActivateScreenMask();
@@ -123,9 +125,9 @@ namespace MapEditor
                 {
                     map.SaveAndLoad(path, loadPath);
                 }
-                else
+                else if (map.Save(path) && next != null)
                 {
-                    map.Save(path);
+                    next();
                 }
             }
             else if (map.Saved)

@@ -196,27 +196,38 @@ public class MapEditorTests
 		}
 	}
 
-	// E7, E9: a bison is placed with its AI off and written to the map; a second one cannot take its cell; the eraser
-	// takes it away.
+	// E7, E9: a bison is placed with its AI off and written to the map; a second one cannot take its cell; the cursor
+	// keeps one creature at most; a 9 wide eraser off its cell takes it away, and so does an erased rectangle.
 	[Fact]
 	public void CreatureIsPlacedOnceAndErased()
 	{
 		using (TestWorld world = new TestWorld())
 		{
 			Map map = StartEditor(world);
+			Runner.Execute("click Entity1");
 			Runner.Execute("click Entity2");
 			Paint(0, 2, "Mouse0");
 			Paint(0, 2, "Mouse0");
+			Assert.Equal(6, MapEditorManager.Instance.placemark.transform.childCount);
 			Assert.Single(MapEditorManager.Instance.entities);
 			CharacterBounds bison = MapEditorManager.Instance.entities[0];
 			Assert.False(bison.GetComponent<EntityManager.BaseMobAI>().enabled);
 			Assert.NotNull(Cell(map, 0, 2).entity);
 
 			Runner.Execute("click EraserTool");
-			Paint(0, 2, "Mouse0");
+			for (int i = 1; i < 9; i++)
+				Runner.Execute("click EraserWidthUp");
+			Paint(4, 2, "Mouse0");
 			Assert.Empty(MapEditorManager.Instance.entities);
 			Assert.Null(Cell(map, 0, 2).entity);
 			Assert.True(bison == null);
+
+			Runner.Execute("key Q");
+			Paint(0, 4, "Mouse0");
+			Runner.Execute("key W");
+			Drag(-1, 3, 1, 5);
+			Assert.Empty(MapEditorManager.Instance.entities);
+			Assert.Null(Cell(map, 0, 4).entity);
 		}
 	}
 
@@ -334,7 +345,7 @@ public class MapEditorTests
 		}
 	}
 
-	// E15: every save with Ctrl+S moves the last file to MapBackup; only the 10 newest copies are kept.
+	// E15: every save with Ctrl+S moves the last file to MapBackup; only the 10 newest copies of each map are kept.
 	[Fact]
 	public void SavesKeepTenBackups()
 	{
@@ -342,42 +353,50 @@ public class MapEditorTests
 		{
 			Map map = StartEditor(world);
 			Runner.Execute("click Pick2");
-			Paint(0, 0, "Mouse0");
-			foreach (string line in new[] { "click Save", "type FileName test", "click SaveConfirm" })
-				Runner.Execute(line);
-			for (int i = 1; i <= 11; i++)
+			foreach (string name in new[] { "xa", "a" })
 			{
-				Paint(i, 0, "Mouse0");
-				Input.SetKey(KeyCode.LeftControl, true);
-				Runner.Execute("key S");
-				Input.SetKey(KeyCode.LeftControl, false);
-				Runner.Frames(1);
-				Assert.True(map.Saved);
+				Runner.Execute("click New");
+				Paint(0, 0, "Mouse0");
+				foreach (string line in new[] { "click Save", "type FileName " + name, "click SaveConfirm" })
+					Runner.Execute(line);
+				for (int i = 1; i <= 11; i++)
+				{
+					Paint(i, 0, "Mouse0");
+					Input.SetKey(KeyCode.LeftControl, true);
+					Runner.Execute("key S");
+					Input.SetKey(KeyCode.LeftControl, false);
+					Runner.Frames(1);
+					Assert.True(map.Saved);
+				}
+				Assert.Equal(12, Map.LoadMap(world.Path("Maps", name + ".roamap")).Count);
+				Assert.Equal(2, Map.LoadMap(world.Path("MapBackup", name + ".roamap_bak1")).Count);
+				Assert.Equal(11, Map.LoadMap(world.Path("MapBackup", name + ".roamap_bak10")).Count);
 			}
-			Assert.Equal(12, Map.LoadMap(world.Path("Maps", "test.roamap")).Count);
-			Assert.Equal(10, Directory.GetFiles(world.Path("MapBackup")).Length);
-			Assert.Equal(2, Map.LoadMap(world.Path("MapBackup", "test.roamap_bak1")).Count);
-			Assert.Equal(11, Map.LoadMap(world.Path("MapBackup", "test.roamap_bak10")).Count);
+			Assert.Equal(20, Directory.GetFiles(world.Path("MapBackup")).Length);
 		}
 	}
 
-	// E16, E19: opening a file that is not there says so in an Ok dialog; while it is open the editor paints nothing.
+	// E16, E19: opening a file that is not there says so in an Ok dialog and keeps the open map and its file; while the
+	// dialog is open the editor paints nothing.
 	[Fact]
 	public void OpeningAMissingFileShowsAnError()
 	{
 		using (TestWorld world = new TestWorld())
 		{
 			Map map = StartEditor(world);
-			foreach (string line in new[] { "click Load", "type FileName nothing", "click SaveConfirm", "click Pick2" })
+			Runner.Execute("click Pick2");
+			Paint(0, 0, "Mouse0");
+			foreach (string line in new[] { "click Save", "type FileName test", "click SaveConfirm", "click Load", "type FileName nothing", "click SaveConfirm" })
 				Runner.Execute(line);
 			Assert.Equal("Invalid file", Runner.Find<Text>("Confirmation Description").text);
 			Assert.Equal("Ok", MapEditorManager.Instance.confirmation.cancelText.text);
-			Paint(0, 0, "Mouse0");
-			Assert.Empty(map.map);
+			Paint(1, 0, "Mouse0");
+			Assert.Single(map.map);
+			Assert.Equal(Path.GetFullPath(world.Path("Maps", "test.roamap")), Path.GetFullPath(map.path));
 			Runner.Execute("click ConfirmationNo");
 			Assert.False(MapEditorManager.Instance.confirmation.gameObject.activeSelf);
-			Paint(0, 0, "Mouse0");
-			Assert.Single(map.map);
+			Paint(1, 0, "Mouse0");
+			Assert.Equal(2, map.map.Count);
 		}
 	}
 
@@ -405,6 +424,29 @@ public class MapEditorTests
 			Runner.Execute("click ConfirmationNo");
 			Assert.True(EngineLoop.QuitRequested);
 			Assert.Null(map.path);
+		}
+	}
+
+	// E17, E18: "Yes" on a map that has no name saves it through the save window, then starts the new map, or quits.
+	[Fact]
+	public void YesSavesAnUnnamedMapThenGoesOn()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			Map map = StartEditor(world);
+			Runner.Execute("click Pick2");
+			Paint(0, 0, "Mouse0");
+			foreach (string line in new[] { "click New", "click ConfirmationYes", "type FileName a", "click SaveConfirm" })
+				Runner.Execute(line);
+			Assert.Single(Map.LoadMap(world.Path("Maps", "a.roamap")));
+			Assert.Empty(map.map);
+			Assert.Null(map.path);
+
+			Paint(0, 0, "Mouse0");
+			foreach (string line in new[] { "click Quit", "click ConfirmationYes", "type FileName b", "click SaveConfirm" })
+				Runner.Execute(line);
+			Assert.Single(Map.LoadMap(world.Path("Maps", "b.roamap")));
+			Assert.True(EngineLoop.QuitRequested);
 		}
 	}
 
