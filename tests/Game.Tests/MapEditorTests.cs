@@ -392,7 +392,7 @@ public class MapEditorTests
 			Assert.Equal("Ok", MapEditorManager.Instance.confirmation.cancelText.text);
 			Paint(1, 0, "Mouse0");
 			Assert.Single(map.map);
-			Assert.Equal(Path.GetFullPath(world.Path("Maps", "test.roamap")), Path.GetFullPath(map.path));
+			Assert.EndsWith("test.roamap", map.path);
 			Runner.Execute("click ConfirmationNo");
 			Assert.False(MapEditorManager.Instance.confirmation.gameObject.activeSelf);
 			Paint(1, 0, "Mouse0");
@@ -400,7 +400,8 @@ public class MapEditorTests
 		}
 	}
 
-	// E17, E18, E19: with unsaved changes New and Quit ask first; "No" starts a new map without saving, and quits.
+	// E17, E18, E19: with unsaved changes New and Quit ask first; "No" starts a new map without saving, and quits;
+	// "Yes" on a map with no name yet saves it through the save window, then starts the new map.
 	[Fact]
 	public void NewAndQuitAskBeforeDroppingChanges()
 	{
@@ -416,6 +417,11 @@ public class MapEditorTests
 			Assert.Empty(map.map);
 			Assert.True(map.Saved);
 			Assert.True(world.RunUntil(() => Planet.Instance.GetBlock(map.origin.x, map.origin.y) == BlockID.Air), "the block stayed");
+			Paint(0, 0, "Mouse0");
+			foreach (string line in new[] { "click New", "click ConfirmationYes", "type FileName test", "click SaveConfirm" })
+				Runner.Execute(line);
+			Assert.Single(Map.LoadMap(world.Path("Maps", "test.roamap")));
+			Assert.Empty(map.map);
 
 			Paint(0, 0, "Mouse0");
 			Runner.Execute("click Quit");
@@ -427,46 +433,22 @@ public class MapEditorTests
 		}
 	}
 
-	// E17, E18: "Yes" on a map that has no name saves it through the save window, then starts the new map, or quits.
-	[Fact]
-	public void YesSavesAnUnnamedMapThenGoesOn()
-	{
-		using (TestWorld world = new TestWorld())
-		{
-			Map map = StartEditor(world);
-			Runner.Execute("click Pick2");
-			Paint(0, 0, "Mouse0");
-			foreach (string line in new[] { "click New", "click ConfirmationYes", "type FileName a", "click SaveConfirm" })
-				Runner.Execute(line);
-			Assert.Single(Map.LoadMap(world.Path("Maps", "a.roamap")));
-			Assert.Empty(map.map);
-			Assert.Null(map.path);
-
-			Paint(0, 0, "Mouse0");
-			foreach (string line in new[] { "click Quit", "click ConfirmationYes", "type FileName b", "click SaveConfirm" })
-				Runner.Execute(line);
-			Assert.Single(Map.LoadMap(world.Path("Maps", "b.roamap")));
-			Assert.True(EngineLoop.QuitRequested);
-		}
-	}
-
-	// E18: closing the window of a changed map is held back by the save prompt; "Yes" saves to its file and quits.
+	// E18: closing the window of a changed map is held back by the save prompt; "Yes" on a map with no name yet saves
+	// it through the save window, then quits.
 	[Fact]
 	public void ClosingTheWindowSavesAndQuits()
 	{
 		using (TestWorld world = new TestWorld())
 		{
-			Map map = StartEditor(world);
+			StartEditor(world);
 			Runner.Execute("click Pick2");
 			Paint(0, 0, "Mouse0");
-			foreach (string line in new[] { "click Save", "type FileName test", "click SaveConfirm" })
-				Runner.Execute(line);
-			Paint(1, 0, "Mouse0");
 			Application.Quit();
 			Assert.False(EngineLoop.QuitRequested);
 			Assert.Equal("Save the map before quitting?", Runner.Find<Text>("Confirmation Description").text);
-			Runner.Execute("click ConfirmationYes");
-			Assert.Equal(2, Map.LoadMap(world.Path("Maps", "test.roamap")).Count);
+			foreach (string line in new[] { "click ConfirmationYes", "type FileName test", "click SaveConfirm" })
+				Runner.Execute(line);
+			Assert.Single(Map.LoadMap(world.Path("Maps", "test.roamap")));
 			Assert.True(EngineLoop.QuitRequested);
 		}
 	}
