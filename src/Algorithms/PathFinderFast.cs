@@ -4,11 +4,6 @@ using UnityEngine;
 
 namespace Algorithms
 {
-    /// <summary>
-    /// A* over Planet's blocks for a walker of width x height cells that walks on ground, jumps up to maxJump cells
-    /// and falls. It searches a square window of the grid centred on the start and runs on the path-finder thread,
-    /// so it reads the world only through Planet.IsBlock / IsGround.
-    /// </summary>
     public class PathFinderFast
     {
         private const int StraightCost = 10;
@@ -57,7 +52,7 @@ namespace Algorithms
         public int JumpWeight { get; set; }
         public int SearchLimit { get; set; }
 
-        /// <summary> gridSize: side of the window of cells searched around the start </summary>
+        // gridSize: side of the square of cells searched around the start
         public PathFinderFast(int gridSize)
         {
             this.gridSize = gridSize;
@@ -68,8 +63,7 @@ namespace Algorithms
             SearchLimit = int.MaxValue;
         }
 
-        /// <summary> The cells from start to end (bottom left cell of the walker), or null if the end can't be reached.
-        /// With groundTarget the end is first taken down to the ground under it.</summary>
+        // Cells from start to end (bottom left of the walker), null if unreachable
         public List<Vector2i> FindPath(Vector2i start, Vector2i end, int width, int height, short maxJump, bool groundTarget)
         {
             try
@@ -78,7 +72,7 @@ namespace Algorithms
             }
             catch (Exception e)
             {
-                // The main thread loads and frees chunks meanwhile: no path this time, the walker asks again
+                // A chunk freed meanwhile: no path this time
                 Debug.LogWarning("PathFinderFast: " + e.Message);
                 return null;
             }
@@ -254,7 +248,7 @@ namespace Algorithms
             return (y * gridSize + x) * jumpStates + jump;
         }
 
-        // f = g + h, h by the Formula (MaxDXDY: the larger of the x and y distances); with TieBreaker, equal f goes to the node nearer the end
+        // f = g + h; with TieBreaker equal f goes to the node nearer the end
         private long Key(int cost, int x, int y, int ex, int ey)
         {
             int h = HeuristicEstimate * StraightCost * Mathf.Max(Mathf.Abs(ex - x), Mathf.Abs(ey - y));

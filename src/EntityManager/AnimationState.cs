@@ -1,9 +1,5 @@
 namespace EntityManager
 {
-    /// <summary>
-    /// The state of an entity that the controllers report each frame and the spine bridges turn into animations.
-    /// None comes first so the first real state always raises the change event.
-    /// </summary>
     public enum AnimationState
     {
         None,

@@ -4,15 +4,9 @@ using UnityEngine;
 
 namespace EntityManager
 {
-    /// <summary>
-    /// The input of a creature: instead of keys and axes pressed by a player, the AI sets them
-    /// and the same controllers move the entity.
-    /// </summary>
     public abstract class BaseMobAI : BaseInput
     {
-        /// <summary>
-        /// Horizontal and vertical axes, -1 to 1.
-        /// </summary>
+        // Horizontal and vertical axes, -1 to 1
         protected float x, y;
 
         [Tooltip("Check this if the creature attacks the player on sight.")]
@@ -26,9 +20,7 @@ namespace EntityManager
         private readonly Dictionary<string, bool> lastKeys = new Dictionary<string, bool>();
         private readonly List<string> keys = new List<string>();
 
-        /// <summary>
-        /// The entity this creature is after.
-        /// </summary>
+        // The entity this creature is after
         public Entity Target { get; set; }
 
         protected virtual void Awake()
@@ -37,9 +29,7 @@ namespace EntityManager
             vision = GetComponentInChildren<Vision>();
         }
 
-        /// <summary>
-        /// Runs before the coroutines of the AI and the LateUpdate of the entity: keeps the keys of the previous frame.
-        /// </summary>
+        // Runs before the AI's coroutines and the entity's LateUpdate: keeps the keys of the previous frame
         protected virtual void Update()
         {
             for (int i = 0; i < keys.Count; i++)

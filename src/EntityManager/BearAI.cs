@@ -3,10 +3,6 @@ using UnityEngine;
 
 namespace EntityManager
 {
-    /// <summary>
-    /// A bear: wanders, stands up to look around, sleeps at night and fights who hurts it
-    /// (or the player on sight, if agressive by nature).
-    /// </summary>
     public class BearAI : BaseMobAI
     {
         public enum State

@@ -1,8 +1,5 @@
 namespace EntityManager
 {
-    /// <summary>
-    /// Which hurt boxes a hit box may damage.
-    /// </summary>
     public enum HitType
     {
         Both,

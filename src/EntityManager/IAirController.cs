@@ -2,16 +2,12 @@ namespace EntityManager
 {
     public interface IAirController
     {
-        /// <summary>
-        /// True when the entity wants to start a jump now.
-        /// </summary>
+        // True when the entity wants to start a jump now
         bool WantsJump { get; }
 
         void Jump();
 
-        /// <summary>
-        /// Lets other controllers (swim) hand over the held jump button, so the jump height stays variable.
-        /// </summary>
+        // Lets other controllers (swim) hand over the held jump button, so the jump height stays variable
         bool JumpButtonHeld { get; set; }
     }
 }

@@ -2,9 +2,7 @@ namespace EntityManager
 {
     public interface ICustomController
     {
-        /// <summary>
-        /// If true the controller is checked before the others, even when the active one wants control.
-        /// </summary>
+        // If true the controller is checked before the others, even when the active one wants control
         bool CanStopOtherMovement { get; }
 
         bool WantsAction { get; }

@@ -2,9 +2,7 @@ namespace EntityManager
 {
     public interface IDamageController
     {
-        /// <summary>
-        /// Whether the damage already taken should interrupt the entity.
-        /// </summary>
+        // Whether the damage already taken should interrupt the entity
         bool WantsHurt(DamageInfo info);
 
         void Hurt(DamageInfo info);

@@ -2,9 +2,7 @@ namespace EntityManager
 {
     public interface IDeathController
     {
-        /// <summary>
-        /// Called once when the entity dies, after this controller became the active one.
-        /// </summary>
+        // Called once when the entity dies, after this controller became the active one
         void Die();
     }
 }

@@ -2,16 +2,12 @@ namespace EntityManager
 {
     public interface IHandsController
     {
-        /// <summary>
-        /// Actions done while another controller moves the entity (bow, placing blocks and items).
-        /// </summary>
+        // Actions done while another controller moves the entity (bow, placing blocks and items)
         bool WantsFreeMovement { get; }
 
         void DoFreeMovement();
 
-        /// <summary>
-        /// Actions that take over the movement (attacking, mining, plowing, using an item).
-        /// </summary>
+        // Actions that take over the movement (attacking, mining, plowing, using an item)
         bool WantsRestritiveMovement { get; }
 
         void DoRestritiveMovement();

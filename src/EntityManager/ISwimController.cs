@@ -2,9 +2,7 @@ namespace EntityManager
 {
     public interface ISwimController
     {
-        /// <summary>
-        /// How deep the entity is in a liquid.
-        /// </summary>
+        // How deep the entity is in a liquid
         LiquidDeepness GetDeepness();
 
         bool WantsSwimStroke { get; }

@@ -2,9 +2,6 @@ using System.IO;
 
 namespace EntityManager
 {
-	/// <summary>
-	/// A job an NPC can do and its level in it.
-	/// </summary>
 	[System.Serializable]
 	public struct JobLevel
 	{

@@ -3,10 +3,6 @@ using UnityEngine;
 
 namespace EntityManager
 {
-    /// <summary>
-    /// A mammoth: a calm grazer that walks around, until something hurts it. Then it fights back with the attacks
-    /// of its MammothAttackController, chosen by the distance to the target (stomps close, stones far).
-    /// </summary>
     public class MammothAI : BaseMobAI
     {
         private enum State
@@ -32,9 +28,7 @@ namespace EntityManager
 
         public SFX normalSound;
 
-        /// <summary>
-        /// The name of the attack the mammoth wants to do now, null when none.
-        /// </summary>
+        // The name of the attack the mammoth wants to do now, null when none
         [HideInInspector]
         public string currentAttack;
 
@@ -151,7 +145,7 @@ namespace EntityManager
             }
         }
 
-        // Asks the attack controller for the attack and waits for it to end.
+        // Asks the attack controller for the attack and waits for it to end
         private IEnumerator DoAttack(string attack)
         {
             currentAttack = attack;

@@ -2,7 +2,6 @@ using UnityEngine;
 
 namespace MapEditor
 {
-    // The editor's camera: dragging with the middle mouse button moves the view
     public class EditorCamera : MonoBehaviour
     {
         public Vector2 offset; // Position of the camera relative to the point it looks at

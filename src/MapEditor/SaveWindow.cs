@@ -5,7 +5,6 @@ using UnityEngine.UI;
 
 namespace MapEditor
 {
-    // Lets the user choose the .roamap file to save to or to open, starting in the Maps folder
     public class SaveWindow : MonoBehaviour
     {
         public enum Type

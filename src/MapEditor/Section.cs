@@ -2,7 +2,6 @@ using UnityEngine;
 
 namespace MapEditor
 {
-    // Column of the editor's panels
     public class Section : MonoBehaviour
     {
         private Panel[] panels;

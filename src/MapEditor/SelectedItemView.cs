@@ -3,7 +3,6 @@ using UnityEngine.UI;
 
 namespace MapEditor
 {
-    // Shows the icon and the name of the selected brush
     public class SelectedItemView : MonoBehaviour
     {
         public Image icon;

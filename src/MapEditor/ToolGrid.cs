@@ -2,7 +2,6 @@ using UnityEngine;
 
 namespace MapEditor
 {
-    // Size of a tool's brush, in blocks, shown and set with two IntPopups
     public class ToolGrid : MonoBehaviour
     {
         public IntPopup width;
