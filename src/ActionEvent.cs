@@ -2,9 +2,6 @@ using System;
 using UnityEngine;
 using EntityManager;
 
-/// <summary>
-/// Something that happens at a time of an action of the hands: a hit box switched on or off, stamina spent, a sound.
-/// </summary>
 [Serializable]
 public class ActionEvent {
 

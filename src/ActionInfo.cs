@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using EntityManager;
 
-/// <summary>
-/// An action of the hands (an attack with a kind of weapon, a tool, the bow): its animation, its time and
-/// the events that happen during it.
-/// </summary>
 [Serializable]
 public class ActionInfo {
 

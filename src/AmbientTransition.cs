@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// A key frame of the day/night cycle (Planet.ambientTransitions): from hour `min` to `max` DayNightCicle blends the sky
-// and lights from the previous entry to this one; the rainy* values replace the plain ones while it rains
 [System.Serializable]
 public class AmbientTransition
 {

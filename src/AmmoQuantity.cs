@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-// Shows on the contracted main hotbar the arrow count of the secondary slot, copying the stack's own text
 public class AmmoQuantity : MonoBehaviour
 {
     public Text text;

@@ -1,4 +1,3 @@
-// Body slot an Armor fits
 public enum ArmorType
 {
     Head,

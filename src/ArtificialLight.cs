@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// A light emitted by a block (Block.lightEmission), kept in Chunk.lightRegistry; positions are chunk-local cells
 public class ArtificialLight {
 
     private LightType type;

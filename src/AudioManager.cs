@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Spawns the copies of sound prefabs that the game plays, and holds the shared sounds of pickups, bows, arrows and the UI
 public class AudioManager : MonoBehaviour
 {
     public SFX collectDrop;
@@ -26,8 +25,7 @@ public class AudioManager : MonoBehaviour
         get { return instance; }
     }
 
-    /// <summary> A copy of the sound, not yet playing: with a parent it follows it, at offset from it;
-    /// without one it stays at the world point offset</summary>
+    // A copy, not yet playing, following parent at offset (or at the world point offset)
     public SFX Spawn(SFX sfx, Transform parent, Vector2 offset = default(Vector2))
     {
         SFX sound = Instantiate(sfx);

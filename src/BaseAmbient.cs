@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// A looping ambient sound of the weather (rain, snow, sandstorm): a single source (Ambient) or a mix of parts (AmbientComposite)
 public abstract class BaseAmbient : MonoBehaviour
 {
     public abstract bool IsPlaying { get; }

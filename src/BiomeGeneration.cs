@@ -1,9 +1,7 @@
 using UnityEngine;
 
-// Surface heights of each biome and the wavy biome borders, always the same for the same Planet.seed
 public static class BiomeGeneration {
 
-    // GameManager.LoadRegion uses the generation before Planet.Init sets the seed
     private static void CheckSeed() {
         if (Simplex.Seed != Planet.Instance.seed)
             Simplex.Seed = Planet.Instance.seed;
@@ -35,7 +33,7 @@ public static class BiomeGeneration {
         return biome == BiomeID.Desert ? 2f : 4f;
     }
 
-    /// <summary> Noise between 0 and 1 that wraps around the planet (x and x + regionSize give the same value) </summary>
+    // Noise between 0 and 1 that wraps around the planet
     private static float Noise(int x, float scale, float offset) {
         int size = Planet.Instance.regionSize;
         x = ((x % size) + size) % size;
@@ -46,18 +44,18 @@ public static class BiomeGeneration {
         return a * (1f - w) + b * w;
     }
 
-    /// <summary> Height (planet y) of the biome's hills at column x </summary>
+    // Height (planet y) of the biome's hills at column x
     public static float SurfaceLayer(BiomeID biome, int x) {
         CheckSeed();
         return Planet.Instance.surfaceLevel + Noise(x, Scale(biome), 0f) * Amplitude(biome);
     }
 
-    /// <summary> Ground height at column x, with the low layer of ripples on top of the hills </summary>
+    // Ground height at column x, with the low layer of ripples on top of the hills
     public static float SurfaceLayerIncludeLowLayer(BiomeID biome, int x) {
         return SurfaceLayer(biome, x) + Noise(x, 12f, 500f) * LowAmplitude(biome);
     }
 
-    /// <summary> Offset of a biome's border at height y (wavy borders) </summary>
+    // Offset of a biome's border at height y (wavy borders)
     public static int BiomeBorderDisplacement(int y) {
         CheckSeed();
         return Mathf.RoundToInt(Simplex.Generate(y / 25f + 1000f) * 8f);

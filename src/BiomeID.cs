@@ -1,4 +1,3 @@
-// Keys of BiomeDatabase.biomes
 public enum BiomeID : byte {
     None = 0,
     Undefined = None,

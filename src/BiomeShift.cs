@@ -1,4 +1,3 @@
-// The biome on the other side of the nearest border and the border's x
 public struct BiomeShift {
     public BiomeID biome;
     public int position;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Crack shown over a block that is being mined
 public class BlockCrack : MonoBehaviour {
 
     public SpriteRenderer spriteRenderer;

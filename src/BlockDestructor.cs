@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Breaks the blocks in an area in front of a creature when its attack activates it.
-/// </summary>
 public class BlockDestructor : MonoBehaviour
 {
     [Tooltip("Width and height of the area, in world units, centered on this transform.")]
@@ -10,9 +7,7 @@ public class BlockDestructor : MonoBehaviour
 
     private EntityManager.Entity entity;
 
-    /// <summary>
-    /// mirrored: the creature faces the side opposite to the one it was made facing.
-    /// </summary>
+    // mirrored: the creature faces the side opposite to the one it was made facing
     public void Activate(bool mirrored)
     {
         if (entity == null)

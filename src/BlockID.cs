@@ -1,4 +1,3 @@
-// Ids of the Block items (keys of ItemDatabase.items); None is an unloaded cell
 public enum BlockID : short {
     None = -1,
     Air = 0,

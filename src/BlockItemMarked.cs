@@ -1,4 +1,3 @@
-// Cell registered by a world item; the default value means a free cell
 public struct BlockItemMarked {
     public BlockType type;
     public WorldItem worldItem;

@@ -1,4 +1,3 @@
-// Kind of registration of a cell in Chunk.registeredBlocks
 public enum BlockType {
     None = 0,
     WorldItem = 1

@@ -1,7 +1,6 @@
 using ParticlePlayground;
 using UnityEngine;
 
-// Air bubbles that rise from a swimmer's head (Planet.waterBubbles), drifting forward (Fwd, +x) or backward (Bwd, -x)
 public class Bubbles : MonoBehaviour
 {
     public PlaygroundParticlesC particles;

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// Keeps the main camera on the player: it catches up smoothly, kicks aside on hits (Shift), shakes, and is raised or
-// lowered by camera zones (YAdditional)
 public class CameraTrack : MonoBehaviour
 {
     public Vector2 offset = new Vector2(0f, 1f); // from the player's position

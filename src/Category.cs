@@ -1,4 +1,3 @@
-// Classifies items for the craft window tabs; None means "no filter"
 public enum Category
 {
     None,

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The rectangle an entity takes in the world: used to know if it is on screen, which entity is under a point
-/// and to keep blocks from being placed inside it.
-/// </summary>
 public class CharacterBounds : MonoBehaviour
 {
     [Tooltip("Width and height of the entity, in world units.")]
@@ -22,9 +18,7 @@ public class CharacterBounds : MonoBehaviour
         get { return new Vector2(transform.position.x + size.x * 0.5f, transform.position.y + bottom + size.y); }
     }
 
-    /// <summary>
-    /// If the rectangle is inside the view of the main camera grown by margin.
-    /// </summary>
+    // If the rectangle is inside the view of the main camera grown by margin
     public bool IsVisible(float margin)
     {
         Camera cam = Camera.main;
@@ -50,9 +44,7 @@ public class CharacterBounds : MonoBehaviour
             && worldPoint.y >= min.y && worldPoint.y <= max.y;
     }
 
-    /// <summary>
-    /// If the block (x, y) of the chunk overlaps the rectangle.
-    /// </summary>
+    // If the block (x, y) of the chunk overlaps the rectangle
     public bool IsInsideBounds(Chunk chunk, int x, int y)
     {
         if (!chunk)

@@ -1,4 +1,3 @@
-// The value is the number of slots of the chest (and of its window); chests save that many records
 public enum ChestSize
 {
     Tiny = 10,

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using EntityManager;
 using UnityEngine;
 
-/// <summary> Piece of terrain with 8x8 blocks: front, back, ore, coverage, liquid and world items </summary>
 public class Chunk : MonoBehaviour {
 
     public const int size = 8;
@@ -127,7 +126,7 @@ public class Chunk : MonoBehaviour {
         get { return needUpdateLiquid; }
     }
 
-    /// <summary> Whether the chunk is inside (or near) the area seen by the camera </summary>
+    // Whether the chunk is inside (or near) the area seen by the camera
     public bool IsVisible {
         get {
             Camera cam = Camera.main;
@@ -209,7 +208,7 @@ public class Chunk : MonoBehaviour {
         cachedPosition = transform.position;
     }
 
-    /// <summary> Reloads the chunk (map editor, when the map is loaded or new) </summary>
+    // Reloads the chunk (map editor, when the map is loaded or new)
     public void Reload() {
         UnloadItems(false);
         DestroyEditorEntities();
@@ -271,7 +270,7 @@ public class Chunk : MonoBehaviour {
         hidden = true;
     }
 
-    /// <summary> Frees the chunk when it leaves the active area: stores the items, hides it and saves it if it changed </summary>
+    // Frees the chunk when it leaves the active area: stores the items, hides it and saves it if it changed
     public void Free() {
         UnloadItems(true);
         DestroyEditorEntities();
@@ -338,7 +337,7 @@ public class Chunk : MonoBehaviour {
     #endregion
 
     #region Load & Save
-    /// <summary> Loads the chunk from the zone file or generates a new one (runs on the loading thread) </summary>
+    // Loads the chunk from the zone file or generates a new one (runs on the loading thread)
     public void Load() {
         // May be queued twice (chunk reused before loading)
         if (loaded)
@@ -421,12 +420,11 @@ public class Chunk : MonoBehaviour {
         return true;
     }
 
-    /// <summary> Chunk data for the zone file (runs on the saving thread) </summary>
+    // Chunk data for the zone file (runs on the saving thread)
     public byte[] Save() {
         needSave = false;
         savedWaitingToZone = true;
 
-        // Fixed references: the main thread swaps the lists, never modifies them
         List<CellRecord> records = itemRecords;
         WorldItem[] liveItems = items.ToArray();
 
@@ -488,7 +486,7 @@ public class Chunk : MonoBehaviour {
         }
     }
 
-    /// <summary> Stores the world items as data and destroys the objects (chunk leaving the active area) </summary>
+    // Stores the world items as data and destroys the objects (chunk leaving the active area)
     private void UnloadItems(bool keepRecords) {
         List<CellRecord> records = keepRecords ? new List<CellRecord>(itemRecords) : new List<CellRecord>();
         for (int i = 0; i < items.Count; i++) {
@@ -505,7 +503,7 @@ public class Chunk : MonoBehaviour {
         itemRecords = records;
     }
 
-    /// <summary> Creates in the game the items and entities read by the loading thread </summary>
+    // Creates in the game the items and entities read by the loading thread
     private void SpawnRecords() {
         if (itemRecords.Count > 0) {
             List<CellRecord> records = itemRecords;
@@ -575,7 +573,7 @@ public class Chunk : MonoBehaviour {
         return (short)chunkId.y * size + y;
     }
 
-    /// <summary> Ground height at the column, blending the biomes near the borders </summary>
+    // Ground height at the column, blending the biomes near the borders
     private int SurfaceHeight(int px) {
         NearbyBiome nearby = planet.GetNearbyBiome(px);
         if (nearby.from != BiomeID.None) {
@@ -585,7 +583,7 @@ public class Chunk : MonoBehaviour {
         return Mathf.FloorToInt(BiomeGeneration.SurfaceLayerIncludeLowLayer(planet.GetBiome(px, planet.surfaceLevel), px));
     }
 
-    /// <summary> Generates the chunk's blocks from the planet seed </summary>
+    // Generates the chunk's blocks from the planet seed
     private void Generate() {
         for (int x = 0; x < size; x++) {
             int px = PlanetX(x);
@@ -634,7 +632,7 @@ public class Chunk : MonoBehaviour {
         }
     }
 
-    /// <summary> Places the blocks of maps made in the editor over the generated terrain </summary>
+    // Places the blocks of maps made in the editor over the generated terrain
     private void OverlayMaps() {
         for (int x = 0; x < size; x++) {
             for (int y = 0; y < size; y++) {
@@ -813,7 +811,7 @@ public class Chunk : MonoBehaviour {
         needUpdateCachedBlocks = true;
     }
 
-    /// <summary> Grass grows on uncovered dirt next to grass </summary>
+    // Grass grows on uncovered dirt next to grass
     public void SpreadGrass() {
         if (!loaded || !rendered)
             return;
@@ -867,7 +865,7 @@ public class Chunk : MonoBehaviour {
             AudioManager.Instance.Spawn(block.hitSound, null, position).Play();
     }
 
-    /// <summary> Damage from a tool: to the world item registered in the cell or to the block (with a crack) </summary>
+    // Damage from a tool: to the world item registered in the cell or to the block (with a crack)
     public void DamageBlock(float strength, int x, int y, int facingDirection, bool isBack) {
         if (!isBack && registeredBlocks[x, y].type != BlockType.None) {
             WorldItem worldItem = registeredBlocks[x, y].worldItem;
@@ -951,7 +949,7 @@ public class Chunk : MonoBehaviour {
         }
     }
 
-    /// <summary> The cells the item occupies are free (air, no other item) </summary>
+    // The cells the item occupies are free (air, no other item)
     public bool CheckMarkedBlocks(List<MarkedBlock> markedBlocks, int x, int y, WorldItem ignore = null) {
         for (int i = 0; i < markedBlocks.Count; i++) {
             int mx = x + markedBlocks[i].x;
@@ -967,7 +965,7 @@ public class Chunk : MonoBehaviour {
         return true;
     }
 
-    /// <summary> Index of the needed block set that is complete, -1 if none </summary>
+    // Index of the needed block set that is complete, -1 if none
     public int CheckNeededBlocks(List<NeededSet> neededBlocks, int x, int y) {
         if (neededBlocks.Count == 0)
             return 0;
@@ -1069,7 +1067,7 @@ public class Chunk : MonoBehaviour {
         return difference > minFlow ? Mathf.Max(1f, Mathf.Floor(difference / 4f)) : 0f;
     }
 
-    /// <summary> Liquid automaton: flows down, spreads sideways and rises when compressed </summary>
+    // Liquid automaton: flows down, spreads sideways and rises when compressed
     public void FlowLiquid() {
         for (int x = 0; x < size; x++) {
             for (int y = 0; y < size; y++) {
@@ -1139,7 +1137,7 @@ public class Chunk : MonoBehaviour {
         }
     }
 
-    /// <summary> Liquid mesh: one quad per cell, height by mass </summary>
+    // Liquid mesh: one quad per cell, height by mass
     public void UpdateLiquid() {
         MeshData data = new MeshData();
         for (int x = 0; x < size; x++) {
@@ -1159,7 +1157,7 @@ public class Chunk : MonoBehaviour {
     #endregion
 
     #region Mesh & Collider
-    /// <summary> Quads of the front blocks, coverages and ores (and creates the items that came from loading) </summary>
+    // Quads of the front blocks, coverages and ores (and creates the items that came from loading)
     public void BuildCachedBlocks() {
         SpawnRecords();
 
@@ -1235,7 +1233,7 @@ public class Chunk : MonoBehaviour {
         return block.tC[(px + py) % 2 == 0 ? 0 : 1];
     }
 
-    /// <summary> Passes the quads to the meshes (front, back, coverage and ore) </summary>
+    // Passes the quads to the meshes (front, back, coverage and ore)
     public void BuildMesh() {
         blockData.Apply(blockMesh);
         backData.Apply(backMesh);
@@ -1249,7 +1247,7 @@ public class Chunk : MonoBehaviour {
         finalColorsReady = false;
     }
 
-    /// <summary> 2D colliders: one box per run of blocks in the row; platforms on another layer </summary>
+    // 2D colliders: one box per run of blocks in the row; platforms on another layer
     public void BuildCollider() {
         int solidCount = 0;
         int platformCount = 0;
@@ -1310,7 +1308,7 @@ public class Chunk : MonoBehaviour {
         lightColors[x, y] = color;
     }
 
-    /// <summary> Chunk lights: ambient in cells open to the sky, artificial in blocks that emit light </summary>
+    // Chunk lights: ambient in cells open to the sky, artificial in blocks that emit light
     public void BuildDefaultLighting() {
         Dictionary<int, AmbientLight> ambient = new Dictionary<int, AmbientLight>();
         List<ArtificialLight> artificial = new List<ArtificialLight>();
@@ -1328,7 +1326,6 @@ public class Chunk : MonoBehaviour {
             }
         }
 
-        // Swaps the references: the light thread may be reading the old ones
         ambientLightRegistry = ambient;
         lightRegistry = artificial;
         needRebuildLighting = false;
@@ -1342,7 +1339,7 @@ public class Chunk : MonoBehaviour {
         }
     }
 
-    /// <summary> Cells open to the sky get the full ambient light, the others the color times the intensity </summary>
+    // Cells open to the sky get the full ambient light, the others the color times the intensity
     public void ApplyAmbientColors() {
         Dictionary<int, AmbientLight> ambient = ambientLightRegistry;
         Color ambientColor = LightingManager.Instance.ambientLightColor;
@@ -1359,7 +1356,7 @@ public class Chunk : MonoBehaviour {
         }
     }
 
-    /// <summary> Smooths the light with the average of the neighboring cells </summary>
+    // Smooths the light with the average of the neighboring cells
     public void AverageColors() {
         Color[,] averaged = new Color[size, size];
         for (int x = 0; x < size; x++) {
@@ -1383,7 +1380,7 @@ public class Chunk : MonoBehaviour {
         count++;
     }
 
-    /// <summary> Mesh vertex colors from the light of each cell (light thread) </summary>
+    // Mesh vertex colors from the light of each cell (light thread)
     public void CalculateFinalColors() {
         finalBlockColors = QuadColors(blockQuadCells);
         finalBackColors = QuadColors(backQuadCells);
@@ -1402,7 +1399,7 @@ public class Chunk : MonoBehaviour {
         return colors;
     }
 
-    /// <summary> Applies the colors to the meshes (main thread) </summary>
+    // Applies the colors to the meshes (main thread)
     public void ApplyFinalColors() {
         if (!finalColorsReady)
             return;
@@ -1441,7 +1438,6 @@ public class Chunk : MonoBehaviour {
         }
     }
 
-    // Vertices, triangles and uvs of one layer
     private class MeshData {
         private readonly List<Vector3> vertices = new List<Vector3>();
         private readonly List<int> triangles = new List<int>();

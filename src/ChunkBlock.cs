@@ -1,4 +1,3 @@
-// Address of a cell: the chunk (null when not loaded) and the cell inside it (0..7)
 public struct ChunkBlock {
     public Chunk chunk;
     public int x;

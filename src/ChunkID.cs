@@ -1,4 +1,3 @@
-// Index of a chunk in the region grid (x wraps at regionSize / 8)
 public struct ChunkID {
     public ushort x;
     public ushort y;

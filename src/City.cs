@@ -1,6 +1,5 @@
 using System.IO;
 
-// A city founded with a city monument, one of the cities of a nation; saved inside nations.nt by its Nation
 public class City
 {
     public string cityName;

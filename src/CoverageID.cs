@@ -1,4 +1,3 @@
-// Ids of the Coverage items (keys of ItemDatabase.items)
 public enum CoverageID : ushort {
     None = 0,
     Grass = 4001,

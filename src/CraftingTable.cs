@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-// World item component of a crafting table: opens the craft window with the recipes it unlocks
 public class CraftingTable : MonoBehaviour, IInteractable
 {
     public List<Item> items = new List<Item>();

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A hit: the damage already rolled, who did it, how strong it is and where it comes from.
-/// Made by the DamageInfoFactory.
-/// </summary>
 public class DamageInfo
 {
     public DamageInfo(int minDamage, int maxDamage, int damage, DamageType damageType, EntityManager.Entity entity, HitPower hitPower, SFX sound)
@@ -21,27 +17,17 @@ public class DamageInfo
 
     public int MaxDamage { get; private set; }
 
-    /// <summary>
-    /// The rolled damage, before the defense of the one hit.
-    /// </summary>
+    // Rolled, before the defense of the one hit
     public int Damage { get; private set; }
 
     public DamageType DamageType { get; private set; }
 
-    /// <summary>
-    /// The attacker.
-    /// </summary>
     public EntityManager.Entity Entity { get; private set; }
 
     public HitPower HitPower { get; private set; }
 
-    /// <summary>
-    /// Sign of the direction from the attacker to the one hit, per axis.
-    /// </summary>
+    // Sign of the direction from the attacker to the one hit, per axis
     public Vector2 Direction { get; set; }
 
-    /// <summary>
-    /// The sound of the hit.
-    /// </summary>
     public SFX Sound { get; private set; }
 }

@@ -1,6 +1,3 @@
-/// <summary>
-/// What a dialogue option does. None hides the option.
-/// </summary>
 public enum DialogueAction
 {
     None,

@@ -1,6 +1,3 @@
-/// <summary>
-/// The names are the states of the damage popup animator.
-/// </summary>
 public enum HitNumberType
 {
     Player,

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Highlight of a hotbar column (main and secondary slot) while it is the selected one
 public class HotbarItem : MonoBehaviour
 {
     public GameObject selection;

@@ -1,6 +1,5 @@
 using System.IO;
 
-// A world item component with its own data in the chunk and map saves
 public interface ICustomData
 {
     void SaveToStream(BinaryWriter writer);

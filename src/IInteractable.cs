@@ -1,4 +1,3 @@
-// A world item component that does something when the player interacts with it (E)
 public interface IInteractable
 {
     void Init(WorldItem worldItem);

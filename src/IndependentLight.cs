@@ -1,8 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-// A light that goes with its object (fire, torch, the lightning flash). LightingManager propagates the registered ones
-// (Planet.independentLightRegistry) on its worker thread, so it reads `position`, copied from the transform on the main thread.
 public class IndependentLight : MonoBehaviour
 {
     public LightType Type = LightType.Radial;

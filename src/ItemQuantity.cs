@@ -1,4 +1,3 @@
-// An item and how many of it: chest and cooker slots, drops and recipe ingredients
 [System.Serializable]
 public class ItemQuantity
 {

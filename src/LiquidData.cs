@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// A liquid of LiquidDatabase
 [System.Serializable]
 public class LiquidData {
     public LiquidID id;

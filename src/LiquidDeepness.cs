@@ -1,4 +1,3 @@
-// How deep an entity is in liquid
 public enum LiquidDeepness {
     None = 0,
     Feet = 1,

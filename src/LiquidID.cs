@@ -1,4 +1,3 @@
-// Keys of LiquidDatabase.liquids
 public enum LiquidID : byte {
     None = 0,
     Water = 1,

@@ -1,4 +1,3 @@
-// Header of a .roamap file (bounds are map relative)
 public class MapInfo {
     public string name;
     public string path;

@@ -1,4 +1,3 @@
-// Kind of cell a Misc occupies (Misc.markedBlocks)
 public enum MarkedType {
     Normal
 }

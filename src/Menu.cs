@@ -1,4 +1,3 @@
-// The sub-menus of the main menu scene
 public enum Menu {
     MainMenu,
     CharCreation,

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-// A placeable world object (decoration, chest, cooker, crafting table, tree, torch...): the data half of a WorldItem
 [System.Serializable]
 public class Misc : Item
 {

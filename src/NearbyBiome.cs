@@ -1,4 +1,3 @@
-// The two biomes at a border and how far (0..1) a column is from the first into the second
 public struct NearbyBiome {
     public BiomeID from;
     public BiomeID to;

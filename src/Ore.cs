@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Ore drawn over a block; also an item (e.g. coal as fuel)
 [System.Serializable]
 public class Ore : Item {
 

@@ -1,4 +1,3 @@
-// Ids of the Ore items (keys of ItemDatabase.items)
 public enum OreID : ushort {
     None = 0,
     Coal = 3001,

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-// A recipe ingredient that stands for any of its items (e.g. any wood)
 [System.Serializable]
 public class Placeholder : Item
 {

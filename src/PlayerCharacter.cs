@@ -2,10 +2,6 @@ using System.IO;
 using UnityEngine;
 using EntityManager;
 
-/// <summary>
-/// The character the player plays. It sits on the root of the human prefab, beside its Entity,
-/// and keeps what the save of the player holds (player.pf, after the gender byte).
-/// </summary>
 public class PlayerCharacter : MonoBehaviour
 {
     [HideInInspector] public SpineCharacter spineChar;
@@ -14,9 +10,7 @@ public class PlayerCharacter : MonoBehaviour
     [HideInInspector] public string charName = string.Empty;
     [HideInInspector] public string nationName = string.Empty;
 
-    /// <summary>
-    /// True for a new character, that has no position in the world yet.
-    /// </summary>
+    // True for a new character, that has no position in the world yet
     [HideInInspector] public bool firstTime;
 
     private Entity entity;
@@ -27,9 +21,7 @@ public class PlayerCharacter : MonoBehaviour
         get { return entity; }
     }
 
-    /// <summary>
-    /// Called by the GameManager right after the instantiation, before the entity is initialised.
-    /// </summary>
+    // Called by the GameManager right after the instantiation, before the entity is initialised
     public void Init()
     {
         entity = GetComponent<Entity>();
@@ -46,9 +38,7 @@ public class PlayerCharacter : MonoBehaviour
         firstTime = true;
     }
 
-    /// <summary>
-    /// Places a new character at the spawn point of the region, once the region is loaded.
-    /// </summary>
+    // Places a new character at the spawn point of the region, once the region is loaded
     public void EvaluatePosition()
     {
         if (firstTime)
@@ -58,7 +48,7 @@ public class PlayerCharacter : MonoBehaviour
         }
     }
 
-    // The spawner block of the map placed at the initial position, or that position itself.
+    // The spawner block of the map placed at the initial position, or that position itself
     private Vector2i SpawnPoint()
     {
         Planet region = Planet.Instance;
@@ -86,7 +76,7 @@ public class PlayerCharacter : MonoBehaviour
         return region.iniPos;
     }
 
-    // Region, position and visibility. It is rewritten in place, so it must keep its size.
+    // Region, position and visibility, rewritten in place
     public void SavePlayerPosition(BinaryWriter writer)
     {
         writer.Write(regionName);
@@ -108,7 +98,7 @@ public class PlayerCharacter : MonoBehaviour
         firstTime = x == 0f && y == 0f;
     }
 
-    // Name, nation and appearance, in the order the character creation writes them.
+    // Name, nation and appearance, in the order the character creation writes them
     public void SavePlayerData(BinaryWriter writer)
     {
         writer.Write(charName);

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
 
-// A row of the craft window: the item, its ingredients for the chosen quantity and the craft button
 public class Recipe : MonoBehaviour
 {
     [HideInInspector]

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-// Content of the craft window's scroll list: one Recipe per craftable item
 public class RecipesList : MonoBehaviour
 {
     public CraftWindow craftWindow;

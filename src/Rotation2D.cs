@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Rotations about the z axis for 2D objects: turns a transform's right axis (+x) towards a target point
 public static class Rotation2D
 {
     public static Quaternion LookAt(Transform transform, Vector3 target)

@@ -1,8 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-// A sound prefab. AudioManager.Spawn gives a copy that the caller plays; a copy destroys itself when it has played
-// through, a looping one when it is stopped
 [RequireComponent(typeof(AudioSource))]
 public class SFX : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using System;
 
-// Seeded 1D simplex noise, values in [-1, 1]
 public static class Simplex {
 
     private static int seed;
@@ -9,7 +8,6 @@ public static class Simplex {
     public static int Seed {
         get { return seed; }
         set {
-            // Builds the new table before swapping, the loading threads read it at the same time
             perm = BuildPermutation(value);
             seed = value;
         }

@@ -3,9 +3,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// A line said by an NPC, shown above it for a while. Taken from and given back to the pool of the GameManager.
-/// </summary>
 public class SpeechBubble : MonoBehaviour
 {
     public Canvas canvas;
@@ -15,9 +12,7 @@ public class SpeechBubble : MonoBehaviour
     [Tooltip("Time added for each character of the line, in seconds.")]
     public float timePerCharacter = 0.06f;
 
-    /// <summary>
-    /// Raised when the bubble is gone.
-    /// </summary>
+    // Raised when the bubble is gone
     public event EventHandler Hide;
 
     private Text text;
@@ -41,9 +36,7 @@ public class SpeechBubble : MonoBehaviour
         StartCoroutine(Follow(toFollow, shift, minShowTime + text.Length * timePerCharacter));
     }
 
-    /// <summary>
-    /// If this line is already being shown.
-    /// </summary>
+    // If this line is already being shown
     public bool CompareText(string text)
     {
         return showing && this.text.text == text;
@@ -85,7 +78,7 @@ public class SpeechBubble : MonoBehaviour
         Release();
     }
 
-    // Clears the bubble, tells who waits for it and gives it back to the pool.
+    // Clears the bubble, tells who waits for it and gives it back to the pool
     private void Release()
     {
         showing = false;

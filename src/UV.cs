@@ -1,4 +1,3 @@
-// Atlas coordinates of a tile's 4 corners (bottom-left, bottom-right, top-left, top-right) and its size in pixels (64 per block)
 [System.Serializable]
 public struct UV {
     public float x1, y1, x2, y2, x3, y3, x4, y4;

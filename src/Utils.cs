@@ -4,15 +4,14 @@ using UnityEngine;
 
 public static class Utils {
 
-    // Clock that works on any thread and also in the map editor
     private static readonly Stopwatch clock = Stopwatch.StartNew();
 
-    /// <summary> Key of a pair of chunk indices </summary>
+    // Key of a pair of chunk indices
     public static int ConvertToKey(int x, int y) {
         return (x << 16) | (y & 0xFFFF);
     }
 
-    /// <summary> Key of a coordinate that accepts negatives (-32768..32767), inverse of ConvertToCoordSigned </summary>
+    // Key of a coordinate that accepts negatives (-32768..32767), inverse of ConvertToCoordSigned
     public static int ConvertToKeySigned(int x, int y) {
         return (x << 16) | (y & 0xFFFF);
     }
@@ -25,7 +24,7 @@ public static class Utils {
         return new Vector2i(key >> 16, (short)(key & 0xFFFF));
     }
 
-    /// <summary> Position of value between min and max, not clamped to 0..1 </summary>
+    // Position of value between min and max, not clamped to 0..1
     public static float Normalize(float value, float min, float max) {
         return (value - min) / (max - min);
     }
@@ -34,12 +33,12 @@ public static class Utils {
         return uv.width > 0 && uv.height > 0;
     }
 
-    /// <summary> Random number, always the same for the same seed, thread-safe </summary>
+    // Random number, always the same for the same seed, thread-safe
     public static int RandomRangeSeed(int min, int max, int seed) {
         return new System.Random(seed).Next(min, max);
     }
 
-    /// <summary> Smooth value varying over time between min and max (flickering lights), thread-safe </summary>
+    // Smooth value varying over time between min and max (flickering lights), thread-safe
     public static float RandomPerlinThread(float min, float max, float speed) {
         float t = (float)clock.Elapsed.TotalSeconds * speed;
         return min + (Simplex.Generate(t) + 1f) * 0.5f * (max - min);

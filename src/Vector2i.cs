@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Integer block coordinate (planet or map relative)
 [System.Serializable]
 public struct Vector2i {
     public int x;

@@ -1,7 +1,6 @@
 using ParticlePlayground;
 using UnityEngine;
 
-// Splashes of flowing water and of rain on water: Planet.waterSpitParticles above the surface, Planet.waterSpitInWater under it
 public class WaterSpit : MonoBehaviour
 {
     public PlaygroundParticlesC particles;

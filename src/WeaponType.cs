@@ -1,4 +1,3 @@
-// Weapon class: picks the hand handle and the animation set
 public enum WeaponType
 {
     Sword,

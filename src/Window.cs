@@ -96,7 +96,7 @@ public class Window : MonoBehaviour
         }
     }
 
-    // Shows or hides the content of the window. The window's own object stays active, so its coroutines keep running while it is closed
+    // Shows or hides the content of the window
     private void SetVisible(bool visible)
     {
         for (int i = 0; i < transform.childCount; i++)

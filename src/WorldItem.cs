@@ -3,8 +3,6 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 
-// A placed world object (chest, cooker, crafting table, tree, torch, city monument...).
-// Chunk.SetItem creates it from its Misc's prefab and calls Init; its components (Chest, Cooker, Activator...) do the rest.
 public class WorldItem : MonoBehaviour
 {
     [HideInInspector]
@@ -279,8 +277,7 @@ public class WorldItem : MonoBehaviour
         }
     }
 
-    // Map files and chunk saves: misc id, side, active, then the components' data. No position (the caller keeps it).
-    // Uses only what Init cached, so a chunk may save from its worker thread.
+    // Misc id, side, active, then the components' data (no position)
     public void SaveToStream(BinaryWriter writer)
     {
         writer.Write((ushort)misc.id);
@@ -292,7 +289,7 @@ public class WorldItem : MonoBehaviour
         }
     }
 
-    // Reads what SaveToStream wrote and places the item in the chunk (main thread). Null if it could not be placed.
+    // Reads what SaveToStream wrote; null if the item could not be placed
     public static WorldItem LoadFromStream(Chunk chunk, int x, int y, BinaryReader reader)
     {
         Item item;
@@ -311,7 +308,7 @@ public class WorldItem : MonoBehaviour
             return null;
         }
 
-        // active before the components' data: Cooker.LoadFromStream checks its cooking at once
+        // active before the components' data (Cooker reads it)
         if (reader.ReadBoolean())
         {
             worldItem.Enable(false);

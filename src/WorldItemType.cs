@@ -1,4 +1,3 @@
-// BlockItemMarked.type is a BlockType; WorldItemType.None is the same "nothing registered" value
 public static class WorldItemType
 {
     public const BlockType None = BlockType.None;
