@@ -23,12 +23,5 @@ namespace UnityEngine
 		{
 			m_Bools[name] = value;
 		}
-
-		public bool GetBool(string name)
-		{
-			bool value;
-			m_Bools.TryGetValue(name, out value);
-			return value;
-		}
 	}
 }

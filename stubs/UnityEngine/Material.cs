@@ -53,12 +53,5 @@ namespace UnityEngine
 		{
 			m_Textures[name] = value;
 		}
-
-		public Texture GetTexture(string name)
-		{
-			Texture value;
-			m_Textures.TryGetValue(name, out value);
-			return value;
-		}
 	}
 }

@@ -90,12 +90,6 @@ namespace UnityEngine
 	{
 		[SerializeField] Mesh m_Mesh;
 
-		public Mesh sharedMesh
-		{
-			get { return m_Mesh; }
-			set { m_Mesh = value; }
-		}
-
 		// As in Unity: the first read gives this filter its own copy of the shared mesh (a new empty one if none);
 		// a mesh assigned here is already its own.
 		public Mesh mesh

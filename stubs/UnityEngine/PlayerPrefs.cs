@@ -118,31 +118,9 @@ namespace UnityEngine
 			return v != null && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : defaultValue;
 		}
 
-		public static void SetInt(string key, int value)
-		{
-			Set(key, value.ToString(CultureInfo.InvariantCulture));
-		}
-
-		public static int GetInt(string key)
-		{
-			return GetInt(key, 0);
-		}
-
-		public static int GetInt(string key, int defaultValue)
-		{
-			int i;
-			string v = Get(key);
-			return v != null && int.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out i) ? i : defaultValue;
-		}
-
 		public static bool HasKey(string key)
 		{
 			return Get(key) != null;
-		}
-
-		// Every change is already on disk.
-		public static void Save()
-		{
 		}
 	}
 }

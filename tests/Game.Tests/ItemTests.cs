@@ -77,12 +77,12 @@ public class ItemTests
 			Runner.Execute("key C 1");
 			Assert.True(menu.GetWindow("Inventory").isOpen);
 			Assert.True(menu.GetWindow("Craft").isOpen);
-			Assert.True(menu.hotbarAnim.GetBool("Expanded"));
+			Assert.True(menu.CanChangeHotItems);
 			Runner.Execute("key Escape 1");
 			Assert.False(menu.GetWindow("Inventory").isOpen);
 			Assert.False(menu.GetWindow("Craft").isOpen);
 			Assert.False(menu.GetWindow("Quit Menu").isOpen);
-			Assert.False(menu.hotbarAnim.GetBool("Expanded"));
+			Assert.False(menu.CanChangeHotItems);
 
 			Runner.Execute("key Escape 1");
 			Assert.True(menu.GetWindow("Quit Menu").isOpen);
