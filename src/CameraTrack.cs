@@ -37,20 +37,9 @@ public class CameraTrack : MonoBehaviour
 
     public void Shift(Direction direction, float amount)
     {
-        switch (direction)
+        if (direction == Direction.Down)
         {
-            case Direction.Up:
-                shift.y += amount;
-                break;
-            case Direction.Down:
-                shift.y -= amount;
-                break;
-            case Direction.Left:
-                shift.x -= amount;
-                break;
-            case Direction.Right:
-                shift.x += amount;
-                break;
+            shift.y -= amount;
         }
     }
 
