@@ -25,6 +25,12 @@ public class AudioManager : MonoBehaviour
         get { return instance; }
     }
 
+    // A copy, not yet playing, at the world point
+    public SFX Spawn(SFX sfx, Vector2 position)
+    {
+        return Spawn(sfx, null, position);
+    }
+
     // A copy, not yet playing, following parent at offset (or at the world point offset)
     public SFX Spawn(SFX sfx, Transform parent, Vector2 offset = default(Vector2))
     {

@@ -1860,7 +1860,7 @@ public class Planet : MonoBehaviour {
         Vector2 position = new Vector2(chunk.cachedPosition.x + x * 0.5f + 0.25f, chunk.cachedPosition.y + y * 0.5f + 0.25f);
         lightningStrike.SpawnLightning(position);
 
-        AudioManager.Instance.Spawn(lightningSound, null, position).Play();
+        AudioManager.Instance.Spawn(lightningSound, position).Play();
 
         BlockItemMarked mark = GetRegisteredBlock(chunk, x, y);
 

@@ -166,7 +166,7 @@ public class TreeItem : MonoBehaviour, IFlammable {
 				collided = true;
 
 				if (hitGroundSound)
-					AudioManager.Instance.Spawn(hitGroundSound, null, col.contacts[0].point).Play();
+					AudioManager.Instance.Spawn(hitGroundSound, col.contacts[0].point).Play();
 
 				StopAllCoroutines();
 				StartCoroutine(DoDestroy());

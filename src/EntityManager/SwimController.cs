@@ -258,13 +258,13 @@ namespace EntityManager
                             {
                                 Instantiate(waterSplashParticlesPrefab, splashPos, Quaternion.identity);
                                 Instantiate(waterSplashInWaterPrefab, splashPos, Quaternion.identity);
-                                AudioManager.Instance.Spawn(waterSplashSound, null, splashPos).Play();
+                                AudioManager.Instance.Spawn(waterSplashSound, splashPos).Play();
                             }
                             else
                             {
                                 Instantiate(smallWaterSplashParticlesPrefab, splashPos, Quaternion.identity);
                                 Instantiate(smallWaterSplashInWaterPrefab, splashPos, Quaternion.identity);
-                                AudioManager.Instance.Spawn(smallWaterSplashSound, null, splashPos).Play();
+                                AudioManager.Instance.Spawn(smallWaterSplashSound, splashPos).Play();
                             }
                         }
                     }
@@ -283,13 +283,13 @@ namespace EntityManager
                             {
                                 Instantiate(waterSplashParticlesPrefab, splashPos, Quaternion.identity);
                                 Instantiate(waterSplashInWaterPrefab, splashPos, Quaternion.identity);
-                                AudioManager.Instance.Spawn(waterSplashSound, null, splashPos).Play();
+                                AudioManager.Instance.Spawn(waterSplashSound, splashPos).Play();
                             }
                             else
                             {
                                 Instantiate(smallWaterSplashParticlesPrefab, splashPos, Quaternion.identity);
                                 Instantiate(smallWaterSplashInWaterPrefab, splashPos, Quaternion.identity);
-                                AudioManager.Instance.Spawn(smallWaterSplashSound, null, splashPos).Play();
+                                AudioManager.Instance.Spawn(smallWaterSplashSound, splashPos).Play();
                             }
                         }
                     }
