@@ -10,7 +10,7 @@ using Xunit;
 
 public class CombatTests
 {
-	// R44, R52, R46: a hammer swing at a bison (mouse on it, left button held) takes its HP and turns it aggressive:
+	// A hammer swing at a bison (mouse on it, left button held) takes its HP and turns it aggressive:
 	// it charges and its horns hurt the player. At 0 HP it leaves the game's list of creatures, drops 2-3 raw meat
 	// and is destroyed after its death animation.
 	[Fact]
@@ -40,7 +40,7 @@ public class CombatTests
 		}
 	}
 
-	// R45: with the bow in hand and arrows in the slot beside it, holding and releasing the left button at a bison
+	// With the bow in hand and arrows in the slot beside it, holding and releasing the left button at a bison
 	// shoots one arrow that hurts it. (The stand-in's Spine bones do not aim the bow: the arrow leaves level from the
 	// player's feet, so the bison stands still close by.)
 	[Fact]
@@ -64,7 +64,7 @@ public class CombatTests
 		}
 	}
 
-	// R50, R49, R51: a villager says a line in a speech bubble when the player comes into his sight; E on him opens his
+	// A villager says a line in a speech bubble when the player comes into his sight; E on him opens his
 	// dialogue, an option leads to the next dialogue, "Goodbye" closes it and "Fight me!" makes him follow the player
 	// who steps back and strike him. Another villager walks off along a path the path-finder thread found over the blocks.
 	[Fact]
@@ -104,7 +104,7 @@ public class CombatTests
 		}
 	}
 
-	// R53: a bear that has the player in sight turns aggressive, comes at him and strikes.
+	// A bear that has the player in sight turns aggressive, comes at him and strikes.
 	[Fact]
 	public void BearAttacksThePlayerOnSight()
 	{
@@ -119,7 +119,7 @@ public class CombatTests
 		}
 	}
 
-	// R39, R40: a city monument placed beside the player asks for the names; a short name is refused, good names found
+	// A city monument placed beside the player asks for the names; a short name is refused, good names found
 	// the city and the player's nation (saved to nations.nt); E on the monument then opens the city's window.
 	[Fact]
 	public void CityMonumentFoundsACityAndANationAndOpensTheCityWindow()
@@ -177,7 +177,7 @@ public class CombatTests
 		return entity;
 	}
 
-	// Runs (D or A with Tab held) toward the creature until it is at most `distance` away, jumping (Space) when a step
+	// Runs (D or A with Tab held) toward the creature until it is at most distance away, jumping (Space) when a step
 	// stops the player; false if that takes over a minute.
 	static bool Walk(TestWorld world, PlayerCharacter player, Entity entity, float distance)
 	{
@@ -215,7 +215,7 @@ public class CombatTests
 		return UnityEngine.Object.FindObjectsOfType(typeof(Pickup)).Cast<Pickup>().Count(p => p.Item != null && p.Item.id == id);
 	}
 
-	// R53: a grazing mammoth hurt by the player turns on him; from afar it takes a stone in its trunk and throws it on
+	// A grazing mammoth hurt by the player turns on him; from afar it takes a stone in its trunk and throws it on
 	// an arc that comes down on the player and hurts him.
 	[Fact]
 	public void HurtMammothThrowsAStoneAtThePlayer()

@@ -8,9 +8,9 @@ using Xunit;
 
 public class ItemTests
 {
-	// R29, R33, R34, R17 (shift transfer), R16 (auto-close by distance), R43, R41, R24 (pickup log): a chest placed with
-	// the mouse, opened with E; the arrows shift-clicked into it stay in it after E closes it; walking away closes it
-	// again; the axe breaks it, and its content and the chest itself fly back into the inventory.
+	// A chest placed with the mouse, opened with E; the arrows shift-clicked into it stay in it after E closes it;
+	// walking away closes it again; the axe breaks it, and its content and the chest itself fly back into the
+	// inventory, which the pickup log shows.
 	[Fact]
 	public void ChestKeepsWhatIsStoredAndSpillsItWhenBroken()
 	{
@@ -58,7 +58,7 @@ public class ItemTests
 		}
 	}
 
-	// R16, R20: V and C open the inventory and the craft window (the hotbar expands for the inventory); Esc closes
+	// V and C open the inventory and the craft window (the hotbar expands for the inventory); Esc closes
 	// every open window, and with none open it opens the quit menu, which the next Esc closes. A window dragged by its
 	// header is where it was left when the game is played again.
 	[Fact]
@@ -105,7 +105,7 @@ public class ItemTests
 		}
 	}
 
-	// R17, R18, R19, R24: with the inventory open, a right click takes half a stack, Ctrl+right one item, a left click
+	// With the inventory open, a right click takes half a stack, Ctrl+right one item, a left click
 	// puts a stack down or merges it; arrows are refused by a main hotbar slot but taken by the bow's secondary slot;
 	// two tools swap places. Keys 1..0 put the slot's items in the hands (not while a stack is dragged). The shirt
 	// moved to the cosmetic slot no longer counts for defense; a wrong armour slot refuses it with a message.
@@ -184,7 +184,7 @@ public class ItemTests
 		}
 	}
 
-	// R36, R29 (facing), R33: C opens hand crafting with its own recipes; a recipe can be made only with its
+	// C opens hand crafting with its own recipes; a recipe can be made only with its
 	// ingredients, which the craft takes from the inventory. The crafting table made so is placed facing left (A before
 	// the click), and E on it opens the craft window with the table's longer list, which E closes again.
 	[Fact]
@@ -236,7 +236,7 @@ public class ItemTests
 		return craft.recipesList.recipes.Single(r => r.itemName.text == name).craftButton;
 	}
 
-	// R35, R17 (slot restrictions): with the cooker's window open (E), food is refused by the fuel slot; coal goes to
+	// With the cooker's window open (E), food is refused by the fuel slot; coal goes to
 	// the fuel and raw meat to the food slots; the cooker takes them when its window closes, so once it is opened
 	// again "Light Fire" lights it, and after the meat's cooking time (game clock) cooked meat is in the cooked slot
 	// and the raw meat is gone, in the window and in the cooker it closes back into, while the coal burns on.
@@ -291,7 +291,7 @@ public class ItemTests
 		}
 	}
 
-	// R37, R41, R24, R42: E on an apple tree drops its apples and leaves a bare tree; the apples fly into the inventory
+	// E on an apple tree drops its apples and leaves a bare tree; the apples fly into the inventory
 	// and the pickup log shows them; the apple's hotbar key eats one, which fills the hunger.
 	[Fact]
 	public void FruitTreeIsHarvestedAndTheFruitEaten()
@@ -323,7 +323,7 @@ public class ItemTests
 		}
 	}
 
-	// R30, R38: a torch picked up from the hotbar with the inventory open is placed straight from the dragged stack;
+	// A torch picked up from the hotbar with the inventory open is placed straight from the dragged stack;
 	// it starts lit, and E puts it out and lights it again.
 	[Fact]
 	public void TorchPlacedFromADraggedStackIsToggledWithE()
@@ -362,7 +362,7 @@ public class ItemTests
 		Runner.Execute(held != KeyCode.None ? "up " + held : "frames 1");
 	}
 
-	// Walks (A/D) away from or towards the point until the player is `distance` from it (in x).
+	// Walks (A/D) away from or towards the point until the player is distance from it (in x).
 	static void Walk(TestWorld world, PlayerCharacter player, Vector2 point, float distance)
 	{
 		Func<float> away = () => Mathf.Abs(player.transform.position.x - point.x);

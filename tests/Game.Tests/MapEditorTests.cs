@@ -11,7 +11,7 @@ using Xunit;
 
 public class MapEditorTests
 {
-	// E1: an empty, saved map; the camera looks at its origin, where the chunks are loaded and hold nothing.
+	// An empty, saved map; the camera looks at its origin, where the chunks are loaded and hold nothing.
 	[Fact]
 	public void StartsOnAnEmptyMap()
 	{
@@ -28,7 +28,7 @@ public class MapEditorTests
 		}
 	}
 
-	// E2, E3, E15, E16: pick stone, click at the map's origin, save as "test" through the save window, start a new
+	// Pick stone, click at the map's origin, save as "test" through the save window, start a new
 	// map, then open "test" again: the stone is in the file and back in the editor's world.
 	[Fact]
 	public void PlacedBlockIsSavedAndReadBack()
@@ -66,7 +66,7 @@ public class MapEditorTests
 		}
 	}
 
-	// E2, E3: a pick under the pointer shows its name; the last used list and the selected view follow the picks; the
+	// A pick under the pointer shows its name; the last used list and the selected view follow the picks; the
 	// brush is 3 wide; the right button paints the back layer; fill leaves placed blocks alone, overlap replaces them;
 	// X picks the front block under the mouse; B paints both layers.
 	[Fact]
@@ -111,7 +111,7 @@ public class MapEditorTests
 		}
 	}
 
-	// E4: grass goes only on a block open above, coal only into a block; a block laid over a covered one (where the map
+	// Grass goes only on a block open above, coal only into a block; a block laid over a covered one (where the map
 	// holds something already) takes its grass away.
 	[Fact]
 	public void CoverageNeedsAnOpenTopAndOreABlock()
@@ -144,7 +144,7 @@ public class MapEditorTests
 		}
 	}
 
-	// E5, E9: a chest needs blocks under both its cells; the right button turns it before it is placed, the map keeps it
+	// A chest needs blocks under both its cells; the right button turns it before it is placed, the map keeps it
 	// turned; the eraser with the item layer only takes it away and leaves the blocks.
 	[Fact]
 	public void DecorationIsTurnedPlacedAndErased()
@@ -179,7 +179,7 @@ public class MapEditorTests
 		}
 	}
 
-	// E6, E13, E20: water placed in the air shows in the info bar, then falls: the flow is written into the map.
+	// Water placed in the air shows in the info bar, then falls: the flow is written into the map.
 	[Fact]
 	public void WaterIsPlacedShownAndFlowsIntoTheMap()
 	{
@@ -197,7 +197,7 @@ public class MapEditorTests
 		}
 	}
 
-	// E7, E9: a bison is placed with its AI off and written to the map; a second one cannot take its cell; the eraser
+	// A bison is placed with its AI off and written to the map; a second one cannot take its cell; the eraser
 	// takes it away.
 	[Fact]
 	public void CreatureIsPlacedOnceAndErased()
@@ -221,7 +221,7 @@ public class MapEditorTests
 		}
 	}
 
-	// E8, E9, E10: Ctrl and a drag fill a rectangle on both layers; the eraser's options replace the item tool's;
+	// Ctrl and a drag fill a rectangle on both layers; the eraser's options replace the item tool's;
 	// with the front layer turned off (key 1) a dragged rectangle takes only the back blocks.
 	[Fact]
 	public void RectangleIsFilledAndErasedByLayer()
@@ -249,7 +249,7 @@ public class MapEditorTests
 		}
 	}
 
-	// E11, E3: L, G and H switch lighting, grid and the origin marker; a middle-button drag moves the view and F brings
+	// L, G and H switch lighting, grid and the origin marker; a middle-button drag moves the view and F brings
 	// it back to the origin; the wheel zooms between its limits, but with T or Y held it widens or heightens the brush.
 	[Fact]
 	public void ViewTogglesFocusAndZoom()
@@ -288,7 +288,7 @@ public class MapEditorTests
 		}
 	}
 
-	// E12: scrolling the hour and the minute sets the preview time; the minute wraps into the hour; the lighting
+	// Scrolling the hour and the minute sets the preview time; the minute wraps into the hour; the lighting
 	// follows the hour (day at 16:00, night at 23:00).
 	[Fact]
 	public void ScrollSetsThePreviewTime()
@@ -309,7 +309,7 @@ public class MapEditorTests
 		}
 	}
 
-	// E14: a panel folds to its title bar and opens again; dragging its edge makes it shorter.
+	// A panel folds to its title bar and opens again; dragging its edge makes it shorter.
 	[Fact]
 	public void PanelsFoldAndResize()
 	{
@@ -330,7 +330,7 @@ public class MapEditorTests
 		}
 	}
 
-	// E15: every save with Ctrl+S moves the last file to MapBackup; only the 10 newest copies are kept.
+	// Every save with Ctrl+S moves the last file to MapBackup; only the 10 newest copies are kept.
 	[Fact]
 	public void SavesKeepTenBackups()
 	{
@@ -355,7 +355,7 @@ public class MapEditorTests
 		}
 	}
 
-	// E16, E19: opening a file that is not there says so in an Ok dialog; while it is open the editor paints nothing.
+	// Opening a file that is not there says so in an Ok dialog; while it is open the editor paints nothing.
 	[Fact]
 	public void OpeningAMissingFileShowsAnError()
 	{
@@ -375,7 +375,7 @@ public class MapEditorTests
 		}
 	}
 
-	// E17, E18, E19: with unsaved changes New and Quit ask first; "No" starts a new map without saving, and quits.
+	// With unsaved changes New and Quit ask first; "No" starts a new map without saving, and quits.
 	[Fact]
 	public void NewAndQuitAskBeforeDroppingChanges()
 	{
@@ -402,7 +402,7 @@ public class MapEditorTests
 		}
 	}
 
-	// E18: closing the window of a changed map is held back by the save prompt and the editor goes on; "Yes" saves to
+	// Closing the window of a changed map is held back by the save prompt and the editor goes on; "Yes" saves to
 	// its file and quits.
 	[Fact]
 	public void ClosingTheWindowSavesAndQuits()
@@ -424,7 +424,7 @@ public class MapEditorTests
 		}
 	}
 
-	// E21: the background shows the editor's reference biome: set to the desert (here with higher layers than the
+	// The background shows the editor's reference biome: set to the desert (here with higher layers than the
 	// grasslands), its layers move to the desert's heights.
 	[Fact]
 	public void BackgroundFollowsTheReferenceBiome()

@@ -7,7 +7,7 @@ using Xunit;
 
 public class MenuTests
 {
-	// M1: the logo's particles play, then the menu is loaded.
+	// The logo's particles play, then the menu is loaded.
 	[Fact]
 	public void LogoGoesToTheMenu()
 	{
@@ -19,7 +19,7 @@ public class MenuTests
 		}
 	}
 
-	// M2, M3, M7: the buttons change the title and show the save list and the option tabs.
+	// The buttons change the title and show the save list and the option tabs.
 	[Fact]
 	public void MenuButtonsShowTheirPanels()
 	{
@@ -37,7 +37,7 @@ public class MenuTests
 		}
 	}
 
-	// M5, M6: a new character is written to the first free save and the game starts with it; M3, M4: the save list
+	// A new character is written to the first free save and the game starts with it; the save list
 	// then shows it, and choosing it continues that save.
 	[Fact]
 	public void NewCharacterEntersTheGameAndIsContinuedFromTheSaveList()
@@ -64,7 +64,7 @@ public class MenuTests
 		}
 	}
 
-	// M12: the quit button closes the game.
+	// The quit button closes the game.
 	[Fact]
 	public void QuitButtonClosesTheGame()
 	{
@@ -76,7 +76,7 @@ public class MenuTests
 		}
 	}
 
-	// M8: the menu's texts come from the language table; choosing another language sets every registered text again
+	// The menu's texts come from the language table; choosing another language sets every registered text again
 	// (a key it has no text for keeps the key), and a language with no table falls back to English.
 	[Fact]
 	public void TextsFollowTheLanguage()
@@ -106,7 +106,7 @@ public class MenuTests
 		}
 	}
 
-	// M10: the crowdfunding, Facebook and Twitter buttons open their addresses (the stand-in prints them).
+	// The crowdfunding, Facebook and Twitter buttons open their addresses (the stand-in prints them).
 	[Fact]
 	public void MarketingButtonsOpenTheirAddresses()
 	{
@@ -132,7 +132,7 @@ public class MenuTests
 		}
 	}
 
-	// M11: a menu button plays the click sound, the pointer over it the hover sound (its NewSave, as the pointer-enter
+	// A menu button plays the click sound, the pointer over it the hover sound (its NewSave, as the pointer-enter
 	// event calls it); each copy goes away when it has played.
 	[Fact]
 	public void ButtonsPlayClickAndHoverSounds()

@@ -7,7 +7,7 @@ using Xunit;
 
 public class PlayerTests
 {
-	// R8, R9, R14: D walks right and the camera follows; Tab held with D runs farther in the same time; Space jumps
+	// D walks right and the camera follows; Tab held with D runs farther in the same time; Space jumps
 	// and the player lands again; a second Space in the air jumps higher than one jump.
 	[Fact]
 	public void WalksRunsAndJumps()
@@ -38,7 +38,7 @@ public class PlayerTests
 		}
 	}
 
-	// R10: S crouches on a wooden platform without falling; S held with Space drops through it to the ground below.
+	// S crouches on a wooden platform without falling; S held with Space drops through it to the ground below.
 	[Fact]
 	public void CrouchesAndDropsThroughAPlatform()
 	{
@@ -68,7 +68,7 @@ public class PlayerTests
 		}
 	}
 
-	// R11: LeftShift hops backwards from the way the player faces and spends stamina; with no stamina left it only
+	// LeftShift hops backwards from the way the player faces and spends stamina; with no stamina left it only
 	// says "No Stamina".
 	[Fact]
 	public void BackstepsAgainstTheFacingAndNeedsStamina()
@@ -98,7 +98,7 @@ public class PlayerTests
 		}
 	}
 
-	// R12: falling into a pool splashes; under water the swim controller takes over, Space strokes upwards and
+	// Falling into a pool splashes; under water the swim controller takes over, Space strokes upwards and
 	// bubbles rise from the head.
 	[Fact]
 	public void SwimsInAPool()
@@ -139,7 +139,7 @@ public class PlayerTests
 		}
 	}
 
-	// R13: walking into a one-block step climbs it; a block set inside the player pushes it out of the terrain.
+	// Walking into a one-block step climbs it; a block set inside the player pushes it out of the terrain.
 	[Fact]
 	public void StepsUpAndIsPushedOutOfTerrain()
 	{
@@ -163,7 +163,7 @@ public class PlayerTests
 		}
 	}
 
-	// R14: the mouse wheel zooms in down to the lower limit, and out up to the upper one; not over the UI.
+	// The mouse wheel zooms in down to the lower limit, and out up to the upper one; not over the UI.
 	[Fact]
 	public void WheelZoomsTheCamera()
 	{
@@ -181,7 +181,7 @@ public class PlayerTests
 		}
 	}
 
-	// R22, R47: a hit on the hurt box lowers the HP on the HUD and shows a damage number; a deadly hit kills the
+	// A hit on the hurt box lowers the HP on the HUD and shows a damage number; a deadly hit kills the
 	// player (death controller, hurt box off) and it stays dead.
 	[Fact]
 	public void HitsShowOnTheHudAndADeadlyHitKills()
@@ -211,7 +211,7 @@ public class PlayerTests
 		}
 	}
 
-	// R48, R22: hunger and thirst fall over time and the HUD follows; spent stamina comes back after the cooldown.
+	// Hunger and thirst fall over time and the HUD follows; spent stamina comes back after the cooldown.
 	[Fact]
 	public void BarsChangeOverTime()
 	{
@@ -230,7 +230,7 @@ public class PlayerTests
 		}
 	}
 
-	// R23, R25, R26, R21: F11 toggles full screen, Ctrl+F9 the FPS counter, Ctrl+F10 the extra info, Ctrl+H the whole
+	// F11 toggles full screen, Ctrl+F9 the FPS counter, Ctrl+F10 the extra info, Ctrl+H the whole
 	// UI; the hotbar shows its key labels; the pointer over the attack shows its tooltip, over a hotbar slot the item's.
 	[Fact]
 	public void HudTogglesAndKeyLabels()
@@ -265,7 +265,7 @@ public class PlayerTests
 		}
 	}
 
-	// R66, R67, R68: ` opens the console, "admin" + Return turns admin mode on; J then digs at the mouse and T
+	// The backquote key opens the console, "admin" + Return turns admin mode on; J then digs at the mouse and T
 	// pours water; F8 flies up through the air with W; F4 hides the player as a free camera and shows it again.
 	[Fact]
 	public void AdminConsoleKeysAndCheats()
@@ -314,7 +314,7 @@ public class PlayerTests
 		}
 	}
 
-	// Highest rise over the starting height of a jump with Space held (and pressed again in the air when `twice`),
+	// Highest rise over the starting height of a jump with Space held (and pressed again in the air when twice),
 	// landed again.
 	static float JumpHeight(PlayerCharacter player, bool twice)
 	{
@@ -344,7 +344,7 @@ public class PlayerTests
 		return Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
 	}
 
-	// R14: a hit on the player's hurt box shakes the camera from side to side for a moment (the hit's kick is only
+	// A hit on the player's hurt box shakes the camera from side to side for a moment (the hit's kick is only
 	// downwards); then it settles back on the player.
 	[Fact]
 	public void AHitShakesTheCameraThenItSettles()

@@ -6,7 +6,7 @@ using Xunit;
 
 public class RegionTests
 {
-	// R1-R3, R6: no save yet, so a new character is placed on a newly generated region; the chunks around it are
+	// No save yet, so a new character is placed on a newly generated region; the chunks around it are
 	// loaded and built, the player lands and stands on the ground; closing the game writes the save. No script throws.
 	[Fact]
 	public void NewSaveGeneratesTheWorldAroundThePlayerAndSavesOnQuit()

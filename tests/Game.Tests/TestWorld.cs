@@ -49,7 +49,7 @@ public sealed class TestWorld : IDisposable
 		return player;
 	}
 
-	// Makes the ground level for `half` blocks each side of the player (stone up to the block under its feet, air above).
+	// Makes the ground level for half blocks each side of the player (stone up to the block under its feet, air above).
 	public static Vector2i Flatten(PlayerCharacter player, int half)
 	{
 		Vector2i feet = Planet.Instance.GetPlanetCoordinates(player.transform.position);
@@ -67,7 +67,7 @@ public sealed class TestWorld : IDisposable
 		return feet;
 	}
 
-	// Places the item in the player's hand on the first free cell at least `from` blocks to the right of the player, as
+	// Places the item in the player's hand on the first free cell at least from blocks to the right of the player, as
 	// the player does: the mouse on the cell, a left click. Returns the cell's centre.
 	public static Vector2 Place(PlayerCharacter player, Misc misc, int from)
 	{

@@ -10,7 +10,7 @@ using Xunit;
 
 public class WorldTests
 {
-	// R2, R7: a new save places the start cave at the region's initial position, the villages, the temple, the lakes
+	// A new save places the start cave at the region's initial position, the villages, the temple, the lakes
 	// and the desert pools, none overlapping another; the cave's blocks are in the world where the player starts, and
 	// the controls window greets the new character.
 	[Fact]
@@ -43,7 +43,7 @@ public class WorldTests
 		}
 	}
 
-	// R27, R28, R3, R5, R7: with the pickaxe the player mines a floor block (left button) and a wall behind him (right
+	// With the pickaxe the player mines a floor block (left button) and a wall behind him (right
 	// button) and picks up their drops; with the block in hand the preview shows, and the blocks go in front (left) and
 	// back (right). Save and quit to the menu, play again: the edits were saved with their chunks and read back, and
 	// the controls window no longer opens.
@@ -97,7 +97,7 @@ public class WorldTests
 		}
 	}
 
-	// R58, R59, R60, R63: the admin forces rain: the weather turns rainy, the wind strong, the rain falls on the
+	// The admin forces rain: the weather turns rainy, the wind strong, the rain falls on the
 	// grasslands and lightning may strike. In the desert the player's biome is found and the rain turns to sandstorm.
 	// Rain forced off, the weather is sunny again, the wind calms and no more lightning strikes are scheduled.
 	[Fact]
@@ -132,7 +132,7 @@ public class WorldTests
 		}
 	}
 
-	// R56, R57, R4: in fast time (admin F7) the clock runs through a day: the day's light is brighter than the night's,
+	// In fast time (admin F7) the clock runs through a day: the day's light is brighter than the night's,
 	// and the light thread carries it onto the terrain: open sky gets the ambient light, deep rock stays dark. Meanwhile
 	// the game keeps the clock and the player's place in the save.
 	[Fact]
@@ -188,7 +188,7 @@ public class WorldTests
 		}
 	}
 
-	// R61, R62, R54: water poured in the air (admin T) falls and spreads on the floor with its mass kept; dirt bared
+	// Water poured in the air (admin T) falls and spreads on the floor with its mass kept; dirt bared
 	// to the sky beside grass grows grass, dirt under a block does not; creatures of the biome appear near the player
 	// and go when the player is far from them.
 	[Fact]
@@ -251,7 +251,7 @@ public class WorldTests
 		return liquid.id == LiquidID.Water ? liquid.mass : 0;
 	}
 
-	// R64, R31, R32: walking out of the cave the player's steps sound; a hoe plows the dirt under the mouse; a tree
+	// Walking out of the cave the player's steps sound; a hoe plows the dirt under the mouse; a tree
 	// planted beside him falls to the axe and its wood is picked up.
 	[Fact]
 	public void FootstepsPlowingAndChoppingATree()
@@ -436,7 +436,7 @@ public class WorldTests
 		return block.chunk && block.chunk.Loaded;
 	}
 
-	// R60: in the rain (admin F6) a lightning strike on a tree, on the first free cell over the ground of its column
+	// In the rain (admin F6) a lightning strike on a tree, on the first free cell over the ground of its column
 	// as Planet.CheckLightning picks it, flashes (the lightning light lights up and goes out again) and sets the tree
 	// on fire: its flames burn, then the burnt tree leaves its cell.
 	[Fact]
