@@ -1,5 +1,4 @@
-// Stand-in for MinMaxSliderAttribute (MinMaxSlider editor package): marks a Vector2 field as a min/max range in the
-// inspector; stores its limits.
+// Stand-in for MinMaxSliderAttribute (MinMaxSlider editor package): a marker that stores its limits.
 using UnityEngine;
 
 public class MinMaxSliderAttribute : PropertyAttribute

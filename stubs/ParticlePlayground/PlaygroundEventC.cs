@@ -1,5 +1,4 @@
-// Stand-in for ParticlePlayground.PlaygroundEventC (Particle Playground 3): an event of a particle system. Nothing
-// simulates particles, so the host or a test raises particleEvent itself.
+// Stand-in for ParticlePlayground.PlaygroundEventC (Particle Playground 3): an event the host or a test raises.
 namespace ParticlePlayground
 {
 	public delegate void OnPlaygroundParticle(PlaygroundEventParticle particle);

@@ -1,5 +1,4 @@
-// Stand-in for ParticlePlayground.PlaygroundParticlesC (Particle Playground 3): a particle system component holding
-// its settings and events; no particles are simulated or drawn.
+// Stand-in for ParticlePlayground.PlaygroundParticlesC (Particle Playground 3): stores its settings and events.
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,6 +1,4 @@
-// Stand-in for Spine.AnimationState (spine-csharp 2.x): tracks of entries on a simple timeline. An entry runs for its
-// animation's Duration (scaled by TimeScale), queued entries follow it, and the Start/End/Complete/Event callbacks fire
-// as the pre-3.5 runtime fires them. Nothing is posed or drawn.
+// Stand-in for Spine.AnimationState (spine-csharp 2.x): tracks whose entries run for their Duration and fire callbacks.
 using System.Collections.Generic;
 
 namespace Spine

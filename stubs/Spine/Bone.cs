@@ -1,6 +1,4 @@
-// Stand-in for Spine.Bone (spine-csharp 2.x): a named bone holding the values set on it. The game's runtime exposes
-// the local rotation as a public field. Nothing is posed and bones have no parents here: the world position stays at
-// the skeleton's origin and the world rotation is the bone's own rotation.
+// Stand-in for Spine.Bone (spine-csharp 2.x): a named bone without parent that holds the values set on it.
 namespace Spine
 {
 	public class Bone

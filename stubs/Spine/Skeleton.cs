@@ -1,5 +1,4 @@
-// Stand-in for Spine.Skeleton (spine-csharp 2.x): the posed instance of a SkeletonData. Bones and slots are made on
-// first use by name and hold what is set on them; nothing is drawn.
+// Stand-in for Spine.Skeleton (spine-csharp 2.x): bones and slots made on first use by name; nothing is drawn.
 using System.Collections.Generic;
 
 namespace Spine

@@ -1,5 +1,4 @@
-// Stand-in for SkeletonAnimation (spine-unity 2.x, global namespace): a SkeletonRenderer whose AnimationState runs
-// each frame on game time, then hands the skeleton to UpdateLocal. Nothing is drawn.
+// Stand-in for SkeletonAnimation (spine-unity 2.x, global namespace): runs its AnimationState each frame.
 using UnityEngine;
 
 public class SkeletonAnimation : SkeletonRenderer

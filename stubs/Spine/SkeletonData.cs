@@ -1,6 +1,4 @@
-// Stand-in for Spine.SkeletonData (spine-csharp 2.x): the setup data of a skeleton. Slots, skins and animations are
-// made on first use by name (an animation lasts 1 s unless the host sets its Duration); the host may key events into
-// an animation with AddEvent.
+// Stand-in for Spine.SkeletonData (spine-csharp 2.x): slots, skins and animations made on first use by name.
 using System.Collections.Generic;
 
 namespace Spine

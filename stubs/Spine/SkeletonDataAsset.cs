@@ -1,5 +1,4 @@
-// Stand-in for SkeletonDataAsset (spine-unity 2.x, global namespace): the asset holding a skeleton's setup data,
-// kept in memory (one SkeletonData per asset) instead of read from exported files.
+// Stand-in for SkeletonDataAsset (spine-unity 2.x, global namespace): one SkeletonData kept in memory.
 using Spine;
 using UnityEngine;
 

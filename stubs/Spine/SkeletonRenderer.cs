@@ -1,5 +1,4 @@
-// Stand-in for SkeletonRenderer (spine-unity 2.x, global namespace): owns the Skeleton made from skeletonDataAsset
-// (or from data of its own when no asset is set). Nothing is drawn.
+// Stand-in for SkeletonRenderer (spine-unity 2.x, global namespace): owns the Skeleton; nothing is drawn.
 using Spine;
 using UnityEngine;
 

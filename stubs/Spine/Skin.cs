@@ -1,5 +1,4 @@
-// Stand-in for Spine.Skin (spine-csharp 2.x): attachments by slot index and name. The game's runtime adds a
-// constructor that starts from a copy of another skin.
+// Stand-in for Spine.Skin (spine-csharp 2.x): attachments by slot index and name.
 using System.Collections.Generic;
 
 namespace Spine

@@ -1,5 +1,4 @@
-// Stand-in for SpineAttachment (spine-unity 2.x, global namespace): inspector attribute naming attachment fields;
-// stores its arguments.
+// Stand-in for SpineAttachment (spine-unity 2.x, global namespace): inspector attribute; stores its arguments.
 using UnityEngine;
 
 public class SpineAttachment : PropertyAttribute

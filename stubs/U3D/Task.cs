@@ -1,5 +1,4 @@
-// Stand-in for U3D.Threading.Tasks.Task: hands the work to System.Threading.Tasks on a dedicated background thread
-// (the game's tasks are long-running loops).
+// Stand-in for U3D.Threading.Tasks.Task: runs the work as a long-running System.Threading.Tasks task.
 using System;
 using System.Threading.Tasks;
 

@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.Application: the data folder (set by the host), Quit (OnApplicationQuit, then the host's
-// loop ends unless a script calls CancelQuit), OpenURL only prints the address.
+// Stand-in for UnityEngine.Application: the data folder set by the host, Quit, OpenURL prints the address.
 using System;
 using System.IO;
 

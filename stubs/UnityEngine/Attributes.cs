@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine's inspector and editor attributes: markers only, nothing reads them headless.
-// Written with System.Attribute explicitly: the game has its own enum named Attribute.
+// Stand-in for UnityEngine's inspector and editor attributes: markers only.
 namespace UnityEngine
 {
 	// Base of the attributes that change how a field shows in the inspector.

@@ -1,6 +1,4 @@
-// Stand-in for UnityEngine.AudioSource and UnityEngine.AudioClip: nothing is heard, but a source keeps its settings
-// and knows whether it plays: from Play/PlayDelayed until Stop, and for a sound that does not loop, until its clip's
-// length has passed in game time (at once without a clip).
+// Stand-in for UnityEngine.AudioSource and AudioClip: nothing is heard; a source keeps its settings and play state.
 namespace UnityEngine
 {
 	public sealed class AudioClip : Object

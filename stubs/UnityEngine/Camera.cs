@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.Camera: an orthographic camera over the whole screen; real screen/viewport/world maths
-// from its transform, orthographicSize and Screen.width/height. Nothing is drawn.
+// Stand-in for UnityEngine.Camera: an orthographic camera with real screen/viewport/world maths; nothing is drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine

@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.Collider2D: a 2D shape (a box: BoxCollider2D) that rays hit and triggers overlap;
-// its world geometry is kept by Physics2D.
+// Stand-in for UnityEngine.Collider2D: a 2D shape that rays hit and triggers overlap, kept by Physics2D.
 using System;
 using System.Collections.Generic;
 

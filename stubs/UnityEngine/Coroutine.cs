@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.Coroutine: a running routine of a MonoBehaviour (nested IEnumerators on a stack);
-// yielding it waits until it has finished.
+// Stand-in for UnityEngine.Coroutine: a running routine of a MonoBehaviour (nested IEnumerators on a stack).
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,4 @@
-// Host-facing frame runner of the Unity stand-in (Unity's player loop): the live objects, message dispatch by name
-// (private methods too, the most-derived override once), Start before the first Update, fixed steps, coroutines,
-// InvokeRepeating, Destroy at the end of the frame, scene loads. Frame() runs one frame; Reset() gives a fresh world.
+// Host-facing frame runner of the Unity stand-in (Unity's player loop): Frame() runs one frame, Reset() a fresh world.
 using System;
 using System.Collections;
 using System.Collections.Generic;

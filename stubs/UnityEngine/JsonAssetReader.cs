@@ -1,7 +1,4 @@
 // Part of the Unity stand-in's Resources.Load: fills a new object from a JSON data file by Unity's serialization rules.
-// Public and [SerializeField] fields by name; nested [Serializable] classes/structs, arrays, List<T>; enums by name or
-// number; UnityEngine.Object references by a name registered with Resources.Register, or inline as a JSON object
-// (ScriptableObjects); "$type": "ClassName" picks a subclass. OnAfterDeserialize runs on every filled receiver.
 using System;
 using System.Collections;
 using System.Collections.Generic;

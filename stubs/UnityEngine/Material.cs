@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.Material and UnityEngine.Texture: a material only keeps the colour, floats and textures
-// set on it, so that what the game reads back (GetFloat in the day/night blend) is what it wrote. Nothing is drawn.
+// Stand-in for UnityEngine.Material and UnityEngine.Texture: a material keeps the colour, floats and textures set on it.
 using System.Collections.Generic;
 
 namespace UnityEngine

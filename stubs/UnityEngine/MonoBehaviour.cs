@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.MonoBehaviour: the base of the game's scripts; messages are found by name (EngineLoop),
-// coroutines, InvokeRepeating by method name, print.
+// Stand-in for UnityEngine.MonoBehaviour: the base of the game's scripts, with coroutines and InvokeRepeating.
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
@@ -48,7 +47,7 @@ namespace UnityEngine
 			coroutines.Clear();
 		}
 
-		// Calls the named method (private ones too) after `time` seconds, then every `repeatRate` seconds.
+		// Calls the named method (private ones too) after time seconds, then every repeatRate seconds.
 		public void InvokeRepeating(string methodName, float time, float repeatRate)
 		{
 			MethodInfo m = EngineLoop.FindMessage(GetType(), methodName);

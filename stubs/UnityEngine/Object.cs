@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.Object: name, Unity's null semantics (a destroyed object equals null and is false),
-// Instantiate (deep copy of a GameObject tree), Destroy (end of frame), DontDestroyOnLoad, FindObjectOfType(s).
+// Stand-in for UnityEngine.Object: name, Unity's null semantics, Instantiate, Destroy and FindObjectOfType(s).
 using System;
 using System.Collections.Generic;
 

@@ -1,7 +1,4 @@
 // Part of the Unity stand-in's Object.Instantiate: a deep copy of a GameObject tree by Unity's serialization rules.
-// New component instances (constructors run), then serialized fields copied (public or [SerializeField], not static,
-// const or [NonSerialized]); references into the copied tree re-pointed to the copies; [Serializable] classes, arrays
-// and lists copied deeply. The stand-in's own components (renderers, colliders...) keep all their data fields.
 using System;
 using System.Collections;
 using System.Collections.Generic;

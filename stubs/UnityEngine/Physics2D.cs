@@ -1,7 +1,4 @@
-// Stand-in for UnityEngine.Physics2D: ray casts against enabled box colliders on the asked layers, and the fixed
-// step: Rigidbody2D integration under gravity (stopped by solid colliders, OnCollisionEnter2D/Stay2D) and
-// OnTriggerEnter2D/Exit2D when a trigger starts/stops overlapping another collider. Colliders sit in a uniform grid;
-// only colliders whose transform, state or shape changed are looked at again.
+// Stand-in for UnityEngine.Physics2D: ray casts against box colliders, bodies under gravity and trigger messages.
 using System;
 using System.Collections.Generic;
 
@@ -43,7 +40,7 @@ namespace UnityEngine
 			return Cast(origin, direction, distance, layerMask, false).ToArray();
 		}
 
-		// Hits sorted by distance (only the nearest when `nearest`). A ray that starts inside a collider hits it at
+		// Hits sorted by distance (only the nearest one when nearest is set). A ray that starts inside a collider hits it at
 		// distance 0; a zero-length ray finds the collider containing the origin.
 		static List<RaycastHit2D> Cast(Vector2 origin, Vector2 direction, float distance, int layerMask, bool nearest)
 		{

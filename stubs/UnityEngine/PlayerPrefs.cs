@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.PlayerPrefs: keys and values kept in "PlayerPrefs.txt" beside the data folder
-// (Application.dataPath/../PlayerPrefs.txt), written on every change; thread-safe.
+// Stand-in for UnityEngine.PlayerPrefs: keys and values kept in PlayerPrefs.txt beside the data folder.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;

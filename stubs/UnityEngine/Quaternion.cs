@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.Quaternion: a unit quaternion rotation with Unity's Euler convention
-// (degrees, applied z, then x, then y) and real rotation of vectors.
+// Stand-in for UnityEngine.Quaternion: a unit quaternion rotation with Unity's Euler convention.
 using System;
 
 namespace UnityEngine

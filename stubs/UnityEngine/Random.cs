@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.Random: one global seedable xorshift128 generator, safe to call from any thread,
-// whose state can be saved and restored as an opaque Random.State.
+// Stand-in for UnityEngine.Random: one global seedable generator, safe to call from any thread.
 using System;
 
 namespace UnityEngine

@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.Renderer, SpriteRenderer, MeshRenderer and LineRenderer: they keep what is set on them
-// (enabled, materials, sprite, colour, line points); nothing is drawn.
+// Stand-in for UnityEngine.Renderer, SpriteRenderer, MeshRenderer and LineRenderer: they keep what is set on them.
 using System.Collections.Generic;
 
 namespace UnityEngine

@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.Resources: Load reads <dataPath>/Resources/<path>.json into a new instance of the asked
-// type (JsonAssetReader), or returns an object the host registered under that name; null when there is neither.
+// Stand-in for UnityEngine.Resources: Load reads <dataPath>/Resources/<path>.json or an object the host registered.
 using System;
 using System.Collections.Generic;
 using System.IO;

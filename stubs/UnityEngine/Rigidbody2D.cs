@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.Rigidbody2D: a body moved by Physics2D in the fixed step (gravity, forces, velocity),
-// stopped by solid colliders; kinematic bodies only follow their velocity.
+// Stand-in for UnityEngine.Rigidbody2D: a body moved by Physics2D in the fixed step.
 using System;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.Sprite: art is absent, so a sprite is a blank placeholder whose bounds are a 1x1 square
-// around its pivot (the size the background tiling reads).
+// Stand-in for UnityEngine.Sprite: a blank placeholder whose bounds are a 1x1 square around its pivot.
 namespace UnityEngine
 {
 	public sealed class Sprite : Object

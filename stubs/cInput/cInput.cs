@@ -1,8 +1,4 @@
 // Stand-in for cInput (the cInput 2 input manager): an action map over UnityEngine.Input.
-// Key names are KeyCode names ("Mouse0"/"Mouse1" are the mouse buttons) plus "Mouse Wheel Up"/"Mouse Wheel Down";
-// null or "" is no key. An action bound with a modifier (one registered by AddModifier) fires only while that
-// modifier is held; an action bound without one fires whatever modifiers are held.
-// Axes ease toward -1/0/1 by sensitivity (key held) and gravity (released) per second of game time, with a deadzone.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

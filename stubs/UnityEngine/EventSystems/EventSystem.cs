@@ -1,6 +1,4 @@
-// Stand-in for UnityEngine.EventSystems.UIBehaviour and EventSystem: the event system keeps which object is selected;
-// nothing is laid out, so the pointer is over the UI object the host puts it on, and a UI raycast finds that object and
-// what lies on it (its children). The host delivers the pointer events itself.
+// Stand-in for UnityEngine.EventSystems.UIBehaviour and EventSystem: selection, and a UI raycast at the hovered object.
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.Events.UnityAction, UnityEventBase and UnityEvent: a list of listeners called by Invoke
-// (the host invokes a Button's onClick for a click).
+// Stand-in for UnityEngine.Events.UnityAction, UnityEventBase and UnityEvent: listeners called by Invoke.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events

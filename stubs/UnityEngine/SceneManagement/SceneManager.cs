@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.SceneManagement.SceneManager: scenes are builders the host registers by name. A load
-// (at the end of the frame) destroys every object that is not DontDestroyOnLoad, then runs the scene's builder.
+// Stand-in for UnityEngine.SceneManagement.SceneManager: scenes are builders the host registers by name.
 using System;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.UI.Button, InputField and Scrollbar: a button calls its onClick listeners when clicked
-// (the host clicks it), an input field keeps its text and selects itself when clicked, a scrollbar keeps its value.
+// Stand-in for UnityEngine.UI.Button, InputField and Scrollbar: they keep their state; the host clicks buttons.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 

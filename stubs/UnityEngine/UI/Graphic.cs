@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.UI.Graphic, Text and Image: they keep their colour, text and sprite; nothing is drawn
-// (the host's "screen" command prints the texts).
+// Stand-in for UnityEngine.UI.Graphic, Text and Image: they keep their colour, text and sprite; nothing is drawn.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI

@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.UI.Selectable and ColorBlock: a UI control that can be selected. It keeps its colours and
-// whether it is interactable, and finds its up/down neighbour among the enabled selectables by position.
+// Stand-in for UnityEngine.UI.Selectable and ColorBlock: a UI control that can be selected.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
