@@ -227,7 +227,7 @@ public static partial class Creatures
 		hands.hoe = Tool("plow", 0.6f, 0.25f, 0.3f);
 	}
 
-	// A swing: stamina at its start, the hit box on from `on` to `off` seconds.
+	// A swing: stamina at its start, the hit box on between the times on and off (seconds).
 	static ActionInfo Attack(string animation, float time, int stamina, int hitbox, float on, float off, HitPower power, SFX sound)
 	{
 		return new ActionInfo

@@ -1,5 +1,5 @@
 // Host side: names a pick of the editor's lists after what it holds (Pick<item id>, Liquid<liquid id>, Entity<entity id>),
-// so that the input line `click NAME` finds it, as a user finds it by its icon.
+// so that the input line "click NAME" finds it, as a user finds it by its icon.
 using MapEditor;
 using UnityEngine;
 
