@@ -899,6 +899,15 @@ public class Chunk : MonoBehaviour {
     #endregion
 
     #region World items
+    // The world items grow as the game time goes on; from the end, as an item that grows goes to the end of the list
+    private void Update() {
+        if (InMapEditor)
+            return;
+        for (int i = items.Count - 1; i >= 0; i--) {
+            items[i].GrowCheck();
+        }
+    }
+
     public WorldItem SetItem(int x, int y, Misc item, bool checkMarking = true, SideDirection side = SideDirection.Left, bool placedByPlayer = true, bool markToSave = true, bool checkLiquid = true) {
         if (item == null || item.prefab == null)
             return null;

@@ -30,6 +30,8 @@ public class Misc : Item
     public List<Drop> drops = new List<Drop>();
     public Misc changeOnFire;
     public List<ItemToGrow> itemsToGrow = new List<ItemToGrow>();
+    // Game seconds before it turns into itemsToGrow[0]
+    public float growTime;
 
     public override Item Copy()
     {
@@ -59,5 +61,6 @@ public class Misc : Item
         misc.drops = drops;
         misc.changeOnFire = changeOnFire;
         misc.itemsToGrow = itemsToGrow;
+        misc.growTime = growTime;
     }
 }

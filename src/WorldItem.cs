@@ -21,10 +21,13 @@ public class WorldItem : MonoBehaviour
     private float damage;
     // Index of the needed set of misc.neededBlocks the item stands on, -1 when none
     private int neededSet = -1;
+    // Game time the item was placed or grew into this stage
+    private double plantTime;
 
     private IInteractable[] interactables;
     private ICustomData[] customData;
     private ICustomActivation activation;
+    private ICustomGrow customGrow;
     private IFlammable flammable;
     private ObjectParticleActivator[] activators;
 
@@ -60,6 +63,7 @@ public class WorldItem : MonoBehaviour
         interactables = GetComponents<IInteractable>();
         customData = GetComponents<ICustomData>();
         activation = GetComponent<ICustomActivation>();
+        customGrow = GetComponent<ICustomGrow>();
         flammable = GetComponent<IFlammable>();
         activators = GetComponentsInChildren<ObjectParticleActivator>();
 
@@ -70,6 +74,7 @@ public class WorldItem : MonoBehaviour
 
         neededSet = chunk.CheckNeededBlocks(misc.neededBlocks, x, y);
         SetIndestructibleBlocks(true);
+        plantTime = SceneDefinitions.Instance.inMapEditor ? 0 : GameManager.Instance.CurrentTime;
 
         if (active)
         {
@@ -190,6 +195,21 @@ public class WorldItem : MonoBehaviour
         return true;
     }
 
+    // ICustomGrow items have their own check; the others turn into their next stage after the Misc's growTime,
+    // when the cells it needs are free
+    public void GrowCheck()
+    {
+        if (customGrow != null)
+        {
+            customGrow.GrowCheck();
+        }
+        else if (misc.itemsToGrow.Count > 0 && GameManager.Instance.TimeDifference(plantTime) >= misc.growTime
+            && chunk.CheckMarkedBlocks(misc.itemsToGrow[0].misc.markedBlocks, x, y, this))
+        {
+            ChangeItem(misc.itemsToGrow[0].misc, false, true);
+        }
+    }
+
     // Replaces this item by another Misc in the same place (e.g. the burnt tree)
     public void ChangeItem(Misc newMisc, bool generatePickup, bool destroy)
     {
@@ -279,13 +299,17 @@ public class WorldItem : MonoBehaviour
         }
     }
 
-    // Map files and chunk saves: misc id, side, active, then the components' data. No position (the caller keeps it).
-    // Uses only what Init cached, so a chunk may save from its worker thread.
+    // Map files and chunk saves: misc id, side, active, the plant time of items that grow, then the components' data.
+    // No position (the caller keeps it). Uses only what Init cached, so a chunk may save from its worker thread.
     public void SaveToStream(BinaryWriter writer)
     {
         writer.Write((ushort)misc.id);
         writer.Write((byte)side);
         writer.Write(active);
+        if (misc.itemsToGrow.Count > 0)
+        {
+            writer.Write(plantTime);
+        }
         for (int i = 0; i < customData.Length; i++)
         {
             customData[i].SaveToStream(writer);
@@ -319,6 +343,10 @@ public class WorldItem : MonoBehaviour
         else
         {
             worldItem.Disable(false);
+        }
+        if (misc.itemsToGrow.Count > 0)
+        {
+            worldItem.plantTime = reader.ReadDouble();
         }
         for (int i = 0; i < worldItem.customData.Length; i++)
         {

@@ -64,9 +64,12 @@ public static class Assets
 		Resources.Register("CraftingTablePrefab", CraftingTablePrefab());
 		Resources.Register("TorchPrefab", TorchPrefab());
 		Resources.Register("CityMonumentPrefab", WorldItemPrefab("CityMonument", null, typeof(CityMonument)));
-		Resources.Register("TreePrefab", TreePrefab("Tree"));
-		Resources.Register("AppleTreePrefab", TreePrefab("AppleTree", typeof(FruitTree)));
-		Resources.Register("BareAppleTreePrefab", TreePrefab("BareAppleTree"));
+		Resources.Register("TreeSproutPrefab", TreePrefab("TreeSprout", 0));
+		Resources.Register("YoungTreePrefab", TreePrefab("YoungTree", 1));
+		Resources.Register("TreePrefab", TreePrefab("Tree", 2));
+		Resources.Register("AppleTreePrefab", TreePrefab("AppleTree", 2, typeof(FruitTree)));
+		Resources.Register("BareAppleTreePrefab", TreePrefab("BareAppleTree", 2));
+		Resources.Register("FlowerPrefab", WorldItemPrefab("Flower", null, typeof(SkeletonAnimation), typeof(Flower)));
 
 		LoadDatabases();
 	}
@@ -322,14 +325,17 @@ public static class Assets
 		activator.lights = new List<IndependentLight> { flame.GetComponent<IndependentLight>() };
 	}
 
-	// A tree three cells high: falls (Rigidbody2D and two colliders, off while it stands) and drops its Misc's drops
-	static GameObject TreePrefab(string name, params System.Type[] components)
+	// A tree of the growth stage (its Misc's cells, up to three high): falls (Rigidbody2D and two colliders, off while
+	// it stands), drops its Misc's drops and sways in the wind (SpineBridgeTree)
+	static GameObject TreePrefab(string name, int stage, params System.Type[] components)
 	{
-		System.Type[] all = new System.Type[components.Length + 3];
+		System.Type[] all = new System.Type[components.Length + 5];
 		all[0] = typeof(MeshRenderer);
 		all[1] = typeof(Rigidbody2D);
 		all[2] = typeof(TreeItem);
-		components.CopyTo(all, 3);
+		all[3] = typeof(SkeletonAnimation);
+		all[4] = typeof(SpineBridgeTree);
+		components.CopyTo(all, 5);
 		GameObject go = WorldItemPrefab(name, t =>
 		{
 			BoxCollider2D trunk = t.AddComponent<BoxCollider2D>();
@@ -345,6 +351,8 @@ public static class Assets
 		go.GetComponent<Rigidbody2D>().isKinematic = true;
 		TreeItem tree = go.GetComponent<TreeItem>();
 		tree.worldItem = go.GetComponent<WorldItem>();
+		typeof(TreeItem).GetField("growthStage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(tree, stage);
+		go.GetComponent<SpineBridgeTree>().tree = tree;
 		tree.dustPrefab = Build.Prefab(name + "Dust", d => d.GetComponent<DelayDestroy>().destroyDelay = 1f, typeof(DelayDestroy));
 		tree.smallFirePrefab = Fire;
 		tree.bigFirePrefab = Fire;

@@ -466,4 +466,51 @@ public class WorldTests
 			Assert.True(world.RunUntil(() => !region.GetRegisteredBlock(cell.chunk, cell.x, cell.y).worldItem), "the burnt tree stayed");
 		}
 	}
+
+	// R69, R37, R59: a harvested apple tree and a young tree planted beside a flower grow on across a save: after the
+	// rest of their time (admin F7) the bare tree bears apples again and the young tree is grown, while the apple tree
+	// (ICustomGrow) stays; rain (admin F6) brings the strong wind to the trees' and the flower's animations.
+	[Fact]
+	public void TreesGrowOnAcrossASaveAndSwayInTheWind()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			PlayerCharacter player = world.StartGame();
+			Runner.Execute("click ControlsClose");
+			TestWorld.Flatten(player, 8);
+			Vector2[] cells = new Vector2[3];
+			int[] ids = { 5206, 5209, 5210 };
+			for (int i = 0; i < 3; i++)
+			{
+				MenuManager.Instance.Inventory.AddItem(ItemFactory.CreateFromID(ids[i]), 1);
+				Runner.Execute("key Alpha" + (Slot(MenuManager.Instance.Inventory, ids[i]) + 1));
+				cells[i] = TestWorld.Place(player, (Misc)ItemDatabase.Instance.items[ids[i]], 2 + i);
+			}
+			Runner.Execute("mouse " + cells[0].x + " " + cells[0].y);
+			Runner.Execute("key E");
+			Admin();
+			Runner.Execute("key F7");
+			double harvest = GameManager.Instance.CurrentTime;
+			Assert.True(world.RunUntil(() => GameManager.Instance.CurrentTime > harvest + 400));
+			Assert.Equal(new[] { 5207, 5209 }, cells.Take(2).Select(c => TestWorld.WorldItemAt(c).misc.id));
+			Runner.Run(new StringReader("quit"));
+
+			world.Start("Region");
+			Assert.True(world.RunUntil(() => GameManager.isActive && cells.All(c => Loaded(Planet.Instance.GetPlanetCoordinates(c)) && TestWorld.WorldItemAt(c))));
+			double start = GameManager.Instance.CurrentTime;
+			Admin();
+			Runner.Execute("key F7");
+			Assert.True(world.RunUntil(() => TestWorld.WorldItemAt(cells[0]).misc.id == 5206 && TestWorld.WorldItemAt(cells[1]).misc.id == 5205), "no growth");
+			Assert.True(GameManager.Instance.CurrentTime - start < 600, "the growth started again");
+			Assert.Equal(2, TestWorld.WorldItemAt(cells[1]).GetComponent<TreeItem>().GrowthStage);
+
+			Runner.Execute("key F6");
+			Assert.True(world.RunUntil(() => GameManager.Instance.Wind == WindForce.Strong), "no strong wind");
+			Runner.Execute("frames 2");
+			SkeletonAnimation[] skeletons = cells.Select(c => TestWorld.WorldItemAt(c).GetComponent<SkeletonAnimation>()).ToArray();
+			Assert.All(skeletons.Take(2), s => Assert.Contains("strongwind2", s.state.GetCurrent(0).Animation.Name));
+			Assert.True(skeletons[2].state.GetCurrent(0).TimeScale >= 0.8f);
+			Assert.Equal(5206, TestWorld.WorldItemAt(cells[0]).misc.id);
+		}
+	}
 }
