@@ -760,7 +760,7 @@ public class Chunk : MonoBehaviour {
 
         Block block = GetBlockItem((ushort)id);
         if (block != null && block.putSound && !InMapEditor && AudioManager.Instance)
-            AudioManager.Instance.Spawn(block.putSound, null, CellCenter(x, y)).Play();
+            AudioManager.Instance.Spawn(block.putSound, CellCenter(x, y)).Play();
         return true;
     }
 
@@ -862,7 +862,7 @@ public class Chunk : MonoBehaviour {
         if (block.hitParticles && ParticleManager.isActive)
             ParticleManager.Instance.Spawn(block.hitParticles, position).Emit();
         if (block.hitSound && AudioManager.Instance)
-            AudioManager.Instance.Spawn(block.hitSound, null, position).Play();
+            AudioManager.Instance.Spawn(block.hitSound, position).Play();
     }
 
     // Damage from a tool: to the world item registered in the cell or to the block (with a crack)
@@ -897,6 +897,15 @@ public class Chunk : MonoBehaviour {
     #endregion
 
     #region World items
+    // The world items grow as the game time goes on; from the end, as an item that grows goes to the end of the list
+    private void Update() {
+        if (InMapEditor)
+            return;
+        for (int i = items.Count - 1; i >= 0; i--) {
+            items[i].GrowCheck();
+        }
+    }
+
     public WorldItem SetItem(int x, int y, Misc item, bool checkMarking = true, SideDirection side = SideDirection.Left, bool placedByPlayer = true, bool markToSave = true, bool checkLiquid = true) {
         if (item == null || item.prefab == null)
             return null;
