@@ -1,3 +1,4 @@
+using System.Collections;
 using System.IO;
 using UnityEngine;
 using EntityManager;
@@ -19,6 +20,9 @@ public class PlayerCharacter : MonoBehaviour
     /// </summary>
     [HideInInspector] public bool firstTime;
 
+    // Seconds the dead character lies before it comes back at the spawn point
+    public float respawnDelay = 3f;
+
     private Entity entity;
     private bool visible = true;
 
@@ -33,6 +37,7 @@ public class PlayerCharacter : MonoBehaviour
     public void Init()
     {
         entity = GetComponent<Entity>();
+        entity.Death += OnDeath;
         spineChar = GetComponentInChildren<SpineCharacter>();
 
         // The character of the inventory window
@@ -53,9 +58,28 @@ public class PlayerCharacter : MonoBehaviour
     {
         if (firstTime)
         {
-            Vector2i spawn = SpawnPoint();
-            transform.position = new Vector3(spawn.x * 0.5f + 0.25f, spawn.y * 0.5f, transform.position.z);
+            ToSpawnPoint();
         }
+    }
+
+    private void ToSpawnPoint()
+    {
+        Vector2i spawn = SpawnPoint();
+        transform.position = new Vector3(spawn.x * 0.5f + 0.25f, spawn.y * 0.5f, transform.position.z);
+    }
+
+    private void OnDeath(object sender, DamageInfoEventArgs args)
+    {
+        StartCoroutine(Respawn());
+    }
+
+    // Back at the spawn point with full bars (Entity.Reset), a while after dying
+    private IEnumerator Respawn()
+    {
+        yield return new WaitForSeconds(respawnDelay);
+        ToSpawnPoint();
+        entity.Velocity = Vector2.zero;
+        entity.Reset();
     }
 
     // The spawner block of the map placed at the initial position, or that position itself.

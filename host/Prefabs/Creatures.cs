@@ -189,7 +189,7 @@ public static partial class Creatures
 		return damage;
 	}
 
-	// Mobs fade out (_Blend of the skeleton's materials) and are destroyed; the player stays (no respawn in src).
+	// Mobs fade out (_Blend of the skeleton's materials) and are destroyed; the player stays and respawns (PlayerCharacter).
 	static DeathController Death(GameObject go, MeshRenderer renderer, SFX sound, bool destroy)
 	{
 		DeathController death = go.AddComponent<DeathController>();

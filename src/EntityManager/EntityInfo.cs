@@ -100,7 +100,8 @@ namespace EntityManager
                 }
             }
 
-            if (hpRegen > 0f || healingAmount > 0f)
+            // the dead do not heal
+            if ((hpRegen > 0f || healingAmount > 0f) && currentHp > 0f)
             {
                 if (currentHp < hp)
                 {

@@ -190,14 +190,17 @@ public class PlayerTests
 	}
 
 	// R22, R47: a hit on the hurt box lowers the HP on the HUD and shows a damage number; a deadly hit kills the
-	// player (death controller, hurt box off) and it stays dead.
+	// player (death controller, hurt box off, no healing while dead); after a while it is back at the spawn point with
+	// full HP.
 	[Fact]
-	public void HitsShowOnTheHudAndADeadlyHitKills()
+	public void HitsShowOnTheHudAndADeadlyHitKillsTillTheRespawn()
 	{
 		using (TestWorld world = new TestWorld())
 		{
 			PlayerCharacter player = world.StartGame();
-			Runner.Execute("frames 60");
+			float spawnX = player.transform.position.x;
+			Runner.Execute("key D 60");
+			Assert.True(player.transform.position.x - spawnX > 1f);
 			EntityInfo info = player.Entity.EntityInfo;
 			HurtBox hurtBox = player.GetComponentInChildren<HurtBox>();
 			UnityEngine.UI.Text hp = Runner.Find<UnityEngine.UI.Text>("HP");
@@ -215,7 +218,14 @@ public class PlayerTests
 			Assert.False(hurtBox.gameObject.activeSelf);
 			Runner.Execute("key D 30");
 			Assert.True(player.Entity.ActiveController is DeathController);
+			Assert.Equal(0f, info.HpPercentage);
 			Assert.Equal("0 / " + info.MaxHp, hp.text);
+
+			Assert.True(world.RunUntil(() => info.CurrentHp == info.MaxHp, 10), "no respawn");
+			Assert.Equal(spawnX, player.transform.position.x, 1);
+			Assert.True(hurtBox.gameObject.activeSelf);
+			Assert.Equal(info.MaxHp + " / " + info.MaxHp, hp.text);
+			Assert.True(world.RunUntil(() => player.Entity.Grounded && player.Entity.ActiveController is GroundController, 10), "not standing after the respawn");
 		}
 	}
 
