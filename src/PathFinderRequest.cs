@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 
 // A path asked of the path-finder thread (GameManager): DoRequest queues it, the thread fills `path` (cells from start
-// to end, null when there is none) and sets isDone. A fresh request counts as done, so a new one may be made at once.
+// to end, null when there is none, and until then) and sets isDone. A fresh request counts as done, so a new one may
+// be made at once.
 public class PathFinderRequest
 {
     public Vector2i start;
@@ -24,6 +25,8 @@ public class PathFinderRequest
         this.height = height;
         this.maxJump = maxJump;
         this.groundTarget = groundTarget;
+        // the old path is not followed while the new one is found
+        path = null;
         isDone = false;
         GameManager.Instance.PathFinderRequestEnqueue(this);
     }

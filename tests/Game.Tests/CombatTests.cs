@@ -104,6 +104,38 @@ public class CombatTests
 		}
 	}
 
+	// R51: two villagers hurt by the player chase him for half a minute while he runs (Tab) to and fro over the uneven
+	// ground, dying and coming back on the way; each of his moves asks them for a new path, and none is followed past
+	// its end (which threw about every ten seconds).
+	[Fact]
+	public void AngryVillagersChaseThePlayerOnFreshPaths()
+	{
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(TextWriter.Synchronized(log));
+		try
+		{
+			using (TestWorld world = new TestWorld())
+			{
+				PlayerCharacter player = world.StartGame();
+				Entity[] villagers = { Spawn(1, player, 5f), Spawn(1, player, -5f) };
+				Runner.Execute("frames 40");
+				foreach (Entity villager in villagers)
+					villager.GetComponentInChildren<HurtBox>().Hit(DamageInfoFactory.Create(1, 1, DamageType.Physical, player.Entity, HitPower.Weak, null));
+				Input.SetKey(KeyCode.Tab, true);
+				for (int i = 0; i < 15; i++)
+					Runner.Execute(i % 2 == 0 ? "key D 120" : "key A 120");
+				Input.SetKey(KeyCode.Tab, false);
+			}
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		Assert.DoesNotContain("pathindex", log.ToString());
+		Assert.DoesNotContain("Exception:", log.ToString());
+	}
+
 	// R53: a bear that has the player in sight turns aggressive, comes at him and strikes.
 	[Fact]
 	public void BearAttacksThePlayerOnSight()
