@@ -105,8 +105,8 @@ public class CombatTests
 	}
 
 	// R51: two villagers hurt by the player chase him for half a minute while he runs (Tab) to and fro over the uneven
-	// ground, dying and coming back on the way; each of his moves asks them for a new path, and none is followed past
-	// its end (which threw about every ten seconds).
+	// ground; each of his moves asks them for a new path, and none is followed past its end (that threw about every ten
+	// seconds).
 	[Fact]
 	public void AngryVillagersChaseThePlayerOnFreshPaths()
 	{
