@@ -274,6 +274,7 @@ public class Chunk : MonoBehaviour {
     /// <summary> Frees the chunk when it leaves the active area: stores the items, hides it and saves it if it changed </summary>
     public void Free() {
         UnloadItems(true);
+        UnloadEntities();
         DestroyEditorEntities();
 
         if (crack != null && crack.chunk == this)
@@ -408,17 +409,22 @@ public class Chunk : MonoBehaviour {
                 }
             }
 
-            List<CellRecord> records = new List<CellRecord>();
-            int count = reader.ReadUInt16();
-            for (int i = 0; i < count; i++) {
-                int x = reader.ReadByte();
-                int y = reader.ReadByte();
-                int length = reader.ReadInt32();
-                records.Add(new CellRecord(x, y, reader.ReadBytes(length)));
-            }
-            itemRecords = records;
+            itemRecords = ReadRecords(reader);
+            entityRecords = ReadRecords(reader);
         }
         return true;
+    }
+
+    private static List<CellRecord> ReadRecords(BinaryReader reader) {
+        List<CellRecord> records = new List<CellRecord>();
+        int count = reader.ReadUInt16();
+        for (int i = 0; i < count; i++) {
+            int x = reader.ReadByte();
+            int y = reader.ReadByte();
+            int length = reader.ReadInt32();
+            records.Add(new CellRecord(x, y, reader.ReadBytes(length)));
+        }
+        return records;
     }
 
     /// <summary> Chunk data for the zone file (runs on the saving thread) </summary>
@@ -428,6 +434,7 @@ public class Chunk : MonoBehaviour {
 
         // Fixed references: the main thread swaps the lists, never modifies them
         List<CellRecord> records = itemRecords;
+        List<CellRecord> entities = entityRecords;
         WorldItem[] liveItems = items.ToArray();
 
         using (MemoryStream stream = new MemoryStream()) {
@@ -450,6 +457,11 @@ public class Chunk : MonoBehaviour {
                 }
                 for (int i = 0; i < liveItems.Length; i++) {
                     WriteRecord(writer, new CellRecord(liveItems[i].x, liveItems[i].y, ItemBytes(liveItems[i])));
+                }
+
+                writer.Write((ushort)entities.Count);
+                for (int i = 0; i < entities.Count; i++) {
+                    WriteRecord(writer, entities[i]);
                 }
             }
             return stream.ToArray();
@@ -505,6 +517,41 @@ public class Chunk : MonoBehaviour {
         itemRecords = records;
     }
 
+    /// <summary> Stores as records, and removes, the permanent NPCs standing in the chunk, and those it last stored that
+    /// strayed out of the loaded chunks (back to where they were stored); they come back with the chunk </summary>
+    private void UnloadEntities() {
+        if (InMapEditor)
+            return;
+        List<CellRecord> records = new List<CellRecord>(entityRecords);
+        List<Entity> entities = GameManager.Instance.Entities;
+        for (int i = entities.Count - 1; i >= 0; i--) {
+            NPC npc = entities[i].GetComponent<NPC>();
+            if (!npc || !npc.isPermanent)
+                continue;
+            EntitySerializer serializer = entities[i].GetComponent<EntitySerializer>();
+            Vector2i cell = planet.GetPlanetCoordinates(entities[i].transform.position);
+            if (!Inside(cell)) {
+                if (planet.GetChunkBlock(cell.x, cell.y).chunk || !Inside(serializer.planetPosition))
+                    continue;
+                cell = serializer.planetPosition;
+            }
+            serializer.planetPosition = cell;
+            using (MemoryStream stream = new MemoryStream()) {
+                using (BinaryWriter writer = new BinaryWriter(stream)) {
+                    serializer.SaveToStream(writer);
+                }
+                records.Add(new CellRecord(cell.x - PlanetX(0), cell.y - PlanetY(0), stream.ToArray()));
+            }
+            entities[i].Despawn();
+            needSave = true;
+        }
+        entityRecords = records;
+    }
+
+    private bool Inside(Vector2i cell) {
+        return cell.x >= PlanetX(0) && cell.x < PlanetX(size) && cell.y >= PlanetY(0) && cell.y < PlanetY(size);
+    }
+
     /// <summary> Creates in the game the items and entities read by the loading thread </summary>
     private void SpawnRecords() {
         if (itemRecords.Count > 0) {
@@ -520,7 +567,8 @@ public class Chunk : MonoBehaviour {
         bool inMapEditor = InMapEditor;
         if (entityRecords.Count > 0 && (!inMapEditor || editorEntities.Count == 0)) {
             List<CellRecord> records = entityRecords;
-            // In the game map entities appear only once; in the editor they return when the chunk returns
+            // In the game map entities appear once (permanent NPCs are stored again when the chunk is freed); in the
+            // editor they return when the chunk returns
             if (!inMapEditor)
                 entityRecords = new List<CellRecord>();
 
@@ -543,6 +591,9 @@ public class Chunk : MonoBehaviour {
             EntitySerializer serializer = entity.GetComponent<EntitySerializer>();
             if (serializer)
                 serializer.LoadFromStream(reader);
+            // In the game it is where the entity was stored (the editor's position in a map)
+            if (serializer && !inMapEditor)
+                serializer.planetPosition = new Vector2i(PlanetX(record.x), PlanetY(record.y));
 
             if (inMapEditor) {
                 BaseMobAI mobAI = entity.GetComponent<BaseMobAI>();

@@ -78,6 +78,7 @@ public static partial class Creatures
 			npc.ai = ai;
 			ai.npc = npc;
 			npc.npcName = "Villager";
+			npc.isPermanent = true;
 			npc.randomAppearance = true;
 			npc.updateAtStart = true;
 			npc.speechBubblePosition = new Vector3(0f, humanHeight + 0.6f);

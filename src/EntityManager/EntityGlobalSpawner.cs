@@ -20,6 +20,11 @@ namespace EntityManager{
 				toDespawn.Clear();
 			}
 			for(int i = 0; i < GameManager.Instance.Entities.Count; i++){
+				// a permanent NPC stays with its chunk
+				NPC npc = GameManager.Instance.Entities[i].GetComponent<NPC>();
+				if(npc && npc.isPermanent){
+					continue;
+				}
 				if(Mathf.Abs(GameManager.Instance.Entities[i].transform.position.x - GameManager.Instance.player.transform.position.x) > 65
 							|| Mathf.Abs(GameManager.Instance.Entities[i].transform.position.y - GameManager.Instance.player.transform.position.y) > 45){
 					toDespawn.Add(GameManager.Instance.Entities[i]);

@@ -136,6 +136,47 @@ public class CombatTests
 		Assert.DoesNotContain("Exception:", log.ToString());
 	}
 
+	// R51, R54, R7: the villagers the map editor put into village1 and village2 stand in them: village1's come with its
+	// chunks, loaded while the player is 69 units away, and are not despawned for being far like wildlife. They are
+	// stored with their chunks: back in village1 from village2, and after a save and continue, it still has its two.
+	[Fact]
+	public void VillagersStayInTheirVillages()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			PlayerCharacter player = world.StartGame();
+			Vector2 village1 = Village("village1"), village2 = Village("village2");
+			player.transform.position = village1 + new Vector2(-69f, 20f);
+			Assert.True(world.RunUntil(() => Villagers(village1, 3f) == 2, 30), "no villagers in village1");
+			Runner.Execute("frames 150");
+			Assert.Equal(2, Villagers(village1, 40f));
+
+			player.transform.position = village2 + new Vector2(-8f, 10f);
+			Assert.True(world.RunUntil(() => Villagers(village2, 3f) == 2 && Villagers(village1, 40f) == 0, 20), "no villagers in village2");
+			player.transform.position = village1 + new Vector2(-8f, 10f);
+			Assert.True(world.RunUntil(() => Villagers(village1, 40f) == 2, 20), "the villagers did not come back");
+
+			Runner.Execute("click ControlsClose");
+			Runner.Execute("key Escape");
+			Runner.Execute("click SaveAndQuit");
+			Assert.True(world.RunUntil(() => MainMenuManager.Instance != null, 30), "no menu after save and quit");
+			world.Start("Region");
+			Assert.True(world.RunUntil(() => GameManager.isActive && GameManager.Instance.player != null), "no player");
+			Assert.True(world.RunUntil(() => Villagers(village1, 40f) == 2, 20), "no villagers after continuing");
+		}
+	}
+
+	static Vector2 Village(string name)
+	{
+		return Planet.Instance.maps.Single(m => m.name == name).location * 0.5f;
+	}
+
+	// The villagers at most `distance` to the side of the point
+	static int Villagers(Vector2 at, float distance)
+	{
+		return GameManager.Instance.Entities.Count(e => e.GetComponent<NPC>() && Mathf.Abs(e.transform.position.x - at.x) <= distance);
+	}
+
 	// R53: a bear that has the player in sight turns aggressive, comes at him and strikes.
 	[Fact]
 	public void BearAttacksThePlayerOnSight()
