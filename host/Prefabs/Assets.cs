@@ -64,6 +64,7 @@ public static class Assets
 		Resources.Register("CraftingTablePrefab", CraftingTablePrefab());
 		Resources.Register("TorchPrefab", TorchPrefab());
 		Resources.Register("CityMonumentPrefab", WorldItemPrefab("CityMonument", null, typeof(CityMonument)));
+		Resources.Register("VultureNestPrefab", VultureNestPrefab());
 		Resources.Register("TreePrefab", TreePrefab("Tree"));
 		Resources.Register("AppleTreePrefab", TreePrefab("AppleTree", typeof(FruitTree)));
 		Resources.Register("BareAppleTreePrefab", TreePrefab("BareAppleTree"));
@@ -320,6 +321,19 @@ public static class Assets
 		activator.gameObjects = new List<GameObject> { flame };
 		activator.particles = new List<PlaygroundParticlesC>();
 		activator.lights = new List<IndependentLight> { flame.GetComponent<IndependentLight>() };
+	}
+
+	// Vultures come to it (EntityAttractorSpawner): beside it while it is out of sight, else out of sight around it
+	static GameObject VultureNestPrefab()
+	{
+		GameObject go = WorldItemPrefab("VultureNest", null, typeof(EntityAttractorSpawner));
+		EntityAttractorSpawner spawner = go.GetComponent<EntityAttractorSpawner>();
+		spawner.worldItem = go.GetComponent<WorldItem>();
+		spawner.spawnInterval = 5f;
+		spawner.maxEntities = 4;
+		spawner.entitiesToSpawn = new List<EntityData> { EntityDatabase.Instance.entities[5] };
+		spawner.size = new Vector2(1f, 1f);
+		return go;
 	}
 
 	// A tree three cells high: falls (Rigidbody2D and two colliders, off while it stands) and drops its Misc's drops

@@ -15,7 +15,7 @@ public static partial class Creatures
 	public static GameObject MaleCamera, FemaleCamera;
 
 	// Ids of EntityDatabase.json (names.md) and the names the data files give the prefabs
-	const int humanId = 1, bisonId = 2, bearId = 3, mammothId = 4;
+	const int humanId = 1, bisonId = 2, bearId = 3, mammothId = 4, vultureId = 5;
 
 	static readonly int environment = 1 << LayerMask.NameToLayer("Environment");
 	static readonly int downPassthrough = 1 << LayerMask.NameToLayer("Down Passthrough");
@@ -36,6 +36,7 @@ public static partial class Creatures
 		prefabs[bisonId] = Link("BisonPrefab", BisonPrefab());
 		prefabs[bearId] = Link("BearPrefab", BearPrefab());
 		prefabs[mammothId] = Link("MammothPrefab", MammothPrefab());
+		prefabs[vultureId] = Link("VulturePrefab", VulturePrefab());
 
 		EntityDatabase database = EntityDatabase.Instance;
 		foreach (KeyValuePair<int, Entity> pair in prefabs)

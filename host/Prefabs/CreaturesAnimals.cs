@@ -1,4 +1,4 @@
-// Part of Creatures: the animals of the biome spawn tables (bison, bear, mammoth), each with its AI, the controllers
+// Part of Creatures: the animals of the biome spawn tables (bison, bear, mammoth, vulture), each with its AI, the controllers
 // its AI's keys drive, its hit and hurt boxes and the animations (lengths, events) of its Spine bridge.
 using System.Collections.Generic;
 using EntityManager;
@@ -182,6 +182,52 @@ public static partial class Creatures
 			bridge.attackController = attacks;
 			bridge.footstep = Common.Sound("SFX/MammothStep");
 			bridge.skidWalking = true;
+
+			Hurt(entity, "Mob", new Vector2(width, height), new Vector2(0f, height * 0.5f), true);
+		});
+	}
+
+	// A desert flyer: flies about, lands to peck at the ground, flies off when hurt and falls dead.
+	static GameObject VulturePrefab()
+	{
+		SkeletonDataAsset asset = Asset("VultureSkeleton");
+		Anim(asset, "idle2", 4f);
+		Anim(asset, "flapping wings", 0.5f);
+		Anim(asset, "flapping wings2", 0.5f);
+		Anim(asset, "falling end", 0.3f);
+		Anim(asset, "hit", 0.4f);
+		Anim(asset, "fly hit", 0.4f);
+		Anim(asset, "hit bright", 0.2f);
+		Anim(asset, "death", 1f);
+		Anim(asset, "pecking ground", 1f);
+
+		return Build.Prefab("Vulture", go =>
+		{
+			const float width = 0.9f, height = 0.8f;
+			go.AddComponent<VultureAI>().flyHeight = 5f;
+			Entity entity = Body(go, width, height);
+			Info(go, 30, 100, height, true);
+			SkeletonAnimation skeleton = Skeleton(go, asset);
+
+			Ground(go, 1f, 2f);
+			FlyController fly = go.AddComponent<FlyController>();
+			fly.accelerationRange = new Vector2(15f, 25f);
+			fly.maxSpeed = 4f;
+			fly.drag = 2f;
+			go.AddComponent<PeckingController>();
+			Damage<DamageController>(go, new Vector2(2f, 2f), Common.Sound("SFX/VultureHurt")).wantsControlUntilGrounded = false;
+			FlierDeathController death = go.AddComponent<FlierDeathController>();
+			death.destroyOnDeath = true;
+			death.destroyDelay = 3f;
+			death.useShaderHideEffect = true;
+			death.renderer = skeleton.GetComponent<MeshRenderer>();
+			death.deathSound = Common.Sound("SFX/VultureDeath");
+			go.AddComponent<EntitySerializer>();
+
+			skeleton.gameObject.AddComponent<SpineBridgeVulture>().entity = entity;
+			FlierSoundHandler sound = go.AddComponent<FlierSoundHandler>();
+			sound.entity = entity;
+			sound.fly = Common.Sound("SFX/VultureFly");
 
 			Hurt(entity, "Mob", new Vector2(width, height), new Vector2(0f, height * 0.5f), true);
 		});

@@ -166,6 +166,54 @@ public class CombatTests
 		}
 	}
 
+	// R54, R53, R46: in the desert (far from its village) vultures come around the player; they fly about and land to
+	// peck at the ground; a deadly hit brings one down: out of the game's creatures, then removed.
+	[Fact]
+	public void DesertVulturesComeFlyPeckAndDie()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			PlayerCharacter player = world.StartGame();
+			player.transform.position = new Vector2(1775f, 1015f);
+			bool flew = false, pecked = false;
+			Assert.True(world.RunUntil(() =>
+			{
+				foreach (Entity e in GameManager.Instance.Entities.Where(e => e.GetComponent<VultureAI>()))
+				{
+					flew |= !e.Grounded && e.ActiveController is FlyController && e.Velocity.x != 0f;
+					pecked |= e.ActiveController is PeckingController && e.AnimationState == EntityManager.AnimationState.Peck;
+				}
+				return flew && pecked;
+			}, 90), "vultures: flew " + flew + ", pecked " + pecked);
+
+			Entity vulture = GameManager.Instance.Entities.First(e => e.GetComponent<VultureAI>());
+			vulture.GetComponentInChildren<HurtBox>().Hit(DamageInfoFactory.Create(100, 100, DamageType.Physical, player.Entity, HitPower.Strong, null));
+			Assert.True(vulture.ActiveController is FlierDeathController);
+			Assert.DoesNotContain(vulture, GameManager.Instance.Entities);
+			Assert.True(world.RunUntil(() => vulture == null), "the dead vulture was never removed");
+		}
+	}
+
+	// R55, E5: a vulture nest placed by the player on the grasslands (where no vultures live) brings vultures beside it
+	// once the player has gone out of its sight. The map editor put one into the desert village.
+	[Fact]
+	public void VultureNestBringsVulturesBesideIt()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			PlayerCharacter player = world.StartGame();
+			Misc item = (Misc)ItemFactory.CreateFromID(5220);
+			MenuManager.Instance.Inventory.AddItem(item, 1);
+			Runner.Execute("key Alpha5");
+			TestWorld.Flatten(player, 6);
+			Vector2 nest = TestWorld.Place(player, item, 2);
+			Assert.NotNull(TestWorld.WorldItemAt(nest).GetComponent<EntityAttractorSpawner>());
+			player.transform.position += new Vector3(40f, 10f, 0f);
+			Assert.True(world.RunUntil(() => GameManager.Instance.Entities.Any(e => e.GetComponent<VultureAI>() && Vector2.Distance(e.transform.position, nest) < 2f), 30), "no vulture at the nest");
+			Assert.Contains(MapEditor.Map.LoadMap(world.Path("Maps", "DesertVillage.roamap")).Values, c => c.item != null && (c.item[0] | c.item[1] << 8) == 5220);
+		}
+	}
+
 	static Vector2 Village(string name)
 	{
 		return Planet.Instance.maps.Single(m => m.name == name).location * 0.5f;
