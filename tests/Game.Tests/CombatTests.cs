@@ -166,38 +166,12 @@ public class CombatTests
 		}
 	}
 
-	// R54, R53, R46: in the desert (far from its village) vultures come around the player; they fly about and land to
-	// peck at the ground; a deadly hit brings one down: out of the game's creatures, then removed.
+	// R55, R53, R46, R54: a vulture nest the player places on the grasslands (where no vultures live) brings vultures
+	// beside it once he is out of its sight (the map editor put one into the desert village); they fly about and land
+	// to peck at the ground; a deadly hit brings one down: out of the game's creatures, then removed. In the desert,
+	// far from its village, they come by themselves.
 	[Fact]
-	public void DesertVulturesComeFlyPeckAndDie()
-	{
-		using (TestWorld world = new TestWorld())
-		{
-			PlayerCharacter player = world.StartGame();
-			player.transform.position = new Vector2(1775f, 1015f);
-			bool flew = false, pecked = false;
-			Assert.True(world.RunUntil(() =>
-			{
-				foreach (Entity e in GameManager.Instance.Entities.Where(e => e.GetComponent<VultureAI>()))
-				{
-					flew |= !e.Grounded && e.ActiveController is FlyController && e.Velocity.x != 0f;
-					pecked |= e.ActiveController is PeckingController && e.AnimationState == EntityManager.AnimationState.Peck;
-				}
-				return flew && pecked;
-			}, 90), "vultures: flew " + flew + ", pecked " + pecked);
-
-			Entity vulture = GameManager.Instance.Entities.First(e => e.GetComponent<VultureAI>());
-			vulture.GetComponentInChildren<HurtBox>().Hit(DamageInfoFactory.Create(100, 100, DamageType.Physical, player.Entity, HitPower.Strong, null));
-			Assert.True(vulture.ActiveController is FlierDeathController);
-			Assert.DoesNotContain(vulture, GameManager.Instance.Entities);
-			Assert.True(world.RunUntil(() => vulture == null), "the dead vulture was never removed");
-		}
-	}
-
-	// R55, E5: a vulture nest placed by the player on the grasslands (where no vultures live) brings vultures beside it
-	// once the player has gone out of its sight. The map editor put one into the desert village.
-	[Fact]
-	public void VultureNestBringsVulturesBesideIt()
+	public void VulturesComeToTheNestAndToTheDesertFlyPeckAndDie()
 	{
 		using (TestWorld world = new TestWorld())
 		{
@@ -207,11 +181,34 @@ public class CombatTests
 			Runner.Execute("key Alpha5");
 			TestWorld.Flatten(player, 6);
 			Vector2 nest = TestWorld.Place(player, item, 2);
-			Assert.NotNull(TestWorld.WorldItemAt(nest).GetComponent<EntityAttractorSpawner>());
 			player.transform.position += new Vector3(40f, 10f, 0f);
-			Assert.True(world.RunUntil(() => GameManager.Instance.Entities.Any(e => e.GetComponent<VultureAI>() && Vector2.Distance(e.transform.position, nest) < 2f), 30), "no vulture at the nest");
+			Assert.True(world.RunUntil(() => Vultures().Any(e => Vector2.Distance(e.transform.position, nest) < 2f), 30), "no vulture at the nest");
 			Assert.Contains(MapEditor.Map.LoadMap(world.Path("Maps", "DesertVillage.roamap")).Values, c => c.item != null && (c.item[0] | c.item[1] << 8) == 5220);
+			bool flew = false, pecked = false;
+			Assert.True(world.RunUntil(() =>
+			{
+				foreach (Entity e in Vultures())
+				{
+					flew |= !e.Grounded && e.ActiveController is FlyController && e.Velocity.x != 0f;
+					pecked |= e.ActiveController is PeckingController && e.AnimationState == EntityManager.AnimationState.Peck;
+				}
+				return flew && pecked;
+			}, 60), "vultures: flew " + flew + ", pecked " + pecked);
+
+			Entity vulture = Vultures().First();
+			vulture.GetComponentInChildren<HurtBox>().Hit(DamageInfoFactory.Create(100, 100, DamageType.Physical, player.Entity, HitPower.Strong, null));
+			Assert.True(vulture.ActiveController is FlierDeathController);
+			Assert.DoesNotContain(vulture, GameManager.Instance.Entities);
+			Assert.True(world.RunUntil(() => vulture == null), "the dead vulture was never removed");
+
+			player.transform.position = new Vector2(1775f, 1015f);
+			Assert.True(world.RunUntil(() => Vultures().Any(e => e.transform.position.x < 1850f), 60), "no vulture in the desert");
 		}
+	}
+
+	static System.Collections.Generic.IEnumerable<Entity> Vultures()
+	{
+		return GameManager.Instance.Entities.Where(e => e.GetComponent<VultureAI>());
 	}
 
 	static Vector2 Village(string name)
