@@ -569,8 +569,11 @@ public class Chunk : MonoBehaviour {
             List<CellRecord> records = entityRecords;
             // In the game map entities appear once (permanent NPCs are stored again when the chunk is freed); in the
             // editor they return when the chunk returns
-            if (!inMapEditor)
+            if (!inMapEditor) {
                 entityRecords = new List<CellRecord>();
+                // the zone must not keep them too
+                needSave = true;
+            }
 
             for (int i = 0; i < records.Count; i++) {
                 SpawnEntity(records[i], inMapEditor);
