@@ -517,8 +517,8 @@ public class Chunk : MonoBehaviour {
         itemRecords = records;
     }
 
-    /// <summary> Stores as records, and removes, the permanent NPCs standing in the chunk, and those it last stored that
-    /// strayed out of the loaded chunks (back to where they were stored); they come back with the chunk </summary>
+    // Stores as records, and removes, the permanent NPCs standing in the chunk, and those it last stored that strayed
+    // out of the loaded chunks (back where they were stored); they come back with the chunk
     private void UnloadEntities() {
         if (InMapEditor)
             return;

@@ -3,8 +3,7 @@ using UnityEngine;
 
 namespace EntityManager
 {
-    // A vulture: flies about over the ground, lands to peck at it and flies off from who hurts it.
-    // Up flies (FlyController), down lands, "Pecking" pecks while grounded (PeckingController).
+    // A vulture: flies about (FlyController), lands to peck at the ground (PeckingController), flees who hurts it.
     public class VultureAI : BaseMobAI
     {
         [Tooltip("Height over the ground, in units, the vulture keeps while flying.")]
