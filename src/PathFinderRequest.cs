@@ -21,6 +21,8 @@ public class PathFinderRequest
         this.height = height;
         this.maxJump = maxJump;
         this.groundTarget = groundTarget;
+        // the old path is not followed while the new one is found
+        path = null;
         isDone = false;
         GameManager.Instance.PathFinderRequestEnqueue(this);
     }

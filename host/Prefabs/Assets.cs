@@ -70,6 +70,7 @@ public static class Assets
 		Resources.Register("AppleTreePrefab", TreePrefab("AppleTree", 2, typeof(FruitTree)));
 		Resources.Register("BareAppleTreePrefab", TreePrefab("BareAppleTree", 2));
 		Resources.Register("FlowerPrefab", WorldItemPrefab("Flower", null, typeof(SkeletonAnimation), typeof(Flower)));
+		Resources.Register("VultureNestPrefab", VultureNestPrefab());
 
 		LoadDatabases();
 	}
@@ -323,6 +324,19 @@ public static class Assets
 		activator.gameObjects = new List<GameObject> { flame };
 		activator.particles = new List<PlaygroundParticlesC>();
 		activator.lights = new List<IndependentLight> { flame.GetComponent<IndependentLight>() };
+	}
+
+	// Vultures come to it (EntityAttractorSpawner): beside it while it is out of sight, else out of sight around it
+	static GameObject VultureNestPrefab()
+	{
+		GameObject go = WorldItemPrefab("VultureNest", null, typeof(EntityAttractorSpawner));
+		EntityAttractorSpawner spawner = go.GetComponent<EntityAttractorSpawner>();
+		spawner.worldItem = go.GetComponent<WorldItem>();
+		spawner.spawnInterval = 5f;
+		spawner.maxEntities = 4;
+		spawner.entitiesToSpawn = new List<EntityData> { EntityDatabase.Instance.entities[5] };
+		spawner.size = new Vector2(1f, 1f);
+		return go;
 	}
 
 	// A tree of the growth stage (its Misc's cells, up to three high): falls (Rigidbody2D and two colliders, off while

@@ -104,6 +104,124 @@ public class CombatTests
 		}
 	}
 
+	// Two villagers hurt by the player chase him for half a minute while he runs (Tab) to and fro over the uneven
+	// ground; each of his moves asks them for a new path, and none is followed past its end (that threw about every ten
+	// seconds).
+	[Fact]
+	public void AngryVillagersChaseThePlayerOnFreshPaths()
+	{
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(TextWriter.Synchronized(log));
+		try
+		{
+			using (TestWorld world = new TestWorld())
+			{
+				PlayerCharacter player = world.StartGame();
+				Entity[] villagers = { Spawn(1, player, 5f), Spawn(1, player, -5f) };
+				Runner.Execute("frames 40");
+				foreach (Entity villager in villagers)
+					villager.GetComponentInChildren<HurtBox>().Hit(DamageInfoFactory.Create(1, 1, DamageType.Physical, player.Entity, HitPower.Weak, null));
+				Runner.Execute("down Tab");
+				for (int i = 0; i < 15; i++)
+					Runner.Execute(i % 2 == 0 ? "key D 120" : "key A 120");
+				Runner.Execute("up Tab");
+			}
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		Assert.DoesNotContain("pathindex", log.ToString());
+		Assert.DoesNotContain("Exception:", log.ToString());
+	}
+
+	// The villagers the map editor put into village1 and village2 stand in them: village1's come with its
+	// chunks, loaded while the player is 69 units away, and are not despawned for being far like wildlife. They are
+	// stored with their chunks: back in village1 from village2, and after a save and continue, it still has its two.
+	[Fact]
+	public void VillagersStayInTheirVillages()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			PlayerCharacter player = world.StartGame();
+			Vector2 village1 = Village("village1"), village2 = Village("village2");
+			player.transform.position = village1 + new Vector2(-69f, 20f);
+			Assert.True(world.RunUntil(() => Villagers(village1, 3f) == 2, 30), "no villagers in village1");
+			Runner.Execute("frames 150");
+			Assert.Equal(2, Villagers(village1, 40f));
+
+			player.transform.position = village2 + new Vector2(-8f, 10f);
+			Assert.True(world.RunUntil(() => Villagers(village2, 3f) == 2 && Villagers(village1, 40f) == 0, 20), "no villagers in village2");
+			player.transform.position = village1 + new Vector2(-8f, 10f);
+			Assert.True(world.RunUntil(() => Villagers(village1, 40f) == 2, 20), "the villagers did not come back");
+
+			Runner.Execute("click ControlsClose");
+			Runner.Execute("key Escape");
+			Runner.Execute("click SaveAndQuit");
+			Assert.True(world.RunUntil(() => MainMenuManager.Instance != null, 30), "no menu after save and quit");
+			world.Start("Region");
+			Assert.True(world.RunUntil(() => GameManager.isActive && GameManager.Instance.player != null), "no player");
+			Assert.True(world.RunUntil(() => Villagers(village1, 40f) == 2, 20), "no villagers after continuing");
+		}
+	}
+
+	// A vulture nest the player places on the grasslands (where no vultures live) brings vultures
+	// beside it once he is out of its sight (the map editor put one into the desert village); they fly about and land
+	// to peck at the ground; a deadly hit brings one down: out of the game's creatures, then removed. In the desert,
+	// far from its village, they come by themselves.
+	[Fact]
+	public void VulturesComeToTheNestAndToTheDesertFlyPeckAndDie()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			PlayerCharacter player = world.StartGame();
+			Misc item = (Misc)ItemFactory.CreateFromID(5220);
+			MenuManager.Instance.Inventory.AddItem(item, 1);
+			Runner.Execute("key Alpha5");
+			TestWorld.Flatten(player, 6);
+			Vector2 nest = TestWorld.Place(player, item, 2);
+			player.transform.position += new Vector3(40f, 10f, 0f);
+			Assert.True(world.RunUntil(() => Vultures().Any(e => Vector2.Distance(e.transform.position, nest) < 2f), 30), "no vulture at the nest");
+			Assert.Contains(MapEditor.Map.LoadMap(world.Path("Maps", "DesertVillage.roamap")).Values, c => c.item != null && (c.item[0] | c.item[1] << 8) == 5220);
+			bool flew = false, pecked = false;
+			Assert.True(world.RunUntil(() =>
+			{
+				foreach (Entity e in Vultures())
+				{
+					flew |= !e.Grounded && e.ActiveController is FlyController && e.Velocity.x != 0f;
+					pecked |= e.ActiveController is PeckingController && e.AnimationState == EntityManager.AnimationState.Peck;
+				}
+				return flew && pecked;
+			}, 60), "vultures: flew " + flew + ", pecked " + pecked);
+
+			Entity vulture = Vultures().First();
+			vulture.GetComponentInChildren<HurtBox>().Hit(DamageInfoFactory.Create(100, 100, DamageType.Physical, player.Entity, HitPower.Strong, null));
+			Assert.True(vulture.ActiveController is FlierDeathController);
+			Assert.DoesNotContain(vulture, GameManager.Instance.Entities);
+			Assert.True(world.RunUntil(() => vulture == null), "the dead vulture was never removed");
+
+			player.transform.position = new Vector2(1775f, 1015f);
+			Assert.True(world.RunUntil(() => Vultures().Any(e => e.transform.position.x < 1850f), 60), "no vulture in the desert");
+		}
+	}
+
+	static System.Collections.Generic.IEnumerable<Entity> Vultures()
+	{
+		return GameManager.Instance.Entities.Where(e => e.GetComponent<VultureAI>());
+	}
+
+	static Vector2 Village(string name)
+	{
+		return Planet.Instance.maps.Single(m => m.name == name).location * 0.5f;
+	}
+
+	// The villagers at most `distance` to the side of the point
+	static int Villagers(Vector2 at, float distance)
+	{
+		return GameManager.Instance.Entities.Count(e => e.GetComponent<NPC>() && Mathf.Abs(e.transform.position.x - at.x) <= distance);
+	}
+
 	// A bear that has the player in sight turns aggressive, comes at him and strikes.
 	[Fact]
 	public void BearAttacksThePlayerOnSight()

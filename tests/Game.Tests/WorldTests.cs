@@ -467,7 +467,7 @@ public class WorldTests
 		}
 	}
 
-	// R69, R37, R59: a harvested apple tree and a young tree planted beside a flower grow on across a save: after the
+	// A harvested apple tree and a young tree planted beside a flower grow on across a save: after the
 	// rest of their time (admin F7) the bare tree bears apples again and the young tree is grown, while the apple tree
 	// (ICustomGrow) stays; rain (admin F6) brings the strong wind to the trees' and the flower's animations.
 	[Fact]
