@@ -330,7 +330,7 @@ public class ItemTests
 	}
 
 	// R30, R38: a torch picked up from the hotbar with the inventory open is placed straight from the dragged stack;
-	// it starts lit, and E puts it out and lights it again.
+	// it starts lit and lights the blocks around it in the night, and E puts it out and lights it again.
 	[Fact]
 	public void TorchPlacedFromADraggedStackIsToggledWithE()
 	{
@@ -350,8 +350,13 @@ public class ItemTests
 
 			WorldItem torch = TestWorld.WorldItemAt(cell);
 			Assert.True(torch.active);
+			Vector2i at = Planet.Instance.GetPlanetCoordinates(cell);
+			Func<float> near = () => Enumerable.Range(-2, 5).SelectMany(dx => Enumerable.Range(-2, 5).Select(dy => TestWorld.Face(new Vector2i(at.x + dx, at.y + dy)))).Max();
+			Assert.True(world.RunUntil(() => near() > 0.3f, 10), "the torch lights no block around it");
+			float lit = near();
 			Runner.Execute("key E 1");
 			Assert.False(torch.active);
+			Assert.True(world.RunUntil(() => near() < lit / 2f, 10), "the blocks stay lit");
 			Runner.Execute("key E 1");
 			Assert.True(torch.active);
 		}

@@ -4,6 +4,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
@@ -93,6 +94,22 @@ public sealed class TestWorld : IDisposable
 	public static Vector2 Centre(ChunkBlock cb)
 	{
 		return new Vector2(cb.chunk.cachedPosition.x + cb.x * 0.5f + 0.25f, cb.chunk.cachedPosition.y + cb.y * 0.5f + 0.25f);
+	}
+
+	// The light on the face of a block (or back block) as its chunk's mesh shows it: the red of the quad's first
+	// corner, -1 with no quad.
+	public static float Face(Vector2i cell, string layer = "Blocks")
+	{
+		ChunkBlock cb = Planet.Instance.GetChunkBlock(cell.x, cell.y);
+		Mesh mesh = cb.chunk.GetComponentsInChildren<MeshFilter>().First(f => f.name == layer).sharedMesh;
+		Vector3[] corners = mesh.vertices;
+		Color[] colors = mesh.colors;
+		for (int i = 0; i < corners.Length && i < colors.Length; i += 4)
+		{
+			if (corners[i].x == cb.x * 0.5f && corners[i].y == cb.y * 0.5f)
+				return colors[i].r;
+		}
+		return -1f;
 	}
 
 	public static WorldItem WorldItemAt(Vector2 point)

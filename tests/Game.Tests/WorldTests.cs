@@ -133,8 +133,8 @@ public class WorldTests
 	}
 
 	// R56, R57, R4: in fast time (admin F7) the clock runs through a day: the day's light is brighter than the night's,
-	// and the light thread carries it onto the terrain: open sky gets the ambient light, deep rock stays dark. Meanwhile
-	// the game keeps the clock and the player's place in the save.
+	// and the light thread carries it onto the terrain: open sky gets the ambient light, the face of the top block is
+	// lit by day, deep rock stays dark. Meanwhile the game keeps the clock and the player's place in the save.
 	[Fact]
 	public void ClockDrivesDayNightAndTheLightAndIsAutosaved()
 	{
@@ -143,7 +143,9 @@ public class WorldTests
 			PlayerCharacter player = world.StartGame();
 			GameManager game = GameManager.Instance;
 			Vector2i c = Planet.Instance.GetPlanetCoordinates(player.transform.position);
-			Vector2i sky = new Vector2i(c.x, c.y + 8), deep = new Vector2i(c.x, c.y - 16);
+			Vector2i sky = new Vector2i(c.x, c.y + 8), deep = new Vector2i(c.x, c.y - 16), top = sky;
+			while (Planet.Instance.GetBlock(top.x, top.y) == BlockID.Air)
+				top.y--;
 			Admin();
 			Runner.Execute("key F7");
 
@@ -151,8 +153,11 @@ public class WorldTests
 			Assert.True(world.RunUntil(() => Light(sky) > 0.5f, 10), "no daylight on the open sky");
 			float day = Light(sky);
 			Assert.True(Light(deep) < day / 4f, "daylight deep in the rock");
+			Assert.True(world.RunUntil(() => TestWorld.Face(top) > 0.3f, 10), "the top block is not lit");
+			float face = TestWorld.Face(top);
+			Assert.True(TestWorld.Face(deep) < face / 4f, "a lit face deep in the rock");
 			Assert.True(world.RunUntil(() => game.Hour > 22f, 30), "no night");
-			Assert.True(world.RunUntil(() => Light(sky) < day / 2f, 10), "the night is as light as the day");
+			Assert.True(world.RunUntil(() => Light(sky) < day / 2f && TestWorld.Face(top) < face / 2f, 10), "the night is as light as the day");
 
 			Assert.True(world.RunUntil(() => Saved(world.Path("Save", "test", "gameData.dat"), r => r.ReadDouble()) > 0.0, 30), "the clock was not saved");
 			Assert.True(world.RunUntil(() => Saved(world.Path("Save", "test", "Player", "player.pf"), r => { r.ReadByte(); r.ReadString(); return r.ReadSingle(); }) == player.transform.position.x, 30), "the player's place was not saved");
