@@ -377,7 +377,7 @@ namespace UnityEngine
 				if (comp.m_GameObject != null)
 					comp.m_GameObject.components.Remove(comp);
 				Collider2D col = comp as Collider2D;
-				if (col != null)
+				if ((object)col != null)
 					Physics2D.ColliderChanged(col);
 				return;
 			}
@@ -418,7 +418,7 @@ namespace UnityEngine
 			{
 				c.isDestroyed = true;
 				Collider2D col = c as Collider2D;
-				if (col != null)
+				if ((object)col != null)
 					Physics2D.ColliderChanged(col);
 			}
 		}

@@ -97,6 +97,35 @@ public class WorldTests
 		}
 	}
 
+	// R27: five floor blocks mined beside the player drop pickups that the player catches; walking over the spot again
+	// and again meets no caught pickup's collider: nothing logs an exception.
+	[Fact]
+	public void WalkingOverMinedBlocksLogsNoException()
+	{
+		TextWriter console = System.Console.Out;
+		StringWriter log = new StringWriter();
+		System.Console.SetOut(TextWriter.Synchronized(log));
+		try
+		{
+			using (TestWorld world = new TestWorld())
+			{
+				PlayerCharacter player = world.StartGame();
+				Vector2i c = Planet.Instance.GetPlanetCoordinates(player.transform.position);
+				Runner.Execute("click ControlsClose");
+				Runner.Execute("key Alpha1");
+				for (int x = c.x + 1; x <= c.x + 5; x++)
+					Assert.True(Hold("Mouse0", new Vector2i(x, c.y - 1), () => Planet.Instance.GetBlock(x, c.y - 1) == BlockID.Air), "not mined");
+				for (int i = 0; i < 10; i++)
+					Runner.Execute(i % 2 == 0 ? "key D 40" : "key A 40");
+			}
+		}
+		finally
+		{
+			System.Console.SetOut(console);
+		}
+		Assert.DoesNotContain("Exception:", log.ToString());
+	}
+
 	// R58, R59, R60, R63: the admin forces rain: the weather turns rainy, the wind strong, the rain falls on the
 	// grasslands and lightning may strike. In the desert the player's biome is found and the rain turns to sandstorm.
 	// Rain forced off, the weather is sunny again, the wind calms and no more lightning strikes are scheduled.
