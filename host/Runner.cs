@@ -103,24 +103,41 @@ public static class Runner
 			Input.SetKey(key, down);
 	}
 
-	// The active component of that type on the object of that name, or null
+	// The shown component of that type on the object of that name, or null
 	public static T Find<T>(string name) where T : Component
 	{
 		return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>()
-			.FirstOrDefault(c => c.gameObject.name == name && c.gameObject.activeInHierarchy);
+			.FirstOrDefault(c => c.gameObject.name == name && Shown(c));
 	}
 
-	// What the renderer would show: the active texts and input fields, and the player's place.
+	// Active, and no disabled canvas above it; a UI object (RectTransform) also needs a canvas above it: one parked
+	// at the scene root is not shown.
+	static bool Shown(Component c)
+	{
+		if (!c.gameObject.activeInHierarchy)
+			return false;
+		bool canvas = false;
+		for (Transform t = c.transform; t != null; t = t.parent)
+		{
+			Canvas found = t.GetComponent<Canvas>();
+			if (found != null && !found.enabled)
+				return false;
+			canvas |= found != null;
+		}
+		return canvas || !(c.transform is RectTransform);
+	}
+
+	// What the renderer would show: the texts and input fields under an enabled canvas, and the player's place.
 	static void Screen()
 	{
 		foreach (Text text in UnityEngine.Object.FindObjectsOfType(typeof(Text)).Cast<Text>())
 		{
-			if (text.gameObject.activeInHierarchy && !string.IsNullOrEmpty(text.text))
+			if (Shown(text) && !string.IsNullOrEmpty(text.text))
 				Out.WriteLine(text.gameObject.name + ": " + text.text);
 		}
 		foreach (InputField field in UnityEngine.Object.FindObjectsOfType(typeof(InputField)).Cast<InputField>())
 		{
-			if (field.gameObject.activeInHierarchy)
+			if (Shown(field))
 				Out.WriteLine(field.gameObject.name + ": [" + field.text + "]");
 		}
 		if (GameManager.Instance != null && GameManager.Instance.player != null)

@@ -155,7 +155,7 @@ public static partial class RegionScene
 		return slot;
 	}
 
-	// A window: its content (every child) is hidden while it is closed; the header drags it.
+	// A window: its content (every child) is hidden while it is closed; the header drags it; its name is its title's key.
 	static T Window<T>(string name, Transform ui) where T : Window
 	{
 		T window = global::Build.Add<T>(name, ui);
@@ -163,7 +163,7 @@ public static partial class RegionScene
 		window.tabs = new List<Window.Tab>();
 		DragWindow drag = global::Build.Add<DragWindow>(name + " Header", window.transform);
 		drag.window = window;
-		global::Build.Text(name + " Title", drag.transform, name);
+		Common.LangText(name + " Title", drag.transform, name);
 		return window;
 	}
 
@@ -285,7 +285,7 @@ public static partial class RegionScene
 		CreateCityWindow window = Window<CreateCityWindow>("createCity", ui);
 		window.cityNameInput = global::Build.InputField("CityName", window.transform);
 		window.nationNameInput = global::Build.InputField("NationName", window.transform);
-		global::Build.Button("Create", window.transform, window.CreateCity);
+		Common.LangText("CreateLabel", global::Build.Button("Create", window.transform, window.CreateCity).transform, "Found City");
 		global::Build.Button("createCityClose", window.transform, window.Close);
 	}
 

@@ -119,8 +119,9 @@ public class CombatTests
 		}
 	}
 
-	// R39, R40: a city monument placed beside the player asks for the names; a short name is refused, good names found
-	// the city and the player's nation (saved to nations.nt); E on the monument then opens the city's window.
+	// R39, R40: a city monument placed beside the player asks for the names; a short name is refused (its message goes
+	// off the screen when it expires), good names found the city and the player's nation (saved to nations.nt); E on the
+	// monument then opens the city's window. The windows' titles are texts, not their keys.
 	[Fact]
 	public void CityMonumentFoundsACityAndANationAndOpensTheCityWindow()
 	{
@@ -141,6 +142,9 @@ public class CombatTests
 			Runner.Execute("click Create");
 			Assert.True(create.isOpen);
 			Assert.Empty(GameManager.Instance.nations);
+			Assert.Contains("createCity Title: Found a City", TestWorld.Screen());
+			Assert.Contains(": Invalid city name", TestWorld.Screen());
+			Assert.True(world.RunUntil(() => !TestWorld.Screen().Contains("Invalid city name"), 10), "the message stays on the screen");
 
 			Runner.Execute("type CityName Rome");
 			Runner.Execute("click Create");
@@ -152,6 +156,7 @@ public class CombatTests
 			Runner.Execute("mouse " + cell.x + " " + cell.y);
 			Runner.Execute("key E");
 			Assert.True(MenuManager.Instance.GetWindow("city").isOpen, "no city window");
+			Assert.Contains("city Title: City", TestWorld.Screen());
 		}
 	}
 

@@ -238,8 +238,8 @@ public class PlayerTests
 		}
 	}
 
-	// R23, R25: F11 toggles full screen, Ctrl+F9 the FPS counter, Ctrl+F10 the extra info, Ctrl+H the whole UI; the
-	// hotbar shows its key labels.
+	// R23, R25: F11 toggles full screen, Ctrl+F9 the FPS counter, Ctrl+F10 the extra info, Ctrl+H the whole UI (off the
+	// screen and back); the hotbar shows its key labels.
 	[Fact]
 	public void HudTogglesAndKeyLabels()
 	{
@@ -260,9 +260,13 @@ public class PlayerTests
 			Assert.NotEqual(fps, manager.fpsHud.gameObject.activeSelf);
 			Runner.Execute("key F10 1");
 			Assert.True(manager.extraInfo.gameObject.activeSelf);
+			Assert.Contains("Hotkey1: 1", TestWorld.Screen());
+			Runner.Execute("key H 1");
+			Assert.False(manager.GetComponentInChildren<Canvas>().enabled);
+			Assert.DoesNotContain("Hotkey1: 1", TestWorld.Screen());
 			Runner.Execute("key H 1");
 			Input.SetKey(KeyCode.LeftControl, false);
-			Assert.False(manager.GetComponentInChildren<Canvas>().enabled);
+			Assert.Contains("Hotkey1: 1", TestWorld.Screen());
 		}
 	}
 

@@ -112,6 +112,17 @@ public sealed class TestWorld : IDisposable
 		return -1f;
 	}
 
+	// What the host's `screen` command prints.
+	public static string Screen()
+	{
+		StringWriter output = new StringWriter();
+		TextWriter was = Runner.Out;
+		Runner.Out = output;
+		Runner.Execute("screen");
+		Runner.Out = was;
+		return output.ToString();
+	}
+
 	public static WorldItem WorldItemAt(Vector2 point)
 	{
 		ChunkBlock cb = Planet.Instance.GetChunkBlock(point);
