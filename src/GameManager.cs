@@ -1148,6 +1148,7 @@ public class GameManager : MonoBehaviour
         SaveGameData();
 
         SavePlayer();
+        menuManager.Inventory.SaveInventory();
         SaveRegion();
 
         region.SaveAll();
@@ -1164,6 +1165,7 @@ public class GameManager : MonoBehaviour
         SaveGameData();
 
         SavePlayer();
+        menuManager.Inventory.SaveInventory();
         SaveRegion();
 
         region.SaveAll();

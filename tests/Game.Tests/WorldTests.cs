@@ -45,8 +45,8 @@ public class WorldTests
 
 	// R27, R28, R3, R5, R7: with the pickaxe the player mines a floor block (left button) and a wall behind him (right
 	// button) and picks up their drops; with the block in hand the preview shows, and the blocks go in front (left) and
-	// back (right). Save and quit to the menu, play again: the edits were saved with their chunks and read back, and
-	// the controls window no longer opens.
+	// back (right). One more block is mined just before save and quit to the menu; play again: the edits were saved
+	// with their chunks and read back, the last block is in the inventory, and the controls window no longer opens.
 	[Fact]
 	public void MinedAndPlacedBlocksSurviveARestart()
 	{
@@ -82,6 +82,12 @@ public class WorldTests
 			Runner.Execute("key Mouse1");
 			BlockID back = region.GetBlock(wall.x, wall.y, true);
 			Assert.NotEqual(BlockID.Air, back);
+			Vector2i under = new Vector2i(floor.x, floor.y - 1);
+			BlockID last = region.GetBlock(under.x, under.y);
+			Runner.Execute("key Alpha1");
+			Assert.Equal(-1, Slot(inventory, (int)last));
+			Assert.True(Hold("Mouse0", under, () => region.GetBlock(under.x, under.y) == BlockID.Air), "the last block was not mined");
+			Assert.True(world.RunUntil(() => Slot(inventory, (int)last) >= 0, 10), "the last drop was not picked up");
 
 			Runner.Execute("key Escape");
 			Runner.Execute("click SaveAndQuit");
@@ -93,6 +99,7 @@ public class WorldTests
 			Assert.Equal(BlockID.Air, Planet.Instance.GetBlock(floor.x, floor.y));
 			Assert.Equal(front, Planet.Instance.GetBlock(air.x, air.y));
 			Assert.Equal(back, Planet.Instance.GetBlock(wall.x, wall.y, true));
+			Assert.True(Slot(MenuManager.Instance.Inventory, (int)last) >= 0, "the last block is not in the inventory");
 			Assert.False(MenuManager.Instance.GetWindow("Controls").isOpen);
 		}
 	}
