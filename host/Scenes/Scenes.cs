@@ -10,6 +10,8 @@ public static class Scenes
 	{
 		SceneManager.RegisterScene("Logo", LogoScene.Build);
 		SceneManager.RegisterScene("Menu", MenuScene.Build);
+		// The menu the game goes back to in Portuguese (GameManager.SaveAndQuit)
+		SceneManager.RegisterScene("SejaUmFundador", MenuScene.Build);
 		SceneManager.RegisterScene("Region", RegionScene.Build);
 		SceneManager.RegisterScene("MapEditor", MapEditorScene.Build);
 	}

@@ -1,6 +1,7 @@
-// Stand-in for UnityEngine.Application: the data folder (set by the host), Quit (OnApplicationQuit, then the host's
-// loop ends unless a script calls CancelQuit), OpenURL only prints the address.
+// Stand-in for UnityEngine.Application: the data folder (set by the host), the language of the process's culture,
+// Quit (OnApplicationQuit, then the host's loop ends unless a script calls CancelQuit), OpenURL only prints the address.
 using System;
+using System.Globalization;
 using System.IO;
 
 namespace UnityEngine
@@ -16,9 +17,21 @@ namespace UnityEngine
 			get { return m_DataPath; }
 		}
 
+		// The machine's UI language (LANG sets it); Unknown for one this stand-in does not name
 		public static SystemLanguage systemLanguage
 		{
-			get { return SystemLanguage.English; }
+			get
+			{
+				switch (CultureInfo.CurrentUICulture.TwoLetterISOLanguageName)
+				{
+				case "en":
+					return SystemLanguage.English;
+				case "pt":
+					return SystemLanguage.Portuguese;
+				default:
+					return SystemLanguage.Unknown;
+				}
+			}
 		}
 
 		public static int targetFrameRate { get; set; } = -1;

@@ -1,4 +1,5 @@
 // The logo and the main menu: going to the menu, its panels, a new character entering the game and a save continued.
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -76,15 +77,14 @@ public class MenuTests
 		}
 	}
 
-	// M8: the menu's texts come from the language table; choosing another language sets every registered text again
-	// (a key it has no text for keeps the key), and a language with no table falls back to English.
+	// M8: the menu's texts come from the shipped language table; choosing another language sets every registered text
+	// again, a key with no text shows the key, and a language with no table falls back to English. In Portuguese, save
+	// and quit from the game goes to the Portuguese menu (scene SejaUmFundador).
 	[Fact]
 	public void TextsFollowTheLanguage()
 	{
 		using (TestWorld world = new TestWorld())
 		{
-			File.WriteAllText(Path.Combine(world.AssetsPath, "Resources", "Languages", "Portuguese.json"),
-				"{\"keys\":[\"Single Player\",\"Options\"],\"texts\":[\"Um Jogador\",\"Opções\"]}");
 			world.Start("Menu");
 			Text label = Runner.Find<Text>("SinglePlayerLabel");
 			Assert.True(world.RunUntil(() => label.gameObject.activeInHierarchy, 5));
@@ -93,7 +93,16 @@ public class MenuTests
 			{
 				LanguageManager.Instance.CurrentLanguage = SystemLanguage.Portuguese;
 				Assert.Equal("Um Jogador", label.text);
-				Assert.Equal("Quit", Runner.Find<Text>("QuitLabel").text);
+				Assert.Equal("Sair", Runner.Find<Text>("QuitLabel").text);
+				Assert.Equal("No Such Key", LanguageManager.Instance.GetLanguageString("No Such Key"));
+
+				world.StartGame();
+				foreach (string line in new[] { "click ControlsClose", "key Escape", "click SaveAndQuit" })
+					Runner.Execute(line);
+				Assert.True(world.RunUntil(() => MainMenuManager.Instance != null && Runner.Find<Text>("SinglePlayerLabel") != null, 30), "no menu after save and quit");
+				label = Runner.Find<Text>("SinglePlayerLabel");
+				Assert.True(world.RunUntil(() => label.text == "Um Jogador", 5));
+
 				LanguageManager.Instance.CurrentLanguage = SystemLanguage.Unknown;
 				Assert.Equal(SystemLanguage.English, LanguageManager.Instance.CurrentLanguage);
 				Assert.Equal("Single Player", label.text);
@@ -103,6 +112,41 @@ public class MenuTests
 			{
 				LanguageManager.Instance.CurrentLanguage = SystemLanguage.English;
 			}
+		}
+	}
+
+	// M8: the game starts in the machine's language (LANG): Portuguese, English, and English when LANG is unset.
+	[Fact]
+	public void TextsAreInTheMachinesLanguage()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			Assert.Contains("SinglePlayerLabel: Um Jogador", Host(world, "pt_BR.UTF-8"));
+			Assert.Contains("SinglePlayerLabel: Single Player", Host(world, "en"));
+			Assert.Contains("SinglePlayerLabel: Single Player", Host(world, null));
+		}
+	}
+
+	// The host program's screen of the menu, run in the data folder with that LANG (none if null).
+	static string Host(TestWorld world, string lang)
+	{
+		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(System.AppContext.BaseDirectory, "Host.dll") + "\" Menu");
+		start.WorkingDirectory = world.Root;
+		start.Environment.Remove("LC_ALL");
+		start.Environment.Remove("LC_MESSAGES");
+		start.Environment.Remove("LANG");
+		if (lang != null)
+			start.Environment["LANG"] = lang;
+		start.UseShellExecute = false;
+		start.RedirectStandardInput = true;
+		start.RedirectStandardOutput = true;
+		using (Process host = Process.Start(start))
+		{
+			host.StandardInput.Write("frames 60\nscreen\n");
+			host.StandardInput.Close();
+			string output = host.StandardOutput.ReadToEnd();
+			host.WaitForExit();
+			return output;
 		}
 	}
 
