@@ -130,16 +130,12 @@ public class MenuTests
 	// The host program's screen of the menu, run in the data folder with that LANG (none if null).
 	static string Host(TestWorld world, string lang)
 	{
-		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(System.AppContext.BaseDirectory, "Host.dll") + "\" Menu");
-		start.WorkingDirectory = world.Root;
-		start.Environment.Remove("LC_ALL");
-		start.Environment.Remove("LC_MESSAGES");
-		start.Environment.Remove("LANG");
+		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(System.AppContext.BaseDirectory, "Host.dll") + "\" Menu")
+			{ WorkingDirectory = world.Root, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
+		foreach (string name in new[] { "LC_ALL", "LC_MESSAGES", "LANG" })
+			start.Environment.Remove(name);
 		if (lang != null)
 			start.Environment["LANG"] = lang;
-		start.UseShellExecute = false;
-		start.RedirectStandardInput = true;
-		start.RedirectStandardOutput = true;
 		using (Process host = Process.Start(start))
 		{
 			host.StandardInput.Write("frames 60\nscreen\n");

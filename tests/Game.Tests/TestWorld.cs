@@ -96,12 +96,11 @@ public sealed class TestWorld : IDisposable
 		return new Vector2(cb.chunk.cachedPosition.x + cb.x * 0.5f + 0.25f, cb.chunk.cachedPosition.y + cb.y * 0.5f + 0.25f);
 	}
 
-	// The light on the face of a block (or back block) as its chunk's mesh shows it: the red of the quad's first
-	// corner, -1 with no quad.
-	public static float Face(Vector2i cell, string layer = "Blocks")
+	// The light on a block's face as its chunk's mesh shows it (red of the quad's first corner), -1 with no quad.
+	public static float Face(Vector2i cell)
 	{
 		ChunkBlock cb = Planet.Instance.GetChunkBlock(cell.x, cell.y);
-		Mesh mesh = cb.chunk.GetComponentsInChildren<MeshFilter>().First(f => f.name == layer).sharedMesh;
+		Mesh mesh = cb.chunk.GetComponentsInChildren<MeshFilter>().First(f => f.name == "Blocks").sharedMesh;
 		Vector3[] corners = mesh.vertices;
 		Color[] colors = mesh.colors;
 		for (int i = 0; i < corners.Length && i < colors.Length; i += 4)
