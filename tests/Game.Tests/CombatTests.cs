@@ -237,8 +237,9 @@ public class CombatTests
 		}
 	}
 
-	// A city monument placed beside the player asks for the names; a short name is refused, good names found
-	// the city and the player's nation (saved to nations.nt); E on the monument then opens the city's window.
+	// A city monument placed beside the player asks for the names; a short name is refused (its message goes
+	// off the screen when it expires), good names found the city and the player's nation (saved to nations.nt); E on the
+	// monument then opens the city's window. The windows' titles are texts, not their keys.
 	[Fact]
 	public void CityMonumentFoundsACityAndANationAndOpensTheCityWindow()
 	{
@@ -259,6 +260,9 @@ public class CombatTests
 			Runner.Execute("click Create");
 			Assert.True(create.isOpen);
 			Assert.Empty(GameManager.Instance.nations);
+			Assert.Contains("createCity Title: Found a City", TestWorld.Screen());
+			Assert.Contains(": Invalid city name", TestWorld.Screen());
+			Assert.True(world.RunUntil(() => !TestWorld.Screen().Contains("Invalid city name"), 10), "the message stays on the screen");
 
 			Runner.Execute("type CityName Rome");
 			Runner.Execute("click Create");
@@ -270,6 +274,7 @@ public class CombatTests
 			Runner.Execute("mouse " + cell.x + " " + cell.y);
 			Runner.Execute("key E");
 			Assert.True(MenuManager.Instance.GetWindow("city").isOpen, "no city window");
+			Assert.Contains("city Title: City", TestWorld.Screen());
 		}
 	}
 

@@ -240,8 +240,9 @@ public class PlayerTests
 		}
 	}
 
-	// F11 toggles full screen, Ctrl+F9 the FPS counter, Ctrl+F10 the extra info, Ctrl+H the whole
-	// UI; the hotbar shows its key labels; the pointer over the attack shows its tooltip, over a hotbar slot the item's.
+	// F11 toggles full screen, Ctrl+F9 the FPS counter, Ctrl+F10 the extra info, Ctrl+H the whole UI (off the
+	// screen and back); the hotbar shows its key labels; the pointer over the attack shows its tooltip, over a hotbar
+	// slot the item's.
 	[Fact]
 	public void HudTogglesAndKeyLabels()
 	{
@@ -269,9 +270,13 @@ public class PlayerTests
 			Assert.NotEqual(fps, manager.fpsHud.gameObject.activeSelf);
 			Runner.Execute("key F10 1");
 			Assert.True(manager.extraInfo.gameObject.activeSelf);
+			Assert.Contains("Hotkey1: 1", TestWorld.Screen());
+			Runner.Execute("key H 1");
+			Assert.False(manager.GetComponentInChildren<Canvas>().enabled);
+			Assert.DoesNotContain("Hotkey1: 1", TestWorld.Screen());
 			Runner.Execute("key H 1");
 			Runner.Execute("up LeftControl");
-			Assert.False(manager.GetComponentInChildren<Canvas>().enabled);
+			Assert.Contains("Hotkey1: 1", TestWorld.Screen());
 		}
 	}
 

@@ -4,6 +4,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
@@ -95,20 +96,36 @@ public sealed class TestWorld : IDisposable
 		return new Vector2(cb.chunk.cachedPosition.x + cb.x * 0.5f + 0.25f, cb.chunk.cachedPosition.y + cb.y * 0.5f + 0.25f);
 	}
 
+	// The light on a block's face as its chunk's mesh shows it (red of the quad's first corner), -1 with no quad
+	public static float Face(Vector2i cell)
+	{
+		ChunkBlock cb = Planet.Instance.GetChunkBlock(cell.x, cell.y);
+		Mesh mesh = cb.chunk.GetComponentsInChildren<MeshFilter>().First(f => f.name == "Blocks").mesh;
+		Vector3[] corners = mesh.vertices;
+		Color[] colors = mesh.colors;
+		for (int i = 0; i < corners.Length && i < colors.Length; i += 4)
+		{
+			if (corners[i].x == cb.x * 0.5f && corners[i].y == cb.y * 0.5f)
+				return colors[i].r;
+		}
+		return -1f;
+	}
+
+	// What the host's screen command prints
+	public static string Screen()
+	{
+		StringWriter output = new StringWriter();
+		TextWriter was = Runner.Out;
+		Runner.Out = output;
+		Runner.Execute("screen");
+		Runner.Out = was;
+		return output.ToString();
+	}
+
 	public static WorldItem WorldItemAt(Vector2 point)
 	{
 		ChunkBlock cb = Planet.Instance.GetChunkBlock(point);
 		return cb.chunk.registeredBlocks[cb.x, cb.y].worldItem;
-	}
-
-	// What the "screen" command prints
-	public static string Screen()
-	{
-		StringWriter text = new StringWriter();
-		Runner.Out = text;
-		Runner.Execute("screen");
-		Runner.Out = Console.Out;
-		return text.ToString();
 	}
 
 	// Runs frames until the condition holds; false when the time limit passes first. Worker threads work in real

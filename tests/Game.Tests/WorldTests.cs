@@ -45,8 +45,8 @@ public class WorldTests
 
 	// With the pickaxe the player mines a floor block (left button) and a wall behind him (right
 	// button) and picks up their drops; with the block in hand the preview shows, and the blocks go in front (left) and
-	// back (right). Save and quit to the menu, play again: the edits were saved with their chunks and read back, and
-	// the controls window no longer opens.
+	// back (right). One more block is mined just before save and quit to the menu; play again: the edits were saved
+	// with their chunks and read back, the last block is in the inventory, and the controls window no longer opens.
 	[Fact]
 	public void MinedAndPlacedBlocksSurviveARestart()
 	{
@@ -82,6 +82,12 @@ public class WorldTests
 			Runner.Execute("key Mouse1");
 			BlockID back = region.GetBlock(wall.x, wall.y, true);
 			Assert.NotEqual(BlockID.Air, back);
+			Vector2i under = new Vector2i(floor.x, floor.y - 1);
+			BlockID last = region.GetBlock(under.x, under.y);
+			Runner.Execute("key Alpha1");
+			Assert.Equal(-1, Slot(inventory, (int)last));
+			Assert.True(Hold("Mouse0", under, () => region.GetBlock(under.x, under.y) == BlockID.Air), "the last block was not mined");
+			Assert.True(world.RunUntil(() => Slot(inventory, (int)last) >= 0, 10), "the last drop was not picked up");
 
 			Runner.Execute("key Escape");
 			Runner.Execute("click SaveAndQuit");
@@ -93,8 +99,38 @@ public class WorldTests
 			Assert.Equal(BlockID.Air, Planet.Instance.GetBlock(floor.x, floor.y));
 			Assert.Equal(front, Planet.Instance.GetBlock(air.x, air.y));
 			Assert.Equal(back, Planet.Instance.GetBlock(wall.x, wall.y, true));
+			Assert.True(Slot(MenuManager.Instance.Inventory, (int)last) >= 0, "the last block is not in the inventory");
 			Assert.False(MenuManager.Instance.GetWindow("Controls").isOpen);
 		}
+	}
+
+	// Five floor blocks mined beside the player drop pickups that the player catches; walking over the spot again
+	// and again meets no caught pickup's collider: nothing logs an exception.
+	[Fact]
+	public void WalkingOverMinedBlocksLogsNoException()
+	{
+		TextWriter console = System.Console.Out;
+		StringWriter log = new StringWriter();
+		System.Console.SetOut(TextWriter.Synchronized(log));
+		try
+		{
+			using (TestWorld world = new TestWorld())
+			{
+				PlayerCharacter player = world.StartGame();
+				Vector2i c = Planet.Instance.GetPlanetCoordinates(player.transform.position);
+				Runner.Execute("click ControlsClose");
+				Runner.Execute("key Alpha1");
+				for (int x = c.x + 1; x <= c.x + 5; x++)
+					Assert.True(Hold("Mouse0", new Vector2i(x, c.y - 1), () => Planet.Instance.GetBlock(x, c.y - 1) == BlockID.Air), "not mined");
+				for (int i = 0; i < 10; i++)
+					Runner.Execute(i % 2 == 0 ? "key D 40" : "key A 40");
+			}
+		}
+		finally
+		{
+			System.Console.SetOut(console);
+		}
+		Assert.DoesNotContain("Exception:", log.ToString());
 	}
 
 	// The admin forces rain: the weather turns rainy, the wind strong, the rain falls on the
@@ -133,8 +169,8 @@ public class WorldTests
 	}
 
 	// In fast time (admin F7) the clock runs through a day: the day's light is brighter than the night's,
-	// and the light thread carries it onto the terrain: open sky gets the ambient light, deep rock stays dark. Meanwhile
-	// the game keeps the clock and the player's place in the save.
+	// and the light thread carries it onto the terrain: open sky gets the ambient light, the face of the top block is
+	// lit by day, deep rock stays dark. Meanwhile the game keeps the clock and the player's place in the save.
 	[Fact]
 	public void ClockDrivesDayNightAndTheLightAndIsAutosaved()
 	{
@@ -143,7 +179,9 @@ public class WorldTests
 			PlayerCharacter player = world.StartGame();
 			GameManager game = GameManager.Instance;
 			Vector2i c = Planet.Instance.GetPlanetCoordinates(player.transform.position);
-			Vector2i sky = new Vector2i(c.x, c.y + 8), deep = new Vector2i(c.x, c.y - 16);
+			Vector2i sky = new Vector2i(c.x, c.y + 8), deep = new Vector2i(c.x, c.y - 16), top = sky;
+			while (Planet.Instance.GetBlock(top.x, top.y) == BlockID.Air)
+				top.y--;
 			Admin();
 			Runner.Execute("key F7");
 
@@ -151,8 +189,11 @@ public class WorldTests
 			Assert.True(world.RunUntil(() => Light(sky) > 0.5f, 10), "no daylight on the open sky");
 			float day = Light(sky);
 			Assert.True(Light(deep) < day / 4f, "daylight deep in the rock");
+			Assert.True(world.RunUntil(() => TestWorld.Face(top) > 0.3f, 10), "the top block is not lit");
+			float face = TestWorld.Face(top);
+			Assert.True(TestWorld.Face(deep) < face / 4f, "a lit face deep in the rock");
 			Assert.True(world.RunUntil(() => game.Hour > 22f, 30), "no night");
-			Assert.True(world.RunUntil(() => Light(sky) < day / 2f, 10), "the night is as light as the day");
+			Assert.True(world.RunUntil(() => Light(sky) < day / 2f && TestWorld.Face(top) < face / 2f, 10), "the night is as light as the day");
 
 			Assert.True(world.RunUntil(() => Saved(world.Path("Save", "test", "gameData.dat"), r => r.ReadDouble()) > 0.0, 30), "the clock was not saved");
 			Assert.True(world.RunUntil(() => Saved(world.Path("Save", "test", "Player", "player.pf"), r => { r.ReadByte(); r.ReadString(); return r.ReadSingle(); }) == player.transform.position.x, 30), "the player's place was not saved");
