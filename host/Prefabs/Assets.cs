@@ -34,6 +34,7 @@ public static class Assets
 
 	static CraftingTable craftingTable;
 	static Arrow arrow;
+	static EntityAttractorSpawner nest;
 
 	// Once per engine reset (EngineLoop.Reset destroys the prefabs and clears the registrations); again it does nothing.
 	public static void Register()
@@ -150,6 +151,8 @@ public static class Assets
 		{
 			LinkDrops(items, entity.drops);
 		}
+		// the vultures (EntityDatabase.json id 5)
+		nest.entitiesToSpawn = new List<EntityData> { entities[5] };
 		foreach (BiomeData biome in BiomeDatabase.Instance.biomes.Values)
 		{
 			for (int i = 0; i < biome.spawns.Count; i++)
@@ -334,7 +337,7 @@ public static class Assets
 		spawner.worldItem = go.GetComponent<WorldItem>();
 		spawner.spawnInterval = 5f;
 		spawner.maxEntities = 4;
-		spawner.entitiesToSpawn = new List<EntityData> { EntityDatabase.Instance.entities[5] };
+		nest = spawner;
 		spawner.size = new Vector2(1f, 1f);
 		return go;
 	}
