@@ -136,9 +136,9 @@ public class CombatTests
 		Assert.DoesNotContain("Exception:", log.ToString());
 	}
 
-	// The villagers the map editor put into village1 and village2 stand in them: village1's come with its
-	// chunks, loaded while the player is 69 units away, and are not despawned for being far like wildlife. They are
-	// stored with their chunks: back in village1 from village2, and after a save and continue, it still has its two.
+	// The villagers the map editor put in village1 and village2 stand in them, not despawned for being far like
+	// wildlife: village1's come with its chunks 69 units away, go and return with them as the player flies (over
+	// unloaded land) to village2 and back, and after a save and continue.
 	[Fact]
 	public void VillagersStayInTheirVillages()
 	{
@@ -151,6 +151,7 @@ public class CombatTests
 			Runner.Execute("frames 150");
 			Assert.Equal(2, Villagers(village1, 40f));
 
+			GameManager.Instance.flyMode = true;
 			player.transform.position = village2 + new Vector2(-8f, 10f);
 			Assert.True(world.RunUntil(() => Villagers(village2, 3f) == 2 && Villagers(village1, 40f) == 0, 20), "no villagers in village2");
 			player.transform.position = village1 + new Vector2(-8f, 10f);
