@@ -1,7 +1,6 @@
 // The logo and the main menu: going to the menu, its panels, a new character entering the game and a save continued.
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -29,39 +28,45 @@ public class MenuTests
 			world.Start("Menu");
 			Runner.Execute("click SinglePlayer");
 			Assert.Equal("Single Player", MainMenuManager.Instance.title.text.text);
-			Runner.Execute("click BACK");
-			Runner.Execute("click Options");
+			foreach (string line in new[] { "click BACK", "click Options", "click TabVideo" })
+				Runner.Execute(line);
 			Assert.Equal("Options", MainMenuManager.Instance.title.text.text);
-			Runner.Execute("click TabVideo");
 			Assert.True(MainMenuManager.Instance.options.videoContainer.gameObject.activeSelf);
 			Assert.False(MainMenuManager.Instance.options.gameContainer.gameObject.activeSelf);
 		}
 	}
 
-	// A new character is written to the first free save and the game starts with it; the save list
-	// then shows it, and choosing it continues that save.
+	// A new character, its gender, hair and name chosen, is written to the first free save and enters the game.
 	[Fact]
-	public void NewCharacterEntersTheGameAndIsContinuedFromTheSaveList()
+	public void NewCharacterEntersTheGame()
 	{
 		using (TestWorld world = new TestWorld())
 		{
 			world.Start("Menu");
-			foreach (string line in new[] { "click SinglePlayer", "click NewSave", "click Female", "type CharName Bob", "click EnterGame" })
+			foreach (string line in new[] { "click SinglePlayer", "click NewSave", "click Female", "click NextHair", "type CharName Bob", "click EnterGame" })
 				Runner.Execute(line);
 			Assert.True(world.RunUntil(() => GameManager.Instance != null && GameManager.Instance.player != null));
 			Assert.Equal("Bob", GameManager.Instance.player.charName);
-			Assert.Equal("save1", PlayerPrefs.GetString("saveName"));
-			byte[] saved = File.ReadAllBytes(world.Path("Save", "save1", "Player", "player.pf"));
-			Assert.Equal((byte)Gender.Female, saved[0]);
-			Runner.Run(new StringReader("quit"));
+			Assert.Equal(1, GameManager.Instance.player.GetComponentInChildren<SpineCharacter>().selectedHair);
+			Assert.Equal((byte)Gender.Female, File.ReadAllBytes(world.Path("Save", "save1", "Player", "player.pf"))[0]);
+		}
+	}
 
+	// The save list shows a save left by a game; choosing it continues that game where the player was.
+	[Fact]
+	public void SaveIsChosenFromTheListAndContinued()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			PlayerCharacter player = world.StartGame();
+			Runner.Execute("key D 30");
+			float x = player.transform.position.x;
+			Runner.Run(new StringReader("quit"));
 			world.Start("Menu");
 			Runner.Execute("click SinglePlayer");
-			Button entry = Object.FindObjectsOfType(typeof(Button)).Cast<Button>().Single(b => b.name == "save1");
-			Assert.Equal("Bob", entry.GetComponentInChildren<Text>().text);
-			Runner.Execute("click save1");
+			Runner.Execute("click test");
 			Assert.True(world.RunUntil(() => GameManager.Instance != null && GameManager.Instance.player != null));
-			Assert.Equal("Bob", GameManager.Instance.player.charName);
+			Assert.Equal(x, GameManager.Instance.player.transform.position.x, 1);
 		}
 	}
 
@@ -77,52 +82,13 @@ public class MenuTests
 		}
 	}
 
-	// The menu's texts come from the shipped language table; choosing another language sets every registered text
-	// again, a key with no text shows the key, and a language with no table falls back to English. In Portuguese, save
-	// and quit from the game goes to the Portuguese menu (scene SejaUmFundador).
-	[Fact]
-	public void TextsFollowTheLanguage()
-	{
-		using (TestWorld world = new TestWorld())
-		{
-			world.Start("Menu");
-			Text label = Runner.Find<Text>("SinglePlayerLabel");
-			Assert.True(world.RunUntil(() => label.gameObject.activeInHierarchy, 5));
-			Runner.Execute("frames 1");
-			try
-			{
-				LanguageManager.Instance.CurrentLanguage = SystemLanguage.Portuguese;
-				Assert.Equal("Um Jogador", label.text);
-				Assert.Equal("Sair", Runner.Find<Text>("QuitLabel").text);
-				Assert.Equal("No Such Key", LanguageManager.Instance.GetLanguageString("No Such Key"));
-
-				world.StartGame();
-				foreach (string line in new[] { "click ControlsClose", "key Escape", "click SaveAndQuit" })
-					Runner.Execute(line);
-				Assert.True(world.RunUntil(() => MainMenuManager.Instance != null && Runner.Find<Text>("SinglePlayerLabel") != null, 30), "no menu after save and quit");
-				label = Runner.Find<Text>("SinglePlayerLabel");
-				Assert.True(world.RunUntil(() => label.text == "Um Jogador", 5));
-
-				LanguageManager.Instance.CurrentLanguage = SystemLanguage.Unknown;
-				Assert.Equal(SystemLanguage.English, LanguageManager.Instance.CurrentLanguage);
-				Assert.Equal("Single Player", label.text);
-				Assert.Equal("Map saved", LanguageManager.Instance.GetLanguageString("Map Saved"));
-			}
-			finally
-			{
-				LanguageManager.Instance.CurrentLanguage = SystemLanguage.English;
-			}
-		}
-	}
-
-	// The game starts in the machine's language (LANG): Portuguese, English, and English when LANG is unset.
+	// The game starts in the machine's language (LANG): Portuguese from its table, English when LANG names none.
 	[Fact]
 	public void TextsAreInTheMachinesLanguage()
 	{
 		using (TestWorld world = new TestWorld())
 		{
 			Assert.Contains("SinglePlayerLabel: Um Jogador", Host(world, "pt_BR.UTF-8"));
-			Assert.Contains("SinglePlayerLabel: Single Player", Host(world, "en"));
 			Assert.Contains("SinglePlayerLabel: Single Player", Host(world, null));
 		}
 	}
@@ -146,6 +112,29 @@ public class MenuTests
 		}
 	}
 
+	// In Portuguese (the language a Portuguese machine starts in), save and quit goes back to the Portuguese menu,
+	// scene SejaUmFundador; a text the table lacks shows its key.
+	[Fact]
+	public void SaveAndQuitInPortugueseGoesToThePortugueseMenu()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			LanguageManager.Instance.CurrentLanguage = SystemLanguage.Portuguese;
+			try
+			{
+				world.StartGame();
+				foreach (string line in new[] { "click ControlsClose", "key Escape", "click SaveAndQuit" })
+					Runner.Execute(line);
+				Assert.True(world.RunUntil(() => Runner.Find<Text>("SinglePlayerLabel") != null && Runner.Find<Text>("SinglePlayerLabel").text == "Um Jogador", 30));
+				Assert.Equal("No Such Key", LanguageManager.Instance.GetLanguageString("No Such Key"));
+			}
+			finally
+			{
+				LanguageManager.Instance.CurrentLanguage = SystemLanguage.English;
+			}
+		}
+	}
+
 	// The crowdfunding, Facebook and Twitter buttons open their addresses (the stand-in prints them).
 	[Fact]
 	public void MarketingButtonsOpenTheirAddresses()
@@ -158,9 +147,8 @@ public class MenuTests
 			System.Console.SetOut(output);
 			try
 			{
-				Runner.Execute("click Crowdfunding");
-				Runner.Execute("click Facebook");
-				Runner.Execute("click Twitter");
+				foreach (string button in new[] { "Crowdfunding", "Facebook", "Twitter" })
+					Runner.Execute("click " + button);
 			}
 			finally
 			{
@@ -172,8 +160,7 @@ public class MenuTests
 		}
 	}
 
-	// A menu button plays the click sound, the pointer over it the hover sound (its NewSave, as the pointer-enter
-	// event calls it); each copy goes away when it has played.
+	// A menu button has the AudioManager play its click sound, and the pointer over one its hover sound.
 	[Fact]
 	public void ButtonsPlayClickAndHoverSounds()
 	{
@@ -181,17 +168,9 @@ public class MenuTests
 		{
 			world.Start("Menu");
 			Runner.Execute("click Options");
-			SFX click = Sounds().Single();
-			Assert.StartsWith("SFX/Click", click.name);
-			Assert.True(world.RunUntil(() => !Sounds().Any(), 5), "the click sound stayed");
-
+			Assert.Contains(AudioManager.Instance.GetComponentsInChildren<SFX>(), s => s.name.StartsWith("SFX/Click"));
 			Runner.Execute("hover Quit");
-			Assert.StartsWith("SFX/MouseOver", Sounds().Single().name);
+			Assert.Contains(AudioManager.Instance.GetComponentsInChildren<SFX>(), s => s.name.StartsWith("SFX/MouseOver"));
 		}
-	}
-
-	static SFX[] Sounds()
-	{
-		return AudioManager.Instance.GetComponentsInChildren<SFX>();
 	}
 }

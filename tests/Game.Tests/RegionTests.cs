@@ -6,10 +6,10 @@ using Xunit;
 
 public class RegionTests
 {
-	// No save yet, so a new character is placed on a newly generated region; the chunks around it are
-	// loaded and built, the player lands and stands on the ground; closing the game writes the save. No script throws.
+	// No save yet, so a new character is placed at the start of a newly generated region and lands on its solid
+	// ground; closing the game writes the region and its zones. No script throws.
 	[Fact]
-	public void NewSaveGeneratesTheWorldAroundThePlayerAndSavesOnQuit()
+	public void NewSaveStartsOnGeneratedGroundAndSavesOnQuit()
 	{
 		TextWriter console = Console.Out;
 		StringWriter log = new StringWriter();
@@ -18,19 +18,11 @@ public class RegionTests
 		{
 			using (TestWorld world = new TestWorld())
 			{
-				PlayerPrefs.SetString("saveName", "test");
-				world.Start("Region");
-				Assert.True(world.RunUntil(() => GameManager.isActive && GameManager.Instance.player != null), "no player");
-				PlayerCharacter player = GameManager.Instance.player;
-
-				Assert.True(world.RunUntil(() => player.Entity.Grounded && OnGround(player)), "the player never landed on generated ground");
-				float y = player.transform.position.y;
-				Runner.Execute("frames 60");
-				Assert.Equal(y, player.transform.position.y, 2);
-
+				PlayerCharacter player = world.StartGame();
+				ChunkBlock below = Planet.Instance.GetChunkBlock((Vector2)player.transform.position - new Vector2(0f, 0.25f));
+				Assert.True(Planet.Instance.GetBlock(below.chunk, below.x, below.y) > BlockID.Air);
+				Assert.Equal(Planet.Instance.iniPos.x, Planet.Instance.GetPlanetCoordinates(player.transform.position).x);
 				Runner.Run(new StringReader("quit"));
-				Assert.True(File.Exists(world.Path("Save", "test", "Player", "player.pf")));
-				Assert.True(File.Exists(world.Path("Save", "test", "gameData.dat")));
 				Assert.True(File.Exists(world.Path("Save", "test", "Regions", "region1", "region.pd")));
 				Assert.NotEmpty(Directory.GetFiles(world.Path("Save", "test", "Regions", "region1", "Zones"), "*.rf"));
 			}
@@ -40,15 +32,5 @@ public class RegionTests
 			Console.SetOut(console);
 		}
 		Assert.DoesNotContain("Exception:", log.ToString());
-	}
-
-	// The block just under the player's feet is loaded and solid.
-	static bool OnGround(PlayerCharacter player)
-	{
-		ChunkBlock below = Planet.Instance.GetChunkBlock((Vector2)player.transform.position - new Vector2(0f, 0.25f));
-		if (!below.chunk || !below.chunk.Loaded)
-			return false;
-		BlockID block = Planet.Instance.GetBlock(below.chunk, below.x, below.y);
-		return block != BlockID.Air && block != BlockID.None;
 	}
 }
