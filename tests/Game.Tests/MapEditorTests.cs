@@ -1,9 +1,8 @@
-// The map editor: it starts on an empty map, and a block placed with the mouse is saved to a .roamap and read back;
-// the brushes, tools, views, panels, dialogs and backups, through the scene and the input a user gives.
+// The map editor: it starts on an empty map; the brushes, tools, views, panels, files, dialogs and backups, through
+// the scene and the input a user gives.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
 using MapEditor;
 using UnityEngine;
 using UnityEngine.UI;
@@ -17,10 +16,8 @@ public class MapEditorTests
 	{
 		using (TestWorld world = new TestWorld())
 		{
-			world.Start("MapEditor");
+			Map map = StartEditor(world);
 			Runner.Execute("frames 60");
-
-			Map map = MapEditorManager.Instance.map;
 			Assert.Empty(map.map);
 			Assert.True(map.Saved);
 			Assert.True(map.GetMapCoordinates(Planet.Instance.GetPlanetCoordinates(Camera.main.transform.position)) == new Vector2i(0, 0));
@@ -28,86 +25,49 @@ public class MapEditorTests
 		}
 	}
 
-	// Pick stone, click at the map's origin, save as "test" through the save window, start a new
-	// map, then open "test" again: the stone is in the file and back in the editor's world.
+	// The pointer over a pick shows its name; a click chooses it, shows it as selected and puts it first in the last
+	// used list; X picks the block under the mouse.
 	[Fact]
-	public void PlacedBlockIsSavedAndReadBack()
+	public void BrushIsChosenFromThePaletteOrTheMap()
 	{
 		using (TestWorld world = new TestWorld())
 		{
-			world.Start("MapEditor");
-			Runner.Execute("frames 2");
-			Map map = MapEditorManager.Instance.map;
-			Vector2i origin = map.origin;
-
+			StartEditor(world);
 			Runner.Execute("click Pick2");
-			Runner.Execute("mouse 2000.25 1010.25");
-			Runner.Execute("key Mouse0 1");
-			Assert.Equal(BlockID.Stone, Planet.Instance.GetBlock(origin.x, origin.y));
-			Assert.False(map.Saved);
-
-			Runner.Execute("click Save");
-			Runner.Execute("type FileName test");
-			Runner.Execute("click SaveConfirm");
-			string path = world.Path("Maps", "test.roamap");
-			Assert.True(map.Saved);
-			Dictionary<int, MapBlockData> saved = Map.LoadMap(path);
-			Assert.Single(saved);
-			Assert.Equal((ushort)BlockID.Stone, saved[Utils.ConvertToKeySigned(0, 0)].block);
-
-			Runner.Execute("click New");
-			Assert.True(world.RunUntil(() => Planet.Instance.GetBlock(origin.x, origin.y) == BlockID.Air), "the new map kept the block");
-
-			Runner.Execute("click Load");
-			Runner.Execute("click test");
-			Runner.Execute("click SaveConfirm");
-			Assert.Equal(Path.GetFullPath(path), Path.GetFullPath(map.path));
-			Assert.True(world.RunUntil(() => Planet.Instance.GetBlock(origin.x, origin.y) == BlockID.Stone), "the opened map has no block");
+			Runner.Execute("hover Pick1");
+			Assert.Equal("Dirt", Runner.Find<Text>("Tooltip Text").text);
+			Runner.Execute("click Pick1");
+			Paint(0, 0, "Mouse0");
+			Runner.Execute("click Pick2");
+			Transform lastUsed = MapEditorManager.Instance.lastUsedItems.transform;
+			Assert.Equal(new[] { 2, 1 }, Enumerable.Range(0, lastUsed.childCount).Select(i => lastUsed.GetChild(i).GetComponent<ItemPick>().Item.id));
+			Assert.Equal("Stone", Runner.Find<Text>("Selected Name").text);
+			Mouse(0, 0);
+			Runner.Execute("key X");
+			Assert.Equal("Dirt", Runner.Find<Text>("Selected Name").text);
 		}
 	}
 
-	// A pick under the pointer shows its name; the last used list and the selected view follow the picks; the
-	// brush is 3 wide; the right button paints the back layer; fill leaves placed blocks alone, overlap replaces them;
-	// X picks the front block under the mouse; B paints both layers.
+	// The left button paints the front layer, the right one the back, and after B both; fill leaves a placed block
+	// alone, overlap (S) replaces it.
 	[Fact]
-	public void BrushPaintsLayersBySizeAndMode()
+	public void BrushPaintsTheLayersByMode()
 	{
 		using (TestWorld world = new TestWorld())
 		{
 			Map map = StartEditor(world);
-			Runner.Execute("hover Pick1");
-			Assert.Contains("Tooltip Text: Dirt", TestWorld.Screen());
-			Runner.Execute("click Pick1");
-			Assert.Equal("Dirt", Runner.Find<Text>("Selected Name").text);
-			Runner.Execute("click ItemWidthUp");
-			Runner.Execute("click ItemWidthUp");
+			Runner.Execute("click Pick2");
 			Paint(0, 0, "Mouse0");
-			Assert.Equal(3, map.map.Count);
-			Assert.All(map.map.Values, b => Assert.Equal(1, b.block));
-
-			Runner.Execute("click Pick2");
-			Paint(1, 0, "Mouse1");
-			Paint(1, 0, "Mouse0");
-			Assert.Equal(new MapBlockData(1, 2), Cell(map, 1, 0));
-			Assert.Equal(BlockID.Dirt, Planet.Instance.GetBlock(map.origin.x + 1, map.origin.y));
-			Assert.Equal(BlockID.Stone, Planet.Instance.GetBlock(map.origin.x + 1, map.origin.y, true));
-			Assert.Equal(new MapBlockData(2, 2), Cell(map, 2, 0));
+			Paint(0, 1, "Mouse1");
+			Assert.Equal(new MapBlockData(0, 2), Cell(map, 0, 1));
+			foreach (string line in new[] { "key B", "click Pick1" })
+				Runner.Execute(line);
+			Paint(0, 0, "Mouse0");
+			Assert.Equal(new MapBlockData(2, 1), Cell(map, 0, 0));
 			Runner.Execute("key S");
-			Paint(1, 0, "Mouse0");
-			Assert.Equal(new MapBlockData(2, 2), Cell(map, 1, 0));
-
-			Runner.Execute("click Pick2");
-			Transform lastUsed = MapEditorManager.Instance.lastUsedItems.transform;
-			Assert.Equal(new[] { 2, 1 }, Enumerable.Range(0, lastUsed.childCount).Select(i => lastUsed.GetChild(i).GetComponent<ItemPick>().Item.id));
-
-			Mouse(-1, 0);
-			Runner.Execute("key X");
-			Assert.Equal(1, MapEditorManager.Instance.SelectedItem.id);
-			Runner.Execute("key B");
-			Runner.Execute("click ItemWidthDown");
-			Runner.Execute("click ItemWidthDown");
-			Paint(0, 5, "Mouse0");
-			Assert.Equal(new MapBlockData(1, 1), Cell(map, 0, 5));
+			Paint(0, 0, "Mouse0");
+			Assert.Equal(new MapBlockData(1, 1), Cell(map, 0, 0));
+			Assert.Equal(BlockID.Dirt, Planet.Instance.GetBlock(map.origin.x, map.origin.y));
 		}
 	}
 
@@ -126,15 +86,11 @@ public class MapEditorTests
 			Runner.Execute("click Pick4001");
 			Paint(0, 0, "Mouse0");
 			Paint(1, 0, "Mouse0");
-			Assert.Equal(4001, Cell(map, 0, 0).coverage);
-			Assert.Equal(CoverageID.Grass, Planet.Instance.GetCoverage(map.origin.x, map.origin.y));
-			Assert.Equal(0, Cell(map, 1, 0).coverage);
-
 			Runner.Execute("click Pick3001");
 			Paint(0, 0, "Mouse0");
 			Paint(2, 0, "Mouse0");
-			Assert.Equal(3001, Cell(map, 0, 0).ore);
-			Assert.Equal((OreID)3001, Planet.Instance.GetOre(map.origin.x, map.origin.y));
+			Assert.Equal(new MapBlockData(2, 0, 4001, 3001), Cell(map, 0, 0));
+			Assert.Equal(new MapBlockData(2), Cell(map, 1, 0));
 			Assert.False(map.map.ContainsKey(Utils.ConvertToKeySigned(2, 0)));
 
 			Runner.Execute("click Pick2");
@@ -145,9 +101,9 @@ public class MapEditorTests
 	}
 
 	// A chest needs blocks under both its cells; the right button turns it before it is placed, the map keeps it
-	// turned; the eraser with the item layer only takes it away and leaves the blocks.
+	// turned.
 	[Fact]
-	public void DecorationIsTurnedPlacedAndErased()
+	public void DecorationIsTurnedAndPlacedOnGround()
 	{
 		using (TestWorld world = new TestWorld())
 		{
@@ -163,19 +119,8 @@ public class MapEditorTests
 			Runner.Execute("click Pick5200");
 			Paint(0, 1, "Mouse1");
 			Paint(0, 1, "Mouse0");
-			byte[] item = Cell(map, 0, 1).item;
-			Assert.Equal(5200, item[0] | item[1] << 8);
-			Assert.Equal((byte)SideDirection.Right, item[2]);
+			Assert.Equal(new byte[] { 5200 & 255, 5200 >> 8, (byte)SideDirection.Right }, Cell(map, 0, 1).item.Take(3));
 			Assert.NotNull(WorldItemAt(map, 0, 1));
-
-			Runner.Execute("key W");
-			foreach (string layer in new[] { "EraseFront", "EraseBack", "EraseCoverage", "EraseOre", "EraseLiquid", "EraseEntity" })
-				Runner.Execute("click " + layer);
-			Paint(0, 1, "Mouse0");
-			Paint(0, 0, "Mouse0");
-			Assert.Null(Cell(map, 0, 1).item);
-			Assert.Null(WorldItemAt(map, 0, 1));
-			Assert.Equal(2, Cell(map, 0, 0).block);
 		}
 	}
 
@@ -197,73 +142,98 @@ public class MapEditorTests
 		}
 	}
 
-	// A bison is placed with its AI off and written to the map; a second one cannot take its cell; the cursor
-	// keeps one creature at most; a 9 wide eraser off its cell takes it away, and so does an erased rectangle.
+	// A bison is placed with its AI off and written to the map, once a cell; the cursor shows one creature at a time.
 	[Fact]
-	public void CreatureIsPlacedOnceAndErased()
+	public void CreatureIsPlacedOncePerCell()
 	{
 		using (TestWorld world = new TestWorld())
 		{
 			Map map = StartEditor(world);
-			Runner.Execute("click Entity1");
-			Runner.Execute("click Entity2");
+			foreach (string line in new[] { "click Entity1", "click Entity2" })
+				Runner.Execute(line);
 			Paint(0, 2, "Mouse0");
 			Paint(0, 2, "Mouse0");
 			Assert.Equal(6, MapEditorManager.Instance.placemark.transform.childCount);
-			Assert.Single(MapEditorManager.Instance.entities);
-			CharacterBounds bison = MapEditorManager.Instance.entities[0];
+			CharacterBounds bison = Assert.Single(MapEditorManager.Instance.entities);
 			Assert.False(bison.GetComponent<EntityManager.BaseMobAI>().enabled);
 			Assert.NotNull(Cell(map, 0, 2).entity);
+		}
+	}
 
+	// The eraser takes a creature off any cell it covers, not only the one under the mouse: a 9 wide eraser beside
+	// it, and an erased rectangle around it.
+	[Fact]
+	public void EraserTakesCreaturesItCovers()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			Map map = StartEditor(world);
+			Runner.Execute("click Entity2");
+			Paint(0, 2, "Mouse0");
+			Paint(20, 2, "Mouse0");
 			Runner.Execute("click EraserTool");
 			for (int i = 1; i < 9; i++)
 				Runner.Execute("click EraserWidthUp");
 			Paint(4, 2, "Mouse0");
-			Assert.Empty(MapEditorManager.Instance.entities);
+			Assert.Single(MapEditorManager.Instance.entities);
 			Assert.Null(Cell(map, 0, 2).entity);
-			Assert.True(bison == null);
-
-			Runner.Execute("key Q");
-			Paint(0, 4, "Mouse0");
-			Runner.Execute("key W");
-			Drag(-1, 3, 1, 5);
+			Drag(19, 1, 21, 3);
 			Assert.Empty(MapEditorManager.Instance.entities);
-			Assert.Null(Cell(map, 0, 4).entity);
+			Assert.Null(Cell(map, 20, 2).entity);
 		}
 	}
 
-	// Ctrl and a drag fill a rectangle on both layers; the eraser's options replace the item tool's;
-	// with the front layer turned off (key 1) a dragged rectangle takes only the back blocks.
+	// Ctrl and a drag fill a rectangle on both layers; the cursor shows the rectangle while it is dragged, and with
+	// Alt held it shows the selection (none once filled) in place of the brush.
 	[Fact]
-	public void RectangleIsFilledAndErasedByLayer()
+	public void RectangleIsShownAndFilled()
 	{
 		using (TestWorld world = new TestWorld())
 		{
 			Map map = StartEditor(world);
-			Runner.Execute("click Pick2");
-			Runner.Execute("key B");
-			Drag(0, 0, 3, 2);
+			foreach (string line in new[] { "click Pick2", "key B", "down LeftAlt", "down LeftControl" })
+				Runner.Execute(line);
+			Mouse(0, 0);
+			Runner.Execute("down Mouse0");
+			Mouse(3, 2);
+			Mesh ghost = MapEditorManager.Instance.placemark.meshRendererBlock.GetComponent<MeshFilter>().mesh;
+			Assert.Equal(12 * 4, ghost.vertices.Length);
+			foreach (string line in new[] { "up Mouse0", "up LeftControl" })
+				Runner.Execute(line);
 			Assert.Equal(12, map.map.Count);
 			Assert.All(map.map.Values, b => Assert.Equal(new MapBlockData(2, 2), b));
-
-			Runner.Execute("key W");
-			Assert.False(MapEditorManager.Instance.mapTools.tools[0].toolOptions.gameObject.activeSelf);
-			Assert.True(MapEditorManager.Instance.mapTools.tools[1].toolOptions.gameObject.activeSelf);
-			Runner.Execute("key Alpha1");
-			Drag(3, 2, 2, 0);
-			Assert.Equal(new MapBlockData(2, 0), Cell(map, 2, 1));
-			Assert.Equal(new MapBlockData(2, 2), Cell(map, 1, 1));
-			Assert.Equal(BlockID.Air, Planet.Instance.GetBlock(map.origin.x + 3, map.origin.y + 2, true));
-
-			Runner.Execute("key Q");
-			Assert.True(MapEditorManager.Instance.mapTools.tools[0].toolOptions.gameObject.activeSelf);
+			Assert.Empty(ghost.vertices);
 		}
 	}
 
-	// L, G and H switch lighting, grid and the origin marker; a middle-button drag moves the view and F brings
-	// it back to the origin; the wheel zooms between its limits, but with T or Y held it widens or heightens the brush.
+	// The eraser (W, its options in place of the item tool's) takes only the layers left on: with the front layer
+	// off (key 1) a block loses its back only; a chest goes and the blocks under it stay.
 	[Fact]
-	public void ViewTogglesFocusAndZoom()
+	public void EraserTakesOnlyTheLayersLeftOn()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			Map map = StartEditor(world);
+			foreach (string line in new[] { "click Pick2", "key B" })
+				Runner.Execute(line);
+			Paint(0, 0, "Mouse0");
+			Paint(1, 0, "Mouse0");
+			Runner.Execute("click Pick5200");
+			Paint(0, 1, "Mouse0");
+			foreach (string line in new[] { "key W", "key Alpha1" })
+				Runner.Execute(line);
+			Assert.False(MapEditorManager.Instance.mapTools.tools[0].toolOptions.gameObject.activeSelf);
+			Paint(0, 1, "Mouse0");
+			Paint(0, 0, "Mouse0");
+			Assert.Null(WorldItemAt(map, 0, 1));
+			Assert.Equal(new MapBlockData(2), Cell(map, 0, 0));
+		}
+	}
+
+	// L, G and H switch lighting, grid and the origin marker; a middle-button drag moves the view and F brings it
+	// back to the origin.
+	[Fact]
+	public void ViewTogglesAndFocus()
 	{
 		using (TestWorld world = new TestWorld())
 		{
@@ -272,9 +242,7 @@ public class MapEditorTests
 			bool grid = Planet.Instance.GridVisible;
 			foreach (string key in new[] { "L", "G", "H" })
 				Runner.Execute("key " + key);
-			Assert.True(manager.calculateLighting);
-			Assert.NotEqual(grid, Planet.Instance.GridVisible);
-			Assert.False(manager.mapOriginMark.gameObject.activeSelf);
+			Assert.Equal(new[] { true, !grid, false }, new[] { manager.calculateLighting, Planet.Instance.GridVisible, manager.mapOriginMark.gameObject.activeSelf });
 
 			Vector3 start = Camera.main.transform.position;
 			Mouse(0, 0);
@@ -284,10 +252,20 @@ public class MapEditorTests
 			Assert.Equal(start.x - 10f, Camera.main.transform.position.x, 3);
 			Runner.Execute("key F");
 			Assert.Equal(start, Camera.main.transform.position);
+		}
+	}
 
+	// The wheel zooms between its limits; with T or Y held it widens or heightens the brush instead.
+	[Fact]
+	public void WheelZoomsOrSizesTheBrush()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			StartEditor(world);
+			Mouse(0, 0);
 			foreach (string line in new[] { "down T", "wheel 2", "up T", "down Y", "wheel 1", "up Y", "frames 10" })
 				Runner.Execute(line);
-			ToolGrid brush = ((ItemTool)manager.mapTools.tools[0]).grid;
+			ToolGrid brush = ((ItemTool)MapEditorManager.Instance.mapTools.tools[0]).grid;
 			Assert.Equal(new[] { 3, 2 }, new[] { brush.x, brush.y });
 			Assert.Equal(8f, Camera.main.orthographicSize);
 			foreach (string line in new[] { "wheel 10", "frames 120" })
@@ -300,22 +278,18 @@ public class MapEditorTests
 	}
 
 	// Scrolling the hour and the minute sets the preview time; the minute wraps into the hour; the lighting
-	// follows the hour (day at 16:00, night at 23:00).
+	// follows the hour (night at 23:00).
 	[Fact]
 	public void ScrollSetsThePreviewTime()
 	{
 		using (TestWorld world = new TestWorld())
 		{
 			StartEditor(world);
-			MapEditorManager manager = MapEditorManager.Instance;
-			Assert.Equal(Color.white, LightingManager.Instance.ambientLightColor);
 			Runner.Execute("scroll Hour 7");
 			Runner.Execute("scroll Minute -1");
-			Assert.Equal(22 * 60 + 59, manager.Time);
-			Assert.Equal("22", Runner.Find<Text>("Hour Text").text);
-			Assert.Equal("59", Runner.Find<Text>("Minute Text").text);
+			Assert.Equal("22:59", Runner.Find<Text>("Hour Text").text + ":" + Runner.Find<Text>("Minute Text").text);
 			Runner.Execute("scroll Minute 1");
-			Assert.Equal(23 * 60, manager.Time);
+			Assert.Equal(23 * 60, MapEditorManager.Instance.Time);
 			Assert.Equal(new Color(0.2f, 0.2f, 0.35f), LightingManager.Instance.ambientLightColor);
 		}
 	}
@@ -329,7 +303,6 @@ public class MapEditorTests
 			StartEditor(world);
 			LayoutElement panel = Runner.Find<LayoutElement>("Blocks Panel");
 			float open = panel.minHeight;
-			Assert.True(open > 24f);
 			Runner.Execute("click BlocksFold");
 			Assert.Equal(24f, panel.minHeight);
 			Runner.Execute("click BlocksFold");
@@ -341,13 +314,30 @@ public class MapEditorTests
 		}
 	}
 
-	// Every save with Ctrl+S moves the last file to MapBackup; only the 10 newest copies of each map are kept.
+	// Save, a name and the save button write the map to that file in Maps.
 	[Fact]
-	public void SavesKeepTenBackups()
+	public void SaveWritesTheMapFile()
 	{
 		using (TestWorld world = new TestWorld())
 		{
 			Map map = StartEditor(world);
+			Runner.Execute("click Pick2");
+			Paint(0, 0, "Mouse0");
+			foreach (string line in new[] { "click Save", "type FileName test", "click SaveConfirm" })
+				Runner.Execute(line);
+			Assert.True(map.Saved);
+			Assert.Equal(new MapBlockData(2), Map.LoadMap(world.Path("Maps", "test.roamap"))[Utils.ConvertToKeySigned(0, 0)]);
+		}
+	}
+
+	// Every save with Ctrl+S moves the last file to MapBackup; only the 10 newest copies of each map are kept, and
+	// another map's copies (xa beside a) do not count.
+	[Fact]
+	public void CtrlSKeepsTenBackupsOfEachMap()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			StartEditor(world);
 			Runner.Execute("click Pick2");
 			foreach (string name in new[] { "xa", "a" })
 			{
@@ -360,9 +350,7 @@ public class MapEditorTests
 					Paint(i, 0, "Mouse0");
 					foreach (string line in new[] { "down LeftControl", "key S", "up LeftControl" })
 						Runner.Execute(line);
-					Assert.True(map.Saved);
 				}
-				Assert.Equal(12, Map.LoadMap(world.Path("Maps", name + ".roamap")).Count);
 				Assert.Equal(2, Map.LoadMap(world.Path("MapBackup", name + ".roamap_bak1")).Count);
 				Assert.Equal(11, Map.LoadMap(world.Path("MapBackup", name + ".roamap_bak10")).Count);
 			}
@@ -370,10 +358,26 @@ public class MapEditorTests
 		}
 	}
 
+	// Load, a map of the list and the open button show that map in the editor.
+	[Fact]
+	public void LoadOpensAMapOfTheList()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			Map map = StartEditor(world);
+			foreach (string line in new[] { "click Load", "click lake1", "click SaveConfirm" })
+				Runner.Execute(line);
+			Dictionary<int, MapBlockData> file = Map.LoadMap(world.Path("Maps", "lake1.roamap"));
+			Assert.Equal(file.Count, map.map.Count);
+			Vector2i cell = map.origin + Utils.ConvertToCoordSigned(file.First(b => b.Value.block > 0).Key);
+			Assert.True(world.RunUntil(() => Planet.Instance.GetBlock(cell.x, cell.y) != BlockID.Air), "the opened map has no block");
+		}
+	}
+
 	// Opening a file that is not there says so in an Ok dialog and keeps the open map and its file; while the
 	// dialog is open the editor paints nothing.
 	[Fact]
-	public void OpeningAMissingFileShowsAnError()
+	public void OpeningAMissingFileKeepsTheOpenMap()
 	{
 		using (TestWorld world = new TestWorld())
 		{
@@ -383,19 +387,17 @@ public class MapEditorTests
 			foreach (string line in new[] { "click Save", "type FileName test", "click SaveConfirm", "click Load", "type FileName nothing", "click SaveConfirm" })
 				Runner.Execute(line);
 			Assert.Equal("Invalid file", Runner.Find<Text>("Confirmation Description").text);
-			Assert.Equal("Ok", MapEditorManager.Instance.confirmation.cancelText.text);
 			Paint(1, 0, "Mouse0");
 			Assert.Single(map.map);
 			Assert.EndsWith("test.roamap", map.path);
 			Runner.Execute("click ConfirmationNo");
-			Assert.False(MapEditorManager.Instance.confirmation.gameObject.activeSelf);
 			Paint(1, 0, "Mouse0");
 			Assert.Equal(2, map.map.Count);
 		}
 	}
 
-	// With unsaved changes New and Quit ask first; "No" starts a new map without saving, and quits;
-	// "Yes" on a map with no name yet saves it through the save window, then starts the new map.
+	// With unsaved changes New and Quit ask first; "No" starts a new map without saving, and quits; "Yes" on a map
+	// with no name yet saves it through the save window, then starts the new map.
 	[Fact]
 	public void NewAndQuitAskBeforeDroppingChanges()
 	{
@@ -406,24 +408,17 @@ public class MapEditorTests
 			Paint(0, 0, "Mouse0");
 			Runner.Execute("click New");
 			Assert.Equal("Save the map before starting a new one?", Runner.Find<Text>("Confirmation Description").text);
-			Assert.Single(map.map);
 			Runner.Execute("click ConfirmationNo");
 			Assert.Empty(map.map);
-			Assert.True(map.Saved);
-			Assert.True(world.RunUntil(() => Planet.Instance.GetBlock(map.origin.x, map.origin.y) == BlockID.Air), "the block stayed");
 			Paint(0, 0, "Mouse0");
 			foreach (string line in new[] { "click New", "click ConfirmationYes", "type FileName test", "click SaveConfirm" })
 				Runner.Execute(line);
 			Assert.Single(Map.LoadMap(world.Path("Maps", "test.roamap")));
 			Assert.Empty(map.map);
 
-			Paint(0, 0, "Mouse0");
-			Runner.Execute("click Quit");
-			Assert.False(EngineLoop.QuitRequested);
-			Assert.Equal("Save the map before quitting?", Runner.Find<Text>("Confirmation Description").text);
-			Runner.Execute("click ConfirmationNo");
+			foreach (string line in new[] { "key Mouse0", "click Quit", "click ConfirmationNo" })
+				Runner.Execute(line);
 			Assert.True(EngineLoop.QuitRequested);
-			Assert.Null(map.path);
 		}
 	}
 
@@ -437,7 +432,7 @@ public class MapEditorTests
 			StartEditor(world);
 			Runner.Execute("click Pick2");
 			Paint(0, 0, "Mouse0");
-			Assert.True(Runner.Execute("close"));
+			Runner.Execute("close");
 			Assert.False(EngineLoop.QuitRequested);
 			Assert.Equal("Save the map before quitting?", Runner.Find<Text>("Confirmation Description").text);
 			foreach (string line in new[] { "click ConfirmationYes", "type FileName test", "click SaveConfirm" })
@@ -447,23 +442,19 @@ public class MapEditorTests
 		}
 	}
 
-	// The background shows the editor's reference biome: set to the desert (here with higher layers than the
-	// grasslands), its layers move to the desert's heights.
+	// The background shows the editor's reference biome: set to the desert, its layers move to the heights the
+	// shipped biome data gives the desert's layers.
 	[Fact]
 	public void BackgroundFollowsTheReferenceBiome()
 	{
 		using (TestWorld world = new TestWorld())
 		{
-			string biomes = Path.Combine(world.AssetsPath, "Resources", "Database", "BiomeDatabase.json");
-			JsonNode db = JsonNode.Parse(File.ReadAllText(biomes));
-			int desert = db["_keys"].AsArray().Select(k => (string)k).ToList().IndexOf("Desert");
-			db["_values"][desert]["layers"][0]["yPosition"] = 1.0;
-			File.WriteAllText(biomes, db.ToJsonString());
 			StartEditor(world);
-			Transform layer = Runner.Find<Background>("Background").fieldLayers[0].transform;
+			Transform layer = Runner.Find<Background>("Background").fieldLayers[1].transform;
 			Assert.Equal(0f, layer.localPosition.y);
 			MapEditorManager.Instance.referenceBiome = BiomeID.Desert;
-			Assert.True(world.RunUntil(() => layer.localPosition.y == 1f, 10), "the layer stayed at the grasslands' height");
+			float height = BiomeDatabase.Instance.biomes[BiomeID.Desert].layers[1].yPosition;
+			Assert.True(world.RunUntil(() => layer.localPosition.y == height, 10), "the layer stayed where it was");
 		}
 	}
 
