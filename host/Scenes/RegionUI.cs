@@ -228,6 +228,7 @@ public static partial class RegionScene
 		craft.headerText = global::Build.Text("CraftHeader", craft.transform, "");
 		craft.noTableText = "Hand Crafting";
 		craft.searchBox = global::Build.InputField("CraftSearch", craft.transform);
+		craft.searchBox.onValueChanged.AddListener(craft.SetRecipes);
 		Tab(craft, "All", Category.None);
 		Tab(craft, "Weapons", Category.Weapon);
 		Tab(craft, "Armors", Category.Armor);

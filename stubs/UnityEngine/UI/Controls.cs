@@ -30,11 +30,24 @@ namespace UnityEngine.UI
 	public class InputField : Selectable, IPointerClickHandler
 	{
 		[SerializeField] string m_Text = string.Empty;
+		[SerializeField] UnityEvent m_OnValueChanged = new UnityEvent();
 
 		public string text
 		{
 			get { return m_Text; }
-			set { m_Text = value ?? string.Empty; }
+			set
+			{
+				string was = m_Text;
+				m_Text = value ?? string.Empty;
+				if (m_Text != was)
+					m_OnValueChanged.Invoke();
+			}
+		}
+
+		// Called when the text changes (Unity's also hands on the text)
+		public UnityEvent onValueChanged
+		{
+			get { return m_OnValueChanged; }
 		}
 
 		// Clicking focuses the field: it becomes the selected object.
