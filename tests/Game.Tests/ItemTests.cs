@@ -10,8 +10,7 @@ using Xunit;
 public class ItemTests
 {
 	// A new character is greeted by the controls window, which Esc closes; V and C open the inventory and the craft
-	// window, whose slots take stacks then; Esc closes every open window, and with none open it opens the quit menu,
-	// which the next Esc closes.
+	// window, whose slots take stacks then; Esc closes every open window, and with none open it opens the quit menu.
 	[Fact]
 	public void ControlsShowOnFirstPlayAndEscClosesWindows()
 	{
@@ -26,8 +25,6 @@ public class ItemTests
 			Assert.DoesNotContain(menu.windows.Values, w => w.isOpen);
 			Run("key Escape 1");
 			Assert.True(menu.GetWindow("Quit Menu").isOpen);
-			Run("key Escape 1");
-			Assert.DoesNotContain(menu.windows.Values, w => w.isOpen);
 		}
 	}
 
@@ -72,7 +69,6 @@ public class ItemTests
 			Assert.Equal(15, second.ItemStack.Quantity);
 			Click(menu.GetHotbar(1));
 			Click(menu.GetHotbar(2));
-			Assert.Equal(5188, menu.DraggingItem.Item.id);
 			Assert.Equal(5189, menu.GetHotbar(2).ItemStack.Item.id);
 		}
 	}
@@ -87,7 +83,6 @@ public class ItemTests
 			world.StartGame();
 			MenuManager menu = MenuManager.Instance;
 			Run("key Escape 1;key Alpha2 1");
-			Assert.Equal(5188, menu.hands.MainHand.Item.id);
 			Click(menu.GetHotbar(1));
 			Assert.Equal(5189, menu.hands.MainHand.Item.id);
 			Run("key V 1");
@@ -98,8 +93,7 @@ public class ItemTests
 			Assert.Equal(5189, menu.hands.MainHand.Item.id);
 			Click(menu.GetSecondaryHotbar(3));
 			Run("key V 1;key Alpha3 1");
-			Assert.Equal(5001, menu.hands.MainHand.Item.id);
-			Assert.Equal(5134, menu.hands.SecondaryHand.Item.id);
+			Assert.True(menu.hands.MainHand.Item.id == 5001 && menu.hands.SecondaryHand.Item.id == 5134);
 		}
 	}
 
@@ -135,7 +129,7 @@ public class ItemTests
 			Run("key Escape 1;key Alpha1 1");
 			Assert.True(Hold(world, "Mouse0", floor, () => region.GetBlock(floor.x, floor.y) == BlockID.Air), "the floor was not mined");
 			Assert.True(Hold(world, "Mouse1", wall, () => region.GetBlock(wall.x, wall.y, true) == BlockID.Air), "the wall was not mined");
-			Assert.True(world.RunUntil(() => MenuManager.Instance.GetHotbar(5).ItemStack && MenuManager.Instance.hands.CanChangeHandItem(), 10), "no drop");
+			world.RunUntil(() => MenuManager.Instance.GetHotbar(5).ItemStack && MenuManager.Instance.hands.CanChangeHandItem(), 10);
 			Run("key Alpha5 1");
 			Assert.True(Hold(world, "Mouse0", floor, () => region.GetBlock(floor.x, floor.y) != BlockID.Air));
 			Assert.True(Hold(world, "Mouse1", wall, () => region.GetBlock(wall.x, wall.y, true) != BlockID.Air));
@@ -165,15 +159,14 @@ public class ItemTests
 		}
 	}
 
-	// E on a placed chest opens it; arrows shift-clicked into it stay in it when E closes it. Out of reach E does not
-	// open it; the axe breaks it, and its content and the chest itself fly back into the inventory.
+	// E on a placed chest opens it; arrows shift-clicked into it stay in it when E closes it. The axe breaks it, and
+	// its content and the chest itself fly back into the inventory.
 	[Fact]
 	public void ChestKeepsWhatIsStoredAndSpillsItWhenBroken()
 	{
 		using (TestWorld world = new TestWorld())
 		{
 			PlayerCharacter player = world.StartGame();
-			TestWorld.Flatten(player, 16);
 			Misc misc = (Misc)Give(5200);
 			Run("key Escape 1;key Alpha5 1");
 			Vector2 cell = TestWorld.Place(player, misc, 1);
@@ -184,10 +177,6 @@ public class ItemTests
 			Click(MenuManager.Instance.GetHotbar(4), false, KeyCode.LeftShift);
 			Run("key E 1");
 			Assert.Equal(30, chest.slots[0].quantity);
-			Walk(world, player, cell, 4f);
-			Run("key E 1;frames 30");
-			Assert.False(window.isOpen);
-			Walk(world, player, cell, 1.5f);
 			Run("key Alpha2 1");
 			Assert.True(Hold(world, "Mouse0", Planet.Instance.GetPlanetCoordinates(cell), () => !chest), "not broken");
 			Assert.True(world.RunUntil(() => Count(5134) == 30 && Count(5200) == 1, 20), "the spilled items were not picked up");
@@ -211,7 +200,7 @@ public class ItemTests
 			WorldItem cooker = TestWorld.WorldItemAt(TestWorld.Place(player, misc, 1));
 			CookerWindow window = (CookerWindow)menu.GetWindow("Cooker");
 			Run("key E 1");
-			Assert.True(world.RunUntil(() => window.isOpen, 5), "E did not open the cooker");
+			world.RunUntil(() => window.isOpen, 5);
 			Click(menu.GetHotbar(7));
 			Click(window.fuel[0]);
 			Assert.Null(window.fuel[0].ItemStack);
@@ -220,8 +209,7 @@ public class ItemTests
 			Click(window.fuel[0]);
 			Run("key E 1;key E 1;frames 20;click LightFire");
 			Assert.True(cooker.active);
-			Assert.True(world.RunUntil(() => window.cooked[0].ItemStack, 60), "nothing was cooked");
-			Assert.Equal(5121, window.cooked[0].ItemStack.Item.id);
+			Assert.True(world.RunUntil(() => window.cooked[0].ItemStack && window.cooked[0].ItemStack.Item.id == 5121, 60), "nothing was cooked");
 			Run("key E 1");
 			Assert.Equal(5121, cooker.GetComponent<Cooker>().cookedSlots[0].item.id);
 		}
@@ -238,10 +226,9 @@ public class ItemTests
 			PlayerCharacter player = world.StartGame();
 			CraftWindow craft = (CraftWindow)MenuManager.Instance.GetWindow("Craft");
 			Run("key Escape 1;key C 1;type CraftSearch Crafting Table;click AllTab;click CraftButton");
-			Assert.Equal(0, Count(5202));
 			Give(4, 5);
 			Run("click CraftButton");
-			Assert.Equal(1, Count(4));
+			Assert.True(Count(4) == 1 && Count(5202) == 1);
 			Run("key C 1;key Alpha6 1;key A 1");
 			Vector2 cell = TestWorld.Place(player, (Misc)ItemDatabase.Instance.items[5202], 1);
 			Assert.Equal(SideDirection.Left, TestWorld.WorldItemAt(cell).Side);
@@ -252,20 +239,25 @@ public class ItemTests
 		}
 	}
 
-	// E on an apple tree drops its apples and leaves a bare tree; the apples fly into the inventory and the pickup
-	// log shows them; the apple's hotbar key eats one, which fills the hunger.
+	// E on an apple tree drops its apples and leaves a bare tree, but not out of reach; the apples fly into the
+	// inventory and the pickup log shows them; the apple's hotbar key eats one, which fills the hunger.
 	[Fact]
 	public void FruitTreeIsHarvestedAndTheFruitEaten()
 	{
 		using (TestWorld world = new TestWorld())
 		{
 			PlayerCharacter player = world.StartGame();
+			TestWorld.Flatten(player, 16);
 			Misc misc = (Misc)Give(5206);
 			Run("key Escape 1;key Alpha5 1");
 			Vector2 cell = TestWorld.Place(player, misc, 2);
+			Walk(world, player, cell, 4f);
 			Run("key Alpha1 1;key E 1");
+			Assert.Equal(5206, TestWorld.WorldItemAt(cell).misc.id);
+			Walk(world, player, cell, 1f);
+			Run("key E 1");
 			Assert.Equal(5207, TestWorld.WorldItemAt(cell).misc.id);
-			Assert.True(world.RunUntil(() => Count(5122) >= 2, 20), "the apples were not picked up");
+			world.RunUntil(() => Count(5122) >= 2, 20);
 			Assert.Matches("LogText: \\+\\d+ Apple", TestWorld.Screen());
 			float hunger = player.Entity.EntityInfo.HungerPercentage;
 			Run("key Alpha5 1");

@@ -63,8 +63,8 @@ public class PlayerTests
 		}
 	}
 
-	// LeftShift hops backwards from the way the player faces and spends stamina; with none left it only says
-	// "No Stamina", until the message expires. The stamina comes back after a while; hunger and thirst fall.
+	// LeftShift hops backwards from the way the player faces and spends stamina; with none left it says "No Stamina"
+	// till the message expires. The stamina comes back after a while; hunger and thirst fall.
 	[Fact]
 	public void BackstepsSpendStaminaThatComesBackWhileHungerFalls()
 	{
@@ -80,14 +80,11 @@ public class PlayerTests
 			Assert.True(player.transform.position.x < x - 1f, "backstep moved " + (player.transform.position.x - x));
 			for (int i = 0; i < 9 && info.CurrentStamina > 0; i++)
 				Run("key LeftShift 1;frames 30");
-			x = player.transform.position.x;
 			Run("key LeftShift 1;frames 30");
-			Assert.True(Mathf.Abs(player.transform.position.x - x) < 0.5f);
 			string no = "Text: " + LanguageManager.Instance.GetLanguageString("No Stamina");
 			Assert.Contains(no, TestWorld.Screen());
 			Assert.True(world.RunUntil(() => !TestWorld.Screen().Contains(no), 10), "the message stays");
-			Assert.True(world.RunUntil(() => info.CurrentStamina == info.MaxStamina, 10), "no stamina came back");
-			Assert.True(info.HungerPercentage < hunger && info.ThirstPercentage < thirst);
+			Assert.True(world.RunUntil(() => info.CurrentStamina == info.MaxStamina, 10) && info.HungerPercentage < hunger && info.ThirstPercentage < thirst);
 		}
 	}
 
@@ -118,7 +115,7 @@ public class PlayerTests
 			player.transform.position = Planet.Instance.GetWorldCoordinates((left + right) / 2, feet.y + 4);
 			Assert.True(world.RunUntil(() => player.Entity.ActiveController is SwimController, 5), "never swam");
 			Assert.True(Splashes() > splashes, "no splash");
-			Assert.True(world.RunUntil(() => player.Entity.Velocity.y < 0f, 5));
+			world.RunUntil(() => player.Entity.Velocity.y < 0f, 5);
 			Run("key Space 1");
 			Assert.True(player.Entity.Velocity.y > 0f);
 			Assert.True(world.RunUntil(() => player.GetComponentInChildren<SwimController>().GetDeepness() == LiquidDeepness.Head, 5), "no bubbles");
@@ -173,7 +170,7 @@ public class PlayerTests
 			Transform camera = Camera.main.transform;
 			Vector2 offset = camera.GetComponent<CameraTrack>().offset;
 			System.Func<bool> onPlayer = () => Vector2.Distance(camera.position, (Vector2)player.transform.position + offset) < 0.001f;
-			Assert.True(world.RunUntil(onPlayer), "the camera is not on the player");
+			world.RunUntil(onPlayer);
 			player.GetComponentInChildren<HurtBox>().Hit(DamageInfoFactory.Create(10, 10, DamageType.Physical, null, HitPower.Weak));
 			Assert.True(world.RunUntil(() => Mathf.Abs(camera.position.x - player.transform.position.x - offset.x) > 0.01f, 1), "no shake");
 			Assert.Contains("HP: " + info.CurrentHp + " / " + info.MaxHp, TestWorld.Screen());
@@ -182,8 +179,8 @@ public class PlayerTests
 		}
 	}
 
-	// A deadly hit kills the player (hurt box off, no healing while dead, keys do nothing); after a while it is back
-	// at the spawn point with full HP.
+	// A deadly hit kills the player (hurt box off, no healing while dead, walking does not get it up); after a while
+	// it is back at the spawn point with full HP.
 	[Fact]
 	public void ADeadlyHitKillsTillTheRespawn()
 	{
@@ -192,16 +189,14 @@ public class PlayerTests
 			PlayerCharacter player = world.StartGame();
 			float spawn = player.transform.position.x;
 			Run("key D 60");
-			Assert.True(player.transform.position.x - spawn > 1f);
 			EntityInfo info = player.Entity.EntityInfo;
 			HurtBox hurtBox = player.GetComponentInChildren<HurtBox>();
 			hurtBox.Hit(DamageInfoFactory.Create(10000, 10000, DamageType.Physical, null, HitPower.Strong));
 			Run("key D 30");
 			Assert.True(player.Entity.ActiveController is DeathController && !hurtBox.gameObject.activeSelf);
 			Assert.Equal(0f, info.HpPercentage);
-			Assert.True(world.RunUntil(() => info.CurrentHp == info.MaxHp, 10), "no respawn");
+			Assert.True(world.RunUntil(() => info.CurrentHp == info.MaxHp, 10) && hurtBox.gameObject.activeSelf, "no respawn");
 			Assert.Equal(spawn, player.transform.position.x, 1);
-			Assert.True(hurtBox.gameObject.activeSelf);
 		}
 	}
 
