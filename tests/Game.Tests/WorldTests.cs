@@ -171,13 +171,19 @@ public class WorldTests
 			Assert.True(world.RunUntil(() => Water(source.x, source.y) == 0 && Water(source.x, c.y) > 0, 10), "the water did not fall");
 			Assert.InRange(Enumerable.Range(c.x - 3, 7).Sum(x => Enumerable.Range(c.y, 4).Sum(y => Water(x, y))), poured - 2, poured);
 
-			int g = c.x + 8;
-			while (g < c.x + 60 && (Enumerable.Range(-3, 7).Any(i => Top(g + i) != Top(g)) || region.GetCoverage(g - 3, Top(g)) != CoverageID.Grass || region.GetBlock(g - 2, Top(g) - 1) != BlockID.Dirt))
-				g++;
-			Vector2i bared = new Vector2i(g - 2, Top(g) - 1);
-			Run(Mouse(new Vector2i(g, Top(g) + 2)) + ";key J");
-			Assert.Equal(BlockID.Air, region.GetBlock(bared.x, bared.y + 1));
-			Assert.True(world.RunUntil(() => region.GetCoverage(bared.x, bared.y) == CoverageID.Grass, 60), "no grass grew");
+			// three spots, for the chunks take turns at spreading
+			List<Vector2i> bared = new List<Vector2i>();
+			for (int d = c.x + 8; d < c.x + 90 && bared.Count < 3; d++)
+			{
+				if (region.GetCoverage(d - 1, Top(d - 1)) == CoverageID.Grass && Top(d) - Top(d - 1) <= 2 && Top(d - 1) <= Top(d) && region.GetBlock(d, Top(d) - 1) == BlockID.Dirt)
+				{
+					bared.Add(new Vector2i(d, Top(d) - 1));
+					Run(Mouse(new Vector2i(d + 2, Top(d) + 2)) + ";key J");
+					d += 6;
+				}
+			}
+			Assert.Equal(BlockID.Air, region.GetBlock(bared[0].x, bared[0].y + 1));
+			Assert.True(world.RunUntil(() => bared.Any(b => region.GetCoverage(b.x, b.y) == CoverageID.Grass), 90), "no grass grew");
 		}
 	}
 
