@@ -156,8 +156,8 @@ public class WorldTests
 		}
 	}
 
-	// Water poured in the air (admin T) falls and spreads on the floor with its mass kept. The top row of flat grass
-	// ground dug away (admin J), the dirt bared beside the grass grows grass.
+	// Water poured in the air (admin T) falls and spreads on the floor with its mass kept. The grassy top blocks
+	// beside grass dug away (admin J), the dirt bared under them grows grass.
 	[Fact]
 	public void WaterFlowsAndGrassSpreads()
 	{
@@ -203,9 +203,8 @@ public class WorldTests
 		return liquid.id == LiquidID.Water ? liquid.mass : 0;
 	}
 
-	// A harvested apple tree and a young tree planted beside a flower grow on across a save: after the rest of their
-	// time (admin F7) the bare tree bears apples again and the young tree is grown; the rain's strong wind (admin F6)
-	// sways the trees and the flower.
+	// A harvested apple tree and a young tree grow on across a save (admin F7): the bare tree bears apples again, the
+	// young tree is grown; the rain's strong wind (admin F6) sways the trees and the flower planted beside them.
 	[Fact]
 	public void TreesGrowOnAcrossASaveAndSwayInTheWind()
 	{
