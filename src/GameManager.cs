@@ -190,7 +190,7 @@ public class GameManager : MonoBehaviour
             if (WeatherChange != null)
             {
                 weatherEventArgs.UpdateArgs(value, weather);
-                Debug.Log("Weather changed to " + weather);
+                Debug.Log("Weather changed to " + value);
                 WeatherChange(this, weatherEventArgs);
             }
             weather = value;
