@@ -92,6 +92,9 @@ public class CombatTests
 				PlayerCharacter player = world.StartGame();
 				foreach (Entity villager in Visit(world, player, "village1"))
 				{
+					// one that joined the fight has no dialogue
+					if (villager.GetComponent<HumanAI>().CurrentState == HumanAI.State.Agressive)
+						continue;
 					Talk(world, player, villager);
 					Runner.Execute("click Option2");
 				}
