@@ -81,11 +81,12 @@ public static class Runner
 				Drag(dragged, new Vector2(float.Parse(all[all.Length - 2]), float.Parse(all[all.Length - 1])));
 			break;
 		case "click":
-			Button button = Find<Button>(words[1]);
-			if (button == null)
+			Component clicked = UnityEngine.Object.FindObjectsOfType(typeof(Component)).Cast<Component>()
+				.FirstOrDefault(c => c is IPointerClickHandler && c.gameObject.name == words[1] && Shown(c));
+			if (clicked == null)
 				Out.WriteLine("no button " + words[1]);
 			else
-				button.OnPointerClick(new PointerEventData(EventSystem.current));
+				((IPointerClickHandler)clicked).OnPointerClick(new PointerEventData(EventSystem.current) { button = words.Length > 2 && words[2] == "right" ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left });
 			Frames(1);
 			break;
 		case "type":

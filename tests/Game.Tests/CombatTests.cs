@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using EntityManager;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -46,8 +45,8 @@ public class CombatTests
 			PlayerCharacter player = world.StartGame();
 			Inventory inventory = MenuManager.Instance.Inventory;
 			Runner.Execute("key V");
-			Click(inventory.hotbarSlots[3]);
-			Click(inventory.secondaryHotbarSlots[2]);
+			Runner.Execute("click Hotbar4");
+			Runner.Execute("click SecondaryHotbar3");
 			Runner.Execute("key V");
 			Runner.Execute("key Alpha3");
 			Entity bison = Beside<BisonAI>(world, player, 1f);
@@ -280,13 +279,6 @@ public class CombatTests
 		if (frames > 0)
 			Runner.Execute("key Mouse0 " + frames);
 		return creature.EntityInfo.CurrentHp;
-	}
-
-	// A left click on the slot, as the event system gives it
-	static void Click(ItemSlot slot)
-	{
-		slot.OnPointerClick(new PointerEventData(EventSystem.current));
-		Runner.Execute("frames 1");
 	}
 
 	// The item's loose pickups in the world and its count in the inventory

@@ -4,7 +4,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 public class ItemTests
@@ -56,7 +55,7 @@ public class ItemTests
 		{
 			world.StartGame();
 			MenuManager menu = MenuManager.Instance;
-			ItemSlot arrows = menu.GetHotbar(4), first = menu.Inventory.slots[0, 0], second = menu.Inventory.slots[0, 1];
+			ItemSlot arrows = menu.GetHotbar(4), first = menu.GetSecondaryHotbar(5), second = menu.GetSecondaryHotbar(6);
 			Run("key Escape 1;key V 1");
 			Click(arrows, true);
 			Click(first);
@@ -293,15 +292,14 @@ public class ItemTests
 		}
 	}
 
-	// A click on a slot as the event system gives it, with a key held (Shift, Ctrl) since the frame before, if any.
+	// A click on the slot by its name, with a key held (Shift, Ctrl) since the frame before, if any.
 	static void Click(ItemSlot slot, bool right = false, KeyCode held = KeyCode.None)
 	{
 		if (held != KeyCode.None)
 			Runner.Execute("down " + held);
-		PointerEventData click = new PointerEventData(EventSystem.current);
-		click.button = right ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left;
-		slot.OnPointerClick(click);
-		Runner.Execute(held != KeyCode.None ? "up " + held : "frames 1");
+		Runner.Execute("click " + slot.name + (right ? " right" : ""));
+		if (held != KeyCode.None)
+			Runner.Execute("up " + held);
 	}
 
 	// Holds the mouse button on the cell until the condition holds (false after 20 s).
