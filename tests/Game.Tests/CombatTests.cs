@@ -57,6 +57,49 @@ public class CombatTests
 		}
 	}
 
+	// In the tundra a mammoth the spawner brought, hit with the hammer, turns on the player; as he runs off it takes a
+	// stone in its trunk and throws it at him.
+	[Fact]
+	public void HurtMammothThrowsAStoneAtThePlayer()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			PlayerCharacter player = world.StartGame();
+			MenuManager.Instance.Inventory.AddItem(ItemFactory.CreateFromID(5004), 1);
+			Runner.Execute("key Alpha5");
+			FlyToTheTundra(world, player);
+			Runner.Execute("down Tab");
+			Entity mammoth = Beside<MammothAI>(world, player, 1f);
+			TestWorld.Flatten(player, 16);
+			Assert.True(world.RunUntil(() => Step(player, mammoth) && Strike(mammoth, 5) > 0 && mammoth.GetComponent<MammothAI>().IsAgressive, 20), "the hammer did not turn the mammoth");
+			Runner.Execute("down A");
+			world.RunUntil(() => mammoth.transform.position.x - player.transform.position.x > 7f, 10);
+			Runner.Execute("up A");
+			Runner.Execute("up Tab");
+			Assert.True(world.RunUntil(() => Object.FindObjectOfType<ThrowProjectile>() != null, 30), "no stone thrown");
+			Assert.True(world.RunUntil(() => player.Entity.EntityInfo.CurrentHp < 100, 30), "the mammoth never hurt the player");
+		}
+	}
+
+	// A bear the spawner brought near the player flying over the tundra has him in sight: it turns aggressive, comes at
+	// him and strikes.
+	[Fact]
+	public void BearAttacksThePlayerOnSight()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			PlayerCharacter player = world.StartGame();
+			FlyToTheTundra(world, player);
+			// on, till one comes (bears are rare)
+			Runner.Execute("down D");
+			Assert.True(world.RunUntil(() => Creatures<BearAI>().Any(e => e.Grounded), 180), "no bear");
+			Runner.Execute("up D");
+			Entity bear = Beside<BearAI>(world, player, 4f);
+			Assert.True(world.RunUntil(() => bear.GetComponent<BearAI>().CurrentState == BearAI.State.Agressive, 30), "the bear did not see the player");
+			Assert.True(world.RunUntil(() => player.Entity.EntityInfo.CurrentHp < 100, 30), "the bear never hit the player");
+		}
+	}
+
 	// A villager of village1 says a line in a speech bubble when the player comes into his sight; E on him opens his
 	// dialogue, an option leads to the next dialogue and "Goodbye" closes it.
 	[Fact]
@@ -211,6 +254,16 @@ public class CombatTests
 	static IEnumerable<Entity> Creatures<T>() where T : Component
 	{
 		return GameManager.Instance.Entities.Where(e => e.GetComponent<T>());
+	}
+
+	// Flies (admin F8, Tab and D held) to the tundra.
+	static void FlyToTheTundra(TestWorld world, PlayerCharacter player)
+	{
+		foreach (string line in new[] { "key Escape", "key BackQuote", "type Command admin", "key Return", "key F8", "down Tab", "down D" })
+			Runner.Execute(line);
+		Assert.True(world.RunUntil(() => player.transform.position.x > 2640f), "the player did not fly to the tundra");
+		Runner.Execute("up D");
+		Runner.Execute("up Tab");
 	}
 
 	// Waits for the spawner to bring a creature with that AI and puts the player dx to its left, where a user would
