@@ -81,12 +81,16 @@ public static class Runner
 				Drag(dragged, new Vector2(float.Parse(all[all.Length - 2]), float.Parse(all[all.Length - 1])));
 			break;
 		case "click":
-			Component clicked = UnityEngine.Object.FindObjectsOfType(typeof(Component)).Cast<Component>()
-				.FirstOrDefault(c => c is IPointerClickHandler && c.gameObject.name == words[1] && Shown(c));
+			// a Button or any other object that takes clicks (item slots)
+			IPointerClickHandler clicked = UnityEngine.Object.FindObjectsOfType(typeof(Component)).Cast<Component>()
+				.FirstOrDefault(c => c is IPointerClickHandler && c.gameObject.name == words[1] && Shown(c)) as IPointerClickHandler;
+			PointerEventData click = new PointerEventData(EventSystem.current);
+			if (words.Length > 2 && words[2] == "right")
+				click.button = PointerEventData.InputButton.Right;
 			if (clicked == null)
 				Out.WriteLine("no button " + words[1]);
 			else
-				((IPointerClickHandler)clicked).OnPointerClick(new PointerEventData(EventSystem.current) { button = words.Length > 2 && words[2] == "right" ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left });
+				clicked.OnPointerClick(click);
 			Frames(1);
 			break;
 		case "type":

@@ -127,7 +127,7 @@ public class CombatTests
 	[Fact]
 	public void AngryVillagersChaseThePlayerOnFreshPaths()
 	{
-		string log = Log(() =>
+		string log = TestWorld.Log(() =>
 		{
 			using (TestWorld world = new TestWorld())
 			{
@@ -259,8 +259,8 @@ public class CombatTests
 	// Flies (admin F8, Tab and D held) to the tundra.
 	static void FlyToTheTundra(TestWorld world, PlayerCharacter player)
 	{
-		foreach (string line in new[] { "key Escape", "key BackQuote", "type Command admin", "key Return", "key F8", "down Tab", "down D" })
-			Runner.Execute(line);
+		Runner.Execute("key Escape");
+		TestWorld.Admin("key F8;down Tab;down D");
 		Assert.True(world.RunUntil(() => player.transform.position.x > 2640f), "the player did not fly to the tundra");
 		Runner.Execute("up D");
 		Runner.Execute("up Tab");
@@ -341,22 +341,5 @@ public class CombatTests
 		return Object.FindObjectsOfType(typeof(Pickup)).Cast<Pickup>().Count(p => p.Item != null && p.Item.id == id)
 			+ inventory.slots.Cast<ItemSlot>().Concat(inventory.hotbarSlots).Concat(inventory.secondaryHotbarSlots)
 			.Select(s => s.ItemStack).Where(s => s && s.Item.id == id).Sum(s => s.Quantity);
-	}
-
-	// What the game wrote to the console while the action ran
-	public static string Log(System.Action action)
-	{
-		TextWriter console = System.Console.Out;
-		StringWriter log = new StringWriter();
-		System.Console.SetOut(TextWriter.Synchronized(log));
-		try
-		{
-			action();
-		}
-		finally
-		{
-			System.Console.SetOut(console);
-		}
-		return log.ToString();
 	}
 }

@@ -142,21 +142,14 @@ public class MenuTests
 		using (TestWorld world = new TestWorld())
 		{
 			world.Start("Menu");
-			StringWriter output = new StringWriter();
-			TextWriter console = System.Console.Out;
-			System.Console.SetOut(output);
-			try
+			string output = TestWorld.Log(() =>
 			{
 				foreach (string button in new[] { "Crowdfunding", "Facebook", "Twitter" })
 					Runner.Execute("click " + button);
-			}
-			finally
-			{
-				System.Console.SetOut(console);
-			}
-			Assert.Contains("OpenURL: http://crowdfunding.example/", output.ToString());
-			Assert.Contains("OpenURL: https://www.facebook.com/examplestudio/", output.ToString());
-			Assert.Contains("OpenURL: https://twitter.com/ExampleStudio", output.ToString());
+			});
+			Assert.Contains("OpenURL: http://crowdfunding.example/", output);
+			Assert.Contains("OpenURL: https://www.facebook.com/examplestudio/", output);
+			Assert.Contains("OpenURL: https://twitter.com/ExampleStudio", output);
 		}
 	}
 

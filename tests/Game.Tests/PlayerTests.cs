@@ -245,7 +245,7 @@ public class PlayerTests
 		{
 			PlayerCharacter player = world.StartGame();
 			float height = player.transform.position.y;
-			Run("key BackQuote 1;type Command admin;key Return 1;key F8 1;key W 60");
+			TestWorld.Admin("key F8 1;key W 60");
 			Assert.True(player.Entity.ActiveController is FlyCheatController);
 			Assert.True(player.transform.position.y > height + 3f);
 			MeshRenderer renderer = player.GetComponentInChildren<MeshRenderer>();

@@ -1,5 +1,4 @@
 // The game scene: a session starts from a new save, the world is made around the player, and quitting saves it.
-using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -11,10 +10,7 @@ public class RegionTests
 	[Fact]
 	public void NewSaveStartsOnGeneratedGroundAndSavesOnQuit()
 	{
-		TextWriter console = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(TextWriter.Synchronized(log));
-		try
+		string log = TestWorld.Log(() =>
 		{
 			using (TestWorld world = new TestWorld())
 			{
@@ -26,11 +22,7 @@ public class RegionTests
 				Assert.True(File.Exists(world.Path("Save", "test", "Regions", "region1", "region.pd")));
 				Assert.NotEmpty(Directory.GetFiles(world.Path("Save", "test", "Regions", "region1", "Zones"), "*.rf"));
 			}
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
-		Assert.DoesNotContain("Exception:", log.ToString());
+		});
+		Assert.DoesNotContain("Exception:", log);
 	}
 }

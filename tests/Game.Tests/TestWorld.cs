@@ -111,6 +111,13 @@ public sealed class TestWorld : IDisposable
 		return -1f;
 	}
 
+	// Opens the command line with the back quote, turns the admin keys on and plays the input lines (split at ';').
+	public static void Admin(string lines)
+	{
+		foreach (string line in ("key BackQuote;type Command admin;key Return;" + lines).Split(';'))
+			Runner.Execute(line);
+	}
+
 	// What the host's screen command prints
 	public static string Screen()
 	{
@@ -140,6 +147,23 @@ public sealed class TestWorld : IDisposable
 			Runner.Frames(1);
 		}
 		return true;
+	}
+
+	// What the game wrote to the console while the action ran
+	public static string Log(Action action)
+	{
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(TextWriter.Synchronized(log));
+		try
+		{
+			action();
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return log.ToString();
 	}
 
 	// Quits the game (its worker threads stop on it) and removes the folder.

@@ -60,10 +60,7 @@ public class WorldTests
 	[Fact]
 	public void StepsSoundAndWalkingOverMinedBlocksLogsNoException()
 	{
-		TextWriter console = System.Console.Out;
-		StringWriter log = new StringWriter();
-		System.Console.SetOut(TextWriter.Synchronized(log));
-		try
+		string log = TestWorld.Log(() =>
 		{
 			using (TestWorld world = new TestWorld())
 			{
@@ -80,12 +77,8 @@ public class WorldTests
 				for (int i = 0; i < 10; i++)
 					Runner.Execute(i % 2 == 0 ? "key A 40" : "key D 40");
 			}
-		}
-		finally
-		{
-			System.Console.SetOut(console);
-		}
-		Assert.DoesNotContain("Exception:", log.ToString());
+		});
+		Assert.DoesNotContain("Exception:", log);
 	}
 
 	// Rain forced on (admin F6) brings the strong wind; in the desert the player's biome is found and the rain turns
@@ -102,7 +95,7 @@ public class WorldTests
 			Run("key Escape;key Alpha5");
 			Vector2 cell = TestWorld.Place(player, (Misc)ItemDatabase.Instance.items[5205], 2);
 			WorldItem tree = TestWorld.WorldItemAt(cell);
-			Admin("key F6;key Y");
+			TestWorld.Admin("key F6;key Y");
 			Assert.True(world.RunUntil(() => game.Weather == Weather.Rainy && game.Wind == WindForce.Strong, 10), "no rain");
 			Assert.True(tree.GetComponent<TreeItem>().Burning && world.RunUntil(() => !tree, 30), "the tree did not burn");
 			int desert = 3300;
@@ -127,7 +120,7 @@ public class WorldTests
 			Vector2i deep = new Vector2i(c.x, c.y - 16), top = new Vector2i(c.x, c.y + 8);
 			while (Planet.Instance.GetBlock(top.x, top.y) == BlockID.Air)
 				top.y--;
-			Admin("key F7");
+			TestWorld.Admin("key F7");
 			Assert.True(world.RunUntil(() => game.Hour > 10f && game.Hour < 14f && TestWorld.Face(top) > 0.3f, 30), "no daylight");
 			float day = TestWorld.Face(top);
 			Assert.True(TestWorld.Face(deep) < day / 4f, "a lit face deep in the rock");
@@ -166,7 +159,7 @@ public class WorldTests
 			PlayerCharacter player = world.StartGame();
 			Planet region = Planet.Instance;
 			Vector2i c = region.GetPlanetCoordinates(player.transform.position), source = c + new Vector2i(2, 2);
-			Admin(Mouse(source) + ";key T");
+			TestWorld.Admin(Mouse(source) + ";key T");
 			int poured = Water(source.x, source.y);
 			Assert.True(world.RunUntil(() => Water(source.x, source.y) == 0 && Water(source.x, c.y) > 0, 10), "the water did not fall");
 			Assert.InRange(Enumerable.Range(c.x - 3, 7).Sum(x => Enumerable.Range(c.y, 4).Sum(y => Water(x, y))), poured - 2, poured);
@@ -221,7 +214,7 @@ public class WorldTests
 				Run("key Alpha5");
 				cells[i] = TestWorld.Place(player, (Misc)ItemDatabase.Instance.items[ids[i]], 2 + i);
 			}
-			Admin("mouse " + cells[0].x + " " + cells[0].y + ";key E;key F7");
+			TestWorld.Admin("mouse " + cells[0].x + " " + cells[0].y + ";key E;key F7");
 			double time = GameManager.Instance.CurrentTime;
 			Assert.True(world.RunUntil(() => GameManager.Instance.CurrentTime > time + 400));
 			Assert.Equal(new[] { 5207, 5209 }, cells.Take(2).Select(c => TestWorld.WorldItemAt(c).misc.id));
@@ -230,7 +223,7 @@ public class WorldTests
 			world.Start("Region");
 			Assert.True(world.RunUntil(() => GameManager.isActive && cells.All(c => Loaded(Planet.Instance.GetPlanetCoordinates(c)) && TestWorld.WorldItemAt(c))));
 			time = GameManager.Instance.CurrentTime;
-			Admin("key F7");
+			TestWorld.Admin("key F7");
 			Assert.True(world.RunUntil(() => TestWorld.WorldItemAt(cells[0]).misc.id == 5206 && TestWorld.WorldItemAt(cells[1]).misc.id == 5205), "no growth");
 			Assert.True(GameManager.Instance.CurrentTime - time < 600, "the growth started again");
 			Run("key F6");
@@ -261,12 +254,6 @@ public class WorldTests
 			Assert.True(world.RunUntil(() => GameManager.isActive && GameManager.Instance.player != null && cells.All(Loaded)), "the chunks were not loaded again");
 			Assert.Equal(before, terrain());
 		}
-	}
-
-	// Opens the command line with the back quote, turns the admin keys on and plays the input lines.
-	static void Admin(string lines)
-	{
-		Run("key BackQuote;type Command admin;key Return;" + lines);
 	}
 
 	static string Mouse(Vector2i cell)
