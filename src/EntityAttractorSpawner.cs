@@ -54,12 +54,13 @@ public class EntityAttractorSpawner : Attractor
             if (!entityData) { return; }
             if (!entityData.flyer)
             {
-                BlockID blockID = BlockID.None;
-                while (blockID == default(BlockID) || blockID == BlockID.None)
+                BlockID blockID = default(BlockID);
+                while (blockID == default(BlockID))
                 {
                     num4--;
                     blockID = Planet.Instance.GetBlock(num3, num4, false);
                 }
+                if (blockID == BlockID.None) { continue; }
                 num4++;
             }
             Vector2 vector = EntityManager.EntityGlobalSpawner.FindNearSpawnPoint(num3, num4, entityData.width, entityData.height);

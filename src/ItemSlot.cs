@@ -236,6 +236,7 @@ public class ItemSlot : MonoBehaviour, IPointerClickHandler {
                     itemStck.Quantity -= takeQuantity;
                     MenuManager.Instance.DraggingItem = MenuManager.Instance.Inventory.CreateItemStack(itemStck.Item, MenuManager.Instance.dragItemParent);
                     MenuManager.Instance.DraggingItem.Quantity = takeQuantity;
+                    MenuManager.Instance.DraggingItem.startParent = transform;
                     MenuManager.Instance.Inventory.OnChangeInventory();
                 } else {
                     MenuManager.Instance.DraggingItem = itemStck;

@@ -61,11 +61,12 @@ namespace EntityManager{
 				if(entityData == null) return;
 				// put on the surface if not flyer
 				if(!entityData.flyer){
-					BlockID block = BlockID.None;
-					while(block == BlockID.Air || block == BlockID.None){
+					BlockID block = BlockID.Air;
+					while(block == BlockID.Air){
 						yPos--;
 						block = Planet.Instance.GetBlock(xPos,yPos);
 					}
+					if(block == BlockID.None) continue;
 					yPos++;
 					if(yPos - BiomeGeneration.SurfaceLayer(biome, xPos) > 6){
 						continue;

@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using EntityManager;
 using UnityEngine;
 using UnityEngine.UI;
@@ -217,6 +218,29 @@ public class CombatTests
 
 			player.transform.position = new Vector2(1775f, 1015f);
 			Assert.True(world.RunUntil(() => Creatures<VultureAI>().Any(e => e.transform.position.x < 1850f), 90), "no vulture in the desert");
+		}
+	}
+
+	// Flying 60 units over the start (admin F8, W held), above the land loaded around him, the game goes on answering
+	// (the spawner stepped down into land not loaded without end); back on the ground and walking, creatures come.
+	[Fact]
+	public void SpawnerSkipsLandNotLoadedUnderAFlyingPlayer()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			PlayerCharacter player = world.StartGame();
+			float ground = player.transform.position.y;
+			Runner.Execute("key Escape");
+			TestWorld.Admin("key F8;down W");
+			Assert.True(world.RunUntil(() => player.transform.position.y > ground + 60f, 30), "the player did not fly up");
+			Runner.Execute("up W");
+			Assert.True(Task.Run(() => Runner.Execute("frames 1000")).Wait(60000), "the game stopped answering");
+			List<Entity> before = GameManager.Instance.Entities.ToList();
+			Runner.Execute("key F8");
+			Assert.True(world.RunUntil(() => player.Entity.Grounded, 30), "the player did not land");
+			Runner.Execute("down D");
+			Assert.True(world.RunUntil(() => GameManager.Instance.Entities.Any(e => !before.Contains(e) && e.Grounded && !e.GetComponent<PlayerCharacter>()), 60), "no creature spawned");
+			Runner.Execute("up D");
 		}
 	}
 

@@ -72,6 +72,25 @@ public class ItemTests
 		}
 	}
 
+	// Half a stack split onto the cursor goes into a free slot when V closes the inventory.
+	[Fact]
+	public void SplitHalfGoesToAFreeSlotOnClose()
+	{
+		string log = TestWorld.Log(() =>
+		{
+			using (TestWorld world = new TestWorld())
+			{
+				world.StartGame();
+				Run("key Escape 1;key V 1");
+				Click(MenuManager.Instance.GetHotbar(4), true);
+				Run("key V 1");
+				Assert.Null(MenuManager.Instance.DraggingItem);
+				Assert.Equal(30, Count(5134));
+			}
+		});
+		Assert.DoesNotContain("Exception:", log);
+	}
+
 	// Keys 1..0 and a click on a hotbar slot put its items in the hands, the bow with the arrows of the slot beside
 	// it; a main slot refuses arrows, and the hands do not change while a stack is dragged.
 	[Fact]
