@@ -1,5 +1,6 @@
 // Runs the game as Unity's player would: starts a scene, runs frames, and plays the input lines a user types.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -81,16 +82,19 @@ public static class Runner
 				Drag(dragged, new Vector2(float.Parse(all[all.Length - 2]), float.Parse(all[all.Length - 1])));
 			break;
 		case "click":
-			// a Button or any other object that takes clicks (item slots)
-			IPointerClickHandler clicked = UnityEngine.Object.FindObjectsOfType(typeof(Component)).Cast<Component>()
-				.FirstOrDefault(c => c is IPointerClickHandler && c.gameObject.name == words[1] && Shown(c)) as IPointerClickHandler;
+			// a Button or any other object that takes clicks (item slots), with the pointer over it
+			Component found = Find<Component>(words[1]);
+			IPointerClickHandler clicked = found != null ? found.GetComponent<IPointerClickHandler>() : null;
 			PointerEventData click = new PointerEventData(EventSystem.current);
 			if (words.Length > 2 && words[2] == "right")
 				click.button = PointerEventData.InputButton.Right;
 			if (clicked == null)
 				Out.WriteLine("no button " + words[1]);
 			else
+			{
+				Hover(found.gameObject);
 				clicked.OnPointerClick(click);
+			}
 			Frames(1);
 			break;
 		case "type":
@@ -151,7 +155,8 @@ public static class Runner
 		return found.gameObject;
 	}
 
-	// The pointer leaves the UI object it was over and enters this one (null: the world).
+	// The pointer leaves the UI object it was over and enters this one (null: the world), on the object's screen point;
+	// nothing is laid out, so where that is the pointer's point already it enters a few pixels off.
 	static void Hover(GameObject over)
 	{
 		EventSystem events = EventSystem.current;
@@ -159,7 +164,11 @@ public static class Runner
 		if (events.pointerOver != null && events.pointerOver != over)
 			Send<IPointerExitHandler>(events.pointerOver, h => h.OnPointerExit(data));
 		if (over != null && events.pointerOver != over)
+		{
+			Vector3 point = over.transform.position;
+			Input.SetMousePosition(Vector3.Distance(point, Input.mousePosition) < 4f ? point + new Vector3(4f, 0f, 0f) : point);
 			Send<IPointerEnterHandler>(over, h => h.OnPointerEnter(data));
+		}
 		events.pointerOver = over;
 	}
 
@@ -192,15 +201,41 @@ public static class Runner
 			call(handler);
 	}
 
-	// The shown component of that type on the object of that name, or null
+	// The shown component of that type on the object of that name, or null; NAME#N: the Nth shown object of that name
+	// (from 1), in the order the windows lay out their children.
 	public static T Find<T>(string name) where T : Component
 	{
-		return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>()
-			.FirstOrDefault(c => c.gameObject.name == name && Shown(c));
+		int hash = name.LastIndexOf('#'), nth;
+		if (hash <= 0 || !int.TryParse(name.Substring(hash + 1), out nth))
+			nth = 1;
+		else
+			name = name.Substring(0, hash);
+		return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().Where(c => c.gameObject.name == name && Shown(c))
+			.GroupBy(c => c.gameObject).Select(g => g.First()).OrderBy(c => Place(c.transform), StringComparer.Ordinal).ElementAtOrDefault(nth - 1);
 	}
 
-	// Active, and no disabled canvas above it; a UI object (RectTransform) also needs a canvas above it: one parked
-	// at the scene root is not shown.
+	// The object's place in the hierarchy: its sibling indices from its root down
+	static string Place(Transform t)
+	{
+		string place = "";
+		for (; t.parent != null; t = t.parent)
+		{
+			int index = 0;
+			while (t.parent.GetChild(index) != t)
+				index++;
+			place = index.ToString("D4") + "/" + place;
+		}
+		return place;
+	}
+
+	// The states in which the animation of a prefab the host builds hides its object, and after how many seconds
+	static readonly Dictionary<string, float> Hiding = new Dictionary<string, float>
+	{
+		{ "FadeOut", 0f }, { "SpeechBubbleHide", 0f }, { "Player", 1f }, { "Enemy", 1f }
+	};
+
+	// Active, no disabled canvas above it and no animator in its hide state; a UI object (RectTransform) also needs a
+	// canvas above it: one parked at the scene root is not shown.
 	static bool Shown(Component c)
 	{
 		if (!c.gameObject.activeInHierarchy)
@@ -209,7 +244,9 @@ public static class Runner
 		for (Transform t = c.transform; t != null; t = t.parent)
 		{
 			Canvas found = t.GetComponent<Canvas>();
-			if (found != null && !found.enabled)
+			Animator animator = t.GetComponent<Animator>();
+			float after;
+			if (found != null && !found.enabled || animator != null && animator.state != null && Hiding.TryGetValue(animator.state, out after) && Time.time >= animator.stateTime + after)
 				return false;
 			canvas |= found != null;
 		}

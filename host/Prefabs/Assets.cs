@@ -50,7 +50,7 @@ public static class Assets
 
 		for (int i = 0; i < SfxNames.Length; i++)
 		{
-			Resources.Register(SfxNames[i], SfxPrefab(SfxNames[i]));
+			Resources.Register(SfxNames[i], Common.Sound(SfxNames[i]));
 		}
 
 		Chunk = Build.Prefab("Chunk", null, typeof(global::Chunk));
@@ -183,14 +183,6 @@ public static class Assets
 			return item;
 		}
 		return reference;
-	}
-
-	static SFX SfxPrefab(string name)
-	{
-		GameObject go = Build.Prefab(name, null, typeof(AudioSource), typeof(SFX));
-		SFX sfx = go.GetComponent<SFX>();
-		sfx.source = go.GetComponent<AudioSource>();
-		return sfx;
 	}
 
 	static GameObject PickupPrefab()

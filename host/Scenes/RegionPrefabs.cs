@@ -13,12 +13,13 @@ public static partial class RegionScene
 		}, typeof(ParticleSystem), typeof(DelayDestroy));
 	}
 
+	// A world-space canvas of its own, as the popup is put at the scene root.
 	static DamagePopup DamagePopup()
 	{
 		return global::Build.Prefab("DamagePopup", go =>
 		{
 			global::Build.Text("Damage", go.transform, "");
-		}, typeof(RectTransform), typeof(Animator), typeof(DamagePopup)).GetComponent<DamagePopup>();
+		}, typeof(RectTransform), typeof(Canvas), typeof(Animator), typeof(DamagePopup)).GetComponent<DamagePopup>();
 	}
 
 	// The HP bar over a creature: a back sprite and the bar that BarMask scales.

@@ -3,7 +3,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading.Tasks;
+using System.Threading;
 using EntityManager;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,9 +11,9 @@ using Xunit;
 
 public class CombatTests
 {
-	// A bison the spawner brought to the grasslands is hit with the hammer (mouse on it, left button): it loses HP
-	// and charges, its horns hurt the player. Hammered to 0 HP it leaves the game's creatures, drops 2-3 raw meat and
-	// is removed.
+	// A bison the spawner brought to the grasslands is hit with the hammer (mouse on it, left button): it loses HP,
+	// its damage number shows, and it charges, its horns hurt the player. Hammered to 0 HP it leaves the game's
+	// creatures, drops 2-3 raw meat and is removed.
 	[Fact]
 	public void HammerHurtsABisonThatChargesBackAndDiesLeavingMeat()
 	{
@@ -25,6 +25,7 @@ public class CombatTests
 			Entity bison = Beside<BisonAI>(world, player, 1f);
 			Strike(bison, 40);
 			Assert.True(bison.EntityInfo.CurrentHp < 60, "the hammer did not hurt the bison");
+			Assert.Matches("Damage: [1-9]", TestWorld.Screen());
 			Assert.True(world.RunUntil(() => player.Entity.EntityInfo.CurrentHp < 100), "the bison never hit the player");
 
 			int meat = Pickups(5120);
@@ -102,7 +103,7 @@ public class CombatTests
 	}
 
 	// A villager of village1 says a line in a speech bubble when the player comes into his sight; E on him opens his
-	// dialogue, an option leads to the next dialogue and "Goodbye" closes it.
+	// dialogue, an option leads to the next dialogue and "Goodbye" closes it: its texts and options are gone.
 	[Fact]
 	public void VillagerSpeaksAndTalks()
 	{
@@ -119,6 +120,8 @@ public class CombatTests
 			Assert.Equal("Fine, thank you. The harvest was good this year.", Runner.Find<Text>("DialogueText").text);
 			Runner.Execute("click OptionClose");
 			Assert.False(DialogueManager.Instance.IsDialogueOpen());
+			Assert.DoesNotContain("DialogueText", TestWorld.Screen());
+			Assert.Null(Runner.Find<Button>("Option2"));
 		}
 	}
 
@@ -234,7 +237,9 @@ public class CombatTests
 			TestWorld.Admin("key F8;down W");
 			Assert.True(world.RunUntil(() => player.transform.position.y > ground + 60f, 30), "the player did not fly up");
 			Runner.Execute("up W");
-			Assert.True(Task.Run(() => Runner.Execute("frames 1000")).Wait(60000), "the game stopped answering");
+			Thread flight = new Thread(() => Runner.Execute("frames 1000")) { IsBackground = true };
+			flight.Start();
+			Assert.True(flight.Join(60000), "the game stopped answering");
 			List<Entity> before = GameManager.Instance.Entities.ToList();
 			Runner.Execute("key F8");
 			Assert.True(world.RunUntil(() => player.Entity.Grounded, 30), "the player did not land");

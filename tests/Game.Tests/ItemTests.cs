@@ -177,27 +177,38 @@ public class ItemTests
 		}
 	}
 
-	// E on a placed chest opens it; arrows shift-clicked into it stay in it when E closes it. The axe breaks it, and
-	// its content and the chest itself fly back into the inventory.
+	// E on a placed chest opens it; the pickaxe taken from hotbar slot 1 to grid slot 12 and on to chest slot 3, and
+	// three stacks shift-clicked into it, the player standing still, are in it in the next game. The axe breaks it,
+	// and its content and the chest itself fly back into the inventory.
 	[Fact]
 	public void ChestKeepsWhatIsStoredAndSpillsItWhenBroken()
 	{
 		using (TestWorld world = new TestWorld())
 		{
 			PlayerCharacter player = world.StartGame();
-			Misc misc = (Misc)Give(5200);
+			Misc misc = (Misc)Give(5200, 2);
 			Run("key Escape 1;key Alpha5 1");
 			Vector2 cell = TestWorld.Place(player, misc, 1);
-			Chest chest = TestWorld.WorldItemAt(cell).GetComponent<Chest>();
 			Window window = MenuManager.Instance.GetWindow("Small Chest");
 			Run("key E 1");
 			Assert.True(world.RunUntil(() => window.isOpen, 5), "E did not open the chest");
-			Click(MenuManager.Instance.GetHotbar(4), false, KeyCode.LeftShift);
-			Run("key E 1");
-			Assert.Equal(30, chest.slots[0].quantity);
+			Run("key V 1;click Hotbar1;click Slot(Clone)#12");
+			Assert.Equal(5189, MenuManager.Instance.Inventory.slots[0, 11].ItemStack.Item.id);
+			// the grid's 40 slots come before the chest's
+			Run("click Slot(Clone)#12;click Slot(Clone)#43");
+			Vector3 at = player.transform.position;
+			foreach (int slot in new[] { 4, 3, 5 })
+				Click(MenuManager.Instance.GetHotbar(slot), false, KeyCode.LeftShift);
+			Assert.True(window.isOpen && player.transform.position == at, "the player stepped back");
+			Run("mouse " + cell.x + " " + cell.y + ";key E 1");
+			Runner.Run(new System.IO.StringReader("quit"));
+			world.StartGame();
+			Assert.True(world.RunUntil(() => TestWorld.WorldItemAt(cell), 20), "the chest was not loaded");
+			Chest chest = TestWorld.WorldItemAt(cell).GetComponent<Chest>();
+			Assert.Equal(new[] { 5134, 5001, 5189, 5200 }, chest.slots.Take(4).Select(s => s == null || s.item == null ? 0 : s.item.id));
 			Run("key Alpha2 1");
 			Assert.True(Hold(world, "Mouse0", Planet.Instance.GetPlanetCoordinates(cell), () => !chest), "not broken");
-			Assert.True(world.RunUntil(() => Count(5134) == 30 && Count(5200) == 1, 20), "the spilled items were not picked up");
+			Assert.True(world.RunUntil(() => Count(5134) == 30 && Count(5189) == 1 && Count(5200) == 2, 20), "the spilled items were not picked up");
 		}
 	}
 
@@ -215,9 +226,11 @@ public class ItemTests
 			Give(3001);
 			Give(5120);
 			Run("key Escape 1;key Alpha5 1");
-			WorldItem cooker = TestWorld.WorldItemAt(TestWorld.Place(player, misc, 1));
+			Vector2 cell = TestWorld.Place(player, misc, 1);
+			WorldItem cooker = TestWorld.WorldItemAt(cell);
 			CookerWindow window = (CookerWindow)menu.GetWindow("Cooker");
-			Run("key E 1");
+			string e = "mouse " + cell.x + " " + cell.y + ";key E 1";
+			Run(e);
 			world.RunUntil(() => window.isOpen, 5);
 			Click(menu.GetHotbar(7));
 			Click(window.fuel[0]);
@@ -225,10 +238,10 @@ public class ItemTests
 			Click(window.toCook[0]);
 			Click(menu.GetHotbar(6));
 			Click(window.fuel[0]);
-			Run("key E 1;key E 1;frames 20;click LightFire");
+			Run(e + ";" + e + ";frames 20;click LightFire");
 			Assert.True(cooker.active);
 			Assert.True(world.RunUntil(() => window.cooked[0].ItemStack && window.cooked[0].ItemStack.Item.id == 5121, 60), "nothing was cooked");
-			Run("key E 1");
+			Run(e);
 			Assert.Equal(5121, cooker.GetComponent<Cooker>().cookedSlots[0].item.id);
 		}
 	}
@@ -298,7 +311,7 @@ public class ItemTests
 			Vector2 cell = TestWorld.Place(player, misc, 1);
 			Assert.Equal(1, menu.DraggingItem.Quantity);
 			Click(menu.GetHotbar(5));
-			Run("key V 1");
+			Run("key V 1;mouse " + cell.x + " " + cell.y);
 			WorldItem torch = TestWorld.WorldItemAt(cell);
 			Vector2i at = Planet.Instance.GetPlanetCoordinates(cell);
 			Func<float> near = () => Enumerable.Range(-2, 5).SelectMany(dx => Enumerable.Range(-2, 5).Select(dy => TestWorld.Face(new Vector2i(at.x + dx, at.y + dy)))).Max();
@@ -311,11 +324,11 @@ public class ItemTests
 		}
 	}
 
-	// A click on the slot by its name, with a key held (Shift, Ctrl) since the frame before, if any.
+	// A click on the slot by its name, with a key held (Shift, Ctrl) since the frame before, the pointer on the slot, if any.
 	static void Click(ItemSlot slot, bool right = false, KeyCode held = KeyCode.None)
 	{
 		if (held != KeyCode.None)
-			Runner.Execute("down " + held);
+			Run("hover " + slot.name + ";down " + held);
 		Runner.Execute("click " + slot.name + (right ? " right" : ""));
 		if (held != KeyCode.None)
 			Runner.Execute("up " + held);

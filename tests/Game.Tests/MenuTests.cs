@@ -1,6 +1,7 @@
 // The logo and the main menu: going to the menu, its panels, a new character entering the game and a save continued.
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -153,7 +154,8 @@ public class MenuTests
 		}
 	}
 
-	// A menu button has the AudioManager play its click sound, and the pointer over one its hover sound.
+	// A menu button has the AudioManager play its click sound, and the pointer over one its hover sound, for the
+	// clip's length (0.2 s).
 	[Fact]
 	public void ButtonsPlayClickAndHoverSounds()
 	{
@@ -163,7 +165,11 @@ public class MenuTests
 			Runner.Execute("click Options");
 			Assert.Contains(AudioManager.Instance.GetComponentsInChildren<SFX>(), s => s.name.StartsWith("SFX/Click"));
 			Runner.Execute("hover Quit");
-			Assert.Contains(AudioManager.Instance.GetComponentsInChildren<SFX>(), s => s.name.StartsWith("SFX/MouseOver"));
+			SFX over = AudioManager.Instance.GetComponentsInChildren<SFX>().First(s => s.name.StartsWith("SFX/MouseOver"));
+			Runner.Execute("frames 6");
+			Assert.True(over && over.source.isPlaying);
+			Runner.Execute("frames 12");
+			Assert.False(over);
 		}
 	}
 }

@@ -158,7 +158,7 @@ public class PlayerTests
 		}
 	}
 
-	// A hit on the player lowers the HP on the HUD, shows the damage number and shakes the camera from side to side
+	// A hit on the player lowers the HP on the HUD, shows the damage number for a second and shakes the camera from side to side
 	// for a moment (the hit's kick is only downwards); then the camera settles back on the player.
 	[Fact]
 	public void AHitShowsOnTheHudAndShakesTheCamera()
@@ -174,8 +174,10 @@ public class PlayerTests
 			player.GetComponentInChildren<HurtBox>().Hit(DamageInfoFactory.Create(10, 10, DamageType.Physical, null, HitPower.Weak));
 			Assert.True(world.RunUntil(() => Mathf.Abs(camera.position.x - player.transform.position.x - offset.x) > 0.01f, 1), "no shake");
 			Assert.Contains("HP: " + info.CurrentHp + " / " + info.MaxHp, TestWorld.Screen());
-			Assert.Contains(Object.FindObjectsOfType(typeof(DamagePopup)), p => ((Component)p).GetComponentInChildren<UnityEngine.UI.Text>().text == info.MaxHp - info.CurrentHp + "");
+			Assert.Contains("Damage: " + (info.MaxHp - info.CurrentHp), TestWorld.Screen());
 			Assert.True(world.RunUntil(onPlayer), "the camera did not settle back on the player");
+			Run("frames 60");
+			Assert.DoesNotContain("Damage: ", TestWorld.Screen());
 		}
 	}
 
@@ -220,7 +222,8 @@ public class PlayerTests
 		}
 	}
 
-	// The pointer over the attack shows its tooltip, over a hotbar slot the item's description instead.
+	// The pointer over the attack shows its tooltip, over a hotbar slot the item's description instead, once it stops
+	// there; over the next slot that slot's item.
 	[Fact]
 	public void TooltipsShowWhatThePointerIsOver()
 	{
@@ -229,10 +232,12 @@ public class PlayerTests
 			world.StartGame();
 			Run("hover Attack");
 			Assert.Contains("TooltipText: Damage", TestWorld.Screen());
-			Run("hover Hotbar1;frames 5");
+			Run("hover Hotbar1;frames 40");
 			string screen = TestWorld.Screen();
 			Assert.DoesNotContain("TooltipText", screen);
 			Assert.Contains("DescriptionName: Stone Pickaxe", screen);
+			Run("hover Hotbar3;frames 40");
+			Assert.Contains("DescriptionName: Bow", TestWorld.Screen());
 		}
 	}
 

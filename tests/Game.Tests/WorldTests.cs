@@ -70,7 +70,7 @@ public class WorldTests
 				Runner.Execute("key Alpha1");
 				for (int x = c.x + 1; x <= c.x + 5; x++)
 					Assert.True(Hold(world, new Vector2i(x, c.y - 1), () => Planet.Instance.GetBlock(x, c.y - 1) == BlockID.Air), "not mined");
-				// a step's sound lasts one frame (the placeholder clip is empty): watched every frame
+				// a step's sound lasts its placeholder clip's 0.2 s: watched every frame
 				Runner.Execute("down D");
 				Assert.True(world.RunUntil(() => player.GetComponentsInChildren<SFX>().Any(s => s.name.Contains("Footstep")), 2), "no step sound");
 				Runner.Execute("up D");
