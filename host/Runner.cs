@@ -228,7 +228,8 @@ public static class Runner
 		return place;
 	}
 
-	// The states in which the animation of a prefab the host builds hides its object, and after how many seconds
+	// The states in which the animation of a prefab the host builds hides its object, and after how many seconds: the
+	// item description's and the bubbles' hides, the damage number's fade
 	static readonly Dictionary<string, float> Hiding = new Dictionary<string, float>
 	{
 		{ "FadeOut", 0f }, { "SpeechBubbleHide", 0f }, { "Player", 1f }, { "Enemy", 1f }
@@ -246,7 +247,9 @@ public static class Runner
 			Canvas found = t.GetComponent<Canvas>();
 			Animator animator = t.GetComponent<Animator>();
 			float after;
-			if (found != null && !found.enabled || animator != null && animator.state != null && Hiding.TryGetValue(animator.state, out after) && Time.time >= animator.stateTime + after)
+			if (found != null && !found.enabled)
+				return false;
+			if (animator != null && animator.state != null && Hiding.TryGetValue(animator.state, out after) && Time.time >= animator.stateTime + after)
 				return false;
 			canvas |= found != null;
 		}
