@@ -360,8 +360,8 @@ public static partial class Creatures
 			data.FindSkin(skin).AddAttachment(data.FindSlotIndex(slot), slot, new Spine.Attachment(folder + skin + "/" + slot));
 	}
 
-	// The skeleton data of a human of the gender: the animations SpineBridgePlayer plays, their lengths and the
-	// footstep, jump and fall events it turns into sounds.
+	// The skeleton data of a human of the gender: the bones from the body to the arrow, the animations
+	// SpineBridgePlayer plays, their lengths and the footstep, jump and fall events it turns into sounds.
 	static SkeletonDataAsset HumanAsset(Gender gender)
 	{
 		SkeletonDataAsset asset = gender == Gender.Male ? maleAsset : femaleAsset;
@@ -372,6 +372,16 @@ public static partial class Creatures
 			maleAsset = asset;
 		else
 			femaleAsset = asset;
+		// The chest bones and the arm pivot SpineBridgePlayer turns to aim; the bow in the left hand, the arrow drawn
+		// behind it (ArrowHold follows it). In units from the feet
+		Spine.SkeletonData data = asset.GetSkeletonData(true);
+		data.AddBone("chest1", null, 0f, 0.8f, 0f);
+		data.AddBone("chest2", "chest1", 0f, 0.15f, 0f);
+		data.AddBone("chest3", "chest2", 0f, 0.15f, 0f);
+		data.AddBone("arm rotation", "chest3", 0f, 0.1f, 0f);
+		data.AddBone("left arm", "arm rotation", 0.05f, 0f, 0f);
+		data.AddBone("left hand", "left arm", 0.35f, 0f, 0f);
+		data.AddBone("arrow", "left hand", -0.25f, 0f, 0f);
 		foreach (string handle in handles)
 		{
 			Anim(asset, "walk" + handle, 0.8f, "Footstep", 0.2f, 0.6f);

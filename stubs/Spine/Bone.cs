@@ -1,23 +1,50 @@
-// Stand-in for Spine.Bone (spine-csharp 2.x): a named bone without parent that holds the values set on it.
+// Stand-in for Spine.Bone (spine-csharp 2.x): a named bone under its parent; the skeleton computes its world values.
+using System;
+
 namespace Spine
 {
 	public class Bone
 	{
 		public float rotation;
 
-		public Bone(string name)
+		readonly BoneData data;
+		readonly Bone parent;
+
+		public Bone(BoneData data, Bone parent)
 		{
-			Name = name;
+			this.data = data;
+			this.parent = parent;
+			SetToSetupPose();
 		}
 
-		public string Name { get; private set; }
+		public string Name { get { return data.Name; } }
+
+		// In the skeleton's space; a flipped skeleton mirrors the position, not the rotation
 		public float WorldX { get; private set; }
 		public float WorldY { get; private set; }
-		public float WorldRotation { get { return rotation; } }
+		public float WorldRotation { get; private set; }
 
 		public void SetToSetupPose()
 		{
-			rotation = 0f;
+			rotation = data.Rotation;
+		}
+
+		// From the parent's world values, computed before
+		internal void UpdateWorldTransform(bool flipX)
+		{
+			float side = flipX ? -1f : 1f;
+			if (parent == null)
+			{
+				WorldX = side * data.X;
+				WorldY = data.Y;
+				WorldRotation = rotation;
+				return;
+			}
+			double radians = parent.WorldRotation * Math.PI / 180.0;
+			float cos = (float)Math.Cos(radians), sin = (float)Math.Sin(radians);
+			WorldX = parent.WorldX + side * (cos * data.X - sin * data.Y);
+			WorldY = parent.WorldY + sin * data.X + cos * data.Y;
+			WorldRotation = parent.WorldRotation + rotation;
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Spine.Skeleton (spine-csharp 2.x): bones and slots made on first use by name; nothing is drawn.
+// Stand-in for Spine.Skeleton (spine-csharp 2.x): the data's bones, their world values computed; other bones and slots made on first use by name.
 using System.Collections.Generic;
 
 namespace Spine
@@ -6,11 +6,16 @@ namespace Spine
 	public class Skeleton
 	{
 		readonly Dictionary<string, Bone> bones = new Dictionary<string, Bone>();
+		// parents before their children
+		readonly List<Bone> ordered = new List<Bone>();
 		readonly Dictionary<string, Slot> slots = new Dictionary<string, Slot>();
 
 		public Skeleton(SkeletonData data)
 		{
 			Data = data;
+			foreach (BoneData boneData in data.bones)
+				Add(new Bone(boneData, boneData.Parent == null ? null : bones[boneData.Parent.Name]));
+			UpdateWorldTransform();
 		}
 
 		public SkeletonData Data { get; private set; }
@@ -22,11 +27,22 @@ namespace Spine
 			boneName = boneName ?? "";
 			Bone bone;
 			if (!bones.TryGetValue(boneName, out bone))
-			{
-				bone = new Bone(boneName);
-				bones[boneName] = bone;
-			}
+				bone = Add(new Bone(new BoneData(boneName, null, 0f, 0f, 0f), null));
 			return bone;
+		}
+
+		Bone Add(Bone bone)
+		{
+			bones[bone.Name] = bone;
+			ordered.Add(bone);
+			return bone;
+		}
+
+		// The world values of every bone from its rotation and its parent's (SkeletonAnimation calls it each frame).
+		internal void UpdateWorldTransform()
+		{
+			foreach (Bone bone in ordered)
+				bone.UpdateWorldTransform(FlipX);
 		}
 
 		public Slot FindSlot(string slotName)

@@ -1,4 +1,4 @@
-// Stand-in for SkeletonAnimation (spine-unity 2.x, global namespace): runs its AnimationState each frame.
+// Stand-in for SkeletonAnimation (spine-unity 2.x, global namespace): runs its AnimationState, poses the bones and computes their world values each frame.
 using UnityEngine;
 
 public class SkeletonAnimation : SkeletonRenderer
@@ -23,7 +23,10 @@ public class SkeletonAnimation : SkeletonRenderer
 	public virtual void Update()
 	{
 		state.Update(Time.deltaTime);
+		// The animations pose every bone at its setup rotation; UpdateLocal turns them from there
+		skeleton.SetBonesToSetupPose();
 		if (UpdateLocal != null)
 			UpdateLocal(this);
+		skeleton.UpdateWorldTransform();
 	}
 }

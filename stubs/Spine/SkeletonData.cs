@@ -1,10 +1,11 @@
-// Stand-in for Spine.SkeletonData (spine-csharp 2.x): slots, skins and animations made on first use by name.
+// Stand-in for Spine.SkeletonData (spine-csharp 2.x): the bones the host adds; slots, skins and animations made on first use.
 using System.Collections.Generic;
 
 namespace Spine
 {
 	public class SkeletonData
 	{
+		internal readonly List<BoneData> bones = new List<BoneData>();
 		readonly List<string> slotNames = new List<string>();
 		readonly Dictionary<string, Skin> skins = new Dictionary<string, Skin>();
 		readonly Dictionary<string, Animation> animations = new Dictionary<string, Animation>();
@@ -56,6 +57,14 @@ namespace Spine
 				events[eventDataName] = data;
 			}
 			return data;
+		}
+
+		// Host side: a bone at x, y (rotated by rotation degrees) in its parent's space; the parent (null: none) is
+		// added before it. Skeletons made after it have the bone.
+		public void AddBone(string name, string parentName, float x, float y, float rotation)
+		{
+			BoneData parent = parentName == null ? null : bones.Find(b => b.Name == parentName);
+			bones.Add(new BoneData(name, parent, x, y, rotation));
 		}
 
 		// Host side: the animation fires the named event at time seconds into each play.
