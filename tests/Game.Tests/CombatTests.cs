@@ -34,9 +34,9 @@ public class CombatTests
 		}
 	}
 
-	// The bow in hand and arrows clicked into the slot beside it: the left button held and released at a bison the
-	// spawner brought shoots arrows from the slot that hurt it. (The stand-in's Spine bones do not aim the bow: the arrow leaves
-	// level from the player's feet, so the ground is made level.)
+	// The bow in hand and arrows clicked into the slot beside it: the left button held and released shoots an arrow
+	// from the slot toward the mouse, up when it is 3 units above the player, down when below; arrows hurt a bison put
+	// on a ledge 2 units higher, out of a level shot's line.
 	[Fact]
 	public void BowShootsAnArrowThatHurtsABison()
 	{
@@ -50,10 +50,16 @@ public class CombatTests
 			Runner.Execute("key V");
 			Runner.Execute("key Alpha3");
 			Entity bison = Beside<BisonAI>(world, player, 1f);
-			player.transform.position = bison.transform.position - new Vector3(1f, 0f, 0f);
-			TestWorld.Flatten(player, 10);
-			Assert.True(world.RunUntil(() => Step(player, bison) && Strike(bison, 60) < 60, 30), "no arrow hurt the bison");
-			Assert.InRange(inventory.secondaryHotbarSlots[2].ItemStack.Quantity, 20, 29);
+			Vector2i feet = TestWorld.Flatten(player, 16);
+			Runner.Execute("frames 120"); // the camera comes over the player
+			Assert.True(Shoot(player, 3f) > 0.5f, "the arrow did not fly up");
+			Assert.True(Shoot(player, -3f) < -0.5f, "the arrow did not fly down");
+			for (int x = feet.x + 6; x <= feet.x + 16; x++)
+				for (int y = feet.y; y < feet.y + 4; y++)
+					Planet.Instance.SetBlock(x, y, BlockID.Stone, false, true);
+			bison.transform.position = player.transform.position + new Vector3(5.5f, 2.5f, 0f);
+			Assert.True(world.RunUntil(() => Strike(bison, 60) < 60, 30), "no arrow hurt the bison");
+			Assert.InRange(inventory.secondaryHotbarSlots[2].ItemStack.Quantity, 20, 27);
 		}
 	}
 
@@ -341,5 +347,22 @@ public class CombatTests
 		return Object.FindObjectsOfType(typeof(Pickup)).Cast<Pickup>().Count(p => p.Item != null && p.Item.id == id)
 			+ inventory.slots.Cast<ItemSlot>().Concat(inventory.hotbarSlots).Concat(inventory.secondaryHotbarSlots)
 			.Select(s => s.ItemStack).Where(s => s && s.Item.id == id).Sum(s => s.Quantity);
+	}
+
+	// The bow drawn with the mouse dy above the player and 3 to its left, released: how far the arrow rose in 5 frames.
+	static float Shoot(PlayerCharacter player, float dy)
+	{
+		Vector3 at = player.transform.position;
+		Runner.Execute("mouse " + (at.x - 3f) + " " + (at.y + dy));
+		Runner.Execute("down Mouse0");
+		Runner.Execute("frames 40");
+		Transform arrow = Object.FindObjectsOfType(typeof(Arrow)).Cast<Arrow>().First(a => !a.Fired).transform;
+		Runner.Execute("up Mouse0");
+		Runner.Execute("frames 2");
+		at = arrow.position;
+		Runner.Execute("frames 5");
+		dy = arrow.position.y - at.y;
+		Runner.Execute("frames 30"); // the bow reloads
+		return dy;
 	}
 }
