@@ -245,10 +245,10 @@ public static class Runner
 		for (Transform t = c.transform; t != null; t = t.parent)
 		{
 			Canvas found = t.GetComponent<Canvas>();
-			Animator animator = t.GetComponent<Animator>();
-			float after;
 			if (found != null && !found.enabled)
 				return false;
+			Animator animator = t.GetComponent<Animator>();
+			float after;
 			if (animator != null && animator.state != null && Hiding.TryGetValue(animator.state, out after) && Time.time >= animator.stateTime + after)
 				return false;
 			canvas |= found != null;

@@ -29,22 +29,17 @@ namespace Spine
 			rotation = data.Rotation;
 		}
 
-		// From the parent's world values, computed before
+		// From the parent's world values, computed before (the skeleton's origin for a bone without parent)
 		internal void UpdateWorldTransform(bool flipX)
 		{
 			float side = flipX ? -1f : 1f;
-			if (parent == null)
-			{
-				WorldX = side * data.X;
-				WorldY = data.Y;
-				WorldRotation = rotation;
-				return;
-			}
-			double radians = parent.WorldRotation * Math.PI / 180.0;
+			float x = parent != null ? parent.WorldX : 0f, y = parent != null ? parent.WorldY : 0f;
+			float turn = parent != null ? parent.WorldRotation : 0f;
+			double radians = turn * Math.PI / 180.0;
 			float cos = (float)Math.Cos(radians), sin = (float)Math.Sin(radians);
-			WorldX = parent.WorldX + side * (cos * data.X - sin * data.Y);
-			WorldY = parent.WorldY + sin * data.X + cos * data.Y;
-			WorldRotation = parent.WorldRotation + rotation;
+			WorldX = x + side * (cos * data.X - sin * data.Y);
+			WorldY = y + sin * data.X + cos * data.Y;
+			WorldRotation = turn + rotation;
 		}
 	}
 }

@@ -1,6 +1,6 @@
 // Items in the game scene: windows, stacks and slots, hands, blocks mined and placed, world items placed with the
 // mouse and used with E, crafting, cooking, pickups and food. Items beyond the starting kit are given as the game
-// gives them (Inventory.AddItem); a click on an item slot is the slot's click handler (the host clicks buttons only).
+// gives them (Inventory.AddItem); slots are clicked by name through the host's click (Slot(Clone)#N for the grid's).
 using System;
 using System.Linq;
 using UnityEngine;
