@@ -316,6 +316,7 @@ public static partial class RegionScene
 		DialogueManager manager = global::Build.Add<DialogueManager>("DialogueManager", ui);
 		DialogueBubble bubble = global::Build.Object("DialogueBubble", ui, typeof(Animator), typeof(DialogueBubble)).GetComponent<DialogueBubble>();
 		bubble.canvas = canvas;
+		bubble.GetComponent<Animator>().Play("SpeechBubbleHide"); // hidden until a dialogue opens
 		Transform t = bubble.transform;
 		Set(bubble, "title", global::Build.Text("DialogueTitle", t, ""));
 		Set(bubble, "text", global::Build.Text("DialogueText", t, ""));

@@ -108,14 +108,17 @@ public class CombatTests
 		}
 	}
 
-	// A villager of village1 says a line in a speech bubble when the player comes into his sight; E on him opens his
-	// dialogue, an option leads to the next dialogue and "Goodbye" closes it: its texts and options are gone.
+	// Before any dialogue its options are hidden: a click on one finds no button. A villager of village1 says a line
+	// in a speech bubble when the player comes into his sight; E on him opens his dialogue, an option leads to the
+	// next dialogue and "Goodbye" closes it: its texts and options are gone.
 	[Fact]
 	public void VillagerSpeaksAndTalks()
 	{
 		using (TestWorld world = new TestWorld())
 		{
 			PlayerCharacter player = world.StartGame();
+			Runner.Execute("click Option2");
+			Assert.Null(Runner.Find<Button>("Option2"));
 			Entity villager = Visit(world, player, "village1")[0];
 			NPC npc = villager.GetComponent<NPC>();
 			Assert.True(world.RunUntil(() => Step(player, villager) && npc.SpeechBubble != null, 20), "no speech bubble");

@@ -135,16 +135,19 @@ public sealed class TestWorld : IDisposable
 		return cb.chunk.registeredBlocks[cb.x, cb.y].worldItem;
 	}
 
-	// Runs frames until the condition holds; false when the time limit passes first. Worker threads work in real
-	// time, so the wait is by the clock, not by a frame count.
+	// Runs frames until the condition holds; false when the time limit passes first. A frame is 1/60 s of game time
+	// and worker threads work in real time, so it gives up only once both that many game seconds and clock seconds
+	// have passed.
 	public bool RunUntil(Func<bool> condition, double seconds = 60)
 	{
 		Stopwatch clock = Stopwatch.StartNew();
+		int frames = 0;
 		while (!condition())
 		{
-			if (clock.Elapsed.TotalSeconds > seconds || EngineLoop.QuitRequested)
+			if ((frames > seconds * 60 && clock.Elapsed.TotalSeconds > seconds) || EngineLoop.QuitRequested)
 				return false;
 			Runner.Frames(1);
+			frames++;
 		}
 		return true;
 	}
