@@ -198,7 +198,7 @@ public class CombatTests
 	// A vulture nest the player places on the grasslands (where no vultures live) brings vultures beside it once he is
 	// out of its sight (the map editor put one into the desert village); they fly about and land to peck at the
 	// ground; a deadly hit brings one down: out of the game's creatures, then removed. In the desert, far from its
-	// village, they come by themselves.
+	// village, they come by themselves (the player flies there and lands once the land is loaded: on foot he fell through it).
 	[Fact]
 	public void VulturesComeToTheNestAndToTheDesertFlyPeckAndDie()
 	{
@@ -228,7 +228,11 @@ public class CombatTests
 			Assert.DoesNotContain(vulture, GameManager.Instance.Entities);
 			Assert.True(world.RunUntil(() => vulture == null), "the dead vulture was never removed");
 
+			GameManager.Instance.flyMode = true;
 			player.transform.position = new Vector2(1775f, 1015f);
+			int ground = (int)BiomeGeneration.SurfaceLayerIncludeLowLayer(BiomeID.Desert, 3550);
+			Assert.True(world.RunUntil(() => Planet.Instance.GetBlock(3550, ground) != BlockID.None, 30), "the desert never loaded");
+			GameManager.Instance.flyMode = false;
 			Assert.True(world.RunUntil(() => Creatures<VultureAI>().Any(e => e.transform.position.x < 1850f), 90), "no vulture in the desert");
 		}
 	}

@@ -99,6 +99,7 @@ public class WorldTests
 			Assert.True(world.RunUntil(() => game.Weather == Weather.Rainy && game.Wind == WindForce.Strong, 10), "no rain");
 			Assert.True(tree.GetComponent<TreeItem>().Burning && world.RunUntil(() => !tree, 30), "the tree did not burn");
 			int desert = 3300;
+			game.flyMode = true; // over land not loaded yet
 			player.transform.position = new Vector3(desert * 0.5f, (BiomeGeneration.SurfaceLayerIncludeLowLayer(BiomeID.Desert, desert) + 12) * 0.5f, 0f);
 			GameObject sand = Object.FindObjectOfType<WeatherEffects>().sandstormBack.gameObject;
 			Assert.True(world.RunUntil(() => Planet.Instance.GetPlayerBiome() == BiomeID.Desert && sand.activeSelf, 20), "no sandstorm");
