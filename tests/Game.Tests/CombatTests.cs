@@ -121,6 +121,11 @@ public class CombatTests
 			Assert.Null(Runner.Find<Button>("Option2"));
 			Entity villager = Visit(world, player, "village1")[0];
 			NPC npc = villager.GetComponent<NPC>();
+			// above his sight for the 30 s he keeps between lines (he may have seen the player land), then down again
+			GameManager.Instance.flyMode = true;
+			player.transform.position += new Vector3(0f, 12f, 0f);
+			Runner.Execute("frames 1800");
+			Assert.True(world.Land(player), "the player did not land again");
 			Assert.True(world.RunUntil(() => Step(player, villager) && npc.SpeechBubble != null, 20), "no speech bubble");
 
 			Talk(world, player, villager);
@@ -198,7 +203,7 @@ public class CombatTests
 	// A vulture nest the player places on the grasslands (where no vultures live) brings vultures beside it once he is
 	// out of its sight (the map editor put one into the desert village); they fly about and land to peck at the
 	// ground; a deadly hit brings one down: out of the game's creatures, then removed. In the desert, far from its
-	// village, they come by themselves (the player flies there and lands once the land is loaded: on foot he fell through it).
+	// village, they come by themselves (the player flies there and lands once the land under him is loaded).
 	[Fact]
 	public void VulturesComeToTheNestAndToTheDesertFlyPeckAndDie()
 	{
@@ -230,9 +235,7 @@ public class CombatTests
 
 			GameManager.Instance.flyMode = true;
 			player.transform.position = new Vector2(1775f, 1015f);
-			int ground = (int)BiomeGeneration.SurfaceLayerIncludeLowLayer(BiomeID.Desert, 3550);
-			Assert.True(world.RunUntil(() => Planet.Instance.GetBlock(3550, ground) != BlockID.None, 30), "the desert never loaded");
-			GameManager.Instance.flyMode = false;
+			Assert.True(world.Land(player), "the player did not land in the desert");
 			Assert.True(world.RunUntil(() => Creatures<VultureAI>().Any(e => e.transform.position.x < 1850f), 90), "no vulture in the desert");
 		}
 	}
@@ -320,15 +323,15 @@ public class CombatTests
 		return creature;
 	}
 
-	// Flies to the village (over land not loaded yet) and lands beside it once its two villagers are there.
+	// Flies to the village (over land not loaded yet) and lands beside it once its two villagers and the land under him
+	// are there.
 	static Entity[] Visit(TestWorld world, PlayerCharacter player, string name)
 	{
 		Vector2 village = Village(name);
 		GameManager.Instance.flyMode = true;
 		player.transform.position = village + new Vector2(-16f, 4f);
 		Assert.True(world.RunUntil(() => Villagers(village, 6f) == 2, 30), "no villagers in " + name);
-		GameManager.Instance.flyMode = false;
-		Assert.True(world.RunUntil(() => player.Entity.Grounded, 10));
+		Assert.True(world.Land(player), "the player did not land in " + name);
 		return Creatures<NPC>().Where(e => Mathf.Abs(e.transform.position.x - village.x) <= 6f).ToArray();
 	}
 

@@ -152,6 +152,17 @@ public sealed class TestWorld : IDisposable
 		return true;
 	}
 
+	// Fly mode off once the player's chunk and the five under it are loaded (one not loaded yet reads as air, and he
+	// fell through it into the rock); true when he stands on the ground.
+	public bool Land(PlayerCharacter player)
+	{
+		Vector2i at = Planet.Instance.GetPlanetCoordinates(player.transform.position);
+		Func<int, bool> loaded = y => Planet.Instance.GetChunk(at.x / 8, y) && Planet.Instance.GetChunk(at.x / 8, y).Loaded;
+		bool below = RunUntil(() => Enumerable.Range(at.y / 8 - 5, 6).All(loaded), 30);
+		GameManager.Instance.flyMode = false;
+		return below && RunUntil(() => player.Entity.Grounded, 10);
+	}
+
 	// What the game wrote to the console while the action ran
 	public static string Log(Action action)
 	{

@@ -177,7 +177,9 @@ public class WorldTests
 				}
 			}
 			Assert.Equal(BlockID.Air, region.GetBlock(bared[0].x, bared[0].y + 1));
-			Assert.True(world.RunUntil(() => bared.Any(b => region.GetCoverage(b.x, b.y) == CoverageID.Grass), 90), "no grass grew");
+			// each frame one of the 37 x 17 chunks spreads grass, to a bared block 1 time in 10: in 240 s all three stay
+			// bare 1 time in 1000
+			Assert.True(world.RunUntil(() => bared.Any(b => region.GetCoverage(b.x, b.y) == CoverageID.Grass), 240), "no grass grew");
 		}
 	}
 
