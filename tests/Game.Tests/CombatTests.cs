@@ -121,14 +121,16 @@ public class CombatTests
 			Assert.Null(Runner.Find<Button>("Option2"));
 			Entity villager = Visit(world, player, "village1")[0];
 			NPC npc = villager.GetComponent<NPC>();
-			// above his sight for the 30 s he keeps between lines (he may have seen the player land), then down again
+			// above his sight for the 30 s he keeps between lines (he may have seen the player land), then down onto him
+			// (walking up to him, walls stopped the player)
 			GameManager.Instance.flyMode = true;
 			player.transform.position += new Vector3(0f, 12f, 0f);
 			Runner.Execute("frames 1800");
+			player.transform.position = villager.transform.position + new Vector3(0f, 12f, 0f);
 			Assert.True(world.Land(player), "the player did not land again");
 			Assert.True(world.RunUntil(() => Step(player, villager) && npc.SpeechBubble != null, 20), "no speech bubble");
 
-			Talk(world, player, villager);
+			Assert.True(Talk(world, player, villager), "the villager died or turned hostile");
 			Assert.Equal("Hello, Villager here. What do you want?", Runner.Find<Text>("DialogueText").text);
 			Runner.Execute("click Option1");
 			Assert.Equal("Fine, thank you. The harvest was good this year.", Runner.Find<Text>("DialogueText").text);
@@ -152,11 +154,9 @@ public class CombatTests
 				PlayerCharacter player = world.StartGame();
 				foreach (Entity villager in Visit(world, player, "village1"))
 				{
-					// one that joined the fight has no dialogue
-					if (villager.GetComponent<HumanAI>().CurrentState == HumanAI.State.Agressive)
-						continue;
-					Talk(world, player, villager);
-					Runner.Execute("click Option2");
+					// one that died or joined the fight has no dialogue
+					if (Talk(world, player, villager))
+						Runner.Execute("click Option2");
 				}
 				Runner.Execute("down Tab");
 				for (int i = 0; i < 12; i++)
@@ -353,16 +353,20 @@ public class CombatTests
 		return true;
 	}
 
-	// Walks up to the villager (D or A) and presses E on him.
-	static void Talk(TestWorld world, PlayerCharacter player, Entity villager)
+	// Walks up to the villager (D or A) and presses E on him; false when he died or joined a fight (the wildlife's or
+	// another villager's) before the player got there.
+	static bool Talk(TestWorld world, PlayerCharacter player, Entity villager)
 	{
 		string key = villager.transform.position.x > player.transform.position.x ? "D" : "A";
 		Runner.Execute("down " + key);
-		world.RunUntil(() => Mathf.Abs(villager.transform.position.x - player.transform.position.x) < 1.5f, 30);
+		world.RunUntil(() => !villager || Mathf.Abs(villager.transform.position.x - player.transform.position.x) < 1.5f, 30);
 		Runner.Execute("up " + key);
+		if (!villager || villager.GetComponent<HumanAI>().CurrentState == HumanAI.State.Agressive)
+			return false;
 		Strike(villager, 0);
 		Runner.Execute("key E");
 		Assert.True(DialogueManager.Instance.IsDialogueOpen(), "no dialogue");
+		return true;
 	}
 
 	// The mouse on the middle of the creature's body (its hurt box), the left button held for that many frames; its HP
