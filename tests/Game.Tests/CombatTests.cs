@@ -312,14 +312,14 @@ public class CombatTests
 	}
 
 	// Waits for the spawner to bring a creature with that AI and puts the player dx to its left, where a user would
-	// have walked to; the player lands there (fly mode off).
+	// have walked to; the player lands there once the land under him is loaded.
 	static Entity Beside<T>(TestWorld world, PlayerCharacter player, float dx) where T : Component
 	{
 		Assert.True(world.RunUntil(() => Creatures<T>().Any(e => e.Grounded), 60), "no " + typeof(T).Name);
 		Entity creature = Creatures<T>().Where(e => e.Grounded).OrderBy(e => e.transform.position.x).First();
-		GameManager.Instance.flyMode = false;
+		GameManager.Instance.flyMode = true;
 		player.transform.position = creature.transform.position + new Vector3(-dx, 1f, 0f);
-		Assert.True(world.RunUntil(() => player.Entity.Grounded, 10));
+		Assert.True(world.Land(player), "the player did not land beside the " + typeof(T).Name);
 		return creature;
 	}
 

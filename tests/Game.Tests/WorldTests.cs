@@ -227,7 +227,9 @@ public class WorldTests
 			Assert.True(world.RunUntil(() => GameManager.isActive && cells.All(c => Loaded(Planet.Instance.GetPlanetCoordinates(c)) && TestWorld.WorldItemAt(c))));
 			time = GameManager.Instance.CurrentTime;
 			TestWorld.Admin("key F7");
-			Assert.True(world.RunUntil(() => TestWorld.WorldItemAt(cells[0]).misc.id == 5206 && TestWorld.WorldItemAt(cells[1]).misc.id == 5205), "no growth");
+			// a cell with no item for a moment (seen on a busy machine) has not grown yet
+			System.Func<int, int> id = i => TestWorld.WorldItemAt(cells[i]) ? TestWorld.WorldItemAt(cells[i]).misc.id : 0;
+			Assert.True(world.RunUntil(() => id(0) == 5206 && id(1) == 5205), "no growth");
 			Assert.True(GameManager.Instance.CurrentTime - time < 600, "the growth started again");
 			Run("key F6");
 			Assert.True(world.RunUntil(() => GameManager.Instance.Wind == WindForce.Strong), "no strong wind");
