@@ -363,9 +363,8 @@ public class CombatTests
 		Runner.Execute("up " + key);
 		if (!villager || villager.GetComponent<HumanAI>().CurrentState == HumanAI.State.Agressive)
 			return false;
-		Strike(villager, 0);
-		Runner.Execute("key E");
-		Assert.True(DialogueManager.Instance.IsDialogueOpen(), "no dialogue");
+		// E again, as a user would, while the camera still comes after the walk and the mouse misses him
+		Assert.True(world.RunUntil(() => Strike(villager, 0) >= 0 && Runner.Execute("key E") && DialogueManager.Instance.IsDialogueOpen(), 2), "no dialogue");
 		return true;
 	}
 
