@@ -364,7 +364,12 @@ public class CombatTests
 		if (!villager || villager.GetComponent<HumanAI>().CurrentState == HumanAI.State.Agressive)
 			return false;
 		// E again, as a user would, while the camera still comes after the walk and the mouse misses him
-		Assert.True(world.RunUntil(() => Strike(villager, 0) >= 0 && Runner.Execute("key E") && DialogueManager.Instance.IsDialogueOpen(), 2), "no dialogue");
+		Assert.True(world.RunUntil(() =>
+		{
+			Strike(villager, 0);
+			Runner.Execute("key E");
+			return DialogueManager.Instance.IsDialogueOpen();
+		}, 2), "no dialogue");
 		return true;
 	}
 

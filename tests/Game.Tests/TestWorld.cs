@@ -157,10 +157,16 @@ public sealed class TestWorld : IDisposable
 	public bool Land(PlayerCharacter player)
 	{
 		Vector2i at = Planet.Instance.GetPlanetCoordinates(player.transform.position);
-		Func<int, bool> loaded = y => Planet.Instance.GetChunk(at.x / 8, y) && Planet.Instance.GetChunk(at.x / 8, y).Loaded;
-		bool below = RunUntil(() => Enumerable.Range(at.y / 8 - 5, 6).All(loaded), 30);
+		bool below = RunUntil(() => Enumerable.Range(0, 6).All(i => Loaded(new Vector2i(at.x, at.y - 8 * i))), 30);
 		GameManager.Instance.flyMode = false;
 		return below && RunUntil(() => player.Entity.Grounded, 10);
+	}
+
+	// The chunk holding the cell is loaded.
+	public static bool Loaded(Vector2i cell)
+	{
+		ChunkBlock block = Planet.Instance.GetChunkBlock(cell.x, cell.y);
+		return block.chunk && block.chunk.Loaded;
 	}
 
 	// What the game wrote to the console while the action ran

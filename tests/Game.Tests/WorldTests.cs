@@ -49,7 +49,7 @@ public class WorldTests
 			Runner.Execute("click SaveAndQuit");
 			Assert.True(world.RunUntil(() => MainMenuManager.Instance != null, 30), "no menu");
 			world.StartGame();
-			Assert.True(world.RunUntil(() => Loaded(floor)), "the chunk was not loaded again");
+			Assert.True(world.RunUntil(() => TestWorld.Loaded(floor)), "the chunk was not loaded again");
 			Assert.Equal(BlockID.Air, Planet.Instance.GetBlock(floor.x, floor.y));
 			Assert.Equal(1, Count(block));
 		}
@@ -224,7 +224,7 @@ public class WorldTests
 			Runner.Run(new StringReader("quit"));
 
 			world.Start("Region");
-			Assert.True(world.RunUntil(() => GameManager.isActive && cells.All(c => Loaded(Planet.Instance.GetPlanetCoordinates(c)) && TestWorld.WorldItemAt(c))));
+			Assert.True(world.RunUntil(() => GameManager.isActive && cells.All(c => TestWorld.Loaded(Planet.Instance.GetPlanetCoordinates(c)) && TestWorld.WorldItemAt(c))));
 			time = GameManager.Instance.CurrentTime;
 			TestWorld.Admin("key F7");
 			// a cell with no item for a moment (seen on a busy machine) has not grown yet
@@ -251,12 +251,12 @@ public class WorldTests
 			Vector2i c = Planet.Instance.GetPlanetCoordinates(player.transform.position);
 			List<Vector2i> cells = Enumerable.Range(c.x + 12, 28).SelectMany(x => Enumerable.Range(c.y - 12, 24).Select(y => new Vector2i(x, y))).ToList();
 			System.Func<string> terrain = () => string.Join(",", cells.Select(b => (int)Planet.Instance.GetBlock(b.x, b.y) + "/" + (int)Planet.Instance.GetBlock(b.x, b.y, true)));
-			Assert.True(world.RunUntil(() => cells.All(Loaded)), "the chunks were not loaded");
+			Assert.True(world.RunUntil(() => cells.All(TestWorld.Loaded)), "the chunks were not loaded");
 			string before = terrain();
 			Runner.Run(new StringReader("quit"));
 			Directory.Delete(world.Path("Save", "test", "Regions", "region1", "Zones"), true);
 			world.Start("Region");
-			Assert.True(world.RunUntil(() => GameManager.isActive && GameManager.Instance.player != null && cells.All(Loaded)), "the chunks were not loaded again");
+			Assert.True(world.RunUntil(() => GameManager.isActive && GameManager.Instance.player != null && cells.All(TestWorld.Loaded)), "the chunks were not loaded again");
 			Assert.Equal(before, terrain());
 		}
 	}
@@ -279,12 +279,6 @@ public class WorldTests
 	{
 		Inventory inventory = MenuManager.Instance.Inventory;
 		return inventory.slots.Cast<ItemSlot>().Concat(inventory.hotbarSlots).Select(s => s.ItemStack).Where(s => s && s.Item.id == id).Sum(s => s.Quantity);
-	}
-
-	static bool Loaded(Vector2i cell)
-	{
-		ChunkBlock block = Planet.Instance.GetChunkBlock(cell.x, cell.y);
-		return block.chunk && block.chunk.Loaded;
 	}
 
 	// Plays the input lines, split at ';'.
