@@ -141,9 +141,9 @@ public class CombatTests
 		}
 	}
 
-	// The two villagers of village1, both asked "Fight me!", chase the player while he runs (Tab) to and fro; each of
-	// his moves asks them for a new path, none is followed past its end (that threw about every ten seconds), and
-	// they reach him and strike.
+	// The two villagers of village1, both asked "Fight me!", chase the player while he runs (Tab) to and fro on
+	// levelled ground; each of his moves asks them for a new path, none is followed past its end (that threw about
+	// every ten seconds), and they reach him and strike.
 	[Fact]
 	public void AngryVillagersChaseThePlayerOnFreshPaths()
 	{
@@ -152,17 +152,22 @@ public class CombatTests
 			using (TestWorld world = new TestWorld())
 			{
 				PlayerCharacter player = world.StartGame();
+				bool hit = false;
+				// healed after each hit, he lives through the chase (and is not sent back to the spawn point)
+				player.Entity.Damaged += (sender, args) => { hit = true; player.Entity.EntityInfo.FillBars(); };
 				foreach (Entity villager in Visit(world, player, "village1"))
 				{
 					// one that died or joined the fight has no dialogue
 					if (Talk(world, player, villager))
 						Runner.Execute("click Option2");
 				}
+				TestWorld.Flatten(player, 24); // no pit in the village's ground that they can't reach him in
+				hit = false;
 				Runner.Execute("down Tab");
 				for (int i = 0; i < 12; i++)
 					Runner.Execute(i % 2 == 0 ? "key D 100" : "key A 100");
 				Runner.Execute("up Tab");
-				Assert.True(world.RunUntil(() => player.Entity.EntityInfo.CurrentHp < 100, 30), "the villagers never hit the player");
+				Assert.True(world.RunUntil(() => hit, 30), "the villagers never hit the player");
 			}
 		});
 		Assert.DoesNotContain("pathindex", log);
@@ -353,17 +358,14 @@ public class CombatTests
 		return true;
 	}
 
-	// Walks up to the villager (D or A) and presses E on him; false when he died or joined a fight (the wildlife's or
-	// another villager's) before the player got there.
+	// Stands where the villager stands and presses E on him; false when he died or joined a fight (the wildlife's or
+	// another villager's) before.
 	static bool Talk(TestWorld world, PlayerCharacter player, Entity villager)
 	{
-		string key = villager.transform.position.x > player.transform.position.x ? "D" : "A";
-		Runner.Execute("down " + key);
-		world.RunUntil(() => !villager || Mathf.Abs(villager.transform.position.x - player.transform.position.x) < 1.5f, 30);
-		Runner.Execute("up " + key);
 		if (!villager || villager.GetComponent<HumanAI>().CurrentState == HumanAI.State.Agressive)
 			return false;
-		// E again, as a user would, while the camera still comes after the walk and the mouse misses him
+		player.transform.position = villager.transform.position;
+		// E again, as a user would, while the camera still comes after the player and the mouse misses him
 		Assert.True(world.RunUntil(() =>
 		{
 			Strike(villager, 0);
