@@ -28,10 +28,10 @@ public class CombatTests
 			Assert.Matches("Damage: [1-9]", TestWorld.Screen());
 			Assert.True(world.RunUntil(() => player.Entity.EntityInfo.CurrentHp < 100), "the bison never hit the player");
 
-			int meat = Pickups(5120);
+			int meat = Pickups(5120, bison.TargetablePosition);
 			Assert.True(world.RunUntil(() => Step(player, bison) && Strike(bison, 10) <= 0), "the bison did not die");
 			Assert.DoesNotContain(bison, GameManager.Instance.Entities);
-			Assert.InRange(Pickups(5120) - meat, 2, 3);
+			Assert.InRange(Pickups(5120, bison.TargetablePosition) - meat, 2, 3);
 			Assert.True(world.RunUntil(() => bison == null), "the dead bison was never removed");
 		}
 	}
@@ -389,11 +389,13 @@ public class CombatTests
 		return creature.EntityInfo.CurrentHp;
 	}
 
-	// The item's loose pickups in the world and its count in the inventory
-	static int Pickups(int id)
+	// The item's loose pickups within 3 of the point (another creature's drop farther off is not counted) and its count
+	// in the inventory
+	static int Pickups(int id, Vector2 near)
 	{
 		Inventory inventory = MenuManager.Instance.Inventory;
-		return Object.FindObjectsOfType(typeof(Pickup)).Cast<Pickup>().Count(p => p.Item != null && p.Item.id == id)
+		return Object.FindObjectsOfType(typeof(Pickup)).Cast<Pickup>()
+			.Count(p => p.Item != null && p.Item.id == id && Vector2.Distance(p.transform.position, near) < 3f)
 			+ inventory.slots.Cast<ItemSlot>().Concat(inventory.hotbarSlots).Concat(inventory.secondaryHotbarSlots)
 			.Select(s => s.ItemStack).Where(s => s && s.Item.id == id).Sum(s => s.Quantity);
 	}
