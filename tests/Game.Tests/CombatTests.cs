@@ -23,6 +23,9 @@ public class CombatTests
 			MenuManager.Instance.Inventory.AddItem(ItemFactory.CreateFromID(5004), 1);
 			Runner.Execute("key Alpha5");
 			Entity bison = Beside<BisonAI>(world, player, 1f);
+			// the rest of its herd leaves, so the hammer kills only this one
+			foreach (Entity other in Creatures<BisonAI>().Where(e => e != bison).ToArray())
+				other.Despawn();
 			Strike(bison, 40);
 			Assert.True(bison.EntityInfo.CurrentHp < 60, "the hammer did not hurt the bison");
 			Assert.Matches("Damage: [1-9]", TestWorld.Screen());

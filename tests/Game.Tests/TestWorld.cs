@@ -47,13 +47,18 @@ public sealed class TestWorld : IDisposable
 		Assert.True(RunUntil(() => GameManager.isActive && GameManager.Instance.player != null), "no player");
 		PlayerCharacter player = GameManager.Instance.player;
 		Assert.True(RunUntil(() => player.Entity.Grounded), "the player never landed");
+		// a chunk not loaded yet reads as air, and a block set in it is lost
+		Assert.True(RunUntil(() => Loaded(Planet.Instance.GetPlanetCoordinates(player.transform.position), 16)), "the land around the player was not loaded");
 		return player;
 	}
 
-	// Makes the ground level for half blocks each side of the player (stone up to the block under its feet, air above).
+	// Makes the ground level for half blocks each side of the player (stone up to the block under its feet, air above),
+	// once their chunks are loaded.
 	public static Vector2i Flatten(PlayerCharacter player, int half)
 	{
 		Vector2i feet = Planet.Instance.GetPlanetCoordinates(player.transform.position);
+		for (int i = 0; i < 1800 && !Loaded(feet, half); i++)
+			Runner.Frames(1);
 		for (int x = feet.x - half; x <= feet.x + half; x++)
 		{
 			for (int y = feet.y - 3; y < feet.y + 8; y++)
@@ -167,6 +172,12 @@ public sealed class TestWorld : IDisposable
 	{
 		ChunkBlock block = Planet.Instance.GetChunkBlock(cell.x, cell.y);
 		return block.chunk && block.chunk.Loaded;
+	}
+
+	// The chunks of the cells half blocks to each side of the cell, from 3 below it to 7 above, are loaded.
+	public static bool Loaded(Vector2i cell, int half)
+	{
+		return Enumerable.Range(cell.x - half, 2 * half + 1).All(x => Enumerable.Range(cell.y - 3, 11).All(y => Loaded(new Vector2i(x, y))));
 	}
 
 	// What the game wrote to the console while the action ran
