@@ -157,7 +157,11 @@ public class CombatTests
 				PlayerCharacter player = world.StartGame();
 				bool hit = false;
 				// healed after each hit, he lives through the chase (and is not sent back to the spawn point)
-				player.Entity.Damaged += (sender, args) => { hit = true; player.Entity.EntityInfo.FillBars(); };
+				player.Entity.Damaged += (sender, args) =>
+				{
+					hit = true;
+					player.Entity.EntityInfo.FillBars();
+				};
 				foreach (Entity villager in Visit(world, player, "village1"))
 				{
 					// one that died or joined the fight has no dialogue
