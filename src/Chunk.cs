@@ -202,10 +202,13 @@ public class Chunk : MonoBehaviour {
     }
 
     private void SetPosition(int x, int y, float worldX) {
-        ResetState();
-        chunkId = new ChunkID((ushort)x, (ushort)y);
-        transform.position = new Vector3(worldX, y * 4f, 0f);
-        cachedPosition = transform.position;
+        // A load of the chunk's last place may still run on the loading thread: it ends first
+        lock (this) {
+            ResetState();
+            chunkId = new ChunkID((ushort)x, (ushort)y);
+            transform.position = new Vector3(worldX, y * 4f, 0f);
+            cachedPosition = transform.position;
+        }
     }
 
     // Reloads the chunk (map editor, when the map is loaded or new)
@@ -340,28 +343,30 @@ public class Chunk : MonoBehaviour {
     #region Load & Save
     // Loads the chunk from the zone file or generates a new one (runs on the loading thread)
     public void Load() {
-        // May be queued twice (chunk reused before loading)
-        if (loaded)
-            return;
-        bool inMapEditor = InMapEditor;
+        lock (this) {
+            // May be queued twice (chunk reused before loading)
+            if (loaded)
+                return;
+            bool inMapEditor = InMapEditor;
 
-        if (inMapEditor) {
-            OverlayEditorMap();
-        } else if (!LoadFromZone()) {
-            Generate();
-            OverlayMaps();
-            // A new chunk is not in the zone file yet
-            needSave = true;
+            if (inMapEditor) {
+                OverlayEditorMap();
+            } else if (!LoadFromZone()) {
+                Generate();
+                OverlayMaps();
+                // A new chunk is not in the zone file yet
+                needSave = true;
+            }
+
+            Array.Copy(liquidMass, newLiquidMass, liquidMass.Length);
+
+            needUpdateCachedBlocks = true;
+            needUpdateCachedBackBlocks = true;
+            needRebuildLighting = true;
+            needUpdateCollider = true;
+            needUpdateLiquid = true;
+            loaded = true;
         }
-
-        Array.Copy(liquidMass, newLiquidMass, liquidMass.Length);
-
-        needUpdateCachedBlocks = true;
-        needUpdateCachedBackBlocks = true;
-        needRebuildLighting = true;
-        needUpdateCollider = true;
-        needUpdateLiquid = true;
-        loaded = true;
     }
 
     private string ZonePath {
