@@ -1159,6 +1159,7 @@ public class GameManager : MonoBehaviour
 
     public void OnApplicationQuit()
 	{
+        savingToQuit = true;
         StopAllCoroutines();
         region.SaveToQuit();
 
