@@ -81,7 +81,7 @@ public class CombatTests
 			FlyToTheTundra(world, player);
 			Runner.Execute("down Tab");
 			Entity mammoth = Beside<MammothAI>(world, player, 1f);
-			TestWorld.Flatten(player, 16);
+			TestWorld.Flatten(player, 32);
 			Assert.True(world.RunUntil(() => Step(player, mammoth) && Strike(mammoth, 5) > 0 && mammoth.GetComponent<MammothAI>().IsAgressive, 20), "the hammer did not turn the mammoth");
 			Runner.Execute("down A");
 			world.RunUntil(() => mammoth.transform.position.x - player.transform.position.x > 7f, 10);
