@@ -519,6 +519,8 @@ namespace MapEditor{
 
 		void CalculateBounds(){
 			bool first = true;
+			// an empty map has no bounds of its own
+			minBounds = maxBounds = new Vector2i(0, 0);
 			foreach (KeyValuePair<int, MapBlockData> pair in map){
 				Vector2i key = Utils.ConvertToCoordSigned(pair.Key);
 				if (first){

@@ -349,11 +349,11 @@ namespace MapEditor
 
         public void PlaceSelection(bool isBack)
         {
-            if(EventSystem.current.IsPointerOverGameObject())
+            // released over a panel: the selection is dropped without placing it
+            if(!EventSystem.current.IsPointerOverGameObject())
             {
-                return;
+                mapTools.PlaceSelection(isBack);
             }
-            mapTools.PlaceSelection(isBack);
             LastPoint = new Vector2i(10000, 10000);
             selecting = SelectingButton.None;
             selection.Clear();
