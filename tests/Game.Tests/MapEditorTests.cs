@@ -149,6 +149,7 @@ public class MapEditorTests
 		using (TestWorld world = new TestWorld())
 		{
 			Map map = StartEditor(world);
+			WaitForChunks(world);
 			foreach (string line in new[] { "click Entity1", "click Entity2" })
 				Runner.Execute(line);
 			Paint(0, 2, "Mouse0");
@@ -168,6 +169,7 @@ public class MapEditorTests
 		using (TestWorld world = new TestWorld())
 		{
 			Map map = StartEditor(world);
+			WaitForChunks(world);
 			Runner.Execute("click Entity2");
 			Paint(0, 2, "Mouse0");
 			Paint(20, 2, "Mouse0");
@@ -463,6 +465,14 @@ public class MapEditorTests
 		world.Start("MapEditor");
 		Runner.Execute("frames 2");
 		return MapEditorManager.Instance.map;
+	}
+
+	// A creature painted on a chunk still loading comes back a second time from the map that load reads: the
+	// creature tests paint once the chunks around the origin are loaded.
+	static void WaitForChunks(TestWorld world)
+	{
+		Vector2i origin = MapEditorManager.Instance.map.origin;
+		Assert.True(world.RunUntil(() => TestWorld.Loaded(origin, 24)), "the chunks around the origin were not loaded");
 	}
 
 	// The mouse over a cell of the map (map coordinates: x right, y up)
