@@ -284,6 +284,10 @@ namespace EntityManager
                     hitbox.Deactivate();
                     yield return new WaitForSeconds(1f);
                 }
+                else
+                {
+                    currentState = State.Wander;
+                }
             }
         }
 
