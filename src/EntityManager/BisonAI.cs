@@ -187,23 +187,23 @@ namespace EntityManager
                 {
                     x = x - 0.5f;
                     cb = Planet.Instance.GetChunkBlock(new Vector3(x, y));
-                    if (cb.chunk.GetBlock(cb.x,cb.y) > 0)
+                    if (cb.chunk && cb.chunk.GetBlock(cb.x,cb.y) > 0)
                     {
                         x = x - 0.5f;
                         cb = Planet.Instance.GetChunkBlock(new Vector3(x, y));
-                        if (cb.chunk.GetBlock(cb.x, cb.y) > 0)
+                        if (cb.chunk && cb.chunk.GetBlock(cb.x, cb.y) > 0)
                         {
                             x = this.transform.position.x + 0.25f;
                             cb = Planet.Instance.GetChunkBlock(new Vector3(x, y));
-                            if (cb.chunk.GetBlock(cb.x, cb.y) > 0)
+                            if (cb.chunk && cb.chunk.GetBlock(cb.x, cb.y) > 0)
                             {
                                 x = x + 0.5f;
                                 cb = Planet.Instance.GetChunkBlock(new Vector3(x, y));
-                                if (cb.chunk.GetBlock(cb.x, cb.y) > 0)
+                                if (cb.chunk && cb.chunk.GetBlock(cb.x, cb.y) > 0)
                                 {
                                     x = x - 0.5f;
                                     cb = Planet.Instance.GetChunkBlock(new Vector3(x, y));
-                                    if (cb.chunk.GetBlock(cb.x, cb.y) > 0)//With cover
+                                    if (cb.chunk && cb.chunk.GetBlock(cb.x, cb.y) > 0)//With cover
                                     {
                                         x = 0;
                                         currentState = State.Sleeping;
