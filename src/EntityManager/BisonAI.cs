@@ -201,7 +201,7 @@ namespace EntityManager
                                 cb = Planet.Instance.GetChunkBlock(new Vector3(x, y));
                                 if (cb.chunk && cb.chunk.GetBlock(cb.x, cb.y) > 0)
                                 {
-                                    x = x - 0.5f;
+                                    x = x + 0.5f;
                                     cb = Planet.Instance.GetChunkBlock(new Vector3(x, y));
                                     if (cb.chunk && cb.chunk.GetBlock(cb.x, cb.y) > 0)//With cover
                                     {
