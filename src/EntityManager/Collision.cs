@@ -184,7 +184,7 @@ namespace EntityManager{
 
                     if (col.RaycastAll(collisionLayers.value | (downPassthroughActive ? passthroughLayers.value : passthroughLayers.value | downPassthroughLayers.value))){
                         // Sort 
-                        col.lastHits.OrderByDescending( r => r.point.y );
+                        col.lastHits = col.lastHits.OrderByDescending( r => r.point.y ).ToArray();
 
                         int index = 0;
                         bool found = false;
