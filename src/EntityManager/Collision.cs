@@ -161,7 +161,7 @@ namespace EntityManager{
                             float currentDistance = Mathf.Abs(col.lastHit.point.x - transform.position.x);
                             float closestDistance = Mathf.Abs(closestCollider.lastHit.point.x - transform.position.x);
 
-                            if (currentDistance > closestDistance){
+                            if (currentDistance < closestDistance){
                                 closestCollider = col;
                             }
                         }
