@@ -265,7 +265,7 @@ namespace EntityManager{
                             float currentDistance = Mathf.Abs(col.lastHit.point.y - transform.position.y);
                             float closestDistance = Mathf.Abs(closestCollider.lastHit.point.y - transform.position.y);
 
-                            if (currentDistance > closestDistance){
+                            if (currentDistance < closestDistance){
                                 closestCollider = col;
                             }
                         }
