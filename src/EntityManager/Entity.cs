@@ -803,13 +803,13 @@ namespace EntityManager
                 ((ICrouchController)controllers[crouchControllerIndex]).Crouch();
                 return;
             }
-            else if (((IAirController)controllers[airControllerIndex]).WantsJump)
+            else if (airControllerIndex != -1 && ((IAirController)controllers[airControllerIndex]).WantsJump)
             {
                 SetActiveController(airControllerIndex);
                 ((IAirController)controllers[activeController]).Jump();
                 return;
             }
-            else if (Grounded)
+            else if (Grounded || airControllerIndex == -1)
             {
                 SetActiveController(groundControllerIndex);
             }
