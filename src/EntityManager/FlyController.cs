@@ -72,9 +72,9 @@ namespace EntityManager{
 			// get target velocity
 			float finalSpeed = (useAnalogueInput ? entity.Input.HorizontalAxis : entity.Input.HorizontalAxisDigital) * acceleration * Time.deltaTime;
 			// check if maxSpeed is maintained
-			if(entity.Velocity.x + finalSpeed > maxSpeed && entity.Velocity.x < maxSpeed){
+			if(entity.Velocity.x + finalSpeed > maxSpeed && finalSpeed > 0){
 				entity.SetVelocityX(maxSpeed);
-			}else if(entity.Velocity.x + finalSpeed < -maxSpeed && entity.Velocity.x > -maxSpeed){
+			}else if(entity.Velocity.x + finalSpeed < -maxSpeed && finalSpeed < 0){
 				entity.SetVelocityX(-maxSpeed);
 			}else{
 				entity.AddVelocity(finalSpeed, 0f);
