@@ -94,9 +94,9 @@ namespace EntityManager{
 			// get target velocity
 			float finalSpeed = (useAnalogueInput ? entity.Input.VerticalAxis : entity.Input.VerticalAxisDigital) * acceleration * Time.deltaTime;
 			// check if maxSpeed is maintained
-			if(entity.Velocity.y + finalSpeed > maxSpeed && entity.Velocity.y < maxSpeed){
+			if(entity.Velocity.y + finalSpeed > maxSpeed && finalSpeed > 0){
 				entity.SetVelocityY(maxSpeed);
-			}else if(entity.Velocity.y + finalSpeed < -maxSpeed && entity.Velocity.y > -maxSpeed){
+			}else if(entity.Velocity.y + finalSpeed < -maxSpeed && finalSpeed < 0){
 				entity.SetVelocityY(-maxSpeed);
 			}else{
 				entity.AddVelocity(0f, finalSpeed);
