@@ -558,7 +558,7 @@ namespace EntityManager {
 				StartUsingItem();
 			}
 			else {
-				if(mainHand && mainHand.Item is Weapon && ((Weapon)mainHand.Item).weaponType == WeaponType.Bow && bowReloaded) {
+				if(mainHand && mainHand.Item is Weapon && ((Weapon)mainHand.Item).weaponType == WeaponType.Bow && bowReloaded && secondaryHand && secondaryHand.Item is Ammo) {
 					StartCoroutine(BowAttack());
 				}
 				if(mainHand != null && mainHand.Item is Block) {
