@@ -431,6 +431,7 @@ namespace EntityManager {
 				StopCoroutine(useItemCoroutine);
 			}
 			acting = false;
+			animationExpires = false;
 			mining = false;
 			plowing = false;
 			usingItem = false;
