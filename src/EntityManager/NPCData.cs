@@ -102,6 +102,7 @@ namespace EntityManager
 			bedPosition = ItemPosition.LoadFromStream(reader);
 
 			int count = reader.ReadInt32();
+			workPositions = new List<ItemPosition>();
 			for (int i = 0; i < count; i++)
 			{
 				ItemPosition position = ItemPosition.LoadFromStream(reader);
@@ -109,6 +110,7 @@ namespace EntityManager
 			}
 
 			count = reader.ReadInt32();
+			jobs = new List<JobLevel>();
 			for (int i = 0; i < count; i++)
 			{
 				JobLevel level = JobLevel.LoadFromStream(reader);
