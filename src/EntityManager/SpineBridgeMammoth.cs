@@ -60,9 +60,7 @@ namespace EntityManager {
 		protected void AnimationStateChanged(object sender, AnimationEventArgs args){
 			switch (args.State){
 			case AnimationState.Idle:
-				if (args.PreviousState == AnimationState.Walk){
-					skeleton.state.SetAnimation(1, "idle", true);
-				}
+				skeleton.state.SetAnimation(1, "idle", true);
 				break;
 			case AnimationState.Walk:
 				skeleton.state.SetAnimation(1, "walk", true);

@@ -69,7 +69,7 @@ public class CombatTests
 	}
 
 	// In the tundra a mammoth the spawner brought, hit with the hammer, turns on the player; as he runs off it takes a
-	// stone in its trunk and throws it at him.
+	// stone in its trunk and throws it at him, and standing after the throw it plays its idle (the throw stayed on).
 	[Fact]
 	public void HurtMammothThrowsAStoneAtThePlayer()
 	{
@@ -88,6 +88,8 @@ public class CombatTests
 			Runner.Execute("up A");
 			Runner.Execute("up Tab");
 			Assert.True(world.RunUntil(() => Object.FindObjectOfType<ThrowProjectile>() != null, 30), "no stone thrown");
+			Assert.True(world.RunUntil(() => mammoth.AnimationState == EntityManager.AnimationState.Idle, 10), "the mammoth did not stand");
+			Assert.Equal("idle", mammoth.GetComponentInChildren<SkeletonAnimation>().state.GetCurrent(1).Animation.Name);
 			Assert.True(world.RunUntil(() => player.Entity.EntityInfo.CurrentHp < 100, 30), "the mammoth never hurt the player");
 		}
 	}
