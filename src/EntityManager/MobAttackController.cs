@@ -48,6 +48,7 @@ namespace EntityManager
 		{
 			StopAllCoroutines();
 			hitbox.Deactivate();
+			attacking = false;
 		}
 
 		IEnumerator DoPlaySound()

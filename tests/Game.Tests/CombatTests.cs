@@ -95,7 +95,8 @@ public class CombatTests
 	}
 
 	// A bear the spawner brought near the player flying over the tundra has him in sight: it turns aggressive, comes at
-	// him and strikes.
+	// him and strikes. A weak hit during a strike that does not hurt it (two in three) leaves it free after the strike
+	// (it stayed in the strike).
 	[Fact]
 	public void BearAttacksThePlayerOnSight()
 	{
@@ -110,6 +111,16 @@ public class CombatTests
 			Entity bear = Beside<BearAI>(world, player, 4f);
 			Assert.True(world.RunUntil(() => bear.GetComponent<BearAI>().CurrentState == BearAI.State.Agressive, 30), "the bear did not see the player");
 			Assert.True(world.RunUntil(() => player.Entity.EntityInfo.CurrentHp < 100, 30), "the bear never hit the player");
+			player.Entity.Damaged += (sender, args) => player.Entity.EntityInfo.FillBars();
+			HurtBox box = bear.GetComponentInChildren<HurtBox>();
+			Assert.True(world.RunUntil(() =>
+			{
+				if (!(bear.ActiveController is MobAttackController))
+					return false;
+				box.Hit(DamageInfoFactory.Create(1, 1, DamageType.Physical, player.Entity, HitPower.Weak, null));
+				return bear.ActiveController is MobAttackController;
+			}, 60), "no hit during a strike");
+			Assert.True(world.RunUntil(() => !(bear.ActiveController is MobAttackController), 2), "the bear stayed in its strike");
 		}
 	}
 
