@@ -126,7 +126,7 @@ namespace EntityManager
 
 		public void OpenDialogue(Dialogue dialogue)
 		{
-			if (npcData.dialogue && ai.CurrentState != HumanAI.State.Agressive)
+			if (dialogue && ai.CurrentState != HumanAI.State.Agressive)
 			{
 				dialogue.Open(transform, speechBubblePosition, this);
 			}
