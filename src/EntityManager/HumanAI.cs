@@ -243,6 +243,7 @@ namespace EntityManager
                 else
                 {
                     currentState = State.Wander;
+                    run = false;
                 }
 
             }
