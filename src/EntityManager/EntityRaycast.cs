@@ -94,7 +94,7 @@ namespace EntityManager{
 
 		public bool RaycastExtraOrigin(int layerMask, float extraOrigin){
 			Vector2 newOrigin = WorldEnd - (Vector2)(transform.rotation * GetDirection() * (Length+extraOrigin));
-			lastHit = Physics2D.Raycast(newOrigin, transform.rotation * GetDirection(), Length, layerMask);
+			lastHit = Physics2D.Raycast(newOrigin, transform.rotation * GetDirection(), Length+extraOrigin, layerMask);
 			if(lastHit){
 				return true;
 			}else{
