@@ -48,7 +48,7 @@ namespace EntityManager{
 				// get position
 				Vector2i playerPos = GameManager.Instance.PlayerPlanetPosition();
 				int xPos = Random.Range(xMinSpawn, xMaxSpawn+1);
-				if(playerPos.x < lastPosition.x || Random.value < 0.5f){
+				if(playerPos.x < lastPosition.x || playerPos.x == lastPosition.x && Random.value < 0.5f){
 					xPos *= -1;
 				}
 				int yPos = Random.Range(0, yMaxSpawn+1);
