@@ -597,7 +597,7 @@ namespace EntityManager {
 		}
 
 		public bool CanChangeHandItem() {
-			return !acting && !MenuManager.Instance.DraggingItem;
+			return !acting && !holdingBow && !MenuManager.Instance.DraggingItem;
 		}
 
 		public void Refresh() {
