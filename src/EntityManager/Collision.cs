@@ -161,7 +161,7 @@ namespace EntityManager{
                             float currentDistance = Mathf.Abs(col.lastHit.point.x - transform.position.x);
                             float closestDistance = Mathf.Abs(closestCollider.lastHit.point.x - transform.position.x);
 
-                            if (currentDistance > closestDistance){
+                            if (currentDistance < closestDistance){
                                 closestCollider = col;
                             }
                         }
@@ -184,7 +184,7 @@ namespace EntityManager{
 
                     if (col.RaycastAll(collisionLayers.value | (downPassthroughActive ? passthroughLayers.value : passthroughLayers.value | downPassthroughLayers.value))){
                         // Sort 
-                        col.lastHits.OrderByDescending( r => r.point.y );
+                        col.lastHits = col.lastHits.OrderByDescending( r => r.point.y ).ToArray();
 
                         int index = 0;
                         bool found = false;
@@ -265,7 +265,7 @@ namespace EntityManager{
                             float currentDistance = Mathf.Abs(col.lastHit.point.y - transform.position.y);
                             float closestDistance = Mathf.Abs(closestCollider.lastHit.point.y - transform.position.y);
 
-                            if (currentDistance > closestDistance){
+                            if (currentDistance < closestDistance){
                                 closestCollider = col;
                             }
                         }

@@ -431,6 +431,7 @@ namespace EntityManager {
 				StopCoroutine(useItemCoroutine);
 			}
 			acting = false;
+			animationExpires = false;
 			mining = false;
 			plowing = false;
 			usingItem = false;
@@ -558,7 +559,7 @@ namespace EntityManager {
 				StartUsingItem();
 			}
 			else {
-				if(mainHand && mainHand.Item is Weapon && ((Weapon)mainHand.Item).weaponType == WeaponType.Bow && bowReloaded) {
+				if(mainHand && mainHand.Item is Weapon && ((Weapon)mainHand.Item).weaponType == WeaponType.Bow && bowReloaded && secondaryHand && secondaryHand.Item is Ammo) {
 					StartCoroutine(BowAttack());
 				}
 				if(mainHand != null && mainHand.Item is Block) {
@@ -596,7 +597,7 @@ namespace EntityManager {
 		}
 
 		public bool CanChangeHandItem() {
-			return !acting && !MenuManager.Instance.DraggingItem;
+			return !acting && !holdingBow && !MenuManager.Instance.DraggingItem;
 		}
 
 		public void Refresh() {

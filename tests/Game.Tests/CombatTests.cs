@@ -41,7 +41,8 @@ public class CombatTests
 
 	// The bow in hand and arrows clicked into the slot beside it: the left button held and released shoots an arrow
 	// from the slot toward the mouse, up when it is 3 units above the player, down when below; arrows hurt a bison put
-	// on a ledge 2 units higher, out of a level shot's line.
+	// on a ledge 2 units higher, out of a level shot's line. Key 1 pressed while the bow is drawn leaves it in hand, and
+	// it shoots on (the release threw and the bow stayed unloaded).
 	[Fact]
 	public void BowShootsAnArrowThatHurtsABison()
 	{
@@ -65,11 +66,18 @@ public class CombatTests
 			bison.transform.position = player.transform.position + new Vector3(5.5f, 2.5f, 0f);
 			Assert.True(world.RunUntil(() => Strike(bison, 60) < 60, 30), "no arrow hurt the bison");
 			Assert.InRange(inventory.secondaryHotbarSlots[2].ItemStack.Quantity, 20, 27);
+			Runner.Execute("down Mouse0");
+			Runner.Execute("frames 40");
+			Runner.Execute("key Alpha1");
+			Runner.Execute("up Mouse0");
+			Runner.Execute("frames 60");
+			Runner.Execute("key Alpha3");
+			Assert.True(Shoot(player, 3f) > 0.5f, "the bow no longer shoots");
 		}
 	}
 
 	// In the tundra a mammoth the spawner brought, hit with the hammer, turns on the player; as he runs off it takes a
-	// stone in its trunk and throws it at him.
+	// stone in its trunk and throws it at him, and standing after the throw it plays its idle (the throw stayed on).
 	[Fact]
 	public void HurtMammothThrowsAStoneAtThePlayer()
 	{
@@ -88,12 +96,15 @@ public class CombatTests
 			Runner.Execute("up A");
 			Runner.Execute("up Tab");
 			Assert.True(world.RunUntil(() => Object.FindObjectOfType<ThrowProjectile>() != null, 30), "no stone thrown");
+			Assert.True(world.RunUntil(() => mammoth.AnimationState == EntityManager.AnimationState.Idle, 10), "the mammoth did not stand");
+			Assert.Equal("idle", mammoth.GetComponentInChildren<SkeletonAnimation>().state.GetCurrent(1).Animation.Name);
 			Assert.True(world.RunUntil(() => player.Entity.EntityInfo.CurrentHp < 100, 30), "the mammoth never hurt the player");
 		}
 	}
 
 	// A bear the spawner brought near the player flying over the tundra has him in sight: it turns aggressive, comes at
-	// him and strikes.
+	// him and strikes. A weak hit during a strike that does not hurt it (two in three) leaves it free after the strike
+	// (it stayed in the strike).
 	[Fact]
 	public void BearAttacksThePlayerOnSight()
 	{
@@ -108,6 +119,16 @@ public class CombatTests
 			Entity bear = Beside<BearAI>(world, player, 4f);
 			Assert.True(world.RunUntil(() => bear.GetComponent<BearAI>().CurrentState == BearAI.State.Agressive, 30), "the bear did not see the player");
 			Assert.True(world.RunUntil(() => player.Entity.EntityInfo.CurrentHp < 100, 30), "the bear never hit the player");
+			player.Entity.Damaged += (sender, args) => player.Entity.EntityInfo.FillBars();
+			HurtBox box = bear.GetComponentInChildren<HurtBox>();
+			Assert.True(world.RunUntil(() =>
+			{
+				if (!(bear.ActiveController is MobAttackController))
+					return false;
+				box.Hit(DamageInfoFactory.Create(1, 1, DamageType.Physical, player.Entity, HitPower.Weak, null));
+				return bear.ActiveController is MobAttackController;
+			}, 60), "no hit during a strike");
+			Assert.True(world.RunUntil(() => !(bear.ActiveController is MobAttackController), 2), "the bear stayed in its strike");
 		}
 	}
 
