@@ -77,7 +77,8 @@ public class CreateCityWindow : Window {
         }
 
         foreach (Nation nation in GameManager.Instance.nations.Values) {
-            if (nation.nationName == nationNameInput.text) {
+            // the player's own nation, named in the locked field, takes the new city
+            if (nationNameInput.interactable && nation.nationName == nationNameInput.text) {
                 MessageManager.Instance.AddLangMessage("Exist Nation");
                 return;
             }

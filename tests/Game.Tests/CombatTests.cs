@@ -279,7 +279,8 @@ public class CombatTests
 
 	// A city monument placed beside the player asks for the names; a short name is refused (its message goes off the
 	// screen when it expires), good names found the city and the player's nation (saved to nations.nt); E on the
-	// monument then opens the city's window. The windows' titles are texts, not their keys.
+	// monument then opens the city's window. The windows' titles are texts, not their keys. In the next game a second
+	// monument founds a second city of that nation.
 	[Fact]
 	public void CityMonumentFoundsACityAndANationAndOpensTheCityWindow()
 	{
@@ -287,7 +288,7 @@ public class CombatTests
 		{
 			PlayerCharacter player = world.StartGame();
 			Misc monument = (Misc)ItemFactory.CreateFromID(5204);
-			MenuManager.Instance.Inventory.AddItem(monument, 1);
+			MenuManager.Instance.Inventory.AddItem(monument, 2);
 			Runner.Execute("key Alpha5");
 			Vector2 cell = TestWorld.Place(player, monument, 2);
 			Runner.Execute("type CityName Ro");
@@ -304,6 +305,14 @@ public class CombatTests
 			Runner.Execute("mouse " + cell.x + " " + cell.y);
 			Runner.Execute("key E");
 			Assert.Contains("city Title: City", TestWorld.Screen());
+
+			Runner.Run(new StringReader("quit"));
+			player = world.StartGame();
+			Runner.Execute("key Alpha5");
+			TestWorld.Place(player, monument, 6);
+			Runner.Execute("type CityName Veii");
+			Runner.Execute("click Create");
+			Assert.NotNull(GameManager.Instance.GetNation("Latium").GetCity("Veii"));
 		}
 	}
 
