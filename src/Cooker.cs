@@ -106,7 +106,8 @@ public class Cooker : MonoBehaviour, ICustomActivation, ICustomData, IInteractab
 
     public void CheckCook()
     {
-        if (!SceneDefinitions.Instance.inMapEditor)
+        // a cooker put out cooks nothing, however much of its last fuel was left
+        if (!SceneDefinitions.Instance.inMapEditor && worldItem.active)
         {
             while (worldItem.active && GameManager.Instance.CurrentTime > fuelTime && HaveFuel())
             {

@@ -213,8 +213,9 @@ public class ItemTests
 	}
 
 	// With the cooker's window open (E) the fuel slot refuses food; coal goes to the fuel and raw meat to the food
-	// slot; "Light Fire" lights the cooker, and after the meat's cooking time cooked meat is in the cooked slot, in
-	// the window and in the cooker it closes back into.
+	// slot; "Light Fire" lights the cooker, and put out at once it cooks nothing however long it stands; lit again,
+	// after the meat's cooking time cooked meat is in the cooked slot, in the window and in the cooker it closes back
+	// into.
 	[Fact]
 	public void CookerCooksFoodWithFuel()
 	{
@@ -223,7 +224,7 @@ public class ItemTests
 			PlayerCharacter player = world.StartGame();
 			MenuManager menu = MenuManager.Instance;
 			Misc misc = (Misc)Give(5201);
-			Give(3001);
+			Give(3001, 2);
 			Give(5120);
 			Run("key Escape 1;key Alpha5 1");
 			Vector2 cell = TestWorld.Place(player, misc, 1);
@@ -238,7 +239,9 @@ public class ItemTests
 			Click(window.toCook[0]);
 			Click(menu.GetHotbar(6));
 			Click(window.fuel[0]);
-			Run(e + ";" + e + ";frames 20;click LightFire");
+			Run(e + ";" + e + ";frames 20;click LightFire;click LightFire;frames 720;" + e + ";" + e + ";frames 20");
+			Assert.Null(window.cooked[0].ItemStack);
+			Run("click LightFire");
 			Assert.True(cooker.active);
 			Assert.True(world.RunUntil(() => window.cooked[0].ItemStack && window.cooked[0].ItemStack.Item.id == 5121, 60), "nothing was cooked");
 			Run(e);
