@@ -69,7 +69,8 @@ public class CombatTests
 	}
 
 	// In the tundra a mammoth the spawner brought, hit with the hammer, turns on the player; as he runs off it takes a
-	// stone in its trunk and throws it at him.
+	// stone in its trunk and throws it at him. From 14 away, out of the stone's reach at its speed, it throws it half as
+	// fast again.
 	[Fact]
 	public void HurtMammothThrowsAStoneAtThePlayer()
 	{
@@ -89,6 +90,13 @@ public class CombatTests
 			Runner.Execute("up Tab");
 			Assert.True(world.RunUntil(() => Object.FindObjectOfType<ThrowProjectile>() != null, 30), "no stone thrown");
 			Assert.True(world.RunUntil(() => player.Entity.EntityInfo.CurrentHp < 100, 30), "the mammoth never hurt the player");
+			Runner.Execute("down A");
+			Assert.True(world.RunUntil(() => mammoth.transform.position.x - player.transform.position.x > 14f, 10), "the player could not run off");
+			Runner.Execute("up A");
+			Object[] held = Object.FindObjectsOfType(typeof(ThrowProjectile));
+			Rigidbody2D stone = null;
+			Assert.True(world.RunUntil(() => (stone = Object.FindObjectsOfType(typeof(ThrowProjectile)).Except(held).Select(t => ((ThrowProjectile)t).GetComponent<Rigidbody2D>()).FirstOrDefault(b => !b.isKinematic)) != null, 20), "no stone thrown from afar");
+			Assert.True(stone.velocity.magnitude > 15f, "the stone left at " + stone.velocity.magnitude);
 		}
 	}
 
