@@ -164,8 +164,9 @@ public class ItemSlot : MonoBehaviour, IPointerClickHandler {
 
                 // If the itemstack exists, the item is stackable and they are the same
                 if(itemStck && itemStck.Item.stackable && itemStck.Item.id == MenuManager.Instance.DraggingItem.Item.id) {
-                    // Don't do anything if the stack is already at the maximum
-                    if(itemStck.Quantity == GameManager.Instance.maxItemStack) {
+                    // Don't do anything if the stack that grows is already at the maximum (with control on a right click, the dragged one)
+                    bool takeBack = eventData.button == PointerEventData.InputButton.Right && Input.GetKey(KeyCode.LeftControl);
+                    if((takeBack ? MenuManager.Instance.DraggingItem : itemStck).Quantity == GameManager.Instance.maxItemStack) {
                         return;
                     }
 

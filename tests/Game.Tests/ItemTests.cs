@@ -72,6 +72,25 @@ public class ItemTests
 		}
 	}
 
+	// A full stack of stone on the cursor takes no more: Ctrl with the right button on another stack of stone leaves
+	// both as they were, and the stone merged and put down is all there.
+	[Fact]
+	public void FullDraggedStackTakesNoMore()
+	{
+		using (TestWorld world = new TestWorld())
+		{
+			world.StartGame();
+			MenuManager menu = MenuManager.Instance;
+			Give(2, 149);
+			Run("key Escape 1;key V 1");
+			Click(menu.GetHotbar(5));
+			Click(menu.GetHotbar(6), true, KeyCode.LeftControl);
+			Click(menu.GetHotbar(6));
+			Click(menu.GetHotbar(5));
+			Assert.Equal(149, Count(2));
+		}
+	}
+
 	// Half a stack split onto the cursor goes into a free slot when V closes the inventory.
 	[Fact]
 	public void SplitHalfGoesToAFreeSlotOnClose()
