@@ -156,7 +156,7 @@ public class Cooker : MonoBehaviour, ICustomActivation, ICustomData, IInteractab
     {
         for (int i = 0; i < cookedSlots.Length; i++)
         {
-            if (cookedSlots[i] != null && cookedSlots[i].item && cookedSlots[i].item == item)
+            if (cookedSlots[i] != null && cookedSlots[i].item && cookedSlots[i].item == item && cookedSlots[i].quantity < GameManager.Instance.maxItemStack)
             {
                 cookedSlots[i].quantity++;
                 if (cookerWindow)

@@ -231,10 +231,10 @@ public class ItemTests
 		}
 	}
 
-	// With the cooker's window open (E) the fuel slot refuses food; coal goes to the fuel and raw meat to the food
-	// slot; "Light Fire" lights the cooker, and put out at once it cooks nothing however long it stands; lit again,
-	// after the meat's cooking time cooked meat is in the cooked slot, in the window and in the cooker it closes back
-	// into.
+	// With the cooker's window open (E) the fuel slot refuses food; coal goes to the fuel and 100 raw meat (a full
+	// stack and one) to the food slots; "Light Fire" lights the cooker, and put out at once it cooks nothing however
+	// long it stands; lit again, after the meat's cooking time cooked meat is in the cooked slot, and with the time
+	// sped up (admin F7) all is cooked, a full stack and one, in the window and in the cooker it closes back into.
 	[Fact]
 	public void CookerCooksFoodWithFuel()
 	{
@@ -243,8 +243,8 @@ public class ItemTests
 			PlayerCharacter player = world.StartGame();
 			MenuManager menu = MenuManager.Instance;
 			Misc misc = (Misc)Give(5201);
-			Give(3001, 2);
-			Give(5120);
+			Give(3001, 20);
+			Give(5120, 100);
 			Run("key Escape 1;key Alpha5 1");
 			Vector2 cell = TestWorld.Place(player, misc, 1);
 			WorldItem cooker = TestWorld.WorldItemAt(cell);
@@ -256,6 +256,8 @@ public class ItemTests
 			Click(window.fuel[0]);
 			Assert.Null(window.fuel[0].ItemStack);
 			Click(window.toCook[0]);
+			Click(menu.GetHotbar(8));
+			Click(window.toCook[1]);
 			Click(menu.GetHotbar(6));
 			Click(window.fuel[0]);
 			Run(e + ";" + e + ";frames 20;click LightFire;click LightFire;frames 720;" + e + ";" + e + ";frames 20");
@@ -263,8 +265,11 @@ public class ItemTests
 			Run("click LightFire");
 			Assert.True(cooker.active);
 			Assert.True(world.RunUntil(() => window.cooked[0].ItemStack && window.cooked[0].ItemStack.Item.id == 5121, 60), "nothing was cooked");
+			TestWorld.Admin("key F7");
+			Assert.True(world.RunUntil(() => window.toCook.All(s => !s.ItemStack), 30), "not all was cooked");
+			Assert.Equal(new[] { 99, 1 }, window.cooked.Select(s => s.ItemStack ? s.ItemStack.Quantity : 0));
 			Run(e);
-			Assert.Equal(5121, cooker.GetComponent<Cooker>().cookedSlots[0].item.id);
+			Assert.Equal(new[] { 99, 1 }, cooker.GetComponent<Cooker>().cookedSlots.Select(s => s.quantity));
 		}
 	}
 
