@@ -35,7 +35,7 @@ public class ItemStack : MonoBehaviour {
             return quantity;
         }
         set {
-            if(quantity <= GameManager.Instance.maxItemStack) {
+            if(value <= GameManager.Instance.maxItemStack) {
                 quantity = value;
                 stackNumber.text = quantity.ToString();
 
