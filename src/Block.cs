@@ -149,6 +149,11 @@ public class Block : Item {
         block.dncSW = dncSW;
         block.dncSE = dncSE;
 
+        block.hasDiagonals = hasDiagonals;
+        block.hasCorners = hasCorners;
+        block.breakableByPickaxe = breakableByPickaxe;
+        block.breakableByAxe = breakableByAxe;
+
         block.platform = platform;
         block.transparent = transparent;
         block.notConnectable = notConnectable;
@@ -162,5 +167,15 @@ public class Block : Item {
 
         block.resistance = resistance;
         block.placementPatter = placementPatter;
+
+        block.isFuel = isFuel;
+        block.fuelTime = fuelTime;
+
+        block.hitParticles = hitParticles;
+        block.hitSound = hitSound;
+        block.putSound = putSound;
+        block.footstep = footstep;
+        block.fall = fall;
+        block.jump = jump;
     }
 }

@@ -55,7 +55,12 @@ public class Consumable : Item
     {
         base.CopyValues(item);
         Consumable consum = item as Consumable;
+        consum.type = type;
         consum.effect = effect;
+        consum.itemOnUse = itemOnUse;
+        consum.itemOnUseChance = itemOnUseChance;
+        consum.itemOnCook = itemOnCook;
+        consum.cookTime = cookTime;
         consum.intParam1 = intParam1;
         consum.intParam2 = intParam2;
         consum.floatParam1 = floatParam1;

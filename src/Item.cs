@@ -62,6 +62,7 @@ public class Item : ScriptableObject
         item.description = description;
         item.rotatePickup = rotatePickup;
         item.instanceData = instanceData;
+        item.craftQuantity = craftQuantity;
         item.recipe = recipe;
     }
 
