@@ -111,12 +111,12 @@ public class SpineCharacter : MonoBehaviour {
 	}
 
 	private void Start() {
+		if(autoInit)
+			Init();
 		if(updateArmors) {
 			MenuManager.Instance.Inventory.InventoryChanged += new EventHandler(UpdateArmorChanged);
 			UpdateArmorChanged(null, EventArgs.Empty);
 		}
-		if(autoInit)
-			Init();
 	}
 
 	private void ManForWoman() {
