@@ -230,6 +230,7 @@ public class CookerWindow : Window {
 
     public void ToogleActive() {
         if (cooker.ToogleActive()) {
+            StopAllCoroutines();
             StartCoroutine(CheckCook());
         }
         UpdateButton();
