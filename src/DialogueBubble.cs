@@ -38,6 +38,7 @@ public class DialogueBubble : MonoBehaviour {
         currentNPC = npc;
 
         if (dialogue.selectCity) {
+            selectCity.Select -= OnSelectCity;
             selectCity.Select += OnSelectCity;
             selectCity.gameObject.SetActive(true);
             selectCity.Refresh();
