@@ -469,9 +469,9 @@ public class Inventory : Window
                     {
                         if (slot.ItemStack.Quantity + quantity > GameManager.Instance.maxItemStack)
                         {
-                            quantity = slot.ItemStack.Quantity + quantity - GameManager.Instance.maxItemStack;
+                            int overflow = slot.ItemStack.Quantity + quantity - GameManager.Instance.maxItemStack;
                             slot.ItemStack.Quantity = GameManager.Instance.maxItemStack;
-                            AddItem(item, quantity);
+                            AddItem(item, overflow);
                         }
                         else
                         {
@@ -497,9 +497,9 @@ public class Inventory : Window
                     {
                         if (slot.ItemStack.Quantity + quantity > GameManager.Instance.maxItemStack)
                         {
-                            quantity = slot.ItemStack.Quantity + quantity - GameManager.Instance.maxItemStack;
+                            int overflow = slot.ItemStack.Quantity + quantity - GameManager.Instance.maxItemStack;
                             slot.ItemStack.Quantity = GameManager.Instance.maxItemStack;
-                            AddItem(item, quantity);
+                            AddItem(item, overflow);
                         }
                         else
                         {
@@ -526,9 +526,9 @@ public class Inventory : Window
                         {
                             if (slots[i, j].ItemStack.Quantity + quantity > GameManager.Instance.maxItemStack)
                             {
-                                quantity = slots[i, j].ItemStack.Quantity + quantity - GameManager.Instance.maxItemStack;
+                                int overflow = slots[i, j].ItemStack.Quantity + quantity - GameManager.Instance.maxItemStack;
                                 slots[i, j].ItemStack.Quantity = GameManager.Instance.maxItemStack;
-                                AddItem(item, quantity);
+                                AddItem(item, overflow);
                             }
                             else
                             {
@@ -555,10 +555,10 @@ public class Inventory : Window
                 if (quantity > GameManager.Instance.maxItemStack)
                 {
                     iS.Quantity = GameManager.Instance.maxItemStack;
-                    quantity -= GameManager.Instance.maxItemStack;
+                    int overflow = quantity - GameManager.Instance.maxItemStack;
                     MenuManager.Instance.ItemChanged();
 
-                    AddItem(item, quantity);
+                    AddItem(item, overflow);
 
                     OnChangeInventory();
 
@@ -592,9 +592,9 @@ public class Inventory : Window
                     if (quantity > GameManager.Instance.maxItemStack)
                     {
                         iS.Quantity = GameManager.Instance.maxItemStack;
-                        quantity -= GameManager.Instance.maxItemStack;
+                        int overflow = quantity - GameManager.Instance.maxItemStack;
 
-                        AddItem(item, quantity);
+                        AddItem(item, overflow);
 
                         OnChangeInventory();
 
