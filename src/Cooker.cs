@@ -106,7 +106,8 @@ public class Cooker : MonoBehaviour, ICustomActivation, ICustomData, IInteractab
 
     public void CheckCook()
     {
-        if (!SceneDefinitions.Instance.inMapEditor)
+        // a cooker put out cooks nothing, however much of its last fuel was left
+        if (!SceneDefinitions.Instance.inMapEditor && worldItem.active)
         {
             while (worldItem.active && GameManager.Instance.CurrentTime > fuelTime && HaveFuel())
             {
@@ -155,7 +156,7 @@ public class Cooker : MonoBehaviour, ICustomActivation, ICustomData, IInteractab
     {
         for (int i = 0; i < cookedSlots.Length; i++)
         {
-            if (cookedSlots[i] != null && cookedSlots[i].item && cookedSlots[i].item == item)
+            if (cookedSlots[i] != null && cookedSlots[i].item && cookedSlots[i].item == item && cookedSlots[i].quantity < GameManager.Instance.maxItemStack)
             {
                 cookedSlots[i].quantity++;
                 if (cookerWindow)

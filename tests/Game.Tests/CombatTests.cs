@@ -78,6 +78,7 @@ public class CombatTests
 
 	// In the tundra a mammoth the spawner brought, hit with the hammer, turns on the player; as he runs off it takes a
 	// stone in its trunk and throws it at him, and standing after the throw it plays its idle (the throw stayed on).
+	// From 14 away, out of the stone's reach at its speed, it throws it half as fast again.
 	[Fact]
 	public void HurtMammothThrowsAStoneAtThePlayer()
 	{
@@ -99,6 +100,13 @@ public class CombatTests
 			Assert.True(world.RunUntil(() => mammoth.AnimationState == EntityManager.AnimationState.Idle, 10), "the mammoth did not stand");
 			Assert.Equal("idle", mammoth.GetComponentInChildren<SkeletonAnimation>().state.GetCurrent(1).Animation.Name);
 			Assert.True(world.RunUntil(() => player.Entity.EntityInfo.CurrentHp < 100, 30), "the mammoth never hurt the player");
+			Runner.Execute("down A");
+			Assert.True(world.RunUntil(() => mammoth.transform.position.x - player.transform.position.x > 14f, 10), "the player could not run off");
+			Runner.Execute("up A");
+			Object[] held = Object.FindObjectsOfType(typeof(ThrowProjectile));
+			Rigidbody2D stone = null;
+			Assert.True(world.RunUntil(() => (stone = Object.FindObjectsOfType(typeof(ThrowProjectile)).Except(held).Select(t => ((ThrowProjectile)t).GetComponent<Rigidbody2D>()).FirstOrDefault(b => !b.isKinematic)) != null, 20), "no stone thrown from afar");
+			Assert.True(stone.velocity.magnitude > 15f, "the stone left at " + stone.velocity.magnitude);
 		}
 	}
 
@@ -300,7 +308,8 @@ public class CombatTests
 
 	// A city monument placed beside the player asks for the names; a short name is refused (its message goes off the
 	// screen when it expires), good names found the city and the player's nation (saved to nations.nt); E on the
-	// monument then opens the city's window. The windows' titles are texts, not their keys.
+	// monument then opens the city's window. The windows' titles are texts, not their keys. In the next game a second
+	// monument founds a second city of that nation.
 	[Fact]
 	public void CityMonumentFoundsACityAndANationAndOpensTheCityWindow()
 	{
@@ -308,7 +317,7 @@ public class CombatTests
 		{
 			PlayerCharacter player = world.StartGame();
 			Misc monument = (Misc)ItemFactory.CreateFromID(5204);
-			MenuManager.Instance.Inventory.AddItem(monument, 1);
+			MenuManager.Instance.Inventory.AddItem(monument, 2);
 			Runner.Execute("key Alpha5");
 			Vector2 cell = TestWorld.Place(player, monument, 2);
 			Runner.Execute("type CityName Ro");
@@ -325,6 +334,14 @@ public class CombatTests
 			Runner.Execute("mouse " + cell.x + " " + cell.y);
 			Runner.Execute("key E");
 			Assert.Contains("city Title: City", TestWorld.Screen());
+
+			Runner.Run(new StringReader("quit"));
+			player = world.StartGame();
+			Runner.Execute("key Alpha5");
+			TestWorld.Place(player, monument, 6);
+			Runner.Execute("type CityName Veii");
+			Runner.Execute("click Create");
+			Assert.NotNull(GameManager.Instance.GetNation("Latium").GetCity("Veii"));
 		}
 	}
 
