@@ -880,6 +880,8 @@ public class GameManager : MonoBehaviour
                 nation.Value.SaveToStream(writer);
             }
         }
+        // The writer closed the file
+        nationsFile = null;
     }
 
     public void LoadNations()

@@ -308,8 +308,8 @@ public class CombatTests
 
 	// A city monument placed beside the player asks for the names; a short name is refused (its message goes off the
 	// screen when it expires), good names found the city and the player's nation (saved to nations.nt); E on the
-	// monument then opens the city's window. The windows' titles are texts, not their keys. In the next game a second
-	// monument founds a second city of that nation.
+	// monument then opens the city's window. The windows' titles are texts, not their keys. A second monument founds
+	// a second city of that nation (refused as an existing nation, then its save threw on the closed file).
 	[Fact]
 	public void CityMonumentFoundsACityAndANationAndOpensTheCityWindow()
 	{
@@ -335,8 +335,6 @@ public class CombatTests
 			Runner.Execute("key E");
 			Assert.Contains("city Title: City", TestWorld.Screen());
 
-			Runner.Run(new StringReader("quit"));
-			player = world.StartGame();
 			Runner.Execute("key Alpha5");
 			TestWorld.Place(player, monument, 6);
 			Runner.Execute("type CityName Veii");
