@@ -43,6 +43,8 @@ public class Planet : MonoBehaviour {
     private readonly ThreadSafeQueue<Chunk> chunkLoadQueue = new ThreadSafeQueue<Chunk>();
     private readonly ThreadSafeQueue<Chunk> chunkSaveQueue = new ThreadSafeQueue<Chunk>();
     private readonly ThreadSafeQueue<ChunkData> saveInZoneQueue = new ThreadSafeQueue<ChunkData>();
+    // Held by the save and zone threads while on a chunk, and by SaveAll
+    private readonly object saveLock = new object();
 
     private bool gridVisible;
 
@@ -180,9 +182,13 @@ public class Planet : MonoBehaviour {
                     Thread.Sleep(1000); /* Acolmoda as threads para que dance de acordo com a musica */
                     continue;
                 } else {
-                    ChunkData data = saveInZoneQueue.Dequeue();
-                    savingChunk = data.chunk;
-                    SaveToZone(data.chunk, data.chunkStream);
+                    lock (saveLock) {
+                        if (GameManager.Instance.IsSavingToQuit)
+                            break;
+                        ChunkData data = saveInZoneQueue.Dequeue();
+                        savingChunk = data.chunk;
+                        SaveToZone(data.chunk, data.chunkStream);
+                    }
                 }
             }
         });
@@ -239,24 +245,28 @@ public class Planet : MonoBehaviour {
                         Thread.Sleep(1000); /* Acolmoda as threads para que dance de acordo com a musica */
                         continue;
                     } else {
-                        try {
-                            chunkToSave = chunkSaveQueue.Dequeue();
+                        lock (saveLock) {
+                            if (GameManager.Instance.IsSavingToQuit)
+                                break;
+                            try {
+                                chunkToSave = chunkSaveQueue.Dequeue();
+                                
+                            } catch (Exception e) {
+                                print("Exception when dequeing chunks to save: " + e.Message);
+                                print(chunkSaveQueue.Count);
+                            }
+
+                            byte[] chunkStream = null;
                             
-                        } catch (Exception e) {
-                            print("Exception when dequeing chunks to save: " + e.Message);
-                            print(chunkSaveQueue.Count);
-                        }
+                            try {
+                                chunkStream = chunkToSave.Save();
+                            } catch (Exception e) {
+                                print("Exception when saving chunks: " + e.Message);
+                            }
 
-                        byte[] chunkStream = null;
-                        
-                        try {
-                            chunkStream = chunkToSave.Save();
-                        } catch (Exception e) {
-                            print("Exception when saving chunks: " + e.Message);
+                            // Passar para a fila de salvar numa zona
+                            saveInZoneQueue.Enqueue(new ChunkData(chunkToSave, chunkStream));
                         }
-
-                        // Passar para a fila de salvar numa zona
-                        saveInZoneQueue.Enqueue(new ChunkData(chunkToSave, chunkStream));
                     }
                 }
             });
@@ -378,18 +388,21 @@ public class Planet : MonoBehaviour {
     }
 
     public void SaveAll() {
-        //Chunk Queue Thread Save
-        while (chunkSaveQueue.Count > 0) {
-            Chunk chunk = chunkSaveQueue.Dequeue();
-            byte[] chunkStream = chunk.Save();
-            saveInZoneQueue.Enqueue(new ChunkData(chunk, chunkStream));
-        }
+        // Waits for the chunk the save or zone thread is on; they stop after it (saving to quit)
+        lock (saveLock) {
+            //Chunk Queue Thread Save
+            while (chunkSaveQueue.Count > 0) {
+                Chunk chunk = chunkSaveQueue.Dequeue();
+                byte[] chunkStream = chunk.Save();
+                saveInZoneQueue.Enqueue(new ChunkData(chunk, chunkStream));
+            }
 
-        //SaveInZone Thread Save
-        while (saveInZoneQueue.Count > 0) {
-            ChunkData data = saveInZoneQueue.Dequeue();
-            savingChunk = data.chunk;
-            SaveToZone(data.chunk, data.chunkStream);
+            //SaveInZone Thread Save
+            while (saveInZoneQueue.Count > 0) {
+                ChunkData data = saveInZoneQueue.Dequeue();
+                savingChunk = data.chunk;
+                SaveToZone(data.chunk, data.chunkStream);
+            }
         }
     }
 
