@@ -262,6 +262,10 @@ public class Planet : MonoBehaviour {
                                 chunkStream = chunkToSave.Save();
                             } catch (Exception e) {
                                 print("Exception when saving chunks: " + e.Message);
+                                // Not saved: no data for the zone, the chunk keeps needing a save
+                                chunkToSave.FreeFromWaitingToZone();
+                                chunkToSave.MarkToSave();
+                                continue;
                             }
 
                             // Passar para a fila de salvar numa zona
