@@ -215,7 +215,10 @@ public class Chunk : MonoBehaviour {
     public void Reload() {
         UnloadItems(false);
         DestroyEditorEntities();
-        ResetState();
+        // As in SetPosition: a load still running on the loading thread ends first
+        lock (this) {
+            ResetState();
+        }
         planet.LoadChunk(this);
     }
 
