@@ -76,6 +76,7 @@ public class GameManager : MonoBehaviour
     private readonly List<OpenWindowDistance> openWindows = new List<OpenWindowDistance>();
 
     private readonly ThreadSafeQueue<PathFinderRequest> pathFinderRequests = new ThreadSafeQueue<PathFinderRequest>();
+    private volatile bool pathFinderStopped;
 
     //Nations
     public readonly Dictionary<string, Nation> nations = new Dictionary<string, Nation>();
@@ -418,7 +419,7 @@ public class GameManager : MonoBehaviour
     {
         Task.Run(() =>
         {
-            while (true)
+            while (!pathFinderStopped)
             {
                 if (pathFinderRequests.Count == 0)
                 {
@@ -432,6 +433,12 @@ public class GameManager : MonoBehaviour
                 }
             }
         });
+    }
+
+    // The path finder thread ends with the scene
+    private void OnDestroy()
+    {
+        pathFinderStopped = true;
     }
 
     public void PathFinderRequestEnqueue(PathFinderRequest request)

@@ -32,12 +32,14 @@ public class WorldTests
 	}
 
 	// A floor block mined and its drop picked up just before Esc and Save and Quit: playing on, the block is still
-	// gone (saved with its chunk) and its drop is in the inventory (saved on quit).
+	// gone (saved with its chunk) and its drop is in the inventory (saved on quit). In the menu no thread of the game
+	// runs on.
 	[Fact]
 	public void AMinedBlockAndItsDropSurviveSaveAndQuit()
 	{
 		using (TestWorld world = new TestWorld())
 		{
+			int threads = Workers();
 			PlayerCharacter player = world.StartGame();
 			Vector2i floor = Planet.Instance.GetPlanetCoordinates(player.transform.position) + new Vector2i(2, -1);
 			int block = (int)Planet.Instance.GetBlock(floor.x, floor.y);
@@ -48,6 +50,7 @@ public class WorldTests
 			Runner.Execute("key Escape");
 			Runner.Execute("click SaveAndQuit");
 			Assert.True(world.RunUntil(() => MainMenuManager.Instance != null, 30), "no menu");
+			Assert.True(world.RunUntil(() => Workers() <= threads, 10), "a thread of the game runs on");
 			world.StartGame();
 			Assert.True(world.RunUntil(() => TestWorld.Loaded(floor)), "the chunk was not loaded again");
 			Assert.Equal(BlockID.Air, Planet.Instance.GetBlock(floor.x, floor.y));
@@ -279,6 +282,24 @@ public class WorldTests
 	{
 		Inventory inventory = MenuManager.Instance.Inventory;
 		return inventory.slots.Cast<ItemSlot>().Concat(inventory.hotbarSlots).Select(s => s.ItemStack).Where(s => s && s.Item.id == id).Sum(s => s.Quantity);
+	}
+
+	// The process's threads running long tasks, as the game's worker threads do (the names Linux gives them)
+	static int Workers()
+	{
+		int count = 0;
+		foreach (string thread in Directory.GetDirectories("/proc/self/task"))
+		{
+			try
+			{
+				if (File.ReadAllText(System.IO.Path.Combine(thread, "comm")).StartsWith(".NET Long Run"))
+					count++;
+			}
+			catch (IOException)
+			{
+			}
+		}
+		return count;
 	}
 
 	// Plays the input lines, split at ';'.
