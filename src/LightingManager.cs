@@ -8,8 +8,8 @@ public class LightingManager : MonoBehaviour
 		public float ambientLightMaxDistance = 15f;
 		private List<Chunk> chunks;
 
-		private bool lightCalculated;
-		private bool lightRequisites;
+		private volatile bool lightCalculated;
+		private volatile bool lightRequisites;
 
 		private bool needUpdateAmbient = true;
 		private bool needUpdateArtificial = true;
@@ -18,7 +18,7 @@ public class LightingManager : MonoBehaviour
 		///<summary>
 		///	Choice to quit the game
 		///</summary>
-		private bool quitting;
+		private volatile bool quitting;
 
 		private float timer;
 
