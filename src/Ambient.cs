@@ -102,5 +102,7 @@ public class Ambient : BaseAmbient
 		}
 
 		Stop();
+		// Back to its volume for the next Play
+		source.volume = volume;
 	}
 }

@@ -85,7 +85,8 @@ public class WorldTests
 	}
 
 	// Rain forced on (admin F6) brings the strong wind; in the desert the player's biome is found and the rain turns
-	// to sandstorm; lightning (admin Y) on a tree sets it on fire and it burns away. Rain off, the sun and calm return.
+	// to sandstorm; lightning (admin Y) on a tree sets it on fire and it burns away. Rain off, the sun and calm return;
+	// the next storm is heard again.
 	[Fact]
 	public void WeatherFollowsTheBiomeAndLightningBurnsATree()
 	{
@@ -108,6 +109,9 @@ public class WorldTests
 			Assert.True(world.RunUntil(() => Planet.Instance.GetPlayerBiome() == BiomeID.Desert && sand.activeSelf, 20), "no sandstorm");
 			Run("key F6;key F5");
 			Assert.True(world.RunUntil(() => game.Weather == Weather.Sunny && game.Wind == WindForce.Normal && !sand.activeSelf, 20), "the storm stays");
+			AudioSource sound = ((Ambient)Object.FindObjectOfType<WeatherEffects>().sandstormAmbient).source;
+			Run("key F5;key F6");
+			Assert.True(world.RunUntil(() => sound.isPlaying && sound.volume > 0f, 20), "the second storm is silent");
 		}
 	}
 
