@@ -77,6 +77,7 @@ public class Ambient : BaseAmbient
 
 	public override void FadeOut()
 	{
+		StopAllCoroutines();
 		if (IsPlaying)
 		{
 			StartCoroutine(DoFadeOut(0.5f));
