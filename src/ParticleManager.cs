@@ -23,6 +23,8 @@ public class ParticleManager : MonoBehaviour
 		if (pool.TryGetValue(prefab, out Queue<Particle> q) && q.Count > 0)
 		{
 			result = q.Dequeue();
+			// A particle that ended was put away inactive
+			result.gameObject.SetActive(true);
 		}
 		else
 		{
@@ -44,6 +46,7 @@ public class ParticleManager : MonoBehaviour
 		if (pool.TryGetValue(prefab, out Queue<Particle> q) && q.Count > 0)
 		{
 			result = q.Dequeue();
+			result.gameObject.SetActive(true);
 		}
 		else
 		{
