@@ -299,6 +299,7 @@ public class Background : MonoBehaviour
 					                                       first.transform.position.y, first.transform.position.z);
 					cloudPlanes[i].RemoveFirst();
 					cloudPlanes[i].AddLast(first);
+					readjust = true;
 				}
 				else if (backgroundCamera.position.x - cloudPlanes[i].First.Value.transform.position.x < cloudDistance[i]) 
 				{
@@ -307,6 +308,7 @@ public class Background : MonoBehaviour
 					                                      last.transform.position.y, last.transform.position.z);
 					cloudPlanes[i].RemoveLast();
 					cloudPlanes[i].AddFirst(last);
+					readjust = true;
 				}
 			} while (readjust);
 		}
@@ -324,6 +326,7 @@ public class Background : MonoBehaviour
 					                                       first.transform.position.y, first.transform.position.z);
 					rainyCloudPlanes[i].RemoveFirst();
 					rainyCloudPlanes[i].AddLast(first);
+					readjust = true;
 				}
 				else if (backgroundCamera.position.x - rainyCloudPlanes[i].First.Value.transform.position.x < rainyCloudDistance[i]) 
 				{
@@ -332,6 +335,7 @@ public class Background : MonoBehaviour
 					                                      last.transform.position.y, last.transform.position.z);
 					rainyCloudPlanes[i].RemoveLast();
 					rainyCloudPlanes[i].AddFirst(last);
+					readjust = true;
 
 					if (raining && BiomeDatabase.Instance.biomes[currentBiome].haveRainyClouds) 
 					{
