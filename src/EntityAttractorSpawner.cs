@@ -28,7 +28,7 @@ public class EntityAttractorSpawner : Attractor
         {
             for (int j = 0; j < entitiesToSpawn.Count; j++) { if (entitiesToSpawn[j] == GameManager.Instance.Entities[i].entityData) { num++; } }
         }
-        if (num > maxEntities) { return; }
+        if (num >= maxEntities) { return; }
         int num2 = 16;
         while (num2 > 0)
         {
