@@ -8,6 +8,7 @@ public class Fader : MonoBehaviour
 	public float fadespeed = 2;
 
 	bool isToFade;
+	int inside;
 
 	void Update () 
 	{
@@ -74,11 +75,13 @@ public class Fader : MonoBehaviour
 
 	void OnTriggerEnter(Collider other)
 	{
+		inside++;
 		isToFade = true;
 	}
 
 	void OnTriggerExit(Collider other)
 	{
-		isToFade = false;
+		inside--;
+		isToFade = inside > 0;
 	}
 }
