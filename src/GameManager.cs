@@ -771,6 +771,8 @@ public class GameManager : MonoBehaviour
             writer.Seek(0, SeekOrigin.Begin);
             writer.Write(CurrentTime);
         }
+        // The writer closed the file
+        gameDataFile = null;
     }
 
     public void LoadGameData()
@@ -814,6 +816,8 @@ public class GameManager : MonoBehaviour
             player.SavePlayerPosition(writer);
             player.SavePlayerData(writer);
         }
+        // The writer closed the file
+        playerFile = null;
     }
 
     public void LoadPlayer()
