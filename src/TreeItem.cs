@@ -161,7 +161,7 @@ public class TreeItem : MonoBehaviour, IFlammable {
 	{
 		if(!collided)
 		{
-			if(col.relativeVelocity.magnitude > 0.55f * ((growthStage + 1) / 2))
+			if(col.relativeVelocity.magnitude > 0.55f * ((growthStage + 1) / 2f))
 			{
 				collided = true;
 
