@@ -20,6 +20,7 @@ public class Lightning : MonoBehaviour
 		{
 				if (args.CurrentWeather == Weather.Rainy)
 				{
+						StopAllCoroutines();
 						StartCoroutine(DoLightning());
 				}
 		}
