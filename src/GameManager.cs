@@ -213,10 +213,10 @@ public class GameManager : MonoBehaviour
 
     public void OnBiomeChange(BiomeID newBiome)
     {
+        biomeEventArgs.UpdateArgs(newBiome, currentBiome);
+        currentBiome = newBiome;
         if (BiomeChange != null)
         {
-            biomeEventArgs.UpdateArgs(newBiome, currentBiome);
-            currentBiome = newBiome;
             BiomeChange(this, biomeEventArgs);
         }
     }
