@@ -45,6 +45,7 @@ public class Planet : MonoBehaviour {
     private readonly ThreadSafeQueue<ChunkData> saveInZoneQueue = new ThreadSafeQueue<ChunkData>();
     // Held by the save and zone threads while on a chunk, and by SaveAll
     private readonly object saveLock = new object();
+    private volatile bool destroyed;
 
     private bool gridVisible;
 
@@ -96,6 +97,11 @@ public class Planet : MonoBehaviour {
     #region Init
     void Awake() {
         instance = this;
+    }
+
+    // The loading thread ends with the scene (in the map editor no save to quit stops it)
+    void OnDestroy() {
+        destroyed = true;
     }
 
     public void Init() {
@@ -199,7 +205,7 @@ public class Planet : MonoBehaviour {
             Task.Run(() => {
                 Chunk chunkToLoad = null;
 
-                while (true) {
+                while (!destroyed) {
                     if (!SceneDefinitions.Instance.inMapEditor) {
                         if (GameManager.Instance.IsSavingToQuit)
                             break;
