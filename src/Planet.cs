@@ -1915,7 +1915,7 @@ public class Planet : MonoBehaviour {
                 if (coords.y > surfaceLevel - 25) {
                     int xAlter = UnityEngine.Random.Range(coords.x - 50, coords.x + 50);
                     int yAlter = (int)BiomeGeneration.SurfaceLayerIncludeLowLayer(GetBiome(xAlter, coords.y), xAlter) + 40;
-                    while (GetBlock(xAlter, yAlter) <= 0) { // Procura a altura ideal
+                    while (GetBlock(xAlter, yAlter) <= 0 && yAlter > 0) { // Procura a altura ideal
                         yAlter--;
                     }
                     yAlter = (int)(yAlter + 1);
