@@ -77,6 +77,7 @@ public class Ambient : BaseAmbient
 
 	public override void FadeOut()
 	{
+		StopAllCoroutines();
 		if (IsPlaying)
 		{
 			StartCoroutine(DoFadeOut(0.5f));
@@ -102,5 +103,7 @@ public class Ambient : BaseAmbient
 		}
 
 		Stop();
+		// Back to its volume for the next Play
+		source.volume = volume;
 	}
 }

@@ -76,6 +76,7 @@ public class GameManager : MonoBehaviour
     private readonly List<OpenWindowDistance> openWindows = new List<OpenWindowDistance>();
 
     private readonly ThreadSafeQueue<PathFinderRequest> pathFinderRequests = new ThreadSafeQueue<PathFinderRequest>();
+    private volatile bool pathFinderStopped;
 
     //Nations
     public readonly Dictionary<string, Nation> nations = new Dictionary<string, Nation>();
@@ -212,10 +213,10 @@ public class GameManager : MonoBehaviour
 
     public void OnBiomeChange(BiomeID newBiome)
     {
+        biomeEventArgs.UpdateArgs(newBiome, currentBiome);
+        currentBiome = newBiome;
         if (BiomeChange != null)
         {
-            biomeEventArgs.UpdateArgs(newBiome, currentBiome);
-            currentBiome = newBiome;
             BiomeChange(this, biomeEventArgs);
         }
     }
@@ -418,7 +419,7 @@ public class GameManager : MonoBehaviour
     {
         Task.Run(() =>
         {
-            while (true)
+            while (!pathFinderStopped)
             {
                 if (pathFinderRequests.Count == 0)
                 {
@@ -432,6 +433,12 @@ public class GameManager : MonoBehaviour
                 }
             }
         });
+    }
+
+    // The path finder thread ends with the scene
+    private void OnDestroy()
+    {
+        pathFinderStopped = true;
     }
 
     public void PathFinderRequestEnqueue(PathFinderRequest request)
@@ -764,6 +771,8 @@ public class GameManager : MonoBehaviour
             writer.Seek(0, SeekOrigin.Begin);
             writer.Write(CurrentTime);
         }
+        // The writer closed the file
+        gameDataFile = null;
     }
 
     public void LoadGameData()
@@ -807,6 +816,8 @@ public class GameManager : MonoBehaviour
             player.SavePlayerPosition(writer);
             player.SavePlayerData(writer);
         }
+        // The writer closed the file
+        playerFile = null;
     }
 
     public void LoadPlayer()

@@ -32,12 +32,14 @@ public class WorldTests
 	}
 
 	// A floor block mined and its drop picked up just before Esc and Save and Quit: playing on, the block is still
-	// gone (saved with its chunk) and its drop is in the inventory (saved on quit).
+	// gone (saved with its chunk) and its drop is in the inventory (saved on quit). In the menu no thread of the game
+	// runs on.
 	[Fact]
 	public void AMinedBlockAndItsDropSurviveSaveAndQuit()
 	{
 		using (TestWorld world = new TestWorld())
 		{
+			int threads = Workers();
 			PlayerCharacter player = world.StartGame();
 			Vector2i floor = Planet.Instance.GetPlanetCoordinates(player.transform.position) + new Vector2i(2, -1);
 			int block = (int)Planet.Instance.GetBlock(floor.x, floor.y);
@@ -48,6 +50,7 @@ public class WorldTests
 			Runner.Execute("key Escape");
 			Runner.Execute("click SaveAndQuit");
 			Assert.True(world.RunUntil(() => MainMenuManager.Instance != null, 30), "no menu");
+			Assert.True(world.RunUntil(() => Workers() <= threads, 10), "a thread of the game runs on");
 			world.StartGame();
 			Assert.True(world.RunUntil(() => TestWorld.Loaded(floor)), "the chunk was not loaded again");
 			Assert.Equal(BlockID.Air, Planet.Instance.GetBlock(floor.x, floor.y));
@@ -82,7 +85,8 @@ public class WorldTests
 	}
 
 	// Rain forced on (admin F6) brings the strong wind; in the desert the player's biome is found and the rain turns
-	// to sandstorm; lightning (admin Y) on a tree sets it on fire and it burns away. Rain off, the sun and calm return.
+	// to sandstorm; lightning (admin Y) on a tree sets it on fire and it burns away. Rain off, the sun and calm return;
+	// the next storm is heard again.
 	[Fact]
 	public void WeatherFollowsTheBiomeAndLightningBurnsATree()
 	{
@@ -105,6 +109,9 @@ public class WorldTests
 			Assert.True(world.RunUntil(() => Planet.Instance.GetPlayerBiome() == BiomeID.Desert && sand.activeSelf, 20), "no sandstorm");
 			Run("key F6;key F5");
 			Assert.True(world.RunUntil(() => game.Weather == Weather.Sunny && game.Wind == WindForce.Normal && !sand.activeSelf, 20), "the storm stays");
+			AudioSource sound = ((Ambient)Object.FindObjectOfType<WeatherEffects>().sandstormAmbient).source;
+			Run("key F5;key F6");
+			Assert.True(world.RunUntil(() => sound.isPlaying && sound.volume > 0f, 20), "the second storm is silent");
 		}
 	}
 
@@ -279,6 +286,24 @@ public class WorldTests
 	{
 		Inventory inventory = MenuManager.Instance.Inventory;
 		return inventory.slots.Cast<ItemSlot>().Concat(inventory.hotbarSlots).Select(s => s.ItemStack).Where(s => s && s.Item.id == id).Sum(s => s.Quantity);
+	}
+
+	// The process's threads running long tasks, as the game's worker threads do (the names Linux gives them)
+	static int Workers()
+	{
+		int count = 0;
+		foreach (string thread in Directory.GetDirectories("/proc/self/task"))
+		{
+			try
+			{
+				if (File.ReadAllText(System.IO.Path.Combine(thread, "comm")).StartsWith(".NET Long Run"))
+					count++;
+			}
+			catch (IOException)
+			{
+			}
+		}
+		return count;
 	}
 
 	// Plays the input lines, split at ';'.
