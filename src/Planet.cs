@@ -99,7 +99,8 @@ public class Planet : MonoBehaviour {
         instance = this;
     }
 
-    // The loading thread ends with the scene (in the map editor no save to quit stops it)
+    // The worker threads end with the scene (in the map editor no save to quit stops them, and a new game started
+    // while they slept turns the quit off again)
     void OnDestroy() {
         destroyed = true;
     }
@@ -178,7 +179,7 @@ public class Planet : MonoBehaviour {
 
     private void StartSaveInZoneThread() {
         Task.Run(() => {
-            while (true) {
+            while (!destroyed) {
                 
                 if (GameManager.Instance.IsSavingToQuit)
                     break;
@@ -241,7 +242,7 @@ public class Planet : MonoBehaviour {
             Task.Run(() => {
                 Chunk chunkToSave = null;
 
-                while (true) {
+                while (!destroyed) {
 
                     if (GameManager.Instance.IsSavingToQuit)
                         break;

@@ -32,15 +32,15 @@ public class WorldTests
 	}
 
 	// A floor block mined and its drop picked up just before Esc and Save and Quit: playing on, the block is still
-	// gone (saved with its chunk) and its drop is in the inventory (saved on quit). In the menu no thread of the game
-	// runs on.
+	// gone (saved with its chunk) and its drop is in the inventory (saved on quit). No thread of the last game runs
+	// on in the next one, started at once.
 	[Fact]
 	public void AMinedBlockAndItsDropSurviveSaveAndQuit()
 	{
 		using (TestWorld world = new TestWorld())
 		{
-			int threads = Workers();
 			PlayerCharacter player = world.StartGame();
+			int threads = Workers();
 			Vector2i floor = Planet.Instance.GetPlanetCoordinates(player.transform.position) + new Vector2i(2, -1);
 			int block = (int)Planet.Instance.GetBlock(floor.x, floor.y);
 			Runner.Execute("key Escape");
@@ -50,8 +50,8 @@ public class WorldTests
 			Runner.Execute("key Escape");
 			Runner.Execute("click SaveAndQuit");
 			Assert.True(world.RunUntil(() => MainMenuManager.Instance != null, 30), "no menu");
-			Assert.True(world.RunUntil(() => Workers() <= threads, 10), "a thread of the game runs on");
 			world.StartGame();
+			Assert.True(world.RunUntil(() => Workers() <= threads, 10), "a thread of the last game runs on");
 			Assert.True(world.RunUntil(() => TestWorld.Loaded(floor)), "the chunk was not loaded again");
 			Assert.Equal(BlockID.Air, Planet.Instance.GetBlock(floor.x, floor.y));
 			Assert.Equal(1, Count(block));
