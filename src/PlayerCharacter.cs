@@ -117,6 +117,8 @@ public class PlayerCharacter : MonoBehaviour
         visible = reader.ReadBoolean();
 
         transform.position = new Vector3(x, y, transform.position.z);
+        // where its collisions put it back before its first move (else the origin of the world)
+        entity.lastFramePosition = transform.position;
 
         // 0, 0 is the position a new character is saved with
         firstTime = x == 0f && y == 0f;

@@ -53,7 +53,9 @@ public class MenuTests
 		}
 	}
 
-	// The save list shows a save left by a game; choosing it continues that game where the player was.
+	// The save list shows a save left by a game; choosing it continues that game where the player was, even with his
+	// head against a wall, where the game puts him out of a column of stone set over him (he fell from the world's
+	// origin).
 	[Fact]
 	public void SaveIsChosenFromTheListAndContinued()
 	{
@@ -61,6 +63,10 @@ public class MenuTests
 		{
 			PlayerCharacter player = world.StartGame();
 			Runner.Execute("key D 30");
+			Vector2i feet = Planet.Instance.GetPlanetCoordinates(player.transform.position);
+			for (int y = feet.y; y < feet.y + 4; y++)
+				Planet.Instance.SetBlock(feet.x, y, BlockID.Stone);
+			Runner.Execute("frames 1");
 			float x = player.transform.position.x;
 			Runner.Run(new StringReader("quit"));
 			world.Start("Menu");
@@ -68,6 +74,8 @@ public class MenuTests
 			Runner.Execute("click test");
 			Assert.True(world.RunUntil(() => GameManager.Instance != null && GameManager.Instance.player != null));
 			Assert.Equal(x, GameManager.Instance.player.transform.position.x, 1);
+			Runner.Execute("frames 30");
+			Assert.InRange(GameManager.Instance.player.transform.position.x, x - 3f, x + 3f);
 		}
 	}
 
