@@ -40,9 +40,9 @@ public class CombatTests
 	}
 
 	// The bow in hand and arrows clicked into the slot beside it: the left button held and released shoots an arrow
-	// from the slot toward the mouse, up when it is 3 units above the player, down when below; arrows hurt a bison put
-	// on a ledge 2 units higher, out of a level shot's line. Key 1 pressed while the bow is drawn leaves it in hand, and
-	// it shoots on (the release threw and the bow stayed unloaded).
+	// from the slot toward the mouse, up when it is 3 units above the player, down when below; key 1 pressed while the
+	// bow is drawn leaves it in hand, and it shoots on (the release threw and the bow stayed unloaded); arrows hurt a
+	// bison put on a ledge 2 units higher, out of a level shot's line (and it charges back, so it comes last).
 	[Fact]
 	public void BowShootsAnArrowThatHurtsABison()
 	{
@@ -60,12 +60,6 @@ public class CombatTests
 			Runner.Execute("frames 120"); // the camera comes over the player
 			Assert.True(Shoot(player, 3f) > 0.5f, "the arrow did not fly up");
 			Assert.True(Shoot(player, -3f) < -0.5f, "the arrow did not fly down");
-			for (int x = feet.x + 6; x <= feet.x + 16; x++)
-				for (int y = feet.y; y < feet.y + 4; y++)
-					Planet.Instance.SetBlock(x, y, BlockID.Stone, false, true);
-			bison.transform.position = player.transform.position + new Vector3(5.5f, 2.5f, 0f);
-			Assert.True(world.RunUntil(() => Strike(bison, 60) < 60, 30), "no arrow hurt the bison");
-			Assert.InRange(inventory.secondaryHotbarSlots[2].ItemStack.Quantity, 20, 27);
 			Runner.Execute("down Mouse0");
 			Runner.Execute("frames 40");
 			Runner.Execute("key Alpha1");
@@ -73,6 +67,12 @@ public class CombatTests
 			Runner.Execute("frames 60");
 			Runner.Execute("key Alpha3");
 			Assert.True(Shoot(player, 3f) > 0.5f, "the bow no longer shoots");
+			for (int x = feet.x + 6; x <= feet.x + 16; x++)
+				for (int y = feet.y; y < feet.y + 4; y++)
+					Planet.Instance.SetBlock(x, y, BlockID.Stone, false, true);
+			bison.transform.position = player.transform.position + new Vector3(5.5f, 2.5f, 0f);
+			Assert.True(world.RunUntil(() => Strike(bison, 60) < 60, 30), "no arrow hurt the bison");
+			Assert.InRange(inventory.secondaryHotbarSlots[2].ItemStack.Quantity, 20, 27);
 		}
 	}
 
