@@ -54,8 +54,7 @@ public class MenuTests
 	}
 
 	// The save list shows a save left by a game; choosing it continues that game where the player was, even with his
-	// head against a wall, where the game puts him out of a column of stone set over him (he fell from the world's
-	// origin).
+	// head against the column of stone he was put out of (he was thrown to the world's origin).
 	[Fact]
 	public void SaveIsChosenFromTheListAndContinued()
 	{
