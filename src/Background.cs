@@ -103,13 +103,13 @@ public class Background : MonoBehaviour
 			fieldWidth[i] = (sp.bounds.max.x - sp.bounds.min.x) * fieldLayers[i].transform.localScale.x;
 		
 			fieldPlanes[i].AddFirst(fieldLayers[i]);
-			GameObject plane = (GameObject)Instantiate(fieldLayers[i].gameObject, fieldPlanes[i].First.Value.transform.position, Quaternion.identity);
+			GameObject plane = Instantiate(fieldLayers[i].gameObject, fieldPlanes[i].First.Value.transform.position, Quaternion.identity);
 			plane.transform.SetParent(transform);
 			plane.transform.position = new Vector3(fieldPlanes[i].First.Value.transform.position.x - fieldWidth[i], 
 			                                       plane.transform.position.y, plane.transform.position.z);
 			fieldPlanes[i].AddFirst(plane.GetComponent<SpriteRenderer>());
 
-			plane = (GameObject)Instantiate(fieldLayers[i].gameObject, fieldPlanes[i].First.Value.transform.position, Quaternion.identity);
+			plane = Instantiate(fieldLayers[i].gameObject, fieldPlanes[i].First.Value.transform.position, Quaternion.identity);
 			plane.transform.SetParent(transform);
 			plane.transform.position = new Vector3(fieldPlanes[i].First.Value.transform.position.x - fieldWidth[i], 
 			                                       plane.transform.position.y, plane.transform.position.z);
@@ -117,20 +117,20 @@ public class Background : MonoBehaviour
 
 			if (i <= 1)
 			{
-				plane = (GameObject)Instantiate(fieldLayers[i].gameObject, fieldPlanes[i].First.Value.transform.position, Quaternion.identity);
+				plane = Instantiate(fieldLayers[i].gameObject, fieldPlanes[i].First.Value.transform.position, Quaternion.identity);
 				plane.transform.SetParent(transform);
 				plane.transform.position = new Vector3(fieldPlanes[i].First.Value.transform.position.x - fieldWidth[i], 
 				                                       plane.transform.position.y, plane.transform.position.z);
 				fieldPlanes[i].AddFirst(plane.GetComponent<SpriteRenderer>());
 			}
 		
-			plane = (GameObject)Instantiate(fieldLayers[i].gameObject, fieldPlanes[i].Last.Value.transform.position, Quaternion.identity);
+			plane = Instantiate(fieldLayers[i].gameObject, fieldPlanes[i].Last.Value.transform.position, Quaternion.identity);
 			plane.transform.SetParent(transform);
 			plane.transform.position = new Vector3(fieldPlanes[i].Last.Value.transform.position.x + fieldWidth[i], 
 			                                       plane.transform.position.y, plane.transform.position.z);
 			fieldPlanes[i].AddLast(plane.GetComponent<SpriteRenderer>());
 			
-			plane = (GameObject)Instantiate(fieldLayers[i].gameObject, fieldPlanes[i].Last.Value.transform.position, Quaternion.identity);
+			plane = Instantiate(fieldLayers[i].gameObject, fieldPlanes[i].Last.Value.transform.position, Quaternion.identity);
 			plane.transform.SetParent(transform);
 			plane.transform.position = new Vector3(fieldPlanes[i].Last.Value.transform.position.x + fieldWidth[i], 
 			                                       plane.transform.position.y, plane.transform.position.z);
@@ -138,7 +138,7 @@ public class Background : MonoBehaviour
 
 			if (i <= 1)
 			{
-				plane = (GameObject)Instantiate(fieldLayers[i].gameObject, fieldPlanes[i].Last.Value.transform.position, Quaternion.identity);
+				plane = Instantiate(fieldLayers[i].gameObject, fieldPlanes[i].Last.Value.transform.position, Quaternion.identity);
 				plane.transform.SetParent(transform);
 				plane.transform.position = new Vector3(fieldPlanes[i].Last.Value.transform.position.x + fieldWidth[i], 
 				                                       plane.transform.position.y, plane.transform.position.z);
@@ -166,25 +166,25 @@ public class Background : MonoBehaviour
 			cloudWidth[i] = (sp.bounds.max.x - sp.bounds.min.x - 0.05f) * cloudLayers[i].transform.localScale.x;
 			
 			cloudPlanes[i].AddFirst(cloudLayers[i]);
-			GameObject plane = (GameObject)Instantiate(cloudLayers[i].gameObject, cloudPlanes[i].First.Value.transform.position, Quaternion.identity);
+			GameObject plane = Instantiate(cloudLayers[i].gameObject, cloudPlanes[i].First.Value.transform.position, Quaternion.identity);
 			plane.transform.SetParent(transform);
 			plane.transform.position = new Vector3(cloudPlanes[i].First.Value.transform.position.x - cloudWidth[i], 
 			                                       plane.transform.position.y, plane.transform.position.z);
 			cloudPlanes[i].AddFirst(plane.GetComponent<SpriteRenderer>());
 			
-			plane = (GameObject)Instantiate(cloudLayers[i].gameObject, cloudPlanes[i].First.Value.transform.position, Quaternion.identity);
+			plane = Instantiate(cloudLayers[i].gameObject, cloudPlanes[i].First.Value.transform.position, Quaternion.identity);
 			plane.transform.SetParent(transform);
 			plane.transform.position = new Vector3(cloudPlanes[i].First.Value.transform.position.x - cloudWidth[i], 
 			                                       plane.transform.position.y, plane.transform.position.z);
 			cloudPlanes[i].AddFirst(plane.GetComponent<SpriteRenderer>());
 			
-			plane = (GameObject)Instantiate(cloudLayers[i].gameObject, cloudPlanes[i].Last.Value.transform.position, Quaternion.identity);
+			plane = Instantiate(cloudLayers[i].gameObject, cloudPlanes[i].Last.Value.transform.position, Quaternion.identity);
 			plane.transform.SetParent(transform);
 			plane.transform.position = new Vector3(cloudPlanes[i].Last.Value.transform.position.x + cloudWidth[i], 
 			                                       plane.transform.position.y, plane.transform.position.z);
 			cloudPlanes[i].AddLast(plane.GetComponent<SpriteRenderer>());
 
-			plane = (GameObject)Instantiate(cloudLayers[i].gameObject, cloudPlanes[i].Last.Value.transform.position, Quaternion.identity);
+			plane = Instantiate(cloudLayers[i].gameObject, cloudPlanes[i].Last.Value.transform.position, Quaternion.identity);
 			plane.transform.SetParent(transform);
 			plane.transform.position = new Vector3(cloudPlanes[i].Last.Value.transform.position.x + cloudWidth[i], 
 			                                       plane.transform.position.y, plane.transform.position.z);
@@ -203,25 +203,25 @@ public class Background : MonoBehaviour
 			rainyCloudWidth[i] = (sp.bounds.max.x - sp.bounds.min.x - 0.05f) * rainyCloudLayers[i].transform.localScale.x;
 			
 			rainyCloudPlanes[i].AddFirst(rainyCloudLayers[i]);
-			GameObject plane = (GameObject)Instantiate(rainyCloudLayers[i].gameObject, rainyCloudPlanes[i].First.Value.transform.position, Quaternion.identity);
+			GameObject plane = Instantiate(rainyCloudLayers[i].gameObject, rainyCloudPlanes[i].First.Value.transform.position, Quaternion.identity);
 			plane.transform.SetParent(transform);
 			plane.transform.position = new Vector3(rainyCloudPlanes[i].First.Value.transform.position.x - rainyCloudWidth[i], 
 			                                       plane.transform.position.y, plane.transform.position.z);
 			rainyCloudPlanes[i].AddFirst(plane.GetComponent<SpriteRenderer>());
 			
-			plane = (GameObject)Instantiate(rainyCloudLayers[i].gameObject, rainyCloudPlanes[i].First.Value.transform.position, Quaternion.identity);
+			plane = Instantiate(rainyCloudLayers[i].gameObject, rainyCloudPlanes[i].First.Value.transform.position, Quaternion.identity);
 			plane.transform.SetParent(transform);
 			plane.transform.position = new Vector3(rainyCloudPlanes[i].First.Value.transform.position.x - rainyCloudWidth[i], 
 			                                       plane.transform.position.y, plane.transform.position.z);
 			rainyCloudPlanes[i].AddFirst(plane.GetComponent<SpriteRenderer>());
 			
-			plane = (GameObject)Instantiate(rainyCloudLayers[i].gameObject, rainyCloudPlanes[i].Last.Value.transform.position, Quaternion.identity);
+			plane = Instantiate(rainyCloudLayers[i].gameObject, rainyCloudPlanes[i].Last.Value.transform.position, Quaternion.identity);
 			plane.transform.SetParent(transform);
 			plane.transform.position = new Vector3(rainyCloudPlanes[i].Last.Value.transform.position.x + rainyCloudWidth[i], 
 			                                       plane.transform.position.y, plane.transform.position.z);
 			rainyCloudPlanes[i].AddLast(plane.GetComponent<SpriteRenderer>());
 			
-			plane = (GameObject)Instantiate(rainyCloudLayers[i].gameObject, rainyCloudPlanes[i].Last.Value.transform.position, Quaternion.identity);
+			plane = Instantiate(rainyCloudLayers[i].gameObject, rainyCloudPlanes[i].Last.Value.transform.position, Quaternion.identity);
 			plane.transform.SetParent(transform);
 			plane.transform.position = new Vector3(rainyCloudPlanes[i].Last.Value.transform.position.x + rainyCloudWidth[i], 
 			                                       plane.transform.position.y, plane.transform.position.z);
