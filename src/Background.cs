@@ -455,18 +455,18 @@ public class Background : MonoBehaviour
 		int middleIndex = fieldPlanes [index].Count / 2;
 		float middleXPos = fieldPlanes [index].ElementAt (middleIndex).transform.position.x;
 
-		LinkedListNode<SpriteRenderer> nextPlane2 = fieldPlanes [index].First;
+		LinkedListNode<SpriteRenderer> plane = fieldPlanes [index].First;
 		int planeIndex = 0;
-		while (nextPlane2 != null) 
+		while (plane != null) 
 		{
-			if (!nextPlane2.Value.enabled)
+			if (!plane.Value.enabled)
 			{
-				nextPlane2.Value.enabled = true;
+				plane.Value.enabled = true;
 			}
 
-			nextPlane2.Value.sprite = sp;
+			plane.Value.sprite = sp;
 
-			Vector3 pos = nextPlane2.Value.transform.localPosition;
+			Vector3 pos = plane.Value.transform.localPosition;
 			pos.y = newBiomeData.layers[index].yPosition;
 
 			if (planeIndex < middleIndex) 
@@ -478,8 +478,8 @@ public class Background : MonoBehaviour
 				pos.x = middleXPos + fieldWidth [index] * (planeIndex - middleIndex);
 			}
 
-			nextPlane2.Value.transform.localPosition = pos;
-			nextPlane2 = nextPlane2.Next;
+			plane.Value.transform.localPosition = pos;
+			plane = plane.Next;
 			planeIndex++;
 		}
 
@@ -531,18 +531,18 @@ public class Background : MonoBehaviour
 		int middleIndex = fieldPlanes[index].Count / 2;
 		float middleXPos = fieldPlanes [index].ElementAt (middleIndex).transform.position.x;
 	
-		LinkedListNode<SpriteRenderer> nextPlane2 = fieldPlanes[index].First;
+		LinkedListNode<SpriteRenderer> plane = fieldPlanes[index].First;
 		int planeIndex = 0;
-		while (nextPlane2 != null) 
+		while (plane != null) 
 		{
-			if(!nextPlane2.Value.enabled)
+			if(!plane.Value.enabled)
 			{
-				nextPlane2.Value.enabled = true;
+				plane.Value.enabled = true;
 			}
 
-			nextPlane2.Value.sprite = sp;
+			plane.Value.sprite = sp;
 
-			Vector3 pos = nextPlane2.Value.transform.localPosition;
+			Vector3 pos = plane.Value.transform.localPosition;
 			pos.y = newBiomeData.layers[index].yPosition;
 			
 			if(planeIndex < middleIndex)
@@ -554,8 +554,8 @@ public class Background : MonoBehaviour
 				pos.x = middleXPos + fieldWidth[index] * (planeIndex - middleIndex);
 			}
 				
-			nextPlane2.Value.transform.localPosition = pos;
-			nextPlane2 = nextPlane2.Next;
+			plane.Value.transform.localPosition = pos;
+			plane = plane.Next;
 			planeIndex++;
 		}
 
