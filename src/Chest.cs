@@ -90,7 +90,7 @@ public class Chest : MonoBehaviour, ICustomData, IInteractable {
             {
                 GameObject b = Instantiate(GameManager.Instance.pickupBlock, new Vector3(
                 p.x + worldItem.x * .5f + .25f + Random.Range(-.3f, .3f),
-                p.y + worldItem.y * .5f + .25f, 0f), Quaternion.identity) as GameObject;
+                p.y + worldItem.y * .5f + .25f, 0f), Quaternion.identity);
 
                 b.transform.eulerAngles = new Vector3(0f, 0f, Random.Range(30, -30));
                 Pickup pkup = b.GetComponent<Pickup>();
