@@ -57,7 +57,7 @@ public class ChestWindow : Window {
 			{
 				if(stack == null)
 				{
-					GameObject		item = Instantiate(itemPrefab, slots[i].transform.position, Quaternion.identity) as GameObject;
+					GameObject		item = Instantiate(itemPrefab, slots[i].transform.position, Quaternion.identity);
 					item.transform.SetParent(transform);
 					item.transform.localScale = Vector3.one;
 					item.transform.SetParent(slots[i].transform, false);
