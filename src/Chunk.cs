@@ -594,7 +594,7 @@ public class Chunk : MonoBehaviour {
                 return;
 
             Vector3 position = cachedPosition + new Vector3(record.x * blockSize, record.y * blockSize, 0f);
-            Entity entity = Instantiate(entityData.prefab, position, Quaternion.identity) as Entity;
+            Entity entity = Instantiate(entityData.prefab, position, Quaternion.identity);
             entity.entityData = entityData;
 
             EntitySerializer serializer = entity.GetComponent<EntitySerializer>();
@@ -907,7 +907,7 @@ public class Chunk : MonoBehaviour {
     }
 
     private void SpawnPickup(Item item, Vector3 position) {
-        GameObject obj = Instantiate(GameManager.Instance.pickupBlock, position, Quaternion.identity) as GameObject;
+        GameObject obj = Instantiate(GameManager.Instance.pickupBlock, position, Quaternion.identity);
         obj.GetComponent<Pickup>().Item = ItemFactory.CreateFromItem(item);
     }
 
@@ -977,7 +977,7 @@ public class Chunk : MonoBehaviour {
                 return null;
         }
 
-        GameObject obj = Instantiate(item.prefab) as GameObject;
+        GameObject obj = Instantiate(item.prefab);
         WorldItem worldItem = obj.GetComponent<WorldItem>();
         items.Add(worldItem);
 
