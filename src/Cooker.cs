@@ -298,7 +298,7 @@ public class Cooker : MonoBehaviour, ICustomActivation, ICustomData, IInteractab
         {
             if (fuelSlots[i] != null && fuelSlots[i].item != null)
             {
-                GameObject pickup = Instantiate(GameManager.Instance.pickupBlock, new Vector3(pos.x + worldItem.x * 0.5f + 0.25f + UnityEngine.Random.Range(-0.3f, 0.3f), pos.y + worldItem.y * 0.5f + 0.25f, 0), Quaternion.identity) as GameObject;
+                GameObject pickup = Instantiate(GameManager.Instance.pickupBlock, new Vector3(pos.x + worldItem.x * 0.5f + 0.25f + UnityEngine.Random.Range(-0.3f, 0.3f), pos.y + worldItem.y * 0.5f + 0.25f, 0), Quaternion.identity);
                 pickup.transform.eulerAngles = new Vector3(0, 0, UnityEngine.Random.Range(30, -30));
 
                 Pickup pick = pickup.GetComponent<Pickup>();
@@ -310,7 +310,7 @@ public class Cooker : MonoBehaviour, ICustomActivation, ICustomData, IInteractab
         {
             if (toCookSlots[i] != null && toCookSlots[i].item != null)
             {
-                GameObject pickup = Instantiate(GameManager.Instance.pickupBlock, new Vector3(pos.x + worldItem.x * 0.5f + 0.25f + UnityEngine.Random.Range(-0.3f, 0.3f), pos.y + worldItem.y * 0.5f + 0.25f, 0), Quaternion.identity) as GameObject;
+                GameObject pickup = Instantiate(GameManager.Instance.pickupBlock, new Vector3(pos.x + worldItem.x * 0.5f + 0.25f + UnityEngine.Random.Range(-0.3f, 0.3f), pos.y + worldItem.y * 0.5f + 0.25f, 0), Quaternion.identity);
                 pickup.transform.eulerAngles = new Vector3(0, 0, UnityEngine.Random.Range(30, -30));
 
                 Pickup pick = pickup.GetComponent<Pickup>();
@@ -322,7 +322,7 @@ public class Cooker : MonoBehaviour, ICustomActivation, ICustomData, IInteractab
         {
             if (cookedSlots[i] != null && cookedSlots[i].item != null)
             {
-                GameObject pickup = Instantiate(GameManager.Instance.pickupBlock, new Vector3(pos.x + worldItem.x * 0.5f + 0.25f + UnityEngine.Random.Range(-0.3f, 0.3f), pos.y + worldItem.y * 0.5f + 0.25f, 0), Quaternion.identity) as GameObject;
+                GameObject pickup = Instantiate(GameManager.Instance.pickupBlock, new Vector3(pos.x + worldItem.x * 0.5f + 0.25f + UnityEngine.Random.Range(-0.3f, 0.3f), pos.y + worldItem.y * 0.5f + 0.25f, 0), Quaternion.identity);
                 pickup.transform.eulerAngles = new Vector3(0, 0, UnityEngine.Random.Range(30, -30));
 
                 Pickup pick = pickup.GetComponent<Pickup>();
