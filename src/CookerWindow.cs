@@ -77,7 +77,7 @@ public class CookerWindow : Window {
 
             if (cooker.fuelSlots[i] != null && cooker.fuelSlots[i].item) {
                 if (stack == null) {
-                    ItemStack newStack = Instantiate(itemPrefab, fuel[i].transform.position, Quaternion.identity) as ItemStack;
+                    ItemStack newStack = Instantiate(itemPrefab, fuel[i].transform.position, Quaternion.identity);
 
                     newStack.transform.SetParent(transform);
                     newStack.transform.localScale = Vector3.one;
@@ -105,7 +105,7 @@ public class CookerWindow : Window {
 
             if (cooker.toCookSlots[i] != null && cooker.toCookSlots[i].item) {
                 if (stack == null) {
-                    ItemStack newStack = Instantiate(itemPrefab, toCook[i].transform.position, Quaternion.identity) as ItemStack;
+                    ItemStack newStack = Instantiate(itemPrefab, toCook[i].transform.position, Quaternion.identity);
 
                     newStack.transform.SetParent(transform);
                     newStack.transform.localScale = Vector3.one;
@@ -133,7 +133,7 @@ public class CookerWindow : Window {
 
             if (cooker.cookedSlots[i] != null && cooker.cookedSlots[i].item) {
                 if (stack == null) {
-                    ItemStack newStack = Instantiate(itemPrefab, cooked[i].transform.position, Quaternion.identity) as ItemStack;
+                    ItemStack newStack = Instantiate(itemPrefab, cooked[i].transform.position, Quaternion.identity);
 
                     newStack.transform.SetParent(transform);
                     newStack.transform.localScale = Vector3.one;
