@@ -22,7 +22,7 @@ public class EntityDropper : MonoBehaviour {
                 {
                     var pickup = Instantiate(GameManager.Instance.pickupBlock, 
                         new Vector3(entity.TargetablePosition.x + Random.Range(-0.4f, 0.4f), entity.TargetablePosition.y + Random.Range(-0.2f, 0.4f), 0), 
-                        Quaternion.identity) as GameObject;
+                        Quaternion.identity);
                     pickup.transform.eulerAngles = new Vector3(0, 0, Random.Range(30, -30));
                     Pickup pickupScript = pickup.GetComponent<Pickup>();
                     pickupScript.Item = item.item;
