@@ -28,7 +28,7 @@ public class FruitTree : MonoBehaviour, ICustomGrow, IInteractable
 			ItemQuantity qnty = worldItem.misc.drops[i].GenerateDrop();
 			for (int q = 0; q < qnty.quantity; q++)
 			{
-				GameObject pickup = (GameObject)Instantiate(GameManager.Instance.pickupBlock, (transform.rotation * tree.dropSpawnPositions[spawnsIndex]) + transform.position, Quaternion.identity);
+				GameObject pickup = Instantiate(GameManager.Instance.pickupBlock, (transform.rotation * tree.dropSpawnPositions[spawnsIndex]) + transform.position, Quaternion.identity);
 				pickup.transform.eulerAngles = new Vector3(0, 0, Random.Range(30, -30));
 
 				Pickup pickup_script = pickup.GetComponent<Pickup>();
