@@ -32,14 +32,14 @@ public class DayNightCicle : MonoBehaviour
         }
         if (i == 0)
         {
-            int num = Planet.Instance.ambientTransitions.Length;
-            material.SetTexture("_MainTex", Planet.Instance.ambientTransitions[num - 1].skyTexture);
-            RenderSettings.ambientLight = AmbientLight(num - 1);
-            backgroundLight.color = BackgroundLight(num - 1);
-            background.BackgroundColor = BackgroundColor(num - 1);
-            background.LastBackgroundColor = LastBackgroundColor(num - 1);
-            LightingManager.Instance.ambientLightColor = ForegroundLight(num - 1);
-            LightingManager.Instance.ambientLightMaxDistance = ForegroundLightDistance(num - 1);
+            int transitionCount = Planet.Instance.ambientTransitions.Length;
+            material.SetTexture("_MainTex", Planet.Instance.ambientTransitions[transitionCount - 1].skyTexture);
+            RenderSettings.ambientLight = AmbientLight(transitionCount - 1);
+            backgroundLight.color = BackgroundLight(transitionCount - 1);
+            background.BackgroundColor = BackgroundColor(transitionCount - 1);
+            background.LastBackgroundColor = LastBackgroundColor(transitionCount - 1);
+            LightingManager.Instance.ambientLightColor = ForegroundLight(transitionCount - 1);
+            LightingManager.Instance.ambientLightMaxDistance = ForegroundLightDistance(transitionCount - 1);
         }
         else
         {
@@ -67,12 +67,12 @@ public class DayNightCicle : MonoBehaviour
 
     private void Update()
     {
-        float num = (!SceneDefinitions.Instance.inMapEditor) ? GameManager.Instance.Hour : MapEditor.MapEditorManager.Instance.HourDecimal;
+        float hour = (!SceneDefinitions.Instance.inMapEditor) ? GameManager.Instance.Hour : MapEditor.MapEditorManager.Instance.HourDecimal;
         int i = 0;
         if (SceneDefinitions.Instance.inMapEditor)
         {
             i = 0;
-            while (i < Planet.Instance.ambientTransitions.Length && num >= Planet.Instance.ambientTransitions[i].max)
+            while (i < Planet.Instance.ambientTransitions.Length && hour >= Planet.Instance.ambientTransitions[i].max)
             {
                 i++;
             }
@@ -82,14 +82,14 @@ public class DayNightCicle : MonoBehaviour
             }
             if (i == 0)
             {
-                int num2 = Planet.Instance.ambientTransitions.Length;
-                material.SetTexture("_MainTex", Planet.Instance.ambientTransitions[num2 - 1].skyTexture);
-                RenderSettings.ambientLight = AmbientLight(num2 - 1);
-                backgroundLight.color = BackgroundLight(num2 - 1);
-                background.BackgroundColor = BackgroundColor(num2 - 1);
-                background.LastBackgroundColor = LastBackgroundColor(num2 - 1);
-                LightingManager.Instance.ambientLightColor = ForegroundLight(num2 - 1);
-                LightingManager.Instance.ambientLightMaxDistance = ForegroundLightDistance(num2 - 1);
+                int transitionCount = Planet.Instance.ambientTransitions.Length;
+                material.SetTexture("_MainTex", Planet.Instance.ambientTransitions[transitionCount - 1].skyTexture);
+                RenderSettings.ambientLight = AmbientLight(transitionCount - 1);
+                backgroundLight.color = BackgroundLight(transitionCount - 1);
+                background.BackgroundColor = BackgroundColor(transitionCount - 1);
+                background.LastBackgroundColor = LastBackgroundColor(transitionCount - 1);
+                LightingManager.Instance.ambientLightColor = ForegroundLight(transitionCount - 1);
+                LightingManager.Instance.ambientLightMaxDistance = ForegroundLightDistance(transitionCount - 1);
             }
             else
             {
@@ -110,7 +110,7 @@ public class DayNightCicle : MonoBehaviour
             currentAmbientLightColor = LightingManager.Instance.ambientLightColor;
             currentAmbientLightMaxDistance = LightingManager.Instance.ambientLightMaxDistance;
         }
-        for (i = 0; i < Planet.Instance.ambientTransitions.Length && (num < Planet.Instance.ambientTransitions[i].min || num >= Planet.Instance.ambientTransitions[i].max); i++)
+        for (i = 0; i < Planet.Instance.ambientTransitions.Length && (hour < Planet.Instance.ambientTransitions[i].min || hour >= Planet.Instance.ambientTransitions[i].max); i++)
         {
         }
         if (i < Planet.Instance.ambientTransitions.Length)
@@ -119,7 +119,7 @@ public class DayNightCicle : MonoBehaviour
             {
                 StopAllCoroutines();
             }
-            blend = Utils.Normalize(num, Planet.Instance.ambientTransitions[i].min, Planet.Instance.ambientTransitions[i].max);
+            blend = Utils.Normalize(hour, Planet.Instance.ambientTransitions[i].min, Planet.Instance.ambientTransitions[i].max);
             material.SetFloat("_Blend", blend);
             RenderSettings.ambientLight = Color.Lerp(currentAmbientColor, AmbientLight(i), blend);
             backgroundLight.color = Color.Lerp(currentBackgroundLight, BackgroundLight(i), blend);
@@ -141,7 +141,7 @@ public class DayNightCicle : MonoBehaviour
             currentLastBackgroundColor = background.LastBackgroundColor;
             currentAmbientLightColor = LightingManager.Instance.ambientLightColor;
             currentAmbientLightMaxDistance = LightingManager.Instance.ambientLightMaxDistance;
-            for (i = Planet.Instance.ambientTransitions.Length - 1; i >= 0 && num <= Planet.Instance.ambientTransitions[i].max; i--)
+            for (i = Planet.Instance.ambientTransitions.Length - 1; i >= 0 && hour <= Planet.Instance.ambientTransitions[i].max; i--)
             {
             }
             if (i >= 0)
