@@ -23,33 +23,33 @@ public class EntityAttractorSpawner : Attractor
     public void Spawn()
     {
         if (!ignoreGlobalDensity && GameManager.Instance.EntitiesDensity > EntityManager.EntityGlobalSpawner.maxDensity) { return; }
-        int num = 0;
+        int entityCount = 0;
         for (int i = 0; i < GameManager.Instance.Entities.Count; i++)
         {
-            for (int j = 0; j < entitiesToSpawn.Count; j++) { if (entitiesToSpawn[j] == GameManager.Instance.Entities[i].entityData) { num++; } }
+            for (int j = 0; j < entitiesToSpawn.Count; j++) { if (entitiesToSpawn[j] == GameManager.Instance.Entities[i].entityData) { entityCount++; } }
         }
-        if (num >= maxEntities) { return; }
-        int num2 = 16;
-        while (num2 > 0)
+        if (entityCount >= maxEntities) { return; }
+        int tries = 16;
+        while (tries > 0)
         {
-            num2--;
-            int num3;
-            int num4;
+            tries--;
+            int spawnX;
+            int spawnY;
             if (IsVisible(transform.position.x, transform.position.y, (int)size.x, (int)size.y))
             {
-                num3 = UnityEngine.Random.Range(0, EntityManager.EntityGlobalSpawner.xMaxSpawn + 1);
-                if (UnityEngine.Random.value < 0.5f) { num3 *= -1; }
-                num4 = UnityEngine.Random.Range(0, EntityManager.EntityGlobalSpawner.yMaxSpawn + 1);
+                spawnX = UnityEngine.Random.Range(0, EntityManager.EntityGlobalSpawner.xMaxSpawn + 1);
+                if (UnityEngine.Random.value < 0.5f) { spawnX *= -1; }
+                spawnY = UnityEngine.Random.Range(0, EntityManager.EntityGlobalSpawner.yMaxSpawn + 1);
             }
             else
             {
-                num3 = UnityEngine.Random.Range(0, 3);
-                if (UnityEngine.Random.value < 0.5f) { num3 *= -1; }
-                num4 = UnityEngine.Random.Range(0, 3);
+                spawnX = UnityEngine.Random.Range(0, 3);
+                if (UnityEngine.Random.value < 0.5f) { spawnX *= -1; }
+                spawnY = UnityEngine.Random.Range(0, 3);
             }
             Vector2 planetCoordinate = Planet.Instance.GetPlanetCoordinates(worldItem.chunk, worldItem.x, worldItem.y);
-            num3 = (int)planetCoordinate.x + num3;
-            num4 = (int)planetCoordinate.y + num4;
+            spawnX = (int)planetCoordinate.x + spawnX;
+            spawnY = (int)planetCoordinate.y + spawnY;
             EntityManager.EntityData entityData = entitiesToSpawn[UnityEngine.Random.Range(0, entitiesToSpawn.Count)];
             if (!entityData) { return; }
             if (!entityData.flyer)
@@ -57,19 +57,19 @@ public class EntityAttractorSpawner : Attractor
                 BlockID blockID = default(BlockID);
                 while (blockID == default(BlockID))
                 {
-                    num4--;
-                    blockID = Planet.Instance.GetBlock(num3, num4, false);
+                    spawnY--;
+                    blockID = Planet.Instance.GetBlock(spawnX, spawnY, false);
                 }
                 if (blockID == BlockID.None) { continue; }
-                num4++;
+                spawnY++;
             }
-            Vector2 vector = EntityManager.EntityGlobalSpawner.FindNearSpawnPoint(num3, num4, entityData.width, entityData.height);
-            if (vector != Vector2.zero)
+            Vector2 spawnPoint = EntityManager.EntityGlobalSpawner.FindNearSpawnPoint(spawnX, spawnY, entityData.width, entityData.height);
+            if (spawnPoint != Vector2.zero)
             {
-                ChunkBlock chunkBlock = Planet.Instance.GetChunkBlock((int)vector.x, (int)vector.y);
-                vector = new Vector2(chunkBlock.chunk.transform.position.x + chunkBlock.x * 0.5f, chunkBlock.chunk.transform.position.y + chunkBlock.y * 0.5f);
-                if (IsVisible(vector.x, vector.y, entityData.width, entityData.height)) { continue; }
-                Instantiate(entityData.prefab, vector, Quaternion.identity);
+                ChunkBlock chunkBlock = Planet.Instance.GetChunkBlock((int)spawnPoint.x, (int)spawnPoint.y);
+                spawnPoint = new Vector2(chunkBlock.chunk.transform.position.x + chunkBlock.x * 0.5f, chunkBlock.chunk.transform.position.y + chunkBlock.y * 0.5f);
+                if (IsVisible(spawnPoint.x, spawnPoint.y, entityData.width, entityData.height)) { continue; }
+                Instantiate(entityData.prefab, spawnPoint, Quaternion.identity);
                 return;
             }
         }
@@ -77,8 +77,8 @@ public class EntityAttractorSpawner : Attractor
 
     private bool IsVisible(float x, float y, int width, int height)
     {
-        Vector2 vector = Camera.main.ViewportToWorldPoint(new Vector2(-0.05f, -0.05f));
-        Vector2 vector2 = Camera.main.ViewportToWorldPoint(new Vector2(1.05f, 1.05f));
-        return x + width * 0.5f / 2f > vector.x && x - width * 0.5f / 2f < vector2.x && y + height * 0.5f > vector.y && y < vector2.y;
+        Vector2 viewMin = Camera.main.ViewportToWorldPoint(new Vector2(-0.05f, -0.05f));
+        Vector2 viewMax = Camera.main.ViewportToWorldPoint(new Vector2(1.05f, 1.05f));
+        return x + width * 0.5f / 2f > viewMin.x && x - width * 0.5f / 2f < viewMax.x && y + height * 0.5f > viewMin.y && y < viewMax.y;
     }
 }
