@@ -42,9 +42,9 @@ public class Fader : MonoBehaviour
 
 	    if (!mat3) return;
 	    if (!(mat3.color.a != 0)) return;
-	    Color color2 = mat3.color;
-	    color2.a = Mathf.Lerp (mat3.color.a, 0, Time.deltaTime * fadespeed);
-	    mat3.color = color2;
+	    Color mat3Color = mat3.color;
+	    mat3Color.a = Mathf.Lerp (mat3.color.a, 0, Time.deltaTime * fadespeed);
+	    mat3.color = mat3Color;
 	}
 
 	void FadeIn()
@@ -68,9 +68,9 @@ public class Fader : MonoBehaviour
 
 	    if (!mat3) return;
 	    if (!(mat3.color.a != 1)) return;
-	    Color color2 = mat3.color;
-	    color2.a = Mathf.Lerp (mat3.color.a, 1, Time.deltaTime * fadespeed);
-	    mat3.color = color2;
+	    Color mat3Color = mat3.color;
+	    mat3Color.a = Mathf.Lerp (mat3.color.a, 1, Time.deltaTime * fadespeed);
+	    mat3.color = mat3Color;
 	}
 
 	void OnTriggerEnter(Collider other)
