@@ -18,7 +18,7 @@ public class Flower : MonoBehaviour {
     private void Start()
     {
         skeleton = GetComponent<SkeletonAnimation>();
-        switch (SceneDefinitions.Instance.inMapEditor ? 0 : GameManager.Instance.Wind)
+        switch (SceneDefinitions.Instance.inMapEditor ? WindForce.Weak : GameManager.Instance.Wind)
         {
             case WindForce.Strong:
                 skeleton.state.SetAnimation(0, "animation", true).TimeScale = Random.Range(0.8f, 1.1f);
