@@ -560,8 +560,8 @@ public class GameManager : MonoBehaviour
             {
                 ChunkBlock cb = region.GetChunkBlock();
                 LiquidBlock liquid = region.GetLiquid(cb.chunk, cb.x, cb.y);
-                int realX = cb.x + cb.chunk.ChunkId.x * 8;
-                int realY = cb.y + cb.chunk.ChunkId.y * 8;
+                int realX = cb.x + cb.chunk.ChunkId.x * Chunk.size;
+                int realY = cb.y + cb.chunk.ChunkId.y * Chunk.size;
                 Debug.Log("C:" + cb.chunk.ChunkId.x + ", " + cb.chunk.ChunkId.y + "   B:" + cb.x + ", " + cb.y + "   CX:" + realX + "   CY:" + realY + "   Block ID: " + region.GetBlock(cb.chunk, cb.x, cb.y, false) + "  Liquid ID: " + liquid.id
                 + "  Liquid qtd: " + liquid.mass + "  Ore: " + region.GetOre(cb.chunk, cb.x, cb.y) + "  Coverage: " + region.GetCoverage(cb.chunk, cb.x, cb.y));
             }
@@ -694,7 +694,7 @@ public class GameManager : MonoBehaviour
     public Vector2i PlayerPlanetPosition()
     {
         ChunkBlock cb = region.GetChunkBlock(player.transform.position);
-        return new Vector2i(cb.x + cb.chunk.ChunkId.x * 8, cb.y + cb.chunk.ChunkId.y * 8);
+        return new Vector2i(cb.x + cb.chunk.ChunkId.x * Chunk.size, cb.y + cb.chunk.ChunkId.y * Chunk.size);
     }
 
     private IEnumerator SavePlayerPosition()
@@ -1431,8 +1431,8 @@ public class GameManager : MonoBehaviour
             xCoordHud.gameObject.SetActive(true);
             yCoordHud.gameObject.SetActive(true);
             ChunkBlock cb = region.GetChunkBlock(player.transform.position);
-            xCoordHud.text = "X:  " + (cb.chunk.ChunkId.x * 8 + cb.x);
-            yCoordHud.text = "Y:  " + (cb.chunk.ChunkId.y * 8 + cb.y);
+            xCoordHud.text = "X:  " + (cb.chunk.ChunkId.x * Chunk.size + cb.x);
+            yCoordHud.text = "Y:  " + (cb.chunk.ChunkId.y * Chunk.size + cb.y);
         }
         else
         {
