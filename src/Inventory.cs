@@ -61,7 +61,7 @@ public class Inventory : Window
         for (int i = 0; i < tabs.Count; i++)
             for (int j = 0; j < slotsTab; j++)
             {
-                GameObject go = (GameObject)Instantiate(slotPrefab, tabs[i].tabPanel.position, Quaternion.identity);
+                GameObject go = Instantiate(slotPrefab, tabs[i].tabPanel.position, Quaternion.identity);
                 go.transform.SetParent(tabs[i].tabPanel);
                 go.transform.localScale = Vector3.one;
 
@@ -618,7 +618,7 @@ public class Inventory : Window
             }
         }
 
-        GameObject go = Instantiate(pickupBlock, GameManager.Instance.player.Entity.TargetablePosition, Quaternion.identity) as GameObject;
+        GameObject go = Instantiate(pickupBlock, GameManager.Instance.player.Entity.TargetablePosition, Quaternion.identity);
 
         go.transform.eulerAngles = new Vector3(0f, 0f, Random.Range(30, -30));
 
@@ -746,7 +746,7 @@ public class Inventory : Window
 
     public ItemStack CreateItemStack(Item item, Transform slotTransform)
     {
-        GameObject go = (GameObject)Instantiate(itemPrefab, slotTransform.position, Quaternion.identity);
+        GameObject go = Instantiate(itemPrefab, slotTransform.position, Quaternion.identity);
         go.transform.SetParent(slotTransform, false);
         go.transform.localPosition = Vector3.zero;
 
@@ -759,7 +759,7 @@ public class Inventory : Window
 
     public ItemStack CreateItemStack(Item item)
     {
-        GameObject go = (GameObject)Instantiate(itemPrefab);
+        GameObject go = Instantiate(itemPrefab);
 
         ItemStack itemStack = go.GetComponent<ItemStack>();
         itemStack.Item = item;
