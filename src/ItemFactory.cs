@@ -26,7 +26,7 @@ public static class ItemFactory
 
     public static Item LoadFromStream(BinaryReader reader)
     {
-        Item item = ItemDatabase.Instance.items[(int)reader.ReadUInt16()];
+        Item item = ItemDatabase.Instance.items[reader.ReadUInt16()];
         if (item.instanceData)
         {
             item = item.Copy();
