@@ -25,8 +25,7 @@ public class MobActionEvent
 				hitbox.Deactivate();
 				break;
 			case ActionEventType.SpawnPrefab:
-				Vector3 spawnPoint = spawnPosition.position;
-				GameObject o = Object.Instantiate(prefab, spawnPoint, Quaternion.identity) as GameObject;
+				GameObject o = Object.Instantiate(prefab, spawnPosition.position, Quaternion.identity);
 				if (entity.LastFacedDirection != 1)
 				{
 					o.transform.eulerAngles = new Vector3(180, 0, 180);
