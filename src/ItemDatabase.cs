@@ -69,10 +69,10 @@ public class ItemDatabase : ScriptableObject, ISerializationCallbackReceiver
         _keys.Clear();
         _values.Clear();
 
-        foreach (var pair in items.Values)
+        foreach (var item in items.Values)
         {
-            _keys.Add(pair.id);
-            _values.Add(pair);
+            _keys.Add(item.id);
+            _values.Add(item);
         }
     }
 
