@@ -138,7 +138,7 @@ public class LightingManager : MonoBehaviour
 				var to = botChunk.ChunkId.x + 1;
 				if (from > to)
 					{
-						from -= Planet.Instance.regionSize/8;
+						from -= Planet.Instance.regionSize/Chunk.size;
 					}
 				for (var y = topChunk.ChunkId.y - 1; y <= (botChunk.ChunkId.y + 1); y++)
 					{
@@ -147,7 +147,7 @@ public class LightingManager : MonoBehaviour
 								var reali = x;
 								if (reali < 0)
 									{
-										reali = Planet.Instance.regionSize/8 + reali;
+										reali = Planet.Instance.regionSize/Chunk.size + reali;
 									}
 								var chunk = Planet.GetChunk(reali, y);
 								if (chunk != null)
@@ -297,12 +297,12 @@ public class LightingManager : MonoBehaviour
 				var chunk = light.Chunk;
 				var realX = x;
 				var realY = y;
-				if (x < 0 || x >= 8 || y < 0 || y >= 8)
+				if (x < 0 || x >= Chunk.size || y < 0 || y >= Chunk.size)
 					{
-						var dx = (int) Mathf.Floor(x/(float) 8);
-						var dy = (int) Mathf.Floor(y/(float) 8);
-						realX = Mathf.Abs(dx*8 - x);
-						realY = Mathf.Abs(dy*8 - y);
+						var dx = (int) Mathf.Floor(x/(float) Chunk.size);
+						var dy = (int) Mathf.Floor(y/(float) Chunk.size);
+						realX = Mathf.Abs(dx*Chunk.size - x);
+						realY = Mathf.Abs(dy*Chunk.size - y);
 						chunk = Planet.GetChunk(chunk.ChunkId.x + dx, chunk.ChunkId.y + dy);
 						if (chunk == null)
 							{
@@ -428,12 +428,12 @@ public class LightingManager : MonoBehaviour
 				var chunk = light.Chunk;
 				var realX = x;
 				var realY = y;
-				if (x < 0 || x >= 8 || y < 0 || y >= 8)
+				if (x < 0 || x >= Chunk.size || y < 0 || y >= Chunk.size)
 					{
-						var dx = (int) Mathf.Floor(x/(float) 8);
-						var dy = (int) Mathf.Floor(y/(float) 8);
-						realX = Mathf.Abs(dx*8 - x);
-						realY = Mathf.Abs(dy*8 - y);
+						var dx = (int) Mathf.Floor(x/(float) Chunk.size);
+						var dy = (int) Mathf.Floor(y/(float) Chunk.size);
+						realX = Mathf.Abs(dx*Chunk.size - x);
+						realY = Mathf.Abs(dy*Chunk.size - y);
 						chunk = Planet.GetChunk(chunk.ChunkId.x + dx, chunk.ChunkId.y + dy);
 						if (chunk == null)
 							{
@@ -569,12 +569,12 @@ public class LightingManager : MonoBehaviour
 				Chunk auxchunk = chunk;
 				var realX = x;
 				var realY = y;
-				if (x < 0 || x >= 8 || y < 0 || y >= 8)
+				if (x < 0 || x >= Chunk.size || y < 0 || y >= Chunk.size)
 					{
-						var dx = (int) Mathf.Floor(x/(float) 8);
-						var dy = (int) Mathf.Floor(y/(float) 8);
-						realX = Mathf.Abs(dx*8 - x);
-						realY = Mathf.Abs(dy*8 - y);
+						var dx = (int) Mathf.Floor(x/(float) Chunk.size);
+						var dy = (int) Mathf.Floor(y/(float) Chunk.size);
+						realX = Mathf.Abs(dx*Chunk.size - x);
+						realY = Mathf.Abs(dy*Chunk.size - y);
 						auxchunk = Planet.GetChunk(auxchunk.ChunkId.x + dx, auxchunk.ChunkId.y + dy);
 						if (auxchunk == null)
 							{
