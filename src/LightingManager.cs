@@ -126,10 +126,8 @@ public class LightingManager : MonoBehaviour
 
 		private void GetChunks()
 			{
-				var topChunkBlock = Planet.GetChunkBlock(Camera.main.ViewportToWorldPoint(Vector3.zero));
-				var topChunk = topChunkBlock.chunk;
-				var botChunkBlock = Planet.GetChunkBlock(Camera.main.ViewportToWorldPoint(Vector2.one));
-				var botChunk = botChunkBlock.chunk;
+				var topChunk = Planet.GetChunkBlock(Camera.main.ViewportToWorldPoint(Vector3.zero)).chunk;
+				var botChunk = Planet.GetChunkBlock(Camera.main.ViewportToWorldPoint(Vector2.one)).chunk;
 				if (botChunk == null || topChunk == null)
 					{
 						return;
