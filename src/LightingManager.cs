@@ -126,28 +126,28 @@ public class LightingManager : MonoBehaviour
 
 		private void GetChunks()
 			{
-				var topChunk = Planet.GetChunkBlock(Camera.main.ViewportToWorldPoint(Vector3.zero)).chunk;
-				var botChunk = Planet.GetChunkBlock(Camera.main.ViewportToWorldPoint(Vector2.one)).chunk;
-				if (botChunk == null || topChunk == null)
+				var bottomLeftChunk = Planet.GetChunkBlock(Camera.main.ViewportToWorldPoint(Vector3.zero)).chunk;
+				var topRightChunk = Planet.GetChunkBlock(Camera.main.ViewportToWorldPoint(Vector2.one)).chunk;
+				if (topRightChunk == null || bottomLeftChunk == null)
 					{
 						return;
 					}
-				var from = topChunk.ChunkId.x - 1;
-				var to = botChunk.ChunkId.x + 1;
+				var from = bottomLeftChunk.ChunkId.x - 1;
+				var to = topRightChunk.ChunkId.x + 1;
 				if (from > to)
 					{
 						from -= Planet.Instance.regionSize/Chunk.size;
 					}
-				for (var y = topChunk.ChunkId.y - 1; y <= (botChunk.ChunkId.y + 1); y++)
+				for (var y = bottomLeftChunk.ChunkId.y - 1; y <= (topRightChunk.ChunkId.y + 1); y++)
 					{
 						for (var x = from; x <= to; x++)
 							{
-								var reali = x;
-								if (reali < 0)
+								var realX = x;
+								if (realX < 0)
 									{
-										reali = Planet.Instance.regionSize/Chunk.size + reali;
+										realX = Planet.Instance.regionSize/Chunk.size + realX;
 									}
-								var chunk = Planet.GetChunk(reali, y);
+								var chunk = Planet.GetChunk(realX, y);
 								if (chunk != null)
 									{
 										chunks.Add(chunk);
