@@ -126,30 +126,28 @@ public class LightingManager : MonoBehaviour
 
 		private void GetChunks()
 			{
-				var topChunkBlock = Planet.GetChunkBlock(Camera.main.ViewportToWorldPoint(Vector3.zero));
-				var topChunk = topChunkBlock.chunk;
-				var botChunkBlock = Planet.GetChunkBlock(Camera.main.ViewportToWorldPoint(Vector2.one));
-				var botChunk = botChunkBlock.chunk;
-				if (botChunk == null || topChunk == null)
+				var bottomLeftChunk = Planet.GetChunkBlock(Camera.main.ViewportToWorldPoint(Vector3.zero)).chunk;
+				var topRightChunk = Planet.GetChunkBlock(Camera.main.ViewportToWorldPoint(Vector2.one)).chunk;
+				if (topRightChunk == null || bottomLeftChunk == null)
 					{
 						return;
 					}
-				var from = topChunk.ChunkId.x - 1;
-				var to = botChunk.ChunkId.x + 1;
+				var from = bottomLeftChunk.ChunkId.x - 1;
+				var to = topRightChunk.ChunkId.x + 1;
 				if (from > to)
 					{
-						from -= Planet.Instance.regionSize/8;
+						from -= Planet.Instance.regionSize/Chunk.size;
 					}
-				for (var y = topChunk.ChunkId.y - 1; y <= (botChunk.ChunkId.y + 1); y++)
+				for (var y = bottomLeftChunk.ChunkId.y - 1; y <= (topRightChunk.ChunkId.y + 1); y++)
 					{
 						for (var x = from; x <= to; x++)
 							{
-								var reali = x;
-								if (reali < 0)
+								var realX = x;
+								if (realX < 0)
 									{
-										reali = Planet.Instance.regionSize/8 + reali;
+										realX = Planet.Instance.regionSize/Chunk.size + realX;
 									}
-								var chunk = Planet.GetChunk(reali, y);
+								var chunk = Planet.GetChunk(realX, y);
 								if (chunk != null)
 									{
 										chunks.Add(chunk);
@@ -297,12 +295,12 @@ public class LightingManager : MonoBehaviour
 				var chunk = light.Chunk;
 				var realX = x;
 				var realY = y;
-				if (x < 0 || x >= 8 || y < 0 || y >= 8)
+				if (x < 0 || x >= Chunk.size || y < 0 || y >= Chunk.size)
 					{
-						var dx = (int) Mathf.Floor(x/(float) 8);
-						var dy = (int) Mathf.Floor(y/(float) 8);
-						realX = Mathf.Abs(dx*8 - x);
-						realY = Mathf.Abs(dy*8 - y);
+						var dx = (int) Mathf.Floor(x/(float) Chunk.size);
+						var dy = (int) Mathf.Floor(y/(float) Chunk.size);
+						realX = Mathf.Abs(dx*Chunk.size - x);
+						realY = Mathf.Abs(dy*Chunk.size - y);
 						chunk = Planet.GetChunk(chunk.ChunkId.x + dx, chunk.ChunkId.y + dy);
 						if (chunk == null)
 							{
@@ -428,12 +426,12 @@ public class LightingManager : MonoBehaviour
 				var chunk = light.Chunk;
 				var realX = x;
 				var realY = y;
-				if (x < 0 || x >= 8 || y < 0 || y >= 8)
+				if (x < 0 || x >= Chunk.size || y < 0 || y >= Chunk.size)
 					{
-						var dx = (int) Mathf.Floor(x/(float) 8);
-						var dy = (int) Mathf.Floor(y/(float) 8);
-						realX = Mathf.Abs(dx*8 - x);
-						realY = Mathf.Abs(dy*8 - y);
+						var dx = (int) Mathf.Floor(x/(float) Chunk.size);
+						var dy = (int) Mathf.Floor(y/(float) Chunk.size);
+						realX = Mathf.Abs(dx*Chunk.size - x);
+						realY = Mathf.Abs(dy*Chunk.size - y);
 						chunk = Planet.GetChunk(chunk.ChunkId.x + dx, chunk.ChunkId.y + dy);
 						if (chunk == null)
 							{
@@ -569,12 +567,12 @@ public class LightingManager : MonoBehaviour
 				Chunk auxchunk = chunk;
 				var realX = x;
 				var realY = y;
-				if (x < 0 || x >= 8 || y < 0 || y >= 8)
+				if (x < 0 || x >= Chunk.size || y < 0 || y >= Chunk.size)
 					{
-						var dx = (int) Mathf.Floor(x/(float) 8);
-						var dy = (int) Mathf.Floor(y/(float) 8);
-						realX = Mathf.Abs(dx*8 - x);
-						realY = Mathf.Abs(dy*8 - y);
+						var dx = (int) Mathf.Floor(x/(float) Chunk.size);
+						var dy = (int) Mathf.Floor(y/(float) Chunk.size);
+						realX = Mathf.Abs(dx*Chunk.size - x);
+						realY = Mathf.Abs(dy*Chunk.size - y);
 						auxchunk = Planet.GetChunk(auxchunk.ChunkId.x + dx, auxchunk.ChunkId.y + dy);
 						if (auxchunk == null)
 							{
