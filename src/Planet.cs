@@ -1226,14 +1226,14 @@ public class Planet : MonoBehaviour {
             SurfaceBiome aux = surfaceBiomes[i];
             if (x > aux.startPos && x < aux.startPos + biomeInterpolation) {
                 BiomeID currBiomeId = (aux.previousBiomeId == 0) ? biomeDefault : aux.previousBiomeId;
-                return new NearbyBiome(currBiomeId, aux.biomeId, ((float)(x - aux.startPos) / (float)biomeInterpolation));
+                return new NearbyBiome(currBiomeId, aux.biomeId, ((float)(x - aux.startPos) / biomeInterpolation));
             }
         }
 
         for (int i = 0; i < surfaceBiomes.Count; i++) {
             SurfaceBiome aux = surfaceBiomes[i];
             if (x > aux.endPos && x < aux.endPos + biomeInterpolation) {
-                return new NearbyBiome(aux.biomeId, biomeDefault, ((float)(x - aux.endPos) / (float)biomeInterpolation));
+                return new NearbyBiome(aux.biomeId, biomeDefault, ((float)(x - aux.endPos) / biomeInterpolation));
             }
         }
         return new NearbyBiome(BiomeID.None, BiomeID.None, 0);
@@ -1919,7 +1919,7 @@ public class Planet : MonoBehaviour {
                     while (GetBlock(xAlter, yAlter) <= 0 && yAlter > 0) { // Procura a altura ideal
                         yAlter--;
                     }
-                    yAlter = (int)(yAlter + 1);
+                    yAlter = yAlter + 1;
 
                     SpawnLightning(GetChunkBlock(xAlter, yAlter).chunk, GetChunkBlock(xAlter, yAlter).x, GetChunkBlock(xAlter, yAlter).y);
                 }
