@@ -904,9 +904,9 @@ public class Planet : MonoBehaviour {
         if (blockID != BlockID.Dirt || GetCoverage(chunkBlock.chunk, chunkBlock.x, chunkBlock.y) == CoverageID.PlowedDirt)
             return false;
 
-        BlockID blockID2 = GetBlock(chunkBlock.chunk, chunkBlock.x, chunkBlock.y + 1);
+        BlockID blockAbove = GetBlock(chunkBlock.chunk, chunkBlock.x, chunkBlock.y + 1);
 
-        if (blockID2 != BlockID.Air)
+        if (blockAbove != BlockID.Air)
             return false;
 
         return true;
