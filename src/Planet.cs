@@ -501,9 +501,7 @@ public class Planet : MonoBehaviour {
 
         qtd = reader.ReadUInt16();
         for (int i = 0; i < qtd; i++) {
-            MapLocation map;
-            map = MapLocation.LoadFromStream(reader);
-            maps.Add(map);
+            maps.Add(MapLocation.LoadFromStream(reader));
         }
     }
     #endregion
