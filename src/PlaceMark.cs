@@ -471,7 +471,7 @@ public class PlaceMark : MonoBehaviour
             }
         }
 
-        if (block.hasDiagonals && mapBlockData.ore == 0 && mapBlockData.coverage != 4004 && !up && !left && downMatch && rightMatch && (block.allowDiagonalOnTopCorner || downLeftMatch) && !upLeft)
+        if (block.hasDiagonals && mapBlockData.ore == 0 && mapBlockData.coverage != (ushort)CoverageID.Web && !up && !left && downMatch && rightMatch && (block.allowDiagonalOnTopCorner || downLeftMatch) && !upLeft)
         {
             // Bottom right diagonal
             if (block.allowDiagonalOnTopCorner && !downLeftMatch)
@@ -502,7 +502,7 @@ public class PlaceMark : MonoBehaviour
             uvsBlock.Add(new Vector2(uv.x3, uv.y3));
             uvsBlock.Add(new Vector2(uv.x4, uv.y4));
         }
-        else if (block.hasDiagonals && mapBlockData.ore == 0 && mapBlockData.coverage != 4004 && !up && !right && downMatch && leftMatch && (block.allowDiagonalOnTopCorner || downRightMatch) && !upRight)
+        else if (block.hasDiagonals && mapBlockData.ore == 0 && mapBlockData.coverage != (ushort)CoverageID.Web && !up && !right && downMatch && leftMatch && (block.allowDiagonalOnTopCorner || downRightMatch) && !upRight)
         {
             // Bottom left diagonal
             if (block.allowDiagonalOnTopCorner && !downRightMatch)
@@ -533,7 +533,7 @@ public class PlaceMark : MonoBehaviour
             uvsBlock.Add(new Vector2(uv.x3, uv.y3));
             uvsBlock.Add(new Vector2(uv.x4, uv.y4));
         }
-        else if (block.hasDiagonals && mapBlockData.ore == 0 && mapBlockData.coverage != 4004 && !down && !left && upMatch && rightMatch && (block.allowDiagonalOnBottomCorner || upLeftMatch) && !downLeft)
+        else if (block.hasDiagonals && mapBlockData.ore == 0 && mapBlockData.coverage != (ushort)CoverageID.Web && !down && !left && upMatch && rightMatch && (block.allowDiagonalOnBottomCorner || upLeftMatch) && !downLeft)
         {
             // Top right diagonal
             if (block.allowDiagonalOnBottomCorner && !upLeftMatch)
@@ -564,7 +564,7 @@ public class PlaceMark : MonoBehaviour
             uvsBlock.Add(new Vector2(uv.x3, uv.y3));
             uvsBlock.Add(new Vector2(uv.x4, uv.y4));
         }
-        else if (block.hasDiagonals && mapBlockData.ore == 0 && mapBlockData.coverage != 4004 && !down && !right && upMatch && leftMatch && (block.allowDiagonalOnBottomCorner || upRightMatch) && !downRight)
+        else if (block.hasDiagonals && mapBlockData.ore == 0 && mapBlockData.coverage != (ushort)CoverageID.Web && !down && !right && upMatch && leftMatch && (block.allowDiagonalOnBottomCorner || upRightMatch) && !downRight)
         {
             // Top left diagonal
             if (block.allowDiagonalOnBottomCorner && !upRightMatch)
@@ -1802,7 +1802,7 @@ public class PlaceMark : MonoBehaviour
                 return false;
             if (!isBack && mapBlockData.ore > 0)
                 return false;
-            if (!isBack && mapBlockData.coverage == 4004)
+            if (!isBack && mapBlockData.coverage == (ushort)CoverageID.Web)
                 return false;
 
             Block block = ItemDatabase.Instance.items[isBack ? mapBlockData.backBlock : mapBlockData.block] as Block;
