@@ -1529,41 +1529,41 @@ public class PlaceMark : MonoBehaviour
             }
         }
 
-        CoverageID left2 = CoverageID.None;
+        CoverageID leftCoverage = CoverageID.None;
         if(toPlace.TryGetValue(Utils.ConvertToKeySigned(x - 1, y), out mapBlockData))
         {
-            left2 = (CoverageID)mapBlockData.coverage;
+            leftCoverage = (CoverageID)mapBlockData.coverage;
         }
-        if(left2 == CoverageID.None && IsDiagonalBlock(x-1, y + 1, toPlace))
+        if(leftCoverage == CoverageID.None && IsDiagonalBlock(x-1, y + 1, toPlace))
         {
             if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x - 1, y + 1), out mapBlockData))
             {
-                left2 = (CoverageID)mapBlockData.coverage;
+                leftCoverage = (CoverageID)mapBlockData.coverage;
             }
         }
-        else if(left2 == CoverageID.None && toPlace.TryGetValue(Utils.ConvertToKeySigned(x-1, y - 1), out mapBlockData))
+        else if(leftCoverage == CoverageID.None && toPlace.TryGetValue(Utils.ConvertToKeySigned(x-1, y - 1), out mapBlockData))
         {
-            left2 = (CoverageID)mapBlockData.coverage;
+            leftCoverage = (CoverageID)mapBlockData.coverage;
         }
 
-        CoverageID right2 = CoverageID.None;
+        CoverageID rightCoverage = CoverageID.None;
         if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x + 1, y), out mapBlockData))
         {
-            right2 = (CoverageID)mapBlockData.coverage;
+            rightCoverage = (CoverageID)mapBlockData.coverage;
         }
-        if (right2 == CoverageID.None && IsDiagonalBlock(x + 1, y + 1, toPlace))
+        if (rightCoverage == CoverageID.None && IsDiagonalBlock(x + 1, y + 1, toPlace))
         {
             if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x + 1, y + 1), out mapBlockData))
             {
-                right2 = (CoverageID)mapBlockData.coverage;
+                rightCoverage = (CoverageID)mapBlockData.coverage;
             }
         }
-        else if (right2 == CoverageID.None && toPlace.TryGetValue(Utils.ConvertToKeySigned(x + 1, y - 1), out mapBlockData))
+        else if (rightCoverage == CoverageID.None && toPlace.TryGetValue(Utils.ConvertToKeySigned(x + 1, y - 1), out mapBlockData))
         {
-            right2 = (CoverageID)mapBlockData.coverage;
+            rightCoverage = (CoverageID)mapBlockData.coverage;
         }
 
-        if (left2 == coverage && right2 == coverage)
+        if (leftCoverage == coverage && rightCoverage == coverage)
         {
             if(diagonal)
             {
@@ -1588,7 +1588,7 @@ public class PlaceMark : MonoBehaviour
                 }
             }
         }
-        else if (left2 == coverage && right2 != coverage)
+        else if (leftCoverage == coverage && rightCoverage != coverage)
         {
             if (diagonal)
             {
@@ -1602,7 +1602,7 @@ public class PlaceMark : MonoBehaviour
                 uv = coverageObj.tW;
             }
         }
-        else if (left2 != coverage && right2 == coverage)
+        else if (leftCoverage != coverage && rightCoverage == coverage)
         {
             if (diagonal)
             {
@@ -1616,7 +1616,7 @@ public class PlaceMark : MonoBehaviour
                 uv = coverageObj.tE;
             }
         }
-        else if (left2 != coverage && right2 != coverage)
+        else if (leftCoverage != coverage && rightCoverage != coverage)
         {
             if (diagonal)
             {
