@@ -1473,28 +1473,28 @@ public class PlaceMark : MonoBehaviour
 
         MapBlockData mapBlockData;
         toPlace.TryGetValue(Utils.ConvertToKeySigned(x, y), out mapBlockData);
-        ushort backBlockID = mapBlockData.block;
-        if(backBlockID > 0) {
+        ushort blockID = mapBlockData.block;
+        if(blockID > 0) {
 
-            Block block = ItemDatabase.Instance.items[backBlockID] as Block;
+            Block block = ItemDatabase.Instance.items[blockID] as Block;
             if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x, y + 1), out mapBlockData))
             {
                 up = true;
             }
-            if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x, y - 1), out mapBlockData) && backBlockID == mapBlockData.block)
+            if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x, y - 1), out mapBlockData) && blockID == mapBlockData.block)
             {
                 down = true;
             }
             if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x - 1, y), out mapBlockData))
             {
                 left = true;
-                if (backBlockID == mapBlockData.block)
+                if (blockID == mapBlockData.block)
                     leftMatch = true;
             }
             if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x + 1, y), out mapBlockData))
             {
                 right = true;
-                if (backBlockID == mapBlockData.block)
+                if (blockID == mapBlockData.block)
                     rightMatch = true;
             }
             if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x - 1, y + 1), out mapBlockData))
@@ -1505,11 +1505,11 @@ public class PlaceMark : MonoBehaviour
             {
                 upRight = true;
             }
-            if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x - 1, y - 1), out mapBlockData) && backBlockID == mapBlockData.block)
+            if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x - 1, y - 1), out mapBlockData) && blockID == mapBlockData.block)
             {
                 downLeftMatch = true;
             }
-            if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x + 1, y - 1), out mapBlockData) && backBlockID == mapBlockData.block)
+            if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x + 1, y - 1), out mapBlockData) && blockID == mapBlockData.block)
             {
                 downRightMatch = true;
             }
