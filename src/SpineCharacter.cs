@@ -350,7 +350,7 @@ public class SpineCharacter : MonoBehaviour {
 		}
 	}
 	public void NextHairColor() {
-		selectedHairColor = (HairColor)(selectedHairColor + 1);
+		selectedHairColor = selectedHairColor + 1;
 		if((int)selectedHairColor > Enum.GetValues(typeof(HairColor)).Length - 1) {
 			selectedHairColor = HairColor.Black;
 		}
@@ -358,7 +358,7 @@ public class SpineCharacter : MonoBehaviour {
 		skel.skeleton.SetAttachment(backHairSlot, (hairs[(int)selectedHairColor].hairs[selectedHair].backHair == string.Empty) ? null : hairs[(int)selectedHairColor].hairs[selectedHair].backHair);
 	}
 	public void PreviousHairColor() {
-		selectedHairColor = (HairColor)(selectedHairColor - 1);
+		selectedHairColor = selectedHairColor - 1;
 		if((int)selectedHairColor < 0) {
 			selectedHairColor = (HairColor)(Enum.GetValues(typeof(HairColor)).Length - 1);
 		}
@@ -403,7 +403,7 @@ public class SpineCharacter : MonoBehaviour {
 	}
 	public void NextFacialHairColor() {
 		if(gender != Gender.Female) {
-			selectedFacialHairColor = (HairColor)(selectedFacialHairColor + 1);
+			selectedFacialHairColor = selectedFacialHairColor + 1;
 			if((int)selectedFacialHairColor > Enum.GetValues(typeof(HairColor)).Length - 1) {
 				selectedFacialHairColor = HairColor.Black;
 			}
@@ -412,7 +412,7 @@ public class SpineCharacter : MonoBehaviour {
 	}
 	public void PreviousFacialHairColor() {
 		if(gender != Gender.Female) {
-			selectedFacialHairColor = (HairColor)(selectedFacialHairColor - 1);
+			selectedFacialHairColor = selectedFacialHairColor - 1;
 			if((int)selectedFacialHairColor < 0) {
 				selectedFacialHairColor = (HairColor)(Enum.GetValues(typeof(HairColor)).Length - 1);
 			}
@@ -425,14 +425,14 @@ public class SpineCharacter : MonoBehaviour {
 		BuildDefaultSkin();
 	}
 	public void NextSkinColor() {
-		selectedSkinColor = (SkinColor)(selectedSkinColor + 1);
+		selectedSkinColor = selectedSkinColor + 1;
 		if((int)selectedSkinColor > Enum.GetValues(typeof(SkinColor)).Length - 1) {
 			selectedSkinColor = SkinColor.White;
 		}
 		BuildDefaultSkin();
 	}
 	public void PreviousSkinColor() {
-		selectedSkinColor = (SkinColor)(selectedSkinColor - 1);
+		selectedSkinColor = selectedSkinColor - 1;
 		if((int)selectedSkinColor < 0) {
 			selectedSkinColor = (SkinColor)(Enum.GetValues(typeof(SkinColor)).Length - 1);
 		}
