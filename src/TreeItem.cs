@@ -102,7 +102,7 @@ public class TreeItem : MonoBehaviour, IFlammable {
 
 		for(int i = 0; i < smallFireSpawnPositions.Count; i++)
 		{
-			GameObject	go = Instantiate(smallFirePrefab, transform.position + smallFireSpawnPositions[i], Quaternion.identity) as GameObject;
+			GameObject	go = Instantiate(smallFirePrefab, transform.position + smallFireSpawnPositions[i], Quaternion.identity);
 			go.transform.SetParent(transform);
 			fires.Add(go.GetComponent<Fire>());
 			yield return new WaitForSeconds(0.5f);
@@ -110,7 +110,7 @@ public class TreeItem : MonoBehaviour, IFlammable {
 
 		for(int i = 0; i < bigFireSpawnPositions.Count; i++)
 		{
-			GameObject	go = Instantiate(bigFirePrefab, transform.position + bigFireSpawnPositions[i], Quaternion.identity) as GameObject;
+			GameObject	go = Instantiate(bigFirePrefab, transform.position + bigFireSpawnPositions[i], Quaternion.identity);
 			go.transform.SetParent(transform);
 			fires.Add(go.GetComponent<Fire>());
 			yield return new WaitForSeconds(0.5f);
@@ -197,7 +197,7 @@ public class TreeItem : MonoBehaviour, IFlammable {
 
 				for(int i = 0; i < itemQtd.quantity; i++)
 				{
-					GameObject				go = Instantiate(GameManager.Instance.pickupBlock, transform.rotation * dropSpawnPositions[dropSpawnIndex] + transform.position, Quaternion.identity) as GameObject;
+					GameObject				go = Instantiate(GameManager.Instance.pickupBlock, transform.rotation * dropSpawnPositions[dropSpawnIndex] + transform.position, Quaternion.identity);
 					go.transform.eulerAngles = new Vector3(0f, 0f, UnityEngine.Random.Range(30, -30));
 					Pickup					pickup = go.GetComponent<Pickup>();
 					pickup.Item = ItemFactory.CreateFromItem(worldItem.misc.drops[k].item);
