@@ -264,7 +264,7 @@ public class WorldItem : MonoBehaviour
         Vector3 p = chunk.cachedPosition;
         GameObject b = Instantiate(GameManager.Instance.pickupBlock, new Vector3(
             p.x + x * .5f + .25f + UnityEngine.Random.Range(-.3f, .3f),
-            p.y + y * .5f + .25f, 0f), Quaternion.identity) as GameObject;
+            p.y + y * .5f + .25f, 0f), Quaternion.identity);
 
         b.transform.eulerAngles = new Vector3(0f, 0f, UnityEngine.Random.Range(30, -30));
         Pickup pickup = b.GetComponent<Pickup>();
@@ -317,7 +317,7 @@ public class WorldItem : MonoBehaviour
     public static WorldItem LoadFromStream(Chunk chunk, int x, int y, BinaryReader reader)
     {
         Item item;
-        ItemDatabase.Instance.items.TryGetValue((int)reader.ReadUInt16(), out item);
+        ItemDatabase.Instance.items.TryGetValue(reader.ReadUInt16(), out item);
         SideDirection side = (SideDirection)reader.ReadByte();
 
         Misc misc = item as Misc;
