@@ -54,20 +54,20 @@ public class ThrowProjectile : MonoBehaviour
 				float g = Mathf.Abs (Planet.Instance.gravity / 2);
 				Vector2 d = target.transform.position + new Vector3(0, 1) - transform.position;
 				float alpha = Mathf.Pow (velocity, 4) - 2 * velocity * velocity * g * d.y - g * g * d.x * d.x;
-				float velocity2 = velocity;
+				float speed = velocity;
 
 				if (alpha <= 0)
 				{
-					velocity2 = velocity * 1.5f;
-					alpha = Mathf.Pow (velocity2, 4) - 2 * velocity2 * velocity2 * g * d.y - g * g * d.x * d.x;
+					speed = velocity * 1.5f;
+					alpha = Mathf.Pow (speed, 4) - 2 * speed * speed * g * d.y - g * g * d.x * d.x;
 				}
 
 				if (alpha > 0) 
 				{
 					float raiz = Mathf.Sqrt (alpha);
-					float theta = velocity2 * velocity2 - raiz;
+					float theta = speed * speed - raiz;
 					float angle = Mathf.Atan (theta / (g * d.x));
-					rb.velocity = new Vector2 ((d.x > 0 ? 1 : -1) * velocity2 * Mathf.Cos (angle), (d.x > 0 ? 1 : -1) * velocity2 * Mathf.Sin (angle));
+					rb.velocity = new Vector2 ((d.x > 0 ? 1 : -1) * speed * Mathf.Cos (angle), (d.x > 0 ? 1 : -1) * speed * Mathf.Sin (angle));
 				}
 
 			}
