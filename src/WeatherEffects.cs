@@ -48,7 +48,7 @@ public class WeatherEffects : MonoBehaviour
 	void Update()
 	{
 		Vector3 camPos = Camera.main.transform.position;
-		transform.position = new Vector3(camPos.x, Mathf.Max(camPos.y, 1010f), camPos.z);
+		transform.position = new Vector3(camPos.x, Mathf.Max(camPos.y, minimumY), camPos.z);
 	}
 
 	void OnWeatherChange(object sender, WeatherEventArgs args)
