@@ -471,7 +471,7 @@ public class PlaceMark : MonoBehaviour
             }
         }
 
-        if (block.hasDiagonals && mapBlockData.ore == 0 && mapBlockData.coverage != 4004 && !up && !left && downMatch && rightMatch && (block.allowDiagonalOnTopCorner || downLeftMatch) && !upLeft)
+        if (block.hasDiagonals && mapBlockData.ore == 0 && mapBlockData.coverage != (ushort)CoverageID.Web && !up && !left && downMatch && rightMatch && (block.allowDiagonalOnTopCorner || downLeftMatch) && !upLeft)
         {
             // Bottom right diagonal
             if (block.allowDiagonalOnTopCorner && !downLeftMatch)
@@ -502,7 +502,7 @@ public class PlaceMark : MonoBehaviour
             uvsBlock.Add(new Vector2(uv.x3, uv.y3));
             uvsBlock.Add(new Vector2(uv.x4, uv.y4));
         }
-        else if (block.hasDiagonals && mapBlockData.ore == 0 && mapBlockData.coverage != 4004 && !up && !right && downMatch && leftMatch && (block.allowDiagonalOnTopCorner || downRightMatch) && !upRight)
+        else if (block.hasDiagonals && mapBlockData.ore == 0 && mapBlockData.coverage != (ushort)CoverageID.Web && !up && !right && downMatch && leftMatch && (block.allowDiagonalOnTopCorner || downRightMatch) && !upRight)
         {
             // Bottom left diagonal
             if (block.allowDiagonalOnTopCorner && !downRightMatch)
@@ -533,7 +533,7 @@ public class PlaceMark : MonoBehaviour
             uvsBlock.Add(new Vector2(uv.x3, uv.y3));
             uvsBlock.Add(new Vector2(uv.x4, uv.y4));
         }
-        else if (block.hasDiagonals && mapBlockData.ore == 0 && mapBlockData.coverage != 4004 && !down && !left && upMatch && rightMatch && (block.allowDiagonalOnBottomCorner || upLeftMatch) && !downLeft)
+        else if (block.hasDiagonals && mapBlockData.ore == 0 && mapBlockData.coverage != (ushort)CoverageID.Web && !down && !left && upMatch && rightMatch && (block.allowDiagonalOnBottomCorner || upLeftMatch) && !downLeft)
         {
             // Top right diagonal
             if (block.allowDiagonalOnBottomCorner && !upLeftMatch)
@@ -564,7 +564,7 @@ public class PlaceMark : MonoBehaviour
             uvsBlock.Add(new Vector2(uv.x3, uv.y3));
             uvsBlock.Add(new Vector2(uv.x4, uv.y4));
         }
-        else if (block.hasDiagonals && mapBlockData.ore == 0 && mapBlockData.coverage != 4004 && !down && !right && upMatch && leftMatch && (block.allowDiagonalOnBottomCorner || upRightMatch) && !downRight)
+        else if (block.hasDiagonals && mapBlockData.ore == 0 && mapBlockData.coverage != (ushort)CoverageID.Web && !down && !right && upMatch && leftMatch && (block.allowDiagonalOnBottomCorner || upRightMatch) && !downRight)
         {
             // Top left diagonal
             if (block.allowDiagonalOnBottomCorner && !upRightMatch)
@@ -1473,28 +1473,28 @@ public class PlaceMark : MonoBehaviour
 
         MapBlockData mapBlockData;
         toPlace.TryGetValue(Utils.ConvertToKeySigned(x, y), out mapBlockData);
-        ushort backBlockID = mapBlockData.block;
-        if(backBlockID > 0) {
+        ushort blockID = mapBlockData.block;
+        if(blockID > 0) {
 
-            Block block = ItemDatabase.Instance.items[backBlockID] as Block;
+            Block block = ItemDatabase.Instance.items[blockID] as Block;
             if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x, y + 1), out mapBlockData))
             {
                 up = true;
             }
-            if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x, y - 1), out mapBlockData) && backBlockID == mapBlockData.block)
+            if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x, y - 1), out mapBlockData) && blockID == mapBlockData.block)
             {
                 down = true;
             }
             if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x - 1, y), out mapBlockData))
             {
                 left = true;
-                if (backBlockID == mapBlockData.block)
+                if (blockID == mapBlockData.block)
                     leftMatch = true;
             }
             if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x + 1, y), out mapBlockData))
             {
                 right = true;
-                if (backBlockID == mapBlockData.block)
+                if (blockID == mapBlockData.block)
                     rightMatch = true;
             }
             if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x - 1, y + 1), out mapBlockData))
@@ -1505,11 +1505,11 @@ public class PlaceMark : MonoBehaviour
             {
                 upRight = true;
             }
-            if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x - 1, y - 1), out mapBlockData) && backBlockID == mapBlockData.block)
+            if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x - 1, y - 1), out mapBlockData) && blockID == mapBlockData.block)
             {
                 downLeftMatch = true;
             }
-            if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x + 1, y - 1), out mapBlockData) && backBlockID == mapBlockData.block)
+            if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x + 1, y - 1), out mapBlockData) && blockID == mapBlockData.block)
             {
                 downRightMatch = true;
             }
@@ -1529,41 +1529,41 @@ public class PlaceMark : MonoBehaviour
             }
         }
 
-        CoverageID left2 = CoverageID.None;
+        CoverageID leftCoverage = CoverageID.None;
         if(toPlace.TryGetValue(Utils.ConvertToKeySigned(x - 1, y), out mapBlockData))
         {
-            left2 = (CoverageID)mapBlockData.coverage;
+            leftCoverage = (CoverageID)mapBlockData.coverage;
         }
-        if(left2 == CoverageID.None && IsDiagonalBlock(x-1, y + 1, toPlace))
+        if(leftCoverage == CoverageID.None && IsDiagonalBlock(x-1, y + 1, toPlace))
         {
             if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x - 1, y + 1), out mapBlockData))
             {
-                left2 = (CoverageID)mapBlockData.coverage;
+                leftCoverage = (CoverageID)mapBlockData.coverage;
             }
         }
-        else if(left2 == CoverageID.None && toPlace.TryGetValue(Utils.ConvertToKeySigned(x-1, y - 1), out mapBlockData))
+        else if(leftCoverage == CoverageID.None && toPlace.TryGetValue(Utils.ConvertToKeySigned(x-1, y - 1), out mapBlockData))
         {
-            left2 = (CoverageID)mapBlockData.coverage;
+            leftCoverage = (CoverageID)mapBlockData.coverage;
         }
 
-        CoverageID right2 = CoverageID.None;
+        CoverageID rightCoverage = CoverageID.None;
         if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x + 1, y), out mapBlockData))
         {
-            right2 = (CoverageID)mapBlockData.coverage;
+            rightCoverage = (CoverageID)mapBlockData.coverage;
         }
-        if (right2 == CoverageID.None && IsDiagonalBlock(x + 1, y + 1, toPlace))
+        if (rightCoverage == CoverageID.None && IsDiagonalBlock(x + 1, y + 1, toPlace))
         {
             if (toPlace.TryGetValue(Utils.ConvertToKeySigned(x + 1, y + 1), out mapBlockData))
             {
-                right2 = (CoverageID)mapBlockData.coverage;
+                rightCoverage = (CoverageID)mapBlockData.coverage;
             }
         }
-        else if (right2 == CoverageID.None && toPlace.TryGetValue(Utils.ConvertToKeySigned(x + 1, y - 1), out mapBlockData))
+        else if (rightCoverage == CoverageID.None && toPlace.TryGetValue(Utils.ConvertToKeySigned(x + 1, y - 1), out mapBlockData))
         {
-            right2 = (CoverageID)mapBlockData.coverage;
+            rightCoverage = (CoverageID)mapBlockData.coverage;
         }
 
-        if (left2 == coverage && right2 == coverage)
+        if (leftCoverage == coverage && rightCoverage == coverage)
         {
             if(diagonal)
             {
@@ -1588,7 +1588,7 @@ public class PlaceMark : MonoBehaviour
                 }
             }
         }
-        else if (left2 == coverage && right2 != coverage)
+        else if (leftCoverage == coverage && rightCoverage != coverage)
         {
             if (diagonal)
             {
@@ -1602,7 +1602,7 @@ public class PlaceMark : MonoBehaviour
                 uv = coverageObj.tW;
             }
         }
-        else if (left2 != coverage && right2 == coverage)
+        else if (leftCoverage != coverage && rightCoverage == coverage)
         {
             if (diagonal)
             {
@@ -1616,7 +1616,7 @@ public class PlaceMark : MonoBehaviour
                 uv = coverageObj.tE;
             }
         }
-        else if (left2 != coverage && right2 != coverage)
+        else if (leftCoverage != coverage && rightCoverage != coverage)
         {
             if (diagonal)
             {
@@ -1802,7 +1802,7 @@ public class PlaceMark : MonoBehaviour
                 return false;
             if (!isBack && mapBlockData.ore > 0)
                 return false;
-            if (!isBack && mapBlockData.coverage == 4004)
+            if (!isBack && mapBlockData.coverage == (ushort)CoverageID.Web)
                 return false;
 
             Block block = ItemDatabase.Instance.items[isBack ? mapBlockData.backBlock : mapBlockData.block] as Block;
