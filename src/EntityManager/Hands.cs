@@ -749,7 +749,7 @@ namespace EntityManager {
 						return true;
 					}
 					else {
-						if(((WorldItem)bim.worldItem).misc.breakableByPickaxe) {
+						if(bim.worldItem.misc.breakableByPickaxe) {
 							return true;
 						}
 						else {
@@ -762,7 +762,7 @@ namespace EntityManager {
 						return true;
 					}
 					else {
-						if(((WorldItem)bim.worldItem).misc.breakableByAxe) {
+						if(bim.worldItem.misc.breakableByAxe) {
 							return true;
 						}
 						else {
