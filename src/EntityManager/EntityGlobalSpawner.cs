@@ -80,7 +80,7 @@ namespace EntityManager{
 					if(point.y / 0.5f - BiomeGeneration.SurfaceLayer(biome, xPos) > 12){
 						continue;
 					}
-					Entity entity = Instantiate(entityData.prefab, point, Quaternion.identity) as Entity;
+					Entity entity = Instantiate(entityData.prefab, point, Quaternion.identity);
 					entity.entityData = entityData;
 					return;
 				}
