@@ -49,7 +49,7 @@ namespace EntityManager
 
 			if (zzzParticle)
 			{
-				GameObject zzz = Instantiate(zzzParticle, transform.position + new Vector3(zzzPos.x * entity.LastFacedDirection * (entity.invertedDirection ? -1 : 1), zzzPos.y), Quaternion.identity) as GameObject;
+				GameObject zzz = Instantiate(zzzParticle, transform.position + new Vector3(zzzPos.x * entity.LastFacedDirection * (entity.invertedDirection ? -1 : 1), zzzPos.y), Quaternion.identity);
 				zzz.transform.parent = transform;
 				zzzParticleActive = zzz.GetComponent<ParticlePlayground.PlaygroundParticlesC>();
 			}
