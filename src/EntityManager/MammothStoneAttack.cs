@@ -17,7 +17,7 @@ namespace EntityManager
 
 			ThrowProjectile throwProjectile = go.GetComponent<ThrowProjectile>();
 			throwProjectile.target = ai.Target;
-			throwProjectile.damageInfo = DamageInfoFactory.Create(minDamage, maxDamage, DamageType.Physical, entity, hitpower, (SFX)null);
+			throwProjectile.damageInfo = DamageInfoFactory.Create(minDamage, maxDamage, DamageType.Physical, entity, hitpower, null);
 		}
 	}
 }
