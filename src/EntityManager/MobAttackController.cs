@@ -64,11 +64,11 @@ namespace EntityManager
 
 			if (buffTime > Time.time)
 			{
-				hitbox.Activate(DamageInfoFactory.Create(Mathf.RoundToInt(minAtkDmg * buffPorcentage), Mathf.RoundToInt(maxAtkDmg * buffPorcentage), damageType, entity, hitPower, (SFX)null));
+				hitbox.Activate(DamageInfoFactory.Create(Mathf.RoundToInt(minAtkDmg * buffPorcentage), Mathf.RoundToInt(maxAtkDmg * buffPorcentage), damageType, entity, hitPower, null));
 			}
 			else
 			{
-				hitbox.Activate(DamageInfoFactory.Create(minAtkDmg, maxAtkDmg, damageType, entity, hitPower, (SFX)null));
+				hitbox.Activate(DamageInfoFactory.Create(minAtkDmg, maxAtkDmg, damageType, entity, hitPower, null));
 			}
 
 			yield return new WaitForSeconds(hitboxActiveTime);
