@@ -105,16 +105,14 @@ namespace EntityManager
 			workPositions = new List<ItemPosition>();
 			for (int i = 0; i < count; i++)
 			{
-				ItemPosition position = ItemPosition.LoadFromStream(reader);
-				workPositions.Add(position);
+				workPositions.Add(ItemPosition.LoadFromStream(reader));
 			}
 
 			count = reader.ReadInt32();
 			jobs = new List<JobLevel>();
 			for (int i = 0; i < count; i++)
 			{
-				JobLevel level = JobLevel.LoadFromStream(reader);
-				jobs.Add(level);
+				jobs.Add(JobLevel.LoadFromStream(reader));
 			}
 
 			currentJobIndex = reader.ReadInt32();
