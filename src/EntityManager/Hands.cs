@@ -723,9 +723,7 @@ namespace EntityManager {
 				return;
 			}
 			ChunkBlock cb = Planet.Instance.GetChunkBlock();
-			Chunk chunk = cb.chunk;
-			SideDirection side = PlaceMark.Side;
-			if(chunk.SetItem(cb.x, cb.y, (Misc)mainHand.Item, true, side, true, true, true)) {
+			if(cb.chunk.SetItem(cb.x, cb.y, (Misc)mainHand.Item, true, PlaceMark.Side, true, true, true)) {
 				if(inAux && mainHand.Quantity == 1) {
 					StartCoroutine(HandBack());
 				}
