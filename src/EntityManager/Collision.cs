@@ -289,8 +289,8 @@ namespace EntityManager{
             if (insideBlockID <= 0 || ((Block)ItemDatabase.Instance.items[(int)insideBlockID]).platform)
                 return;
 
-            int range = 1;
-            int range2 = 1;
+            int rangeX = 1;
+            int rangeY = 1;
 
             Vector2i playerCoord = Planet.Instance.GetPlanetCoordinates(transform.position);
 
@@ -298,12 +298,12 @@ namespace EntityManager{
             int y = 1;
 
             for (int i = 0; i < 1000; i ++){
-                y = range2;
+                y = rangeY;
 
                 BlockID b = BlockID.None;
                 bool platform = false;
 
-                for (x = -range; x < range; x ++){
+                for (x = -rangeX; x < rangeX; x ++){
                     b = Planet.Instance.GetBlock(playerCoord.x + x, playerCoord.y + y);
                     if (b > 0)
                         platform = ((Block)ItemDatabase.Instance.items[(int)b]).platform;
@@ -313,9 +313,9 @@ namespace EntityManager{
                     }
                 }
 
-                x = range;
+                x = rangeX;
 
-                for (y = range2; y > -range2; y --){
+                for (y = rangeY; y > -rangeY; y --){
                     b = Planet.Instance.GetBlock(playerCoord.x + x, playerCoord.y + y);
                     if (b > 0)
                         platform = ((Block)ItemDatabase.Instance.items[(int)b]).platform;
@@ -325,9 +325,9 @@ namespace EntityManager{
                     }
                 }
 
-                y = -range2;
+                y = -rangeY;
 
-                for (x = range; x > -range; x --){
+                for (x = rangeX; x > -rangeX; x --){
                     b = Planet.Instance.GetBlock(playerCoord.x + x, playerCoord.y + y);
                     if (b > 0)
                         platform = ((Block)ItemDatabase.Instance.items[(int)b]).platform;
@@ -337,9 +337,9 @@ namespace EntityManager{
                     }
                 }
 
-                x = -range;
+                x = -rangeX;
 
-                for (y = -range2; y < range2; y ++){
+                for (y = -rangeY; y < rangeY; y ++){
                     b = Planet.Instance.GetBlock(playerCoord.x + x, playerCoord.y + y);
                     if (b > 0)
                         platform = ((Block)ItemDatabase.Instance.items[(int)b]).platform;
@@ -349,8 +349,8 @@ namespace EntityManager{
                     }
                 }
 
-                range ++;
-                range2 ++;
+                rangeX ++;
+                rangeY ++;
             }
         }
 
