@@ -166,13 +166,13 @@ namespace EntityManager
 											{
 												rotationTimer = 0.0f;
 												var pos = BlockRaycast.GetWorldCoordinates();
-												var pos2 = new Vector2(transform.position.x + arms.WorldX,
+												var armPos = new Vector2(transform.position.x + arms.WorldX,
 																	   transform.position.y + arms.WorldY);
-												if (pos.x < pos2.x)
+												if (pos.x < armPos.x)
 												{
-													pos.x += (pos2.x - pos.x) * 2;
+													pos.x += (armPos.x - pos.x) * 2;
 												}
-												angle = Mathf.Atan2(pos.y - pos2.y, pos.x - pos2.x) * 180 / Mathf.PI;
+												angle = Mathf.Atan2(pos.y - armPos.y, pos.x - armPos.x) * 180 / Mathf.PI;
               
 												if (angle >= 0)
 												{
