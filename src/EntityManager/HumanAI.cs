@@ -337,27 +337,27 @@ namespace EntityManager
                 }
 
 
-                Vector2i playerPos = Planet.Instance.GetPlanetCoordinates(position);
-                int infectiveDir = 0;
+                Vector2i planetPos = Planet.Instance.GetPlanetCoordinates(position);
+                int stripeX = 0;
                 if (pathIndex + 1 < Pathfind.path.Count)
                 {
                     if (Pathfind.path[pathIndex + 1].x != Pathfind.path[pathIndex].x)
                     {
                         if (Pathfind.path[pathIndex + 1].x > Pathfind.path[pathIndex].x)
                         {
-                            infectiveDir = playerPos.x + entity.Width;
+                            stripeX = planetPos.x + entity.Width;
                         }
                         else
                         {
-                            infectiveDir = playerPos.x - 1;
+                            stripeX = planetPos.x - 1;
                         }
                     }
                 }
 
-                if (infectiveDir != 0)
+                if (stripeX != 0)
                 {
 
-                    if (!Planet.Instance.AnyGroundInStripe(infectiveDir, playerPos.y, Pathfind.path[pathIndex + 1].y))
+                    if (!Planet.Instance.AnyGroundInStripe(stripeX, planetPos.y, Pathfind.path[pathIndex + 1].y))
                     {
 
                         if (nextDest.x - position.x > maxPositionError)
