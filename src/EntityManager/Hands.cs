@@ -67,7 +67,7 @@ namespace EntityManager {
 			set {
 				this.holdingBow = false;
 				this.mainHand = value;
-				OnMainMainChanged();
+				OnMainHandChanged();
 				CheckSecondaryAnim();
 				if(!value) {
 					skeletonRenderer.skeleton.SetAttachment(mainHandSlot, null);
@@ -241,7 +241,7 @@ namespace EntityManager {
 			}
 		}
 
-		private void OnMainMainChanged() {
+		private void OnMainHandChanged() {
 			if(MainHandChanged != null) {
 				MainHandChanged(this, EventArgs.Empty);
 			}
