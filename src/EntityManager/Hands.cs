@@ -67,7 +67,7 @@ namespace EntityManager {
 			set {
 				this.holdingBow = false;
 				this.mainHand = value;
-				OnMainMainChanged();
+				OnMainHandChanged();
 				CheckSecondaryAnim();
 				if(!value) {
 					skeletonRenderer.skeleton.SetAttachment(mainHandSlot, null);
@@ -241,7 +241,7 @@ namespace EntityManager {
 			}
 		}
 
-		private void OnMainMainChanged() {
+		private void OnMainHandChanged() {
 			if(MainHandChanged != null) {
 				MainHandChanged(this, EventArgs.Empty);
 			}
@@ -723,9 +723,7 @@ namespace EntityManager {
 				return;
 			}
 			ChunkBlock cb = Planet.Instance.GetChunkBlock();
-			Chunk chunk = cb.chunk;
-			SideDirection side = PlaceMark.Side;
-			if(chunk.SetItem(cb.x, cb.y, (Misc)mainHand.Item, true, side, true, true, true)) {
+			if(cb.chunk.SetItem(cb.x, cb.y, (Misc)mainHand.Item, true, PlaceMark.Side, true, true, true)) {
 				if(inAux && mainHand.Quantity == 1) {
 					StartCoroutine(HandBack());
 				}
@@ -749,7 +747,7 @@ namespace EntityManager {
 						return true;
 					}
 					else {
-						if(((WorldItem)bim.worldItem).misc.breakableByPickaxe) {
+						if(bim.worldItem.misc.breakableByPickaxe) {
 							return true;
 						}
 						else {
@@ -762,7 +760,7 @@ namespace EntityManager {
 						return true;
 					}
 					else {
-						if(((WorldItem)bim.worldItem).misc.breakableByAxe) {
+						if(bim.worldItem.misc.breakableByAxe) {
 							return true;
 						}
 						else {
