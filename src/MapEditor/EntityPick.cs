@@ -30,7 +30,7 @@ namespace MapEditor
         public void SetEntity(EntityManager.EntityData entity)
         {
             this.entity = entity;
-            icon.sprite = (Sprite)entity.icon;
+            icon.sprite = entity.icon;
             tooltip.langCode = entity.entityName;
         }
     }
