@@ -29,7 +29,7 @@ namespace MapEditor
                     text.text = LanguageManager.Instance.GetLanguageString(MapEditorManager.Instance.SelectedLiquid.name);
                     break;
                 case MapEditorManager.TypeSelected.Entity:
-                    icon.sprite = (Sprite)MapEditorManager.Instance.SelectedEntity.icon;
+                    icon.sprite = MapEditorManager.Instance.SelectedEntity.icon;
                     text.text = LanguageManager.Instance.GetLanguageString(MapEditorManager.Instance.SelectedEntity.entityName);
                     break;
             }
