@@ -47,7 +47,7 @@ namespace MapEditor
 
                 if (layers.liquid)
                 {
-                    MapEditorManager.Instance.map.SetLiquid(LiquidID.None, (ushort)0, planetPos + Utils.ConvertToCoordSigned(kvp.Key));
+                    MapEditorManager.Instance.map.SetLiquid(LiquidID.None, 0, planetPos + Utils.ConvertToCoordSigned(kvp.Key));
                 }
 
                 if (layers.entity)
@@ -96,7 +96,7 @@ namespace MapEditor
 
                 if (layers.liquid)
                 {
-                    MapEditorManager.Instance.map.SetLiquid(LiquidID.None, (ushort)0, origin + Utils.ConvertToCoordSigned(kvp.Key));
+                    MapEditorManager.Instance.map.SetLiquid(LiquidID.None, 0, origin + Utils.ConvertToCoordSigned(kvp.Key));
                 }
 
                 if (layers.entity)
