@@ -399,13 +399,13 @@ namespace MapEditor{
 							writer.Write(pair.Value.item.Length);
 							writer.Write(pair.Value.item);
 						} else {
-							writer.Write((int)0);
+							writer.Write(0);
 						}
 						if (pair.Value.entity != null){
 							writer.Write(pair.Value.entity.Length);
 							writer.Write(pair.Value.entity);
 						} else {
-							writer.Write((int)0);
+							writer.Write(0);
 						}
 					}
 				}
