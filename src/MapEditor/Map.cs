@@ -254,14 +254,14 @@ namespace MapEditor{
 		}
 
 		public void SetEntity(EntityData entity, Vector2i position){
-			bool isEntityData = false;
+			bool hasMapBlockData = false;
 			MapBlockData mapBlockData;
 			int key = PlanetCoordToMapKey(position);
 			if (map.TryGetValue(key, out mapBlockData)){
 				if (mapBlockData.entity != null || (mapBlockData.block > 0 && mapBlockData.block < (ushort)BlockID.Spawner)){
 					return; // Do not overwrite this position if something is here
 				}
-				isEntityData = true;
+				hasMapBlockData = true;
 			}
 
 			// Instantiate entity.
@@ -287,7 +287,7 @@ namespace MapEditor{
 				}
 			}
 
-			if (isEntityData){
+			if (hasMapBlockData){
 				mapBlockData.entity = entityData;
 				map[key] = mapBlockData;
 			} else {
