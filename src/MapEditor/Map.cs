@@ -254,14 +254,14 @@ namespace MapEditor{
 		}
 
 		public void SetEntity(EntityData entity, Vector2i position){
-			bool isEntityData = false;
+			bool hasMapBlockData = false;
 			MapBlockData mapBlockData;
 			int key = PlanetCoordToMapKey(position);
 			if (map.TryGetValue(key, out mapBlockData)){
 				if (mapBlockData.entity != null || (mapBlockData.block > 0 && mapBlockData.block < (ushort)BlockID.Spawner)){
 					return; // Do not overwrite this position if something is here
 				}
-				isEntityData = true;
+				hasMapBlockData = true;
 			}
 
 			// Instantiate entity.
@@ -287,7 +287,7 @@ namespace MapEditor{
 				}
 			}
 
-			if (isEntityData){
+			if (hasMapBlockData){
 				mapBlockData.entity = entityData;
 				map[key] = mapBlockData;
 			} else {
@@ -399,13 +399,13 @@ namespace MapEditor{
 							writer.Write(pair.Value.item.Length);
 							writer.Write(pair.Value.item);
 						} else {
-							writer.Write((int)0);
+							writer.Write(0);
 						}
 						if (pair.Value.entity != null){
 							writer.Write(pair.Value.entity.Length);
 							writer.Write(pair.Value.entity);
 						} else {
-							writer.Write((int)0);
+							writer.Write(0);
 						}
 					}
 				}
