@@ -107,7 +107,7 @@ public class Planet : MonoBehaviour {
 
     public void Init() {
 
-        planetChunks = regionSize / 8; // Seria mudado em um load de um mundo salvo
+        planetChunks = regionSize / Chunk.size; // Seria mudado em um load de um mundo salvo
         independentLightRegistry = new List<IndependentLight>();
         dataPath = Application.dataPath;
 
@@ -701,14 +701,14 @@ public class Planet : MonoBehaviour {
         if (!chunk)
             return new ChunkBlock();
 
-        if (x >= 0 && x < 8 && y >= 0 && y < 8)
+        if (x >= 0 && x < Chunk.size && y >= 0 && y < Chunk.size)
             return new ChunkBlock(chunk, x, y);
 
-        int xAlter = Mathf.FloorToInt(x / 8f);
-        int yAlter = Mathf.FloorToInt(y / 8f);
+        int xAlter = Mathf.FloorToInt(x / (float)Chunk.size);
+        int yAlter = Mathf.FloorToInt(y / (float)Chunk.size);
 
-        x = Mathf.Abs(xAlter * 8 - x);
-        y = Mathf.Abs(yAlter * 8 - y);
+        x = Mathf.Abs(xAlter * Chunk.size - x);
+        y = Mathf.Abs(yAlter * Chunk.size - y);
 
         chunk = GetChunk(chunk.ChunkId.x + xAlter, chunk.ChunkId.y + yAlter);
         if (chunk != null)
@@ -725,9 +725,9 @@ public class Planet : MonoBehaviour {
             x = x - regionSize;
 
         Chunk chunk;
-        if (chunks.TryGetValue(Utils.ConvertToKey(x / 8, y / 8), out chunk)) {
+        if (chunks.TryGetValue(Utils.ConvertToKey(x / Chunk.size, y / Chunk.size), out chunk)) {
 
-            return new ChunkBlock(chunk, x % 8, y % 8);
+            return new ChunkBlock(chunk, x % Chunk.size, y % Chunk.size);
         }
 
         return new ChunkBlock();
@@ -757,7 +757,7 @@ public class Planet : MonoBehaviour {
         if (!chunk)
             return new Vector2i();
 
-        return new Vector2i(chunk.ChunkId.x * 8 + x, chunk.ChunkId.y * 8 + y);
+        return new Vector2i(chunk.ChunkId.x * Chunk.size + x, chunk.ChunkId.y * Chunk.size + y);
     }
 
     // Retorna as coordenadas do mundo (onde o player tá, por exemplo)
@@ -918,14 +918,14 @@ public class Planet : MonoBehaviour {
             x = x - regionSize;
 
         Chunk chunk;
-        chunks.TryGetValue(Utils.ConvertToKey(Mathf.FloorToInt(x / 8), Mathf.FloorToInt(y / 8)), out chunk);
+        chunks.TryGetValue(Utils.ConvertToKey(Mathf.FloorToInt(x / Chunk.size), Mathf.FloorToInt(y / Chunk.size)), out chunk);
 
         if (chunk) {
             try {
-                return (OreID)chunk.GetOre(x % 8, y % 8);
+                return (OreID)chunk.GetOre(x % Chunk.size, y % Chunk.size);
             } catch (IndexOutOfRangeException) {
                 Debug.Log(x + "  " + y);
-                Debug.LogWarning((x % 8) + "   " + (y % 8));
+                Debug.LogWarning((x % Chunk.size) + "   " + (y % Chunk.size));
             }
         }
         return OreID.None;
@@ -935,14 +935,14 @@ public class Planet : MonoBehaviour {
         if (!chunk)
             return OreID.None;
 
-        if (x >= 0 && x < 8 && y >= 0 && y < 8)
+        if (x >= 0 && x < Chunk.size && y >= 0 && y < Chunk.size)
             return (OreID)chunk.GetOre(x, y);
 
-        int xAlter = Mathf.FloorToInt(x / 8f);
-        int yAlter = Mathf.FloorToInt(y / 8f);
+        int xAlter = Mathf.FloorToInt(x / (float)Chunk.size);
+        int yAlter = Mathf.FloorToInt(y / (float)Chunk.size);
 
-        x = Mathf.Abs(xAlter * 8 - x);
-        y = Mathf.Abs(yAlter * 8 - y);
+        x = Mathf.Abs(xAlter * Chunk.size - x);
+        y = Mathf.Abs(yAlter * Chunk.size - y);
 
         chunk = GetChunk(chunk.ChunkId.x + xAlter, chunk.ChunkId.y + yAlter);
         if (chunk != null)
@@ -958,14 +958,14 @@ public class Planet : MonoBehaviour {
         if (x >= regionSize)
             x = x - regionSize;
         Chunk chunk;
-        chunks.TryGetValue(Utils.ConvertToKey(Mathf.FloorToInt(x / 8), Mathf.FloorToInt(y / 8)), out chunk);
+        chunks.TryGetValue(Utils.ConvertToKey(Mathf.FloorToInt(x / Chunk.size), Mathf.FloorToInt(y / Chunk.size)), out chunk);
 
         if (chunk) {
             try {
-                chunk.SetOre(x % 8, y % 8, id);
+                chunk.SetOre(x % Chunk.size, y % Chunk.size, id);
             } catch (IndexOutOfRangeException) {
                 Debug.Log(x + "  " + y);
-                Debug.LogWarning((x % 8) + "   " + (y % 8));
+                Debug.LogWarning((x % Chunk.size) + "   " + (y % Chunk.size));
             }
         }
     }
@@ -978,14 +978,14 @@ public class Planet : MonoBehaviour {
             x = x - regionSize;
 
         Chunk chunk;
-        chunks.TryGetValue(Utils.ConvertToKey(Mathf.FloorToInt(x / 8), Mathf.FloorToInt(y / 8)), out chunk);
+        chunks.TryGetValue(Utils.ConvertToKey(Mathf.FloorToInt(x / Chunk.size), Mathf.FloorToInt(y / Chunk.size)), out chunk);
 
         if (chunk) {
             try {
-                return (CoverageID)chunk.GetCoverage(x % 8, y % 8);
+                return (CoverageID)chunk.GetCoverage(x % Chunk.size, y % Chunk.size);
             } catch (IndexOutOfRangeException) {
                 Debug.Log(x + "  " + y);
-                Debug.LogWarning((x % 8) + "   " + (y % 8));
+                Debug.LogWarning((x % Chunk.size) + "   " + (y % Chunk.size));
             }
         }
         return CoverageID.None;
@@ -995,14 +995,14 @@ public class Planet : MonoBehaviour {
         if (!chunk)
             return CoverageID.None;
 
-        if (x >= 0 && x < 8 && y >= 0 && y < 8)
+        if (x >= 0 && x < Chunk.size && y >= 0 && y < Chunk.size)
             return (CoverageID)chunk.GetCoverage(x, y);
 
-        int xAlter = Mathf.FloorToInt(x / 8f);
-        int yAlter = Mathf.FloorToInt(y / 8f);
+        int xAlter = Mathf.FloorToInt(x / (float)Chunk.size);
+        int yAlter = Mathf.FloorToInt(y / (float)Chunk.size);
 
-        x = Mathf.Abs(xAlter * 8 - x);
-        y = Mathf.Abs(yAlter * 8 - y);
+        x = Mathf.Abs(xAlter * Chunk.size - x);
+        y = Mathf.Abs(yAlter * Chunk.size - y);
 
         chunk = GetChunk(chunk.ChunkId.x + xAlter, chunk.ChunkId.y + yAlter);
         if (chunk != null)
@@ -1019,16 +1019,16 @@ public class Planet : MonoBehaviour {
         if (!chunk)
             return;
 
-        if (x >= 0 && x < 8 && y >= 0 && y < 8) {
+        if (x >= 0 && x < Chunk.size && y >= 0 && y < Chunk.size) {
             chunk.SetCoverage(x, y, id);
             return;  // este return precisa estar aqui, para não cair no código de baixo
         }
 
-        int xAlter = Mathf.FloorToInt(x / 8f);
-        int yAlter = Mathf.FloorToInt(y / 8f);
+        int xAlter = Mathf.FloorToInt(x / (float)Chunk.size);
+        int yAlter = Mathf.FloorToInt(y / (float)Chunk.size);
 
-        x = Mathf.Abs(xAlter * 8 - x);
-        y = Mathf.Abs(yAlter * 8 - y);
+        x = Mathf.Abs(xAlter * Chunk.size - x);
+        y = Mathf.Abs(yAlter * Chunk.size - y);
 
         chunk = GetChunk(chunk.ChunkId.x + xAlter, chunk.ChunkId.y + yAlter);
         if (chunk != null)
@@ -1043,16 +1043,16 @@ public class Planet : MonoBehaviour {
             x = x - regionSize;
 
         Chunk chunk;
-        chunks.TryGetValue(Utils.ConvertToKey(Mathf.FloorToInt(x / 8), Mathf.FloorToInt(y / 8)), out chunk);
+        chunks.TryGetValue(Utils.ConvertToKey(Mathf.FloorToInt(x / Chunk.size), Mathf.FloorToInt(y / Chunk.size)), out chunk);
 
         if (chunk == null)
             return;
 
         try {
-            chunk.SetCoverage(x % 8, y % 8, id);
+            chunk.SetCoverage(x % Chunk.size, y % Chunk.size, id);
         } catch (IndexOutOfRangeException) {
             Debug.Log(x + "  " + y);
-            Debug.LogWarning((x % 8) + "   " + (y % 8));
+            Debug.LogWarning((x % Chunk.size) + "   " + (y % Chunk.size));
         }
     }
 
@@ -1061,18 +1061,18 @@ public class Planet : MonoBehaviour {
         if (!chunk)
             return;
         
-        if (x >= 0 && x < 8 && y >= 0 && y < 8) {
+        if (x >= 0 && x < Chunk.size && y >= 0 && y < Chunk.size) {
             if (chunk.GetCoverage(x, y) != 0) {
                 chunk.SetCoverage(x, y, CoverageID.None);
             }
             return;  // este return precisa estar aqui, para não cair no código de baixo
         }
 
-        int xAlter = Mathf.FloorToInt(x / 8f);
-        int yAlter = Mathf.FloorToInt(y / 8f);
+        int xAlter = Mathf.FloorToInt(x / (float)Chunk.size);
+        int yAlter = Mathf.FloorToInt(y / (float)Chunk.size);
 
-        x = Mathf.Abs(xAlter * 8 - x);
-        y = Mathf.Abs(yAlter * 8 - y);
+        x = Mathf.Abs(xAlter * Chunk.size - x);
+        y = Mathf.Abs(yAlter * Chunk.size - y);
 
         chunk = GetChunk(chunk.ChunkId.x + xAlter, chunk.ChunkId.y + yAlter);
         if (chunk != null) {
@@ -1087,14 +1087,14 @@ public class Planet : MonoBehaviour {
         if (!chunk)
             return new BlockItemMarked();
         
-        if (x >= 0 && x < 8 && y >= 0 && y < 8)
+        if (x >= 0 && x < Chunk.size && y >= 0 && y < Chunk.size)
             return chunk.registeredBlocks[x, y];
 
-        int xAlter = Mathf.FloorToInt(x / 8f);
-        int yAlter = Mathf.FloorToInt(y / 8f);
+        int xAlter = Mathf.FloorToInt(x / (float)Chunk.size);
+        int yAlter = Mathf.FloorToInt(y / (float)Chunk.size);
 
-        x = Mathf.Abs(xAlter * 8 - x);
-        y = Mathf.Abs(yAlter * 8 - y);
+        x = Mathf.Abs(xAlter * Chunk.size - x);
+        y = Mathf.Abs(yAlter * Chunk.size - y);
 
         chunk = GetChunk(chunk.ChunkId.x + xAlter, chunk.ChunkId.y + yAlter);
         if (chunk != null)
@@ -1108,16 +1108,16 @@ public class Planet : MonoBehaviour {
         if (!chunk)
             return;
 
-        if (x >= 0 && x < 8 && y >= 0 && y < 8) {
+        if (x >= 0 && x < Chunk.size && y >= 0 && y < Chunk.size) {
             chunk.registeredBlocks[x, y] = marked;
             return;
         }
 
-        int xAlter = Mathf.FloorToInt(x / 8f);
-        int yAlter = Mathf.FloorToInt(y / 8f);
+        int xAlter = Mathf.FloorToInt(x / (float)Chunk.size);
+        int yAlter = Mathf.FloorToInt(y / (float)Chunk.size);
 
-        x = Mathf.Abs(xAlter * 8 - x);
-        y = Mathf.Abs(yAlter * 8 - y);
+        x = Mathf.Abs(xAlter * Chunk.size - x);
+        y = Mathf.Abs(yAlter * Chunk.size - y);
 
         chunk = GetChunk(chunk.ChunkId.x + xAlter, chunk.ChunkId.y + yAlter);
 
@@ -1131,16 +1131,16 @@ public class Planet : MonoBehaviour {
         if (!chunk)
             return;
 
-        if (x >= 0 && x < 8 && y >= 0 && y < 8) {
+        if (x >= 0 && x < Chunk.size && y >= 0 && y < Chunk.size) {
             chunk.AddIndestructibleBlock(worldItem, x, y, isBack);
             return;
         }
 
-        int xAlter = Mathf.FloorToInt(x / 8f);
-        int yAlter = Mathf.FloorToInt(y / 8f);
+        int xAlter = Mathf.FloorToInt(x / (float)Chunk.size);
+        int yAlter = Mathf.FloorToInt(y / (float)Chunk.size);
 
-        x = Mathf.Abs(xAlter * 8 - x);
-        y = Mathf.Abs(yAlter * 8 - y);
+        x = Mathf.Abs(xAlter * Chunk.size - x);
+        y = Mathf.Abs(yAlter * Chunk.size - y);
 
         chunk = GetChunk(chunk.ChunkId.x + xAlter, chunk.ChunkId.y + yAlter);
 
@@ -1153,16 +1153,16 @@ public class Planet : MonoBehaviour {
         if (!chunk)
             return;
 
-        if (x >= 0 && x < 8 && y >= 0 && y < 8) {
+        if (x >= 0 && x < Chunk.size && y >= 0 && y < Chunk.size) {
             chunk.RemoveIndestructibleBlock(worldItem, x, y, isBack);
             return;
         }
 
-        int xAlter = Mathf.FloorToInt(x / 8f);
-        int yAlter = Mathf.FloorToInt(y / 8f);
+        int xAlter = Mathf.FloorToInt(x / (float)Chunk.size);
+        int yAlter = Mathf.FloorToInt(y / (float)Chunk.size);
 
-        x = Mathf.Abs(xAlter * 8 - x);
-        y = Mathf.Abs(yAlter * 8 - y);
+        x = Mathf.Abs(xAlter * Chunk.size - x);
+        y = Mathf.Abs(yAlter * Chunk.size - y);
 
         chunk = GetChunk(chunk.ChunkId.x + xAlter, chunk.ChunkId.y + yAlter);
 
@@ -1175,14 +1175,14 @@ public class Planet : MonoBehaviour {
         if (!chunk)
             return false;
 
-        if (x >= 0 && x < 8 && y >= 0 && y < 8)
+        if (x >= 0 && x < Chunk.size && y >= 0 && y < Chunk.size)
             return chunk.IsIndestructibleBlock(x, y, isBack);
 
-        int xAlter = Mathf.FloorToInt(x / 8f);
-        int yAlter = Mathf.FloorToInt(y / 8f);
+        int xAlter = Mathf.FloorToInt(x / (float)Chunk.size);
+        int yAlter = Mathf.FloorToInt(y / (float)Chunk.size);
 
-        x = Mathf.Abs(xAlter * 8 - x);
-        y = Mathf.Abs(yAlter * 8 - y);
+        x = Mathf.Abs(xAlter * Chunk.size - x);
+        y = Mathf.Abs(yAlter * Chunk.size - y);
 
         chunk = GetChunk(chunk.ChunkId.x + xAlter, chunk.ChunkId.y + yAlter);
 
@@ -1197,7 +1197,7 @@ public class Planet : MonoBehaviour {
         if (!chunk)
             return BiomeID.None;
 
-        return GetBiome(chunk.ChunkId.x * 8 + x, chunk.ChunkId.y * 8 + y);
+        return GetBiome(chunk.ChunkId.x * Chunk.size + x, chunk.ChunkId.y * Chunk.size + y);
     }
 
     public BiomeID GetBiome(int x, int y) {
@@ -1241,7 +1241,7 @@ public class Planet : MonoBehaviour {
         get {
             ChunkBlock block = GetChunkBlock(reference.position);
             if (block.chunk)
-                return GetBiome(block.chunk.ChunkId.x*8 + block.x, block.chunk.ChunkId.y*8 + block.y);
+                return GetBiome(block.chunk.ChunkId.x*Chunk.size + block.x, block.chunk.ChunkId.y*Chunk.size + block.y);
 
             return BiomeID.None;
         }
@@ -1288,12 +1288,12 @@ public class Planet : MonoBehaviour {
         if (!chunk)
             return new LiquidBlock();
 
-        if (x < 0 || x >= 8 || y < 0 || y >= 8) {
-            int xAlter = Mathf.FloorToInt(x / 8f);
-            int yAlter = Mathf.FloorToInt(y / 8f);
+        if (x < 0 || x >= Chunk.size || y < 0 || y >= Chunk.size) {
+            int xAlter = Mathf.FloorToInt(x / (float)Chunk.size);
+            int yAlter = Mathf.FloorToInt(y / (float)Chunk.size);
 
-            x = Mathf.Abs(xAlter * 8 - x);
-            y = Mathf.Abs(yAlter * 8 - y);
+            x = Mathf.Abs(xAlter * Chunk.size - x);
+            y = Mathf.Abs(yAlter * Chunk.size - y);
 
             chunk = GetChunk(chunk.ChunkId.x + xAlter, chunk.ChunkId.y + yAlter);
         }
@@ -1312,16 +1312,16 @@ public class Planet : MonoBehaviour {
             x = x - regionSize;
 
         Chunk chunk;
-        chunks.TryGetValue(Utils.ConvertToKey(Mathf.FloorToInt(x / 8), Mathf.FloorToInt(y / 8)), out chunk);
+        chunks.TryGetValue(Utils.ConvertToKey(Mathf.FloorToInt(x / Chunk.size), Mathf.FloorToInt(y / Chunk.size)), out chunk);
 
         if (chunk == null)
             return false;
 
         try {
-            return chunk.SetLiquid(x % 8, y % 8, type, quantity);
+            return chunk.SetLiquid(x % Chunk.size, y % Chunk.size, type, quantity);
         } catch (IndexOutOfRangeException) {
             Debug.Log(x + "  " + y);
-            Debug.LogWarning((x % 8) + "   " + (y % 8));
+            Debug.LogWarning((x % Chunk.size) + "   " + (y % Chunk.size));
         }
 
         return false;
@@ -1347,12 +1347,12 @@ public class Planet : MonoBehaviour {
         var toChunk = fromChunk;
 
         //Liquid Between Chunks
-        if (toX < 0 || toX >= 8 || toY < 0 || toY >= 8) {
-            int xAlter = Mathf.FloorToInt(toX / 8f);
-            int yAlter = Mathf.FloorToInt(toY / 8f);
+        if (toX < 0 || toX >= Chunk.size || toY < 0 || toY >= Chunk.size) {
+            int xAlter = Mathf.FloorToInt(toX / (float)Chunk.size);
+            int yAlter = Mathf.FloorToInt(toY / (float)Chunk.size);
 
-            toX = Mathf.Abs(xAlter * 8 - toX);
-            toY = Mathf.Abs(yAlter * 8 - toY);
+            toX = Mathf.Abs(xAlter * Chunk.size - toX);
+            toY = Mathf.Abs(yAlter * Chunk.size - toY);
 
             toChunk = GetChunk(toChunk.ChunkId.x + xAlter, toChunk.ChunkId.y + yAlter);
         }
@@ -1408,12 +1408,12 @@ public class Planet : MonoBehaviour {
         if (!chunk)
             return;
 
-        if (x < 0 || x >= 8 || y < 0 || y >= 8) {
-            int xAlter = Mathf.FloorToInt(x / 8f);
-            int yAlter = Mathf.FloorToInt(y / 8f);
+        if (x < 0 || x >= Chunk.size || y < 0 || y >= Chunk.size) {
+            int xAlter = Mathf.FloorToInt(x / (float)Chunk.size);
+            int yAlter = Mathf.FloorToInt(y / (float)Chunk.size);
 
-            x = Mathf.Abs(xAlter * 8 - x);
-            y = Mathf.Abs(yAlter * 8 - y);
+            x = Mathf.Abs(xAlter * Chunk.size - x);
+            y = Mathf.Abs(yAlter * Chunk.size - y);
 
             chunk = GetChunk(chunk.ChunkId.x + xAlter, chunk.ChunkId.y + yAlter);
         }
@@ -1481,7 +1481,7 @@ public class Planet : MonoBehaviour {
 
         if (y == 0) {
             //Bloco Abaixo
-            InternalRemoveItemIfNeeded(GetChunk(chunk.ChunkId.x, chunk.ChunkId.y - 1), x, 8, isBack);
+            InternalRemoveItemIfNeeded(GetChunk(chunk.ChunkId.x, chunk.ChunkId.y - 1), x, Chunk.size, isBack);
 
         }
 
@@ -1492,7 +1492,7 @@ public class Planet : MonoBehaviour {
 
         if (x == 0) {
             //Bloco Esquerda
-            InternalRemoveItemIfNeeded(GetChunk(chunk.ChunkId.x - 1, chunk.ChunkId.y), 8, y, isBack);
+            InternalRemoveItemIfNeeded(GetChunk(chunk.ChunkId.x - 1, chunk.ChunkId.y), Chunk.size, y, isBack);
         }
     }
     private void InternalRemoveItemIfNeeded(Chunk chunk, int x, int y, bool isBack) {
@@ -1560,19 +1560,19 @@ public class Planet : MonoBehaviour {
         if (x >= regionSize)
             x = x - regionSize;
         Chunk chunk;
-        chunks.TryGetValue(Utils.ConvertToKey(Mathf.FloorToInt(x / 8), Mathf.FloorToInt(y / 8)), out chunk);
+        chunks.TryGetValue(Utils.ConvertToKey(Mathf.FloorToInt(x / Chunk.size), Mathf.FloorToInt(y / Chunk.size)), out chunk);
 
         if (chunk == null)
             return BlockID.None;
 
         try {
             if (isBack) {
-                return (BlockID)chunk.GetBackBlock(x % 8, y % 8);
+                return (BlockID)chunk.GetBackBlock(x % Chunk.size, y % Chunk.size);
             }
-            return (BlockID)chunk.GetBlock(x % 8, y % 8);
+            return (BlockID)chunk.GetBlock(x % Chunk.size, y % Chunk.size);
         } catch (IndexOutOfRangeException) {
             Debug.Log(x + "  " + y);
-            Debug.LogWarning((x % 8) + "   " + (y % 8));
+            Debug.LogWarning((x % Chunk.size) + "   " + (y % Chunk.size));
         }
         return BlockID.None;
     }
@@ -1584,17 +1584,17 @@ public class Planet : MonoBehaviour {
         if (x >= regionSize)
             x = x - regionSize;
         Chunk chunk;
-        chunks.TryGetValue(Utils.ConvertToKey(Mathf.FloorToInt(x / 8), Mathf.FloorToInt(y / 8)), out chunk);
+        chunks.TryGetValue(Utils.ConvertToKey(Mathf.FloorToInt(x / Chunk.size), Mathf.FloorToInt(y / Chunk.size)), out chunk);
 
         if (chunk == null)
             return null;
 
         try {
-            return chunk.SetItem(x % 8, y % 8, item, checkMarking, sideDirection, placedByPlayer, markToSave);
+            return chunk.SetItem(x % Chunk.size, y % Chunk.size, item, checkMarking, sideDirection, placedByPlayer, markToSave);
 
         } catch (IndexOutOfRangeException) {
             Debug.Log(x + "  " + y);
-            Debug.LogWarning((x % 8) + "   " + (y % 8));
+            Debug.LogWarning((x % Chunk.size) + "   " + (y % Chunk.size));
         }
         return null;
     }
@@ -1603,19 +1603,19 @@ public class Planet : MonoBehaviour {
         if (!chunk)
             return null;
 
-        if (x >= 0 && x < 8 && y >= 0 && y < 8)
-            return chunk.SetItem(x % 8, y % 8, item, checkMarking, sideDirection, placedByPlayer, markToSave);
+        if (x >= 0 && x < Chunk.size && y >= 0 && y < Chunk.size)
+            return chunk.SetItem(x % Chunk.size, y % Chunk.size, item, checkMarking, sideDirection, placedByPlayer, markToSave);
 
-        int xAlter = Mathf.FloorToInt(x / 8f);
-        int yAlter = Mathf.FloorToInt(y / 8f);
+        int xAlter = Mathf.FloorToInt(x / (float)Chunk.size);
+        int yAlter = Mathf.FloorToInt(y / (float)Chunk.size);
 
-        x = Mathf.Abs(xAlter * 8 - x);
-        y = Mathf.Abs(yAlter * 8 - y);
+        x = Mathf.Abs(xAlter * Chunk.size - x);
+        y = Mathf.Abs(yAlter * Chunk.size - y);
 
         chunk = GetChunk(chunk.ChunkId.x + xAlter, chunk.ChunkId.y + yAlter);
 
         if (chunk != null)
-            return chunk.SetItem(x % 8, y % 8, item, checkMarking, sideDirection, placedByPlayer, markToSave);
+            return chunk.SetItem(x % Chunk.size, y % Chunk.size, item, checkMarking, sideDirection, placedByPlayer, markToSave);
 
         return null;
     }
@@ -1626,14 +1626,14 @@ public class Planet : MonoBehaviour {
         if (!chunk)
             return BlockID.None;
 
-        if (x >= 0 && x < 8 && y >= 0 && y < 8)
+        if (x >= 0 && x < Chunk.size && y >= 0 && y < Chunk.size)
             return (BlockID)(isBack ? chunk.GetBackBlock(x, y) : chunk.GetBlock(x, y));
 
-        int xAlter = Mathf.FloorToInt(x / 8f);
-        int yAlter = Mathf.FloorToInt(y / 8f);
+        int xAlter = Mathf.FloorToInt(x / (float)Chunk.size);
+        int yAlter = Mathf.FloorToInt(y / (float)Chunk.size);
 
-        x = Mathf.Abs(xAlter * 8 - x);
-        y = Mathf.Abs(yAlter * 8 - y);
+        x = Mathf.Abs(xAlter * Chunk.size - x);
+        y = Mathf.Abs(yAlter * Chunk.size - y);
 
         chunk = GetChunk(chunk.ChunkId.x + xAlter, chunk.ChunkId.y + yAlter);
         if (chunk != null)
@@ -1650,17 +1650,17 @@ public class Planet : MonoBehaviour {
         if (x >= regionSize)
             x = x - regionSize;
         Chunk chunk;
-        chunks.TryGetValue(Utils.ConvertToKey(Mathf.FloorToInt(x / 8), Mathf.FloorToInt(y / 8)), out chunk);
+        chunks.TryGetValue(Utils.ConvertToKey(Mathf.FloorToInt(x / Chunk.size), Mathf.FloorToInt(y / Chunk.size)), out chunk);
 
         if (chunk == null)
             return false;
 
         try {
-            return chunk.SetBlock(x % 8, y % 8, id, isBack, replace, updateLight);
+            return chunk.SetBlock(x % Chunk.size, y % Chunk.size, id, isBack, replace, updateLight);
 
         } catch (IndexOutOfRangeException) {
             Debug.Log(x + "  " + y);
-            Debug.LogWarning((x % 8) + "   " + (y % 8));
+            Debug.LogWarning((x % Chunk.size) + "   " + (y % Chunk.size));
         }
         return false;
     }
@@ -1669,18 +1669,18 @@ public class Planet : MonoBehaviour {
     public bool SetBlock(Chunk chunk, int x, int y, BlockID id, bool isBack = false, bool replace = false) {
         if (!chunk)
             return false;
-        if (x >= 0 && x < 8 && y >= 0 && y < 8)
-            return chunk.SetBlock(x % 8, y % 8, id, isBack, replace);
+        if (x >= 0 && x < Chunk.size && y >= 0 && y < Chunk.size)
+            return chunk.SetBlock(x % Chunk.size, y % Chunk.size, id, isBack, replace);
 
-        int xAlter = Mathf.FloorToInt(x / 8f);
-        int yAlter = Mathf.FloorToInt(y / 8f);
+        int xAlter = Mathf.FloorToInt(x / (float)Chunk.size);
+        int yAlter = Mathf.FloorToInt(y / (float)Chunk.size);
 
-        x = Mathf.Abs(xAlter * 8 - x);
-        y = Mathf.Abs(yAlter * 8 - y);
+        x = Mathf.Abs(xAlter * Chunk.size - x);
+        y = Mathf.Abs(yAlter * Chunk.size - y);
 
         chunk = GetChunk(chunk.ChunkId.x + xAlter, chunk.ChunkId.y + yAlter);
         if (chunk != null)
-            return chunk.SetBlock(x % 8, y % 8, id, isBack, replace);
+            return chunk.SetBlock(x % Chunk.size, y % Chunk.size, id, isBack, replace);
 
         return false;
     }
@@ -1693,16 +1693,16 @@ public class Planet : MonoBehaviour {
         if (x >= regionSize)
             x = x - regionSize;
         Chunk chunk;
-        chunks.TryGetValue(Utils.ConvertToKey(Mathf.FloorToInt(x / 8), Mathf.FloorToInt(y / 8)), out chunk);
+        chunks.TryGetValue(Utils.ConvertToKey(Mathf.FloorToInt(x / Chunk.size), Mathf.FloorToInt(y / Chunk.size)), out chunk);
 
         if (chunk == null)
             return false;
 
         try {
-            return chunk.RemoveBlock(x % 8, y % 8, isBack, generatePickup);
+            return chunk.RemoveBlock(x % Chunk.size, y % Chunk.size, isBack, generatePickup);
         } catch (IndexOutOfRangeException) {
             Debug.Log(x + "  " + y);
-            Debug.LogWarning((x % 8) + "   " + (y % 8));
+            Debug.LogWarning((x % Chunk.size) + "   " + (y % Chunk.size));
         }
 
         return false;
@@ -1712,20 +1712,20 @@ public class Planet : MonoBehaviour {
     public bool RemoveBlock(Chunk chunk, int x, int y, bool isBack = false, bool generatePickup = true) {
         if (!chunk)
             return false;
-        if (x >= 0 && x < 8 && y >= 0 && y < 8) {
-            return chunk.RemoveBlock(x % 8, y % 8, isBack, generatePickup);
+        if (x >= 0 && x < Chunk.size && y >= 0 && y < Chunk.size) {
+            return chunk.RemoveBlock(x % Chunk.size, y % Chunk.size, isBack, generatePickup);
         }
 
-        int xAlter = Mathf.FloorToInt(x / 8f);
-        int yAlter = Mathf.FloorToInt(y / 8f);
+        int xAlter = Mathf.FloorToInt(x / (float)Chunk.size);
+        int yAlter = Mathf.FloorToInt(y / (float)Chunk.size);
 
-        x = Mathf.Abs(xAlter * 8 - x);
-        y = Mathf.Abs(yAlter * 8 - y);
+        x = Mathf.Abs(xAlter * Chunk.size - x);
+        y = Mathf.Abs(yAlter * Chunk.size - y);
 
         chunk = GetChunk(chunk.ChunkId.x + xAlter, chunk.ChunkId.y + yAlter);
 
         if (chunk != null) {
-            return chunk.RemoveBlock(x % 8, y % 8, isBack, generatePickup);
+            return chunk.RemoveBlock(x % Chunk.size, y % Chunk.size, isBack, generatePickup);
         }
 
         return false;
@@ -1773,12 +1773,12 @@ public class Planet : MonoBehaviour {
     // Versão para quando já se sabe em qual chunk está a block, para otimizar (usado quando se coloca um block na posicao do mouse)
     public bool IsDiagonalBlock(Chunk chunk, int x, int y, bool isBack = false) {
 
-        if (x < 0 || x >= 8 || y < 0 || y >= 8) {
-            int xAlter = Mathf.FloorToInt(x / 8f);
-            int yAlter = Mathf.FloorToInt(y / 8f);
+        if (x < 0 || x >= Chunk.size || y < 0 || y >= Chunk.size) {
+            int xAlter = Mathf.FloorToInt(x / (float)Chunk.size);
+            int yAlter = Mathf.FloorToInt(y / (float)Chunk.size);
 
-            x = Mathf.Abs(xAlter * 8 - x);
-            y = Mathf.Abs(yAlter * 8 - y);
+            x = Mathf.Abs(xAlter * Chunk.size - x);
+            y = Mathf.Abs(yAlter * Chunk.size - y);
 
             chunk = GetChunk(chunk.ChunkId.x + xAlter, chunk.ChunkId.y + yAlter);
         }
