@@ -215,6 +215,12 @@ public class Chunk : MonoBehaviour {
     public void Reload() {
         UnloadItems(false);
         DestroyEditorEntities();
+        // The creatures painted since the last New or Load are in no chunk: the first chunk reloaded takes them, with
+        // those of the chunks still to reload
+        List<CharacterBounds> entities = MapEditor.MapEditorManager.Instance.entities;
+        for (int i = 0; i < entities.Count; i++)
+            Destroy(entities[i].gameObject);
+        entities.Clear();
         // As in SetPosition: a load still running on the loading thread ends first
         lock (this) {
             ResetState();

@@ -399,7 +399,7 @@ public class MapEditorTests
 	}
 
 	// With unsaved changes New and Quit ask first; "No" starts a new map without saving, and quits; "Yes" on a map
-	// with no name yet saves it through the save window, then starts the new map.
+	// with no name yet saves it through the save window, then starts the new map. A creature painted goes with its map.
 	[Fact]
 	public void NewAndQuitAskBeforeDroppingChanges()
 	{
@@ -417,6 +417,21 @@ public class MapEditorTests
 				Runner.Execute(line);
 			Assert.Single(Map.LoadMap(world.Path("Maps", "test.roamap")));
 			Assert.Empty(map.map);
+
+			// A creature painted goes with its map too: the map saved and loaded again shows it once, New not at all
+			WaitForChunks(world);
+			Runner.Execute("click Entity2");
+			Paint(0, 2, "Mouse0");
+			CharacterBounds painted = Assert.Single(MapEditorManager.Instance.entities);
+			foreach (string line in new[] { "click Save", "type FileName bison", "click SaveConfirm", "click Load", "type FileName bison", "click SaveConfirm" })
+				Runner.Execute(line);
+			WaitForChunks(world);
+			Runner.Execute("frames 5");
+			CharacterBounds loaded = Assert.Single(MapEditorManager.Instance.entities);
+			Assert.False(painted, "the painted bison stayed");
+			Runner.Execute("click New");
+			Assert.Empty(MapEditorManager.Instance.entities);
+			Assert.False(loaded, "the loaded bison stayed");
 
 			foreach (string line in new[] { "key Mouse0", "click Quit", "click ConfirmationNo" })
 				Runner.Execute(line);
