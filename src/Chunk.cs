@@ -218,8 +218,9 @@ public class Chunk : MonoBehaviour {
         // The creatures painted since the last New or Load are in no chunk: the first chunk reloaded takes them, with
         // those of the chunks still to reload
         List<CharacterBounds> entities = MapEditor.MapEditorManager.Instance.entities;
-        for (int i = 0; i < entities.Count; i++)
+        for (int i = 0; i < entities.Count; i++) {
             Destroy(entities[i].gameObject);
+        }
         entities.Clear();
         // As in SetPosition: a load still running on the loading thread ends first
         lock (this) {
